@@ -1,0 +1,5 @@
+using UnityEngine;
+
+internal static class FeatureToggles {
+    public static readonly bool DevTools = false;
+}
