@@ -1,0 +1,19 @@
+// Stand-in for the Star Dynasties engine: small extensions of the framework's types.
+using System;
+using System.Collections.Generic;
+
+namespace Telmetra.StarDynasties.Engine.Utility
+{
+    public static partial class FrameworkExtensions
+    {
+        /// <summary>Fisher-Yates shuffle with the given random source.</summary>
+        public static void Shuffle<T>(this IList<T> list, Random random)
+        {
+            for (int i = list.Count - 1; i > 0; i--)
+            {
+                int j = random.Next(i + 1);
+                (list[i], list[j]) = (list[j], list[i]);
+            }
+        }
+    }
+}
