@@ -1,14 +1,12 @@
 // Stand-in for the Star Dynasties engine: a pooled, editable text buffer (search, replace, insert, remove).
 using System;
-using System.Collections.Generic;
 using System.Text;
+using Telmetra.StarDynasties.Engine.Memory.ViewMemories;
 
 namespace Telmetra.StarDynasties.Engine.Memory
 {
     public sealed partial class TextBuilder : IDisposable
     {
-        [ThreadStatic] private static Stack<TextBuilder> pool;
-
         private readonly StringBuilder buffer = new StringBuilder();
         private bool inPool;
 
@@ -16,8 +14,7 @@ namespace Telmetra.StarDynasties.Engine.Memory
 
         public static TextBuilder Get()
         {
-            pool ??= new Stack<TextBuilder>();
-            var text = pool.Count > 0 ? pool.Pop() : new TextBuilder();
+            var text = ObjectMemory<TextBuilder>.Take(() => new TextBuilder());
             text.inPool = false;
             return text;
         }
@@ -75,8 +72,7 @@ namespace Telmetra.StarDynasties.Engine.Memory
             if (inPool) return;
             buffer.Clear();
             inPool = true;
-            pool ??= new Stack<TextBuilder>();
-            pool.Push(this);
+            ObjectMemory<TextBuilder>.Give(this);
         }
     }
 }

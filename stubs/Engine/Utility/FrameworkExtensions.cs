@@ -6,6 +6,9 @@ namespace Telmetra.StarDynasties.Engine.Utility
 {
     public static partial class FrameworkExtensions
     {
+        /// <summary>The text with its first letter in upper case.</summary>
+        public static string UpperFirst(this string text) => string.IsNullOrEmpty(text) ? text : char.ToUpperInvariant(text[0]) + text.Substring(1);
+
         /// <summary>Fisher-Yates shuffle with the given random source.</summary>
         public static void Shuffle<T>(this IList<T> list, Random random)
         {
