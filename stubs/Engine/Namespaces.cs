@@ -6,3 +6,4 @@ namespace Telmetra.StarDynasties.Engine.Utilities.Math { internal static class N
 namespace Telmetra.StarDynasties.Engine.UI.Geometry { internal static class NamespaceMarker { } }
 namespace Telmetra.StarDynasties.Engine.UI.Controls { internal static class NamespaceMarker { } }
 namespace Telmetra.StarDynasties.Engine.UI.Triggers { internal static class NamespaceMarker { } }
+namespace Telmetra.StarDynasties.Engine.Utils { internal static class NamespaceMarker { } }
