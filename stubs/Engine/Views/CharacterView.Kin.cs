@@ -2,18 +2,17 @@
 // kept in the stand-in's game state.
 using System.Collections.Generic;
 using Telmetra.StarDynasties.Engine.StandIn;
+using Telmetra.StarDynasties.Engine.Views.Views;
 
 namespace Telmetra.StarDynasties.Engine.Views
 {
     public partial class CharacterView : EntityView
     {
-        internal readonly GameState State;
         internal readonly List<CharacterView> SpouseList = new List<CharacterView>();
         internal readonly List<CharacterView> ChildList = new List<CharacterView>();
 
-        internal CharacterView(GameState state, int id, string name) : base(id, name)
+        internal CharacterView(GameState state, int id, string name) : base(state, id, name)
         {
-            State = state;
         }
 
         public CharacterView Father { get; internal set; }

@@ -1,0 +1,104 @@
+// Stand-in for the Star Dynasties engine: a running game over the stand-in's state: the player-turn cycle,
+// world time and the game's events. Events are raised on the caller's thread; the front-end queues them.
+using System;
+using Telmetra.StarDynasties.Engine.RevisedTutorial;
+using Telmetra.StarDynasties.Engine.StandIn;
+using Telmetra.StarDynasties.Engine.Views;
+
+namespace Telmetra.StarDynasties.Engine
+{
+    public partial class Game
+    {
+        internal readonly GameState State;
+
+        internal Game(GameState state)
+        {
+            State = state;
+            GalaxyView = new GalaxyView(state);
+        }
+
+        /// <summary>The ID of the dynasty this game belongs to; kept across saves.</summary>
+        public string ID => State.GameID;
+
+        public int Seed => State.Seed;
+
+        public GalaxyView GalaxyView { get; }
+
+        public TutorialStateManager TutorialStateManager => State.Tutorial;
+
+        public bool IsRunning { get; private set; }
+
+        /// <summary>True while the player's turn waits for the player (the world does not move).</summary>
+        public bool IsInPlayerTurn { get; private set; }
+
+        /// <summary>True while the world is not moving, so the front-end may read and act.</summary>
+        public bool IsStatic => !IsRunning || IsInPlayerTurn;
+
+        public bool CanSave => IsStatic;
+
+        public event EventHandler<PlayerTurnStartedEventArgs> PlayerTurnStarted;
+
+        public event EventHandler<GameTickStartingEventArgs> GameTickStarting;
+
+        public event EventHandler<GameEndingEventArgs> GameEnding;
+
+        public void Start()
+        {
+            if (IsRunning) return;
+            IsRunning = true;
+            StartPlayerTurn();
+        }
+
+        public void Stop()
+        {
+            if (!IsRunning) return;
+            IsRunning = false;
+            IsInPlayerTurn = false;
+        }
+
+        /// <summary>Ends the player's turn: world time advances one tick, the rules of the turn run, and the next turn starts.</summary>
+        public void EndPlayerTurn()
+        {
+            if (!IsInPlayerTurn) return;
+            IsInPlayerTurn = false;
+            Tick();
+            if (!IsRunning) return;
+            if (State.PlayerCharacter == null || !State.PlayerCharacter.IsAlive && State.PlayerHouse?.CurrentHead == null)
+            {
+                End();
+                return;
+            }
+            StartPlayerTurn();
+        }
+
+        /// <summary>Advances world time one tick and runs the rules of the turn.</summary>
+        public void Tick()
+        {
+            GameTickStarting?.Invoke(this, new GameTickStartingEventArgs(State.Tick + 1));
+            State.AdvanceTick();
+            OnTickAdvanced();
+        }
+
+        /// <summary>Where other parts of the stand-in run their own rules of the turn.</summary>
+        partial void OnTickAdvanced();
+
+        /// <summary>Where other parts of the stand-in raise what the player meets at the start of a turn.</summary>
+        partial void OnPlayerTurnStarting();
+
+        private void StartPlayerTurn()
+        {
+            IsInPlayerTurn = true;
+            OnPlayerTurnStarting();
+            PlayerTurnStarted?.Invoke(this, new PlayerTurnStartedEventArgs(GalaxyView.Turn));
+        }
+
+        /// <summary>Ends the game: GameEnding, then the game stops.</summary>
+        public void End()
+        {
+            GameEnding?.Invoke(this, new GameEndingEventArgs());
+            Stop();
+        }
+
+        public void Save(string filename) => SaveFile.Write(State, filename);
+    }
+}
