@@ -20,6 +20,6 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Military
         public CharacterView Leader { get; }
 
         /// <summary>Where the fleet is.</summary>
-        public StarSystemView Location { get; }
+        internal StarSystemView Location { get; }
     }
 }
