@@ -84,7 +84,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             var seen = new HashSet<StarSystemView> { start };
             var queue = new Queue<StarSystemView>(seen);
             while (queue.Count > 0)
-                foreach (var next in queue.Dequeue().Lanes)
+                foreach (var next in queue.Dequeue().LinkedSystems)
                     if (seen.Add(next)) queue.Enqueue(next);
             return seen;
         }
@@ -107,6 +107,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 var territory = State.StarSystems.Where(s => capitals.OrderBy(c => Distance(c, s)).First() == capitals[f])
                     .OrderBy(s => Distance(s, capitals[f])).ToList();
                 int colonized = Math.Max(1, territory.Count * 3 / 4);
+                foreach (var system in territory) system.TerritoryFaction = faction;
                 for (int h = 0; h < HousesPerFaction; h++)
                 {
                     bool isPlayerHouse = isPlayer && h == 0;
@@ -116,7 +117,11 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                     if (h == 0) faction.LeadingHouse = house;
                     var owned = territory.Take(colonized).Where((s, i) => i % HousesPerFaction == h).ToList();
                     if (owned.Count == 0) owned.Add(territory[0]);
-                    foreach (var system in owned) system.RulingHouse = house;
+                    foreach (var system in owned)
+                    {
+                        system.RulingHouse = house;
+                        system.InfrastructureLevel = 1 + Random.Next(4);
+                    }
                     house.HomeSystem = owned[0];
                 }
                 // Factions join the league whose first capital is nearest; each league's first faction is its master.

@@ -41,6 +41,21 @@ namespace Telmetra.StarDynasties.Engine.StandIn
 
         public StarSystemView PlayerHomeSystem => PlayerHouse?.HomeSystem;
 
+        /// <summary>Pairs of faction IDs at war, the smaller ID first.</summary>
+        internal readonly HashSet<(int, int)> Wars = new HashSet<(int, int)>();
+
+        internal static (int, int) WarKey(FactionView a, FactionView b) => a.ID < b.ID ? (a.ID, b.ID) : (b.ID, a.ID);
+
+        internal bool IsAtWar(FactionView a, FactionView b) => Wars.Contains(WarKey(a, b));
+
+        internal void SetWar(FactionView a, FactionView b, bool atWar)
+        {
+            if (atWar) Wars.Add(WarKey(a, b)); else Wars.Remove(WarKey(a, b));
+        }
+
+        /// <summary>The player's settings of which updates pop up: -1 fewer, 0 as usual, 1 more.</summary>
+        internal int OverallImportanceModifier, HouseMembersImportanceModifier, KinImportanceModifier;
+
         public int NewId() => nextId++;
 
         internal int PeekId() => nextId;

@@ -30,28 +30,32 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 ["player"] = state.PlayerCharacter?.ID,
                 ["systems"] = Array(state.StarSystems, s => new JsonObject
                 {
-                    ["id"] = s.ID, ["name"] = s.Name, ["x"] = s.X, ["y"] = s.Y, ["lanes"] = Ids(s.LaneList), ["ruler"] = s.RulingHouse?.ID,
+                    ["id"] = s.ID, ["name"] = s.Name, ["x"] = s.X, ["y"] = s.Y, ["lanes"] = Ids(s.LaneList), ["rulers"] = WriteHistory(s.RulerHistory),
+                    ["territory"] = s.TerritoryFaction?.ID, ["infrastructure"] = s.InfrastructureLevel,
                 }),
-                ["leagues"] = Array(state.Leagues, l => new JsonObject { ["id"] = l.ID, ["name"] = l.Name }),
-                ["factions"] = Array(state.Factions, f => new JsonObject { ["id"] = f.ID, ["name"] = f.Name, ["league"] = f.League?.ID }),
+                ["leagues"] = Array(state.Leagues, l => new JsonObject { ["id"] = l.ID, ["name"] = l.Name, ["masters"] = WriteHistory(l.MasterFactionHistory) }),
+                ["factions"] = Array(state.Factions, f => new JsonObject
+                {
+                    ["id"] = f.ID, ["name"] = f.Name, ["leagues"] = WriteHistory(f.LeagueHistory), ["leadingHouses"] = WriteHistory(f.LeadingHouseHistory),
+                }),
                 ["houses"] = Array(state.Houses, h => new JsonObject
                 {
-                    ["id"] = h.ID, ["name"] = h.Name, ["flag"] = WriteFlag(h.Flag), ["faction"] = h.Faction?.ID,
-                    ["home"] = h.HomeSystem?.ID, ["head"] = h.HeadCharacter?.ID, ["members"] = Ids(h.MemberList),
+                    ["id"] = h.ID, ["name"] = h.Name, ["flag"] = WriteFlag(h.Flag), ["factions"] = WriteHistory(h.FactionHistory),
+                    ["home"] = h.HomeSystem?.ID, ["heads"] = WriteHistory(h.HeadHistory), ["members"] = Ids(h.MemberList),
                 }),
                 ["characters"] = Array(state.Characters, c => new JsonObject
                 {
                     ["id"] = c.ID, ["name"] = c.Name, ["sex"] = c.Sex.ToString(), ["birth"] = c.BirthTick, ["death"] = c.DeathTick,
-                    ["house"] = c.House?.ID, ["location"] = c.Location?.ID, ["father"] = c.Father?.ID, ["mother"] = c.Mother?.ID,
+                    ["houses"] = WriteHistory(c.HouseHistory), ["locations"] = WriteHistory(c.LocationHistory), ["father"] = c.Father?.ID, ["mother"] = c.Mother?.ID,
                     ["spouses"] = Ids(c.SpouseList), ["children"] = Ids(c.ChildList),
                     ["skills"] = new JsonArray(c.SkillLevels.Select(v => (JsonNode)v).ToArray()),
                     ["traits"] = new JsonArray(c.TraitList.Select(t => (JsonNode)t).ToArray()),
                     ["look"] = WriteLook(c.Appearance),
                 }),
+                ["wars"] = new JsonArray(state.Wars.Select(w => (JsonNode)new JsonArray(w.Item1, w.Item2)).ToArray()),
+                ["importance"] = new JsonArray(state.OverallImportanceModifier, state.HouseMembersImportanceModifier, state.KinImportanceModifier),
                 ["tutorial"] = WriteTutorial(state.Tutorial),
             };
-            foreach (var f in state.Factions) root["factions"].AsArray().First(n => (int)n["id"] == f.ID)["leadingHouse"] = f.LeadingHouse?.ID;
-            foreach (var l in state.Leagues) root["leagues"].AsArray().First(n => (int)n["id"] == l.ID)["master"] = l.MasterFaction?.ID;
             WriteExtra(state, root);
             File.WriteAllText(filename, root.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
         }
@@ -65,6 +69,14 @@ namespace Telmetra.StarDynasties.Engine.StandIn
         private static JsonArray Array<T>(System.Collections.Generic.IEnumerable<T> items, Func<T, JsonNode> write) => new JsonArray(items.Select(write).ToArray());
 
         private static JsonArray Ids<T>(System.Collections.Generic.IEnumerable<T> items) where T : EntityView => new JsonArray(items.Select(e => (JsonNode)e.ID).ToArray());
+
+        private static JsonArray WriteHistory<T>(History<T> history) where T : EntityView =>
+            new JsonArray(history.Entries.Select(e => (JsonNode)new JsonArray(e.Tick, e.Value?.ID)).ToArray());
+
+        private static void ReadHistory<T>(History<T> history, JsonNode node, Func<JsonNode, T> get) where T : EntityView
+        {
+            foreach (var entry in node.AsArray()) history.Entries.Add(((int)entry[0], get(entry[1])));
+        }
 
         private static JsonObject WriteFlag(HouseFlag flag) => flag == null ? null : new JsonObject { ["color"] = flag.ColorIndex, ["emblem"] = flag.EmblemIndex };
 
@@ -165,21 +177,23 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             {
                 var s = Get<StarSystemView>(n["id"]);
                 s.LaneList.AddRange(n["lanes"].AsArray().Select(Get<StarSystemView>));
-                s.RulingHouse = Get<HouseView>(n["ruler"]);
+                ReadHistory(s.RulerHistory, n["rulers"], Get<HouseView>);
+                s.TerritoryFaction = Get<FactionView>(n["territory"]);
+                s.InfrastructureLevel = (int)n["infrastructure"];
             }
-            foreach (var n in root["leagues"].AsArray()) Get<LeagueView>(n["id"]).MasterFaction = Get<FactionView>(n["master"]);
+            foreach (var n in root["leagues"].AsArray()) ReadHistory(Get<LeagueView>(n["id"]).MasterFactionHistory, n["masters"], Get<FactionView>);
             foreach (var n in root["factions"].AsArray())
             {
                 var f = Get<FactionView>(n["id"]);
-                f.League = Get<LeagueView>(n["league"]);
-                f.LeadingHouse = Get<HouseView>(n["leadingHouse"]);
+                ReadHistory(f.LeagueHistory, n["leagues"], Get<LeagueView>);
+                ReadHistory(f.LeadingHouseHistory, n["leadingHouses"], Get<HouseView>);
             }
             foreach (var n in root["houses"].AsArray())
             {
                 var h = Get<HouseView>(n["id"]);
-                h.Faction = Get<FactionView>(n["faction"]);
+                ReadHistory(h.FactionHistory, n["factions"], Get<FactionView>);
                 h.HomeSystem = Get<StarSystemView>(n["home"]);
-                h.HeadCharacter = Get<CharacterView>(n["head"]);
+                ReadHistory(h.HeadHistory, n["heads"], Get<CharacterView>);
                 h.MemberList.AddRange(n["members"].AsArray().Select(Get<CharacterView>));
             }
             foreach (var n in root["characters"].AsArray())
@@ -188,8 +202,8 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 c.Sex = Enum.Parse<BiologicalSex>((string)n["sex"]);
                 c.BirthTick = (int)n["birth"];
                 c.DeathTick = (int?)n["death"];
-                c.House = Get<HouseView>(n["house"]);
-                c.Location = Get<StarSystemView>(n["location"]);
+                ReadHistory(c.HouseHistory, n["houses"], Get<HouseView>);
+                ReadHistory(c.LocationHistory, n["locations"], Get<StarSystemView>);
                 c.Father = Get<CharacterView>(n["father"]);
                 c.Mother = Get<CharacterView>(n["mother"]);
                 c.SpouseList.AddRange(n["spouses"].AsArray().Select(Get<CharacterView>));
@@ -200,6 +214,11 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 c.Appearance = ReadLook(n["look"]);
             }
             state.PlayerCharacter = Get<CharacterView>(root["player"]);
+            foreach (var w in root["wars"].AsArray()) state.Wars.Add(((int)w[0], (int)w[1]));
+            var importance = root["importance"].AsArray();
+            state.OverallImportanceModifier = (int)importance[0];
+            state.HouseMembersImportanceModifier = (int)importance[1];
+            state.KinImportanceModifier = (int)importance[2];
             state.SetNextId((int)root["nextId"]);
             var t = root["tutorial"];
             var tutorial = state.Tutorial;

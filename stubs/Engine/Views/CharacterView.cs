@@ -2,6 +2,7 @@
 // sex, house, location, skills, traits and appearance; every answer is computed from these.
 using System.Collections.Generic;
 using System.Linq;
+using Telmetra.StarDynasties.Engine.StandIn;
 using Telmetra.StarDynasties.Engine.Simulation.Roles;
 
 namespace Telmetra.StarDynasties.Engine.Views
@@ -10,6 +11,8 @@ namespace Telmetra.StarDynasties.Engine.Views
     {
         internal readonly int[] SkillLevels = new int[5];
         internal readonly List<string> TraitList = new List<string>();
+        internal readonly History<HouseView> HouseHistory = new History<HouseView>();
+        internal readonly History<StarSystemView> LocationHistory = new History<StarSystemView>();
 
         public BiologicalSex Sex { get; internal set; }
 
@@ -18,26 +21,27 @@ namespace Telmetra.StarDynasties.Engine.Views
         /// <summary>The tick of death, or null while alive.</summary>
         internal int? DeathTick { get; set; }
 
-        public WorldTime BirthDate => new WorldTime(BirthTick);
+        public HouseView House
+        {
+            get => HouseHistory.Current;
+            internal set => HouseHistory.Set(State.Tick, value);
+        }
 
-        public WorldTime DeathDate => DeathTick is int tick ? new WorldTime(tick) : null;
+        public StarSystemView Location
+        {
+            get => LocationHistory.Current;
+            internal set => LocationHistory.Set(State.Tick, value);
+        }
 
-        public HouseView House { get; internal set; }
-
-        public StarSystemView Location { get; internal set; }
+        public StarSystemView GetLocationAtTime(WorldTime time) => LocationHistory.At(TickOf(time));
 
         public bool IsAlive => DeathTick == null;
 
-        public bool WasDeadAtTime(WorldTime time) => DeathTick is int tick && tick <= time.Tick;
+        public bool WasDeadAtTime(WorldTime time) => DeathTick is int tick && tick <= TickOf(time);
 
-        public int AgeInYears => GetAgeInYearsAtTime(State.CurrentTime);
+        public int AgeInYears => GetAgeInYearsAtTime(null);
 
-        public int GetAgeInYearsAtTime(WorldTime time) => ((DeathTick is int d && d < time.Tick ? d : time.Tick) - BirthTick) / 2;
-
-        public AgeClass AgeClass => GetAgeClass(AgeInYears);
-
-        internal static AgeClass GetAgeClass(int years) =>
-            years < 4 ? AgeClass.Infant : years < 16 ? AgeClass.Child : years < 35 ? AgeClass.Young : years < 60 ? AgeClass.Middle : AgeClass.Old;
+        public int GetAgeInYearsAtTime(WorldTime time) => (System.Math.Min(DeathTick ?? int.MaxValue, TickOf(time)) - BirthTick) / 2;
 
         public bool IsAdult => AgeInYears >= 16;
 
@@ -50,6 +54,29 @@ namespace Telmetra.StarDynasties.Engine.Views
         public bool IsPlayerCharacter => State.PlayerCharacter == this;
 
         public bool IsHead => House != null && House.CurrentHead == this;
+
+        /// <summary>Heads a house that rules a star system.</summary>
+        public bool IsRuler => IsHead && House.IsRulingHouse;
+
+        /// <summary>Leads a faction: heads its leading house.</summary>
+        public bool IsLeader => IsHead && House.IsLeadingHouse;
+
+        /// <summary>Sits on the council of the faction: an adult member of its leading house other than the head.</summary>
+        public bool IsCouncilMember => IsAlive && IsAdult && !IsHead && House != null && House.IsLeadingHouse;
+
+        public override CharacterView GetCharacterAtTime(WorldTime time) => this;
+
+        public override HouseView GetHouseAtTime(WorldTime time) => HouseHistory.At(TickOf(time));
+
+        public override FactionView GetFactionAtTime(WorldTime time) => GetHouseAtTime(time)?.GetFactionAtTime(time);
+
+        /// <summary>The system the character rules, else where the character is.</summary>
+        public override StarSystemView GetStarSystemAtTime(WorldTime time)
+        {
+            var house = GetHouseAtTime(time);
+            return house != null && house.GetCharacterAtTime(time) == this && house.GetStarSystemAtTime(time) is StarSystemView home && home.GetHouseAtTime(time) == house
+                ? home : GetLocationAtTime(time);
+        }
 
         public int GetSkill(HouseRole role) => SkillLevels[(int)role];
 

@@ -1,5 +1,6 @@
 // Stand-in for the Star Dynasties engine: the base of every view of an entity (an ID and a name),
-// each one an entity of the stand-in's game state.
+// each one an entity of the stand-in's state; the links every entity answers for (its character, house,
+// faction, league and star system, now or at a past time).
 using Telmetra.StarDynasties.Engine.StandIn;
 
 namespace Telmetra.StarDynasties.Engine.Views.Views
@@ -19,7 +20,34 @@ namespace Telmetra.StarDynasties.Engine.Views.Views
             Name = name;
         }
 
+        /// <summary>The tick of a time asked about; null is now.</summary>
+        internal int TickOf(WorldTime time) => time?.Tick ?? State.Tick;
+
+        /// <summary>The stand-in's galaxy has no fog: every entity is known to the player.</summary>
+        public bool IsVisible => true;
+
         public virtual string GetName(bool isFull = false) => Name;
+
+        public CharacterView GetCharacter() => GetCharacterAtTime(null);
+
+        public HouseView GetHouse() => GetHouseAtTime(null);
+
+        public FactionView GetFaction() => GetFactionAtTime(null);
+
+        public LeagueView GetLeague() => GetLeagueAtTime(null);
+
+        public StarSystemView GetStarSystem() => GetStarSystemAtTime(null);
+
+        /// <summary>The character who stands for the entity: itself, or its head, leader, archon or ruler.</summary>
+        public abstract CharacterView GetCharacterAtTime(WorldTime time);
+
+        public abstract HouseView GetHouseAtTime(WorldTime time);
+
+        public abstract FactionView GetFactionAtTime(WorldTime time);
+
+        public virtual LeagueView GetLeagueAtTime(WorldTime time) => GetFactionAtTime(time)?.GetLeagueAtTime(time);
+
+        public abstract StarSystemView GetStarSystemAtTime(WorldTime time);
 
         public override string ToString() => Name;
     }

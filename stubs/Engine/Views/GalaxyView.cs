@@ -1,6 +1,7 @@
 // Stand-in for the Star Dynasties engine: the view of the whole galaxy: the player's own entities,
 // the turn, world time and the star systems, all read from the stand-in's state.
 using System.Collections.Generic;
+using System.Linq;
 using Telmetra.StarDynasties.Engine.StandIn;
 using Telmetra.StarDynasties.Engine.Views.Views;
 
@@ -17,6 +18,9 @@ namespace Telmetra.StarDynasties.Engine.Views
 
         public WorldTime CurrentTime => State.CurrentTime;
 
+        /// <summary>The date of the current time (the first day of its month).</summary>
+        public System.DateTime DateTime => new System.DateTime(CurrentTime.Year, CurrentTime.Month + 1, 1);
+
         public CharacterView PlayerCharacter => State.PlayerCharacter;
 
         public HouseView PlayerHouse => State.PlayerHouse;
@@ -28,5 +32,28 @@ namespace Telmetra.StarDynasties.Engine.Views
         public StarSystemView PlayerHomeSystem => State.PlayerHomeSystem;
 
         public IReadOnlyList<StarSystemView> StarSystems => State.StarSystems;
+
+        public IReadOnlyList<FactionView> Factions => State.Factions;
+
+        /// <summary>The living characters the player knows of (every one: the stand-in has no fog).</summary>
+        public IEnumerable<CharacterView> VisibleCharacters => State.Characters.Where(c => c.IsAlive);
+
+        public int OverallImportanceModifier
+        {
+            get => State.OverallImportanceModifier;
+            set => State.OverallImportanceModifier = value;
+        }
+
+        public int HouseMembersImportanceModifier
+        {
+            get => State.HouseMembersImportanceModifier;
+            set => State.HouseMembersImportanceModifier = value;
+        }
+
+        public int KinImportanceModifier
+        {
+            get => State.KinImportanceModifier;
+            set => State.KinImportanceModifier = value;
+        }
     }
 }

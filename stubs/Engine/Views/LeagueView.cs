@@ -8,9 +8,17 @@ namespace Telmetra.StarDynasties.Engine.Views.Views
 {
     public partial class LeagueView : EntityView
     {
+        internal readonly History<FactionView> MasterFactionHistory = new History<FactionView>();
+
         internal LeagueView(GameState state, int id, string name) : base(state, id, name) { }
 
-        public FactionView MasterFaction { get; internal set; }
+        public FactionView MasterFaction
+        {
+            get => MasterFactionHistory.Current;
+            internal set => MasterFactionHistory.Set(State.Tick, value);
+        }
+
+        public FactionView GetMasterFactionAtTime(WorldTime time) => MasterFactionHistory.At(TickOf(time));
 
         public IEnumerable<FactionView> Factions => State.Factions.Where(f => f.League == this);
 
@@ -18,10 +26,28 @@ namespace Telmetra.StarDynasties.Engine.Views.Views
 
         public CharacterView CurrentArchon => ArchonHouse?.CurrentHead;
 
+        public CharacterView LegalArchon => ArchonHouse?.LegalHead;
+
+        public CharacterView ActingArchon => ArchonHouse?.ActingHead;
+
+        public CharacterView Heir => ArchonHouse?.Heir;
+
         public HouseFlag Flag => MasterFaction?.Flag;
+
+        public HouseFlag GetFlagAtTime(WorldTime time) => GetMasterFactionAtTime(time)?.GetFlagAtTime(time) ?? Flag;
 
         public StarSystemView CapitalSystem => MasterFaction?.CapitalSystem;
 
         public int NumSystems => State.StarSystems.Count(s => s.League == this);
+
+        public override CharacterView GetCharacterAtTime(WorldTime time) => time == null ? CurrentArchon : GetMasterFactionAtTime(time)?.GetCharacterAtTime(time);
+
+        public override HouseView GetHouseAtTime(WorldTime time) => GetMasterFactionAtTime(time)?.GetLeadingHouseAtTime(time);
+
+        public override FactionView GetFactionAtTime(WorldTime time) => GetMasterFactionAtTime(time);
+
+        public override LeagueView GetLeagueAtTime(WorldTime time) => this;
+
+        public override StarSystemView GetStarSystemAtTime(WorldTime time) => GetFactionAtTime(time)?.GetStarSystemAtTime(time);
     }
 }
