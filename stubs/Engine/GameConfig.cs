@@ -36,21 +36,25 @@ namespace Telmetra.StarDynasties.Engine
 
         public readonly List<IStartingTrait> ChosenStartingTraitList = new List<IStartingTrait>();
 
+        /// <summary>Every starting trait; personality traits (the mandatory group) come with their opposites.</summary>
         internal static readonly StartingTrait[] StartingTraits =
         {
-            new StartingTrait("Ambitious", "Wants more than the house holds.", 2, "Content"),
-            new StartingTrait("Content", "Happy with what the house holds.", -1, "Ambitious"),
-            new StartingTrait("Brave", "Does not shrink from a fight.", 2, "Craven"),
-            new StartingTrait("Craven", "Avoids a fight where it can.", -2, "Brave"),
-            new StartingTrait("Charming", "Easily liked.", 3),
-            new StartingTrait("Cruel", "Enjoys the suffering of others.", -1, "Kind"),
-            new StartingTrait("Kind", "Cares for the suffering of others.", 1, "Cruel"),
-            new StartingTrait("Genius", "Learns anything quickly.", 4, "Slow"),
-            new StartingTrait("Slow", "Learns slowly.", -3, "Genius"),
-            new StartingTrait("Robust", "Rarely ill.", 2, "Frail"),
-            new StartingTrait("Frail", "Often ill.", -2, "Robust"),
-            new StartingTrait("Honest", "Says what is true.", 1, "Deceitful"),
-            new StartingTrait("Deceitful", "Says what helps.", 0, "Honest"),
+            new StartingTrait("Charming", "Easily liked.", 2, false),
+            new StartingTrait("Genius", "Learns anything quickly.", 2, false, "Slow"),
+            new StartingTrait("Slow", "Learns slowly.", -2, false, "Genius"),
+            new StartingTrait("Robust", "Rarely ill.", 1, false, "Frail"),
+            new StartingTrait("Frail", "Often ill.", -2, false, "Robust"),
+            new StartingTrait("Brave", "Does not shrink from a fight.", 1, true, "Craven"),
+            new StartingTrait("Craven", "Avoids a fight where it can.", -1, true, "Brave"),
+            new StartingTrait("Kind", "Cares for the suffering of others.", 1, true, "Cruel"),
+            new StartingTrait("Cruel", "Enjoys the suffering of others.", -1, true, "Kind"),
+            new StartingTrait("Honest", "Says what is true.", 1, true, "Deceitful"),
+            new StartingTrait("Deceitful", "Says what helps.", -1, true, "Honest"),
+            new StartingTrait("Ambitious", "Wants more than the house holds.", 1, true, "Content"),
+            new StartingTrait("Content", "Happy with what the house holds.", -1, true, "Ambitious"),
+            new StartingTrait("Greedy", "Never has enough money.", -2, true),
+            new StartingTrait("Lazy", "Does as little as it can.", -2, true),
+            new StartingTrait("Paranoid", "Trusts no one.", -2, true),
         };
 
         public static readonly IList<IStartingTrait> StartingTraitList = Array.AsReadOnly<IStartingTrait>(StartingTraits);

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Telmetra.StarDynasties.Engine.Simulation.Appearance;
 using Telmetra.StarDynasties.Engine.Simulation.Roles;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Views.Views;
@@ -13,12 +14,6 @@ namespace Telmetra.StarDynasties.Engine.StandIn
     {
         public const float MapSize = 2000f;
         private const int SystemCount = 40, LeagueCount = 3, FactionCount = 8, HousesPerFaction = 3;
-        private static readonly string[] Syllables =
-            { "an", "bel", "cor", "da", "el", "fen", "gar", "hal", "is", "jor", "ka", "lun", "mer", "nor", "os",
-              "pra", "quin", "ras", "sel", "tor", "ul", "vex", "wyn", "xa", "yor", "zan" };
-        internal static readonly string[] MaleNames = { "Aldo", "Bram", "Cato", "Doran", "Evan", "Fenn", "Galen", "Hugo", "Ivo", "Jaro", "Kael", "Lucan", "Mako", "Nils", "Oren", "Pavel" };
-        internal static readonly string[] FemaleNames = { "Ada", "Berta", "Cira", "Dana", "Elsa", "Fara", "Gwen", "Hela", "Ilse", "Juna", "Kira", "Lena", "Mira", "Nora", "Orla", "Pia" };
-
         private readonly GameState State;
         private readonly GameConfig Config;
         private readonly Random Random;
@@ -46,11 +41,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             State.Random = new Random(Config.Seed ^ 0x5eed);
         }
 
-        private string NewName(int syllables)
-        {
-            var name = string.Concat(Enumerable.Range(0, syllables).Select(_ => Syllables[Random.Next(Syllables.Length)]));
-            return char.ToUpperInvariant(name[0]) + name.Substring(1);
-        }
+        private string NewName(int syllables) => CharacterNameGenerator.GetName(Random, syllables);
 
         private void BuildMap()
         {
@@ -111,7 +102,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 for (int h = 0; h < HousesPerFaction; h++)
                 {
                     bool isPlayerHouse = isPlayer && h == 0;
-                    var flag = isPlayerHouse && Config.Flag != null ? Config.Flag : new HouseFlag(Random.Next(HouseFlag.ColorCount), Random.Next(HouseFlag.EmblemCount));
+                    var flag = isPlayerHouse && Config.Flag != null ? Config.Flag : new HouseFlag(HouseFlag.Palette[Random.Next(HouseFlag.Palette.Length)], Random.Next(HouseFlag.EmblemIDList.Count));
                     var house = State.AddHouse(isPlayerHouse && !string.IsNullOrEmpty(Config.HouseName) ? Config.HouseName : NewName(2), flag);
                     house.Faction = faction;
                     if (h == 0) faction.LeadingHouse = house;
@@ -133,8 +124,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
 
         private CharacterView NewCharacter(HouseView house, BiologicalSex sex, int ageInYears, string name = null, CharacterView father = null, CharacterView mother = null)
         {
-            var names = sex == BiologicalSex.Male ? MaleNames : FemaleNames;
-            name ??= names[Random.Next(names.Length)];
+            name ??= CharacterNameGenerator.GetFirstName(Random, sex);
             var character = father != null || mother != null ? State.AddChild(father, mother, name) : State.AddCharacter(name);
             character.Sex = sex;
             character.BirthTick = State.Tick - ageInYears * 2 - Random.Next(2);
@@ -146,7 +136,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             character.Location = house.HomeSystem;
             for (int i = 0; i < character.SkillLevels.Length; i++) character.SkillLevels[i] = 1 + Random.Next(8);
             character.TraitList.Add(GameConfig.StartingTraits[Random.Next(GameConfig.StartingTraits.Length)].Title);
-            character.Appearance = Appearance.Random(Random, sex);
+            character.Appearance = Appearance.Random(Random, house.Flag);
             return character;
         }
 
@@ -168,7 +158,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             if (isPlayer)
             {
                 State.PlayerCharacter = head;
-                if (Config.PlayerPortrait != null) head.Appearance = Appearance.From(Config.PlayerPortrait);
+                if (Config.PlayerPortrait is Engine.Appearance.DynamicPortrait portrait) head.Appearance = Appearance.From(portrait);
                 head.SkillLevels[(int)Config.PlayerSkillStrength] += 4;
                 head.TraitList.Clear();
                 head.TraitList.AddRange(Config.ChosenStartingTraitList.Select(t => t.Title));

@@ -15,6 +15,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
 
         internal void AdvanceTick()
         {
+            foreach (var character in Characters.Where(c => c.IsAlive)) character.LastTickHappiness = character.Happiness;
             Tick++;
             foreach (var character in Characters.Where(c => c.IsAlive).ToList())
             {
@@ -27,11 +28,10 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 var father = mother.SpouseList.FirstOrDefault(s => s.IsAlive);
                 if (father == null || Random.Next(10) != 0) continue;
                 var sex = Random.Next(2) == 0 ? BiologicalSex.Male : BiologicalSex.Female;
-                var names = sex == BiologicalSex.Male ? GalaxyBuilder.MaleNames : GalaxyBuilder.FemaleNames;
-                var child = AddChild(father, mother, names[Random.Next(names.Length)]);
+                var child = AddChild(father, mother, Simulation.Appearance.CharacterNameGenerator.GetFirstName(Random, sex));
                 child.Sex = sex;
                 child.BirthTick = Tick;
-                child.Appearance = Appearance.Random(Random, sex);
+                child.Appearance = Appearance.Random(Random, child.House?.Flag);
                 for (int i = 0; i < child.SkillLevels.Length; i++) child.SkillLevels[i] = 1 + Random.Next(8);
             }
             foreach (var house in Houses)

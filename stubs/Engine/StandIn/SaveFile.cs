@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using Telmetra.StarDynasties.Engine.Appearance;
+using Telmetra.StarDynasties.Engine.Utility;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Views.Views;
@@ -50,6 +50,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                     ["spouses"] = Ids(c.SpouseList), ["children"] = Ids(c.ChildList),
                     ["skills"] = new JsonArray(c.SkillLevels.Select(v => (JsonNode)v).ToArray()),
                     ["traits"] = new JsonArray(c.TraitList.Select(t => (JsonNode)t).ToArray()),
+                    ["lastHappiness"] = c.LastTickHappiness, ["importanceModifier"] = c.ImportanceModifier,
                     ["look"] = WriteLook(c.Appearance),
                 }),
                 ["wars"] = new JsonArray(state.Wars.Select(w => (JsonNode)new JsonArray(w.Item1, w.Item2)).ToArray()),
@@ -78,20 +79,28 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             foreach (var entry in node.AsArray()) history.Entries.Add(((int)entry[0], get(entry[1])));
         }
 
-        private static JsonObject WriteFlag(HouseFlag flag) => flag == null ? null : new JsonObject { ["color"] = flag.ColorIndex, ["emblem"] = flag.EmblemIndex };
+        private static JsonArray WriteColor(RGBColor c) => new JsonArray(c.R, c.G, c.B, c.A);
 
-        private static HouseFlag ReadFlag(JsonNode node) => node == null ? null : new HouseFlag((int)node["color"], (int)node["emblem"]);
+        private static RGBColor ReadColor(JsonNode n) => new RGBColor((float)n[0], (float)n[1], (float)n[2], (float)n[3]);
+
+        private static JsonObject WriteFlag(HouseFlag flag) => flag == null ? null : new JsonObject { ["color"] = WriteColor(flag.PrimaryColor), ["emblem"] = flag.EmblemIndex };
+
+        private static HouseFlag ReadFlag(JsonNode node) => node == null ? null : new HouseFlag(ReadColor(node["color"]), (int)node["emblem"]);
 
         private static JsonObject WriteLook(Appearance a) => new JsonObject
         {
             ["variant"] = a.Variant, ["face"] = a.FaceID, ["hair"] = a.HairID, ["eyes"] = a.EyesID, ["eyebrows"] = a.EyebrowsID,
             ["nose"] = a.NoseID, ["mouth"] = a.MouthID, ["costume"] = a.CostumeID, ["accessory"] = a.AccessoryID,
+            ["hairColor"] = WriteColor(a.HairColor), ["irisColor"] = WriteColor(a.IrisColor), ["costumeColor"] = WriteColor(a.CostumeBaseColor),
+            ["skin"] = new JsonArray(a.SkinHue, a.SkinDark, a.SkinValue),
         };
 
         private static Appearance ReadLook(JsonNode n) => new Appearance
         {
             Variant = (int)n["variant"], FaceID = (int)n["face"], HairID = (int)n["hair"], EyesID = (int)n["eyes"], EyebrowsID = (int)n["eyebrows"],
             NoseID = (int)n["nose"], MouthID = (int)n["mouth"], CostumeID = (int)n["costume"], AccessoryID = (int)n["accessory"],
+            HairColor = ReadColor(n["hairColor"]), IrisColor = ReadColor(n["irisColor"]), CostumeBaseColor = ReadColor(n["costumeColor"]),
+            SkinHue = (float)n["skin"][0], SkinDark = (float)n["skin"][1], SkinValue = (float)n["skin"][2],
         };
 
         private static JsonObject WriteSummary(GameState state)
@@ -103,7 +112,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 ["capital"] = state.PlayerFaction?.CapitalSystem?.Name ?? state.PlayerHomeSystem?.Name,
                 ["saveTime"] = DateTime.Now.ToString("o"), ["tick"] = state.Tick, ["version"] = Main.Version.ToString(),
                 ["sex"] = character?.Sex.ToString(), ["age"] = character?.AgeInYears, ["look"] = character == null ? null : WriteLook(character.Appearance),
-                ["flag"] = WriteFlag(state.PlayerFaction?.Flag),
+                ["flag"] = WriteFlag(state.PlayerFaction?.Flag), ["highlight"] = character == null ? null : WriteColor(character.CostumeHighlightColor),
             };
         }
 
@@ -141,12 +150,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 ID = (string)s["id"], CharacterName = (string)s["character"], FactionName = (string)s["faction"],
                 CapitalSystemName = (string)s["capital"], SaveTime = DateTime.Parse((string)s["saveTime"], null, System.Globalization.DateTimeStyles.RoundtripKind),
                 WorldTime = new WorldTime((int)s["tick"]), Version = Version.Parse((string)s["version"]), FactionFlag = ReadFlag(s["flag"]),
-                CharacterPortrait = new DynamicPortrait
-                {
-                    ID = look.Variant, IsVisible = true, Sex = Enum.Parse<BiologicalSex>((string)s["sex"] ?? "Male"), AgeInYears = (int?)s["age"] ?? 0,
-                    RankOfHouse = SocialRank.HouseType.Leader, FaceID = look.FaceID, HairID = look.HairID, EyesID = look.EyesID,
-                    EyebrowsID = look.EyebrowsID, NoseID = look.NoseID, MouthID = look.MouthID, CostumeID = look.CostumeID, AccessoryID = look.AccessoryID,
-                },
+                CharacterPortrait = look.ToPortrait(Enum.Parse<BiologicalSex>((string)s["sex"] ?? "Male"), (int?)s["age"] ?? 0, s["highlight"] == null ? new RGBColor(135, 135, 135) : ReadColor(s["highlight"])),
             };
         }
 
@@ -212,6 +216,8 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 for (int i = 0; i < c.SkillLevels.Length; i++) c.SkillLevels[i] = (int)skills[i];
                 c.TraitList.AddRange(n["traits"].AsArray().Select(t => (string)t));
                 c.Appearance = ReadLook(n["look"]);
+                c.LastTickHappiness = (float)n["lastHappiness"];
+                c.ImportanceModifier = (int)n["importanceModifier"];
             }
             state.PlayerCharacter = Get<CharacterView>(root["player"]);
             foreach (var w in root["wars"].AsArray()) state.Wars.Add(((int)w[0], (int)w[1]));

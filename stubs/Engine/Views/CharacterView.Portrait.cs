@@ -3,6 +3,7 @@ using System.Linq;
 using Telmetra.StarDynasties.Engine.Appearance;
 using Telmetra.StarDynasties.Engine.SocialRank;
 using Telmetra.StarDynasties.Engine.StandIn;
+using Telmetra.StarDynasties.Engine.Utility;
 
 namespace Telmetra.StarDynasties.Engine.Views
 {
@@ -28,5 +29,22 @@ namespace Telmetra.StarDynasties.Engine.Views
         public int MouthID => Appearance.MouthID;
         public int CostumeID => Appearance.CostumeID;
         public int AccessoryID => Appearance.AccessoryID;
+
+        public RGBColor HairColor => Appearance.HairColor;
+
+        public RGBColor IrisColor => Appearance.IrisColor;
+
+        public RGBColor CostumeBaseColor => Appearance.CostumeBaseColor;
+
+        public RGBColor GetCostumeBaseColorAtTime(WorldTime time) => Appearance.CostumeBaseColor;
+
+        /// <summary>The colour of the character's house.</summary>
+        public RGBColor CostumeHighlightColor => GetCostumeHighlightColor(null);
+
+        public RGBColor GetCostumeHighlightColor(WorldTime time) => GetHouseAtTime(time)?.Flag?.PrimaryColor ?? Appearance.CostumeBaseColor;
+
+        public float SkinColor_HueShift => StandIn.Appearance.HueShift(Appearance.SkinHue);
+        public float SkinColor_DarkContrast => StandIn.Appearance.DarkContrast(Appearance.SkinDark);
+        public float SkinColor_ValueShift => StandIn.Appearance.ValueShift(Appearance.SkinValue);
     }
 }

@@ -13,6 +13,9 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Roles
         /// <summary>What the trait adds to (or takes from) the starting score.</summary>
         int Score { get; }
 
+        /// <summary>A personality trait: a starting character has one to four of them.</summary>
+        bool IsInMandatoryGroup { get; }
+
         bool IsCompatible(IStartingTrait other);
     }
 
@@ -20,13 +23,16 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Roles
     {
         private readonly string[] Excluded;
 
-        public StartingTrait(string title, string description, int score, params string[] excluded)
+        public StartingTrait(string title, string description, int score, bool isInMandatoryGroup, params string[] excluded)
         {
             Title = title;
             Description = description;
             Score = score;
+            IsInMandatoryGroup = isInMandatoryGroup;
             Excluded = excluded;
         }
+
+        public bool IsInMandatoryGroup { get; }
 
         public string Title { get; }
 
@@ -34,6 +40,9 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Roles
 
         public int Score { get; }
 
-        public bool IsCompatible(IStartingTrait other) => other != this && !Excluded.Contains(other.Title);
+        public bool IsCompatible(IStartingTrait other) => other != this && IsCompatibleTitle(other.Title);
+
+        /// <summary>Whether a character can have this trait and the named one.</summary>
+        public bool IsCompatibleTitle(string title) => !Excluded.Contains(title);
     }
 }
