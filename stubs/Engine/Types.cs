@@ -6,4 +6,7 @@ namespace Telmetra.StarDynasties.Engine
     public enum BiologicalSex { Male, Female }
 
     public enum Difficulty { Easy, Normal, Medium, Hard }
+
+    /// <summary>The rank of a house in the realm (and of the domains and flags that stand for one).</summary>
+    public enum HouseType { Normal, Dynasty, Ruler, Leader, King, Archon, Faction, League, OutsideFaction, OutsideLeague }
 }

@@ -1,7 +1,7 @@
-// Stand-in for the Star Dynasties engine: the rank of a character in its house and of a house in the realm.
+// Stand-in for the Star Dynasties engine: the rank of a character in its house, and its social rank.
 namespace Telmetra.StarDynasties.Engine.SocialRank
 {
     public enum RankInHouse { Member, Important, HeadOfHouse }
 
-    public enum HouseType { Normal, Dynasty, Ruler, Leader, King, Archon, Faction, League, OutsideFaction, OutsideLeague }
+    public enum Rank { HouseMember, RankedHouseMember, HighHouseMember, GreatHouseMember, Archon }
 }

@@ -55,7 +55,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
         /// <summary>The portrait of this appearance that a save's summary shows.</summary>
         public DynamicPortrait ToPortrait(BiologicalSex sex, int age, RGBColor highlight) => new DynamicPortrait
         {
-            ID = Variant, IsVisible = true, Sex = sex, AgeInYears = age, RankOfHouse = SocialRank.HouseType.Leader,
+            ID = Variant, IsVisible = true, Sex = sex, AgeInYears = age, RankOfHouse = HouseType.Leader,
             FaceID = FaceID, HairID = HairID, EyesID = EyesID, EyebrowsID = EyebrowsID, NoseID = NoseID, MouthID = MouthID,
             CostumeID = CostumeID, AccessoryID = AccessoryID, HairColor = HairColor, IrisColor = IrisColor,
             CostumeBaseColor = CostumeBaseColor, CostumeHighlightColor = highlight, NormalizedSkinColor_HueShift = SkinHue,

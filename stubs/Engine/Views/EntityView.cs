@@ -5,7 +5,7 @@ using Telmetra.StarDynasties.Engine.StandIn;
 
 namespace Telmetra.StarDynasties.Engine.Views.Views
 {
-    public abstract partial class EntityView
+    public abstract partial class EntityView : ViewBase
     {
         internal readonly GameState State;
 

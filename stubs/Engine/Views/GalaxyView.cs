@@ -7,11 +7,9 @@ using Telmetra.StarDynasties.Engine.Views.Views;
 
 namespace Telmetra.StarDynasties.Engine.Views
 {
-    public partial class GalaxyView
+    public partial class GalaxyView : EntityView
     {
-        internal readonly GameState State;
-
-        internal GalaxyView(GameState state) { State = state; }
+        internal GalaxyView(GameState state) : base(state, 0, "Galaxy") { }
 
         /// <summary>The turn number, from 1.</summary>
         public int Turn => State.Tick + 1;
@@ -55,5 +53,14 @@ namespace Telmetra.StarDynasties.Engine.Views
             get => State.KinImportanceModifier;
             set => State.KinImportanceModifier = value;
         }
+
+        /// <summary>The galaxy as an entity belongs to no one.</summary>
+        public override CharacterView GetCharacterAtTime(WorldTime time) => null;
+
+        public override HouseView GetHouseAtTime(WorldTime time) => null;
+
+        public override FactionView GetFactionAtTime(WorldTime time) => null;
+
+        public override StarSystemView GetStarSystemAtTime(WorldTime time) => null;
     }
 }

@@ -33,12 +33,9 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Emotion
         public LazyText GetAppendedDescription() =>
             ChildFeelingList.Count == 0 ? LazyText.Get(Description) : LazyText.Get(Description, " (", ChildFeelingList.Count, ")");
 
-        /// <summary>A feeling that sums a list of feelings (sorted, strongest first, when asked).</summary>
-        public static Feeling FromList(LazyText description, List<Feeling> feelingList, bool isSorted)
-        {
-            var list = isSorted ? feelingList.OrderByDescending(f => System.Math.Abs(f.Intensity)).ToList() : feelingList;
-            return new Feeling(description, list.Sum(f => f.Intensity), list);
-        }
+        /// <summary>A feeling grouping a list of feelings; collapsing takes their summed intensity as its own.</summary>
+        public static Feeling FromList(LazyText description, List<Feeling> feelingList, bool collapseIntensity) =>
+            new Feeling(description, collapseIntensity ? feelingList.Sum(f => f.Intensity) : 0f, feelingList);
     }
 
     /// <summary>A cause behind a feeling, with the icon that shows it.</summary>
