@@ -1,5 +1,5 @@
 // Stand-in for the Star Dynasties engine: the cost of an action or a purchase, in money and action points,
-// paid by the character's house (money) and the character (action points).
+// paid by the character from its wealth and action points.
 using System.Collections.Generic;
 using Telmetra.StarDynasties.Engine.Views;
 
@@ -7,8 +7,8 @@ namespace Telmetra.StarDynasties.Engine.Actions
 {
     public sealed partial class Cost
     {
-        public readonly float Money;
-        public readonly int ActionPoints;
+        internal readonly float Money;
+        internal readonly int ActionPoints;
 
         public Cost(float money, int actionPoints)
         {
@@ -19,11 +19,11 @@ namespace Telmetra.StarDynasties.Engine.Actions
         public bool IsFree => Money <= 0 && ActionPoints <= 0;
 
         public bool CanPay(CharacterView payer) =>
-            payer != null && payer.House.Money >= Money && payer.ActionPoints >= ActionPoints;
+            payer != null && payer.Wealth >= Money && payer.ActionPoints >= ActionPoints;
 
         internal void Pay(CharacterView payer)
         {
-            payer.House.Money -= Money;
+            payer.Wealth -= Money;
             payer.ActionPoints -= ActionPoints;
         }
 

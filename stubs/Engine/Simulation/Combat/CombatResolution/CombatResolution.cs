@@ -34,7 +34,7 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution
             return Current;
         }
 
-        internal void Conclude(Combat combat)
+        internal void Conclude(global::Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution.Combat combat)
         {
             if (combat != Current) return;
             Current = null;

@@ -1,0 +1,106 @@
+// Stand-in for the Star Dynasties engine: the game's part for the player's actions, updates and decisions:
+// doing an action (at once, or after the player has chosen its star system), and the player's queue of
+// updates and decisions ("story mode" while any is left to see).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Telmetra.StarDynasties.Engine.Actions;
+using Telmetra.StarDynasties.Engine.Evaluator;
+using Telmetra.StarDynasties.Engine.Text;
+using Telmetra.StarDynasties.Engine.Views;
+
+namespace Telmetra.StarDynasties.Engine
+{
+    public partial class Game
+    {
+        private EventHandler<PlayerUpdateSetEventArgs> playerUpdateSet;
+        private EventHandler<PlayerDecisionSetEventArgs> playerDecisionSet;
+        private bool isHeadShown;
+        private CharacterActionView actionAwaitingSystem;
+
+        public event EventHandler<PlayerUpdateSetEventArgs> PlayerUpdateSet
+        {
+            add { State.PlayerQueueChanged = ShowQueueHead; playerUpdateSet += value; }
+            remove => playerUpdateSet -= value;
+        }
+
+        public event EventHandler<PlayerDecisionSetEventArgs> PlayerDecisionSet
+        {
+            add { State.PlayerQueueChanged = ShowQueueHead; playerDecisionSet += value; }
+            remove => playerDecisionSet -= value;
+        }
+
+        public event EventHandler<PlayerActionCompletedEventArgs> PlayerActionCompleted;
+
+        public event EventHandler<PlayerChooseStarSystemRequestEventArgs> PlayerChooseStarSystemRequested;
+
+        /// <summary>True while updates or decisions wait for the player; the player acts when they are seen.</summary>
+        public bool IsInStoryMode => State.PlayerQueue.Count > 0;
+
+        /// <summary>Shows the player the first update or decision waiting (if it is not shown already).</summary>
+        public void StartStoryModeTurn() => ShowQueueHead();
+
+        private void ShowQueueHead()
+        {
+            if (isHeadShown || State.PlayerQueue.Count == 0 || !IsInPlayerTurn) return;
+            isHeadShown = true;
+            var (update, decision) = State.PlayerQueue[0];
+            if (decision != null) playerDecisionSet?.Invoke(this, new PlayerDecisionSetEventArgs(update, decision));
+            else playerUpdateSet?.Invoke(this, new PlayerUpdateSetEventArgs(update));
+        }
+
+        /// <summary>The player has seen the shown update (a decision left open takes its first possible choice); the next one follows.</summary>
+        public void CurrentUpdateOrDecisionSeen()
+        {
+            if (State.PlayerQueue.Count == 0) return;
+            var (_, decision) = State.PlayerQueue[0];
+            State.PlayerQueue.RemoveAt(0);
+            isHeadShown = false;
+            if (decision != null && decision.Chosen == null) decision.ChooseDefault();
+            ShowQueueHead();
+        }
+
+        /// <summary>This turn's updates, most recent last.</summary>
+        public List<VisibleUpdate> GetTurnSummary() => State.TurnSummary();
+
+        /// <summary>Does the player's action now; an action on a star system to be chosen first asks the player which.</summary>
+        public void SetNextPlayerAction(CharacterActionView action)
+        {
+            if (!IsStatic || action == null || action.Actor != State.PlayerCharacter) return;
+            if (action.NeedsSystemChoice)
+            {
+                var candidates = State.StarSystems.Where(s => action.WhyNot(s) == null).ToList();
+                if (candidates.Count > 0)
+                {
+                    actionAwaitingSystem = action;
+                    PlayerChooseStarSystemRequested?.Invoke(this, new PlayerChooseStarSystemRequestEventArgs(candidates,
+                        LazyText.Get("Choose the star system: ", action.GetTitle(null)), true));
+                    return;
+                }
+            }
+            Complete(action, action.Execute(null));
+        }
+
+        /// <summary>The player's answer to PlayerChooseStarSystemRequested; null cancels.</summary>
+        public void SetPlayerStarSystemChoice(StarSystemView system)
+        {
+            var action = actionAwaitingSystem;
+            actionAwaitingSystem = null;
+            if (action != null) Complete(action, system != null && action.Execute(system));
+        }
+
+        private void Complete(CharacterActionView action, bool done)
+        {
+            PlayerActionCompleted?.Invoke(this, new PlayerActionCompletedEventArgs());
+            ShowQueueHead();
+        }
+
+        partial void OnTickAdvanced() => State.RunTurnRules();
+
+        partial void OnPlayerTurnStarting()
+        {
+            isHeadShown = false;
+            ShowQueueHead();
+        }
+    }
+}
