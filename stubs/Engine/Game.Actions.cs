@@ -95,7 +95,11 @@ namespace Telmetra.StarDynasties.Engine
             ShowQueueHead();
         }
 
-        partial void OnTickAdvanced() => State.RunTurnRules();
+        partial void OnTickAdvanced()
+        {
+            Profiling.Run("Turn rules", State.RunTurnRules);
+            if (State.HasPlayerWon) End();
+        }
 
         partial void OnPlayerTurnStarting()
         {

@@ -22,7 +22,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
         internal FleetStrength SystemStrength(StarSystemView system)
         {
             if (!system.IsColonized) return FleetStrength.Zero;
-            var full = new FleetStrength(2f + system.Lanes.Count, 1f + system.Lanes.Count * 0.5f, system.IsCapitalSystem ? 2f : 0.5f);
+            var full = new FleetStrength(2f + system.LaneList.Count, 1f + system.LaneList.Count * 0.5f, system.IsCapitalSystem ? 2f : 0.5f);
             return SystemLosses.TryGetValue(system, out var lost) ? full - lost : full;
         }
 
@@ -34,7 +34,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
         {
             foreach (var system in SystemLosses.Keys.ToList())
             {
-                var full = new FleetStrength(2f + system.Lanes.Count, 1f + system.Lanes.Count * 0.5f, system.IsCapitalSystem ? 2f : 0.5f);
+                var full = new FleetStrength(2f + system.LaneList.Count, 1f + system.LaneList.Count * 0.5f, system.IsCapitalSystem ? 2f : 0.5f);
                 var left = SystemLosses[system] - full * 0.2f;
                 if (left.Total <= 0.01f) SystemLosses.Remove(system); else SystemLosses[system] = left;
             }
@@ -48,7 +48,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             var frontier = new List<StarSystemView> { from };
             for (int steps = 1; frontier.Count > 0; steps++)
             {
-                frontier = frontier.SelectMany(s => s.Lanes).Where(seen.Add).ToList();
+                frontier = frontier.SelectMany(s => s.LaneList).Where(seen.Add).ToList();
                 if (frontier.Contains(to)) return steps;
             }
             return int.MaxValue;

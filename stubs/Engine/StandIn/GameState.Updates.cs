@@ -58,6 +58,14 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             switch (action.Kind)
             {
                 case ActionKind.Attack:
+                    if (actor != PlayerCharacter)
+                    {
+                        update = AddUpdate("Combat.AttackLaunchedUpdate", system, 3, new object[] { actor, " attacks ", system, "." });
+                        update.Involve(actor, 0f).Involve(character, -0.2f);
+                        if (ConcernsPlayer(character)) ShowPlayer(update);
+                        StartAttack(actor, actor, system, update);
+                        break;
+                    }
                     update = AddUpdate("Combat.Assign.CommanderDecisionUpdate", system, 4,
                         new object[] { actor, " prepares to attack ", system, ". Who will command the fleet?" });
                     var decision = new DecisionView(update);
@@ -90,7 +98,12 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                     update.StatusEventList.Add(new SocialStatusEventView(actor, 1, "a generous feast"));
                     break;
             }
-            foreach (var outcome in action.Outcomes(character)) update.MoralActOutcomeList.Add(outcome);
+            foreach (var outcome in action.Outcomes(character))
+            {
+                update.MoralActOutcomeList.Add(outcome);
+                if (outcome.ActType == MoralActType.Crime) AddSecret(actor, character, new object[] { actor, " ordered the attack on ", system, "." });
+            }
+            if (actor != PlayerCharacter && action.Kind != ActionKind.Attack && character != null && character.House == PlayerHouse) ShowPlayer(update);
         }
 
         private void StartAttack(CharacterView actor, CharacterView commander, StarSystemView target, VisibleUpdate cause)
@@ -141,6 +154,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 new object[] { winner, " has annexed ", system, loser == null ? "." : " from " }.Concat(loser == null ? new object[0] : new object[] { loser, "." }).ToArray());
             update.Involve(winner, 0.3f).Involve(loser, -0.5f);
             update.MoralActOutcomeList.Add(new MoralActOutcomeView(winner, loser, MoralActType.Crime, -2));
+            AddSecret(winner, loser, new object[] { winner, " took ", system, " by force." });
             if (winner != PlayerCharacter && (ConcernsPlayer(winner) || ConcernsPlayer(loser))) ShowPlayer(update);
         }
 
@@ -189,16 +203,8 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 }
             }
 
-            // Every third turn the strongest AI house attacks a weaker neighbour of another faction.
-            if (Tick % 3 == 0 && CombatBuildup.Current == null && CombatResolution.Current == null)
-            {
-                var war = StarSystems.Where(s => s.IsColonized && s.RulingHouse != PlayerHouse && s.CurrentRuler != null)
-                    .SelectMany(s => s.Lanes.Where(t => t.IsColonized && t.CurrentRuler != null && t.Faction != s.Faction && t.RulingHouse != PlayerHouse && !ConcernsPlayer(t.CurrentRuler))
-                        .Select(t => (From: s, To: t)))
-                    .OrderByDescending(p => SystemStrength(p.From).Total - SystemStrength(p.To).Total).FirstOrDefault();
-                if (war.From != null && SystemStrength(war.From) > SystemStrength(war.To))
-                    CombatBuildup.Start(NewFleet(war.From.CurrentRuler, war.To), NewFleet(war.To.CurrentRuler, war.To), war.To);
-            }
+            AI.GameAI.RunTurn(this);
+            RecordStats();
         }
 
         /// <summary>What happened since the last turn began: this turn's updates.</summary>
