@@ -1,9 +1,8 @@
-// Stand-in for the Star Dynasties engine: a character's place among others: social rank, contact with and
-// kinship to the player's character, importance to the player, and the skills others can see.
+// Stand-in for the Star Dynasties engine: a character's place among others: social rank, kinship to the
+// player's character, importance to the player, and the skills others can see.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Telmetra.StarDynasties.Engine.Relationships.Contact;
 using Telmetra.StarDynasties.Engine.Simulation.Roles;
 using Telmetra.StarDynasties.Engine.SocialRank;
 using Telmetra.StarDynasties.Engine.Text;
@@ -27,21 +26,6 @@ namespace Telmetra.StarDynasties.Engine.Views
             if (type == HouseType.Leader) return isHead ? Rank.GreatHouseMember : isImportant ? Rank.HighHouseMember : Rank.RankedHouseMember;
             if (type == HouseType.Ruler) return isHead ? Rank.HighHouseMember : isImportant ? Rank.RankedHouseMember : Rank.HouseMember;
             return isHead ? Rank.RankedHouseMember : Rank.HouseMember;
-        }
-
-        /// <summary>How much the player's character has to do with this one; null for the player's character.</summary>
-        public ContactLevel? ContactFromPC
-        {
-            get
-            {
-                var pc = State.PlayerCharacter;
-                if (pc == null || pc == this) return null;
-                if (House == pc.House) return ContactLevel.Highest;
-                if (pc.KinDistanceTo(this) <= 2) return ContactLevel.High;
-                if (Faction != null && Faction == pc.Faction) return IsHead ? ContactLevel.High : ContactLevel.Medium;
-                if (League != null && League == pc.League) return IsHead ? ContactLevel.Medium : ContactLevel.Low;
-                return IsHead ? ContactLevel.Low : ContactLevel.Lowest;
-            }
         }
 
         /// <summary>The player's own skew of this character's importance, from -2 to 2.</summary>
