@@ -1,8 +1,10 @@
 // Stand-in for the Star Dynasties engine: a running game over the stand-in's state: the player-turn cycle,
 // world time and the game's events. Events are raised on the caller's thread; the front-end queues them.
 using System;
+using System.Collections.Generic;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.StandIn;
+using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
 
 namespace Telmetra.StarDynasties.Engine
@@ -100,5 +102,24 @@ namespace Telmetra.StarDynasties.Engine
         }
 
         public void Save(string filename) => SaveFile.Write(State, filename);
+
+        private static int nextObjectID = 1;
+
+        /// <summary>Which game object this is, for the logs.</summary>
+        public int ObjectID { get; } = nextObjectID++;
+
+        /// <summary>True once the player's house rules no system: it cannot win any more.</summary>
+        public bool IsNoLongerWinnable => State.PlayerHouse == null || !State.PlayerHouse.IsRulingHouse;
+
+        /// <summary>The engine's text for the key, filled with the arguments ({0}, {1}...).</summary>
+        public LazyText GetText(string key, params object[] args)
+        {
+            var text = LazyText.Empty;
+            GameTexts.Append(text, key, args, null);
+            return text;
+        }
+
+        /// <summary>Appends the engine's text for the key, filled with the named values.</summary>
+        public void AppendText(string key, Dictionary<string, object> values, LazyText text) => GameTexts.Append(text, key, null, values);
     }
 }

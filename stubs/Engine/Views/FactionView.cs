@@ -64,6 +64,9 @@ namespace Telmetra.StarDynasties.Engine.Views
         /// <summary>Two, and one for each three points of the leader's administration skill.</summary>
         public int MaxVassals => 2 + (CurrentLeader?.GetSkill(Simulation.Roles.HouseRole.Administration) ?? 0) / 3;
 
+        public Text.LazyText VassalLimitDesc => Text.LazyText.Get(this, " can hold ", MaxVassals, " vassals: two, and one for each three points of ",
+            (object)CurrentLeader ?? "its leader", "'s administration skill. It holds ", NumVassals, ".");
+
         public bool AtWarWith(FactionView other) => other != null && State.IsAtWar(this, other);
 
         public override CharacterView GetCharacterAtTime(WorldTime time) => time == null ? CurrentLeader : GetLeadingHouseAtTime(time)?.GetCharacterAtTime(time);
