@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Telmetra.StarDynasties.Engine.Views.Views;
 
 namespace Telmetra.StarDynasties.Engine.RevisedTutorial
 {
@@ -11,7 +12,7 @@ namespace Telmetra.StarDynasties.Engine.RevisedTutorial
         internal readonly HashSet<TutorialLock> Locked = new HashSet<TutorialLock>();
         internal readonly Dictionary<TutorialCounter, int> Counters = new Dictionary<TutorialCounter, int>();
         internal readonly HashSet<string> Seen = new HashSet<string>();
-        internal readonly Dictionary<TutorialDataKey, object> Data = new Dictionary<TutorialDataKey, object>();
+        internal readonly Dictionary<TutorialDataKey, EntityView> Data = new Dictionary<TutorialDataKey, EntityView>();
 
         /// <summary>A tutorial game starts with every lock closed; other games with every lock open.</summary>
         public bool IsTutorialGame { get; internal set; }
@@ -52,6 +53,6 @@ namespace Telmetra.StarDynasties.Engine.RevisedTutorial
 
         public bool IsSeen<T>() => Seen.Contains(typeof(T).Name);
 
-        public object GetTutorialData(TutorialDataKey key) => Data.TryGetValue(key, out var value) ? value : null;
+        public EntityView GetTutorialData(TutorialDataKey key) => Data.TryGetValue(key, out var value) ? value : null;
     }
 }

@@ -123,7 +123,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             ["counters"] = new JsonObject(t.Counters.Select(c => new System.Collections.Generic.KeyValuePair<string, JsonNode>(c.Key.ToString(), c.Value))),
             ["seen"] = new JsonArray(t.Seen.Select(s => (JsonNode)s).ToArray()),
             ["shown"] = t.CurrentlyShownMessageType?.AssemblyQualifiedName,
-            ["data"] = new JsonObject(t.Data.Where(d => d.Value is EntityView).Select(d => new System.Collections.Generic.KeyValuePair<string, JsonNode>(d.Key.ToString(), ((EntityView)d.Value).ID))),
+            ["data"] = new JsonObject(t.Data.Where(d => d.Value != null).Select(d => new System.Collections.Generic.KeyValuePair<string, JsonNode>(d.Key.ToString(), d.Value.ID))),
         };
 
         private static JsonObject ReadRoot(string filename)
