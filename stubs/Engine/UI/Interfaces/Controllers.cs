@@ -3,6 +3,8 @@
 using System;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Utility;
+using Telmetra.StarDynasties.Engine.Views;
+using Telmetra.StarDynasties.Engine.Views.Views;
 
 namespace Telmetra.StarDynasties.Engine.UI.Interfaces
 {
@@ -24,6 +26,7 @@ namespace Telmetra.StarDynasties.Engine.UI.Interfaces
     {
         void SetBorder(int width, RGBColor color);
         void SetBackgroundColor(RGBColor color);
+        void SetTooltip(IControlController control, ViewBase entity);
         void SetTooltip(IControlController control, LazyText tooltipText);
         void ClearTooltip(IControlController control);
         IPanelController AddPanel(IPanelSubController subController, UIRect rect);
@@ -54,6 +57,7 @@ namespace Telmetra.StarDynasties.Engine.UI.Interfaces
     {
         int NumSlots { get; }
         UISize Initialize(UISize drawArea);
+        UISize Update(EntityView entity);
     }
 
     public partial interface IEntitySubPanelController : IPanelController
@@ -65,17 +69,24 @@ namespace Telmetra.StarDynasties.Engine.UI.Interfaces
 
     public partial interface ICharacterCardSubController : IControlSubController { }
 
-    public partial interface ICharacterCardController : IControlController { }
+    public partial interface ICharacterCardController : IControlController
+    {
+        void SetCharacter(CharacterView character, CharacterView contrastCharacter, WorldTime atTime);
+    }
 
     public partial interface IEntityCardSubController : IControlSubController { }
 
-    public partial interface IEntityCardController : IControlController { }
+    public partial interface IEntityCardController : IControlController
+    {
+        void Set(EntityView entity, CharacterView contrastCharacter, WorldTime atTime);
+    }
 
     public partial interface ICharacterRibbonSubController : IControlSubController { }
 
     public partial interface ICharacterRibbonController : IControlController
     {
         void ConfigureRibbon(params CharacterRibbonSection[] sections);
+        void SetCharacter(CharacterView character, CharacterView contrastCharacter, WorldTime atTime);
         void SetText(LazyText text);
     }
 
