@@ -7,3 +7,4 @@ namespace Telmetra.StarDynasties.Engine.UI.Geometry { internal static class Fram
 namespace Telmetra.StarDynasties.Engine.UI.Controls { internal static class FrameworkNamespaceMarker { } }
 namespace Telmetra.StarDynasties.Engine.UI.Triggers { internal static class FrameworkNamespaceMarker { } }
 namespace Telmetra.StarDynasties.Engine.Utils { internal static class FrameworkNamespaceMarker { } }
+namespace Telmetra.StarDynasties.Engine.Utilities.Orders { internal static class FrameworkNamespaceMarker { } }
