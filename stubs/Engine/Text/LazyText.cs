@@ -1,22 +1,30 @@
 // Stand-in for the Star Dynasties engine: a text kept as its parts (strings, numbers, views, other texts) and written out,
 // with the engine's markup tags (see MarkupTags), only when it is shown, so that names always read as they are now.
+using System;
 using System.Collections.Generic;
 using System.Text;
 using Telmetra.StarDynasties.Engine.Memory;
+using Telmetra.StarDynasties.Engine.Memory.ViewMemories;
 using Telmetra.StarDynasties.Engine.Text.Mokens;
 
 namespace Telmetra.StarDynasties.Engine.Text
 {
-    public partial class LazyText
+    public partial class LazyText : IDisposable
     {
         private readonly List<object> parts = new List<object>();
+        private bool inPool;
 
         private LazyText() { }
 
-        public static LazyText Empty => new LazyText();
+        public static LazyText Empty => Get();
 
-        /// <summary>A text made of the given parts, in order; null parts are skipped.</summary>
-        public static LazyText Get(params object[] parts) => new LazyText().Append(parts);
+        /// <summary>A text (from the pool) made of the given parts, in order; null parts are skipped.</summary>
+        public static LazyText Get(params object[] parts)
+        {
+            var text = ObjectMemory<LazyText>.Take(() => new LazyText());
+            text.inPool = false;
+            return text.Append(parts);
+        }
 
         public LazyText Append(params object[] parts)
         {
@@ -40,6 +48,15 @@ namespace Telmetra.StarDynasties.Engine.Text
             var text = new StringBuilder();
             WriteTo(text);
             return text.ToString();
+        }
+
+        /// <summary>Drops the parts and gives the text back to the pool: its owner must not use it any more.</summary>
+        public void Dispose()
+        {
+            if (inPool) return;
+            parts.Clear();
+            inPool = true;
+            ObjectMemory<LazyText>.Give(this);
         }
 
         private void WriteTo(StringBuilder text)

@@ -32,5 +32,10 @@ namespace Telmetra.StarDynasties.Engine.Text
     public static partial class StringTextExtensions
     {
         public static LazyText ToLazyText(this string text) => LazyText.Get(text);
+
+        public static LazyText Get(this string text) => LazyText.Get(text);
+
+        /// <summary>The number in the colour of its sign (markup for the front-end).</summary>
+        public static string InColorNumber(this int value) => MarkupTags.Open(MarkupTags.ColorCoded) + value + MarkupTags.Close(MarkupTags.ColorCoded);
     }
 }

@@ -18,6 +18,7 @@ namespace Telmetra.StarDynasties.Engine.UI
         public static readonly RGBColor RankNoble = new RGBColor(120, 170, 230);
         public static readonly RGBColor RankRuler = new RGBColor(230, 120, 60);
         public static readonly RGBColor Red = new RGBColor(220, 40, 40);
+        public static readonly RGBColor Red3 = new RGBColor(170, 30, 40);
         public static readonly RGBColor Seperator = new RGBColor(70, 90, 120);
         public static readonly RGBColor TextBox = new RGBColor(20, 28, 40, 220);
         public static readonly RGBColor TextDarker = new RGBColor(150, 150, 160);
@@ -27,5 +28,6 @@ namespace Telmetra.StarDynasties.Engine.UI
         public static readonly RGBColor UIHighlighted = new RGBColor(90, 150, 220);
         public static readonly RGBColor UIHighlightedDarker = new RGBColor(50, 90, 140);
         public static readonly RGBColor Yellow = new RGBColor(250, 220, 50);
+        public static readonly RGBColor Yellow2 = new RGBColor(210, 180, 40);
     }
 }

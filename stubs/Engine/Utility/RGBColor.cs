@@ -3,12 +3,15 @@ using System;
 
 namespace Telmetra.StarDynasties.Engine.Utility
 {
-    public readonly partial struct RGBColor
+    public readonly partial struct RGBColor : IEquatable<RGBColor>
     {
         public float R { get; }
         public float G { get; }
         public float B { get; }
         public float A { get; }
+        public float Red => R;
+        public float Green => G;
+        public float Blue => B;
 
         public RGBColor(float r, float g, float b, float a = 1f)
         {
@@ -28,6 +31,12 @@ namespace Telmetra.StarDynasties.Engine.Utility
         public string ToHex() => $"{Byte(R):X2}{Byte(G):X2}{Byte(B):X2}{Byte(A):X2}";
 
         private static int Byte(float value) => (int)Math.Round(value * 255f);
+
+        public bool Equals(RGBColor other) => R == other.R && G == other.G && B == other.B && A == other.A;
+        public override bool Equals(object obj) => obj is RGBColor other && Equals(other);
+        public override int GetHashCode() => HashCode.Combine(R, G, B, A);
+        public static bool operator ==(RGBColor a, RGBColor b) => a.Equals(b);
+        public static bool operator !=(RGBColor a, RGBColor b) => !a.Equals(b);
     }
 
     public static partial class RGBColors
