@@ -16,7 +16,7 @@ namespace Telmetra.StarDynasties.Engine.UI
         {
             OrderedSubPanelFactoryList = new List<EntitySubPanelFactory>
             {
-                new EntitySubPanelFactory(typeof(OverviewSubPanel), "Overview", "icon_investigator", null, entity => entity != null,
+                new EntitySubPanelFactory(typeof(OverviewSubPanel), "Overview", "icon_investigator", null, entity => entity is EntityView,
                     controller => new OverviewSubPanel(this, controller)),
             };
         }
@@ -40,11 +40,11 @@ namespace Telmetra.StarDynasties.Engine.UI
     /// <summary>Makes one kind of sub-panel for the entities it is valid for.</summary>
     public sealed partial class EntitySubPanelFactory
     {
-        private readonly Func<EntityView, bool> isValid;
+        private readonly Func<ViewBase, bool> isValid;
         private readonly Func<IEntitySubPanelController, IEntitySubPanelSubController> create;
 
         internal EntitySubPanelFactory(Type panelType, string buttonName, string buttonIcon, string tooltipTextKey,
-            Func<EntityView, bool> isValid, Func<IEntitySubPanelController, IEntitySubPanelSubController> create)
+            Func<ViewBase, bool> isValid, Func<IEntitySubPanelController, IEntitySubPanelSubController> create)
         {
             PanelType = panelType;
             ButtonName = buttonName;
@@ -60,7 +60,7 @@ namespace Telmetra.StarDynasties.Engine.UI
         public string ButtonIcon { get; }
         public string TooltipTextKey { get; }
 
-        public bool IsValid(EntityView entity) => isValid(entity);
+        public bool IsValid(ViewBase entity) => isValid(entity);
 
         public IEntitySubPanelSubController Create(IEntitySubPanelController controller) => create(controller);
     }
@@ -95,8 +95,9 @@ namespace Telmetra.StarDynasties.Engine.UI
             return size;
         }
 
-        public UISize Update(EntityView entity)
+        public UISize Update(ViewBase view)
         {
+            if (!(view is EntityView entity)) return size;
             this.entity = entity;
             controller.SetTitle(LazyText.Get(entity.GetName(true)), null, null);
             var text = LazyText.Get(entity.GetName(true));

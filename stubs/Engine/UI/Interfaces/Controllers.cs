@@ -57,7 +57,7 @@ namespace Telmetra.StarDynasties.Engine.UI.Interfaces
     {
         int NumSlots { get; }
         UISize Initialize(UISize drawArea);
-        UISize Update(EntityView entity);
+        UISize Update(ViewBase entity);
     }
 
     public partial interface IEntitySubPanelController : IPanelController
