@@ -1,0 +1,44 @@
+// Stand-in for Unity (UnityEngine.EventSystems event data): what a handler is told about an event;
+// the player loop fills the pointer's.
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public partial class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) => currentEventSystem = eventSystem;
+        public EventSystem currentEventSystem { get; }
+        public bool used { get; private set; }
+        public void Use() => used = true;
+        internal void Reset() => used = false;
+        public GameObject selectedObject => currentEventSystem?.currentSelectedGameObject;
+    }
+
+    public partial class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left, Right, Middle }
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+
+        public Vector2 position { get; set; }
+        public Vector2 delta { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public InputButton button { get; set; }
+        public int clickCount { get; set; }
+        public bool dragging { get; set; }
+        public Camera pressEventCamera => null;
+        public Camera enterEventCamera => null;
+        public GameObject pointerEnter { get; set; }
+        public GameObject pointerPress { get; set; }
+        public GameObject pointerDrag { get; set; }
+        public List<GameObject> hovered { get; } = new();
+    }
+
+    public partial struct RaycastResult
+    {
+        public GameObject gameObject { get; set; }
+        public int depth { get; set; }
+        public Vector2 screenPosition { get; set; }
+        public bool isValid => gameObject != null;
+    }
+}

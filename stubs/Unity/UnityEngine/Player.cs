@@ -1,0 +1,65 @@
+// Stand-in for Unity's player loop: runs frames with a fixed Time.deltaTime (Start, Update, coroutines,
+// Invoke timers, LateUpdate, end-of-frame Destroy) and reads typed commands (see Run).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static partial class Player
+    {
+        public const float FrameTime = 1f / 60f;
+
+        internal static readonly List<MonoBehaviour> live = new();
+        internal static readonly List<MonoBehaviour> pendingStart = new();
+        internal static readonly List<Coroutine> coroutines = new();
+        static readonly List<(float at, Action action)> timers = new();
+        static readonly List<Object> toDestroy = new();
+
+        internal static void After(float seconds, Action action) => timers.Add((Time.time + seconds, action));
+        internal static void QueueDestroy(Object obj) { if (!toDestroy.Contains(obj)) toDestroy.Add(obj); }
+
+        static void RunStarts()
+        {
+            while (pendingStart.Count > 0)
+            {
+                var batch = pendingStart.ToArray();
+                pendingStart.Clear();
+                foreach (var mb in batch)
+                    if (!mb.started && mb.isActiveAndEnabled && !mb.destroyed) { mb.started = true; Lifecycle.Send(mb, "Start"); }
+            }
+        }
+
+        static void SendAll(string message)
+        {
+            live.RemoveAll(mb => mb.destroyed);
+            foreach (var mb in live.ToArray())
+                if (mb.started && mb.isActiveAndEnabled) Lifecycle.Send(mb, message);
+        }
+
+        /// <summary>Runs one frame.</summary>
+        public static void RunFrame()
+        {
+            Time.BeginFrame();
+            RunStarts();
+            SendAll("Update");
+            RunStarts();
+            coroutines.RemoveAll(c => c.done || !c.owner || !c.owner.gameObject.activeInHierarchy);
+            foreach (var c in coroutines.ToArray()) if (c.Ready) c.Step();
+            foreach (var t in timers.Where(t => t.at <= Time.time).ToArray()) { timers.Remove(t); t.action(); }
+            SendAll("LateUpdate");
+            EndFrame();
+        }
+
+        static void EndFrame()
+        {
+            while (toDestroy.Count > 0)
+            {
+                var batch = toDestroy.ToArray();
+                toDestroy.Clear();
+                foreach (var o in batch) Object.DestroyImmediate(o);
+            }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+// Stand-in for Unity (UnityEngine.Texture, Texture2D, RenderTexture): images as sizes only (no pixels are drawn).
+namespace UnityEngine
+{
+    public partial class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+    }
+
+    public partial class Texture2D : Texture
+    {
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+    }
+
+    public partial class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+    }
+}
