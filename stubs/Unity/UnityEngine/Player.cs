@@ -38,18 +38,27 @@ namespace UnityEngine
                 if (mb.started && mb.isActiveAndEnabled) Lifecycle.Send(mb, message);
         }
 
-        /// <summary>Runs one frame.</summary>
-        public static void RunFrame()
+        /// <summary>Runs one frame; input (pointer events) is handled after Start, before Update.</summary>
+        public static void RunFrame() => RunFrame(null);
+
+        static void RunFrame(Action input)
         {
             Time.BeginFrame();
             RunStarts();
+            input?.Invoke();
+            SendAll("FixedUpdate");
             SendAll("Update");
             RunStarts();
             coroutines.RemoveAll(c => c.done || !c.owner || !c.owner.gameObject.activeInHierarchy);
             foreach (var c in coroutines.ToArray()) if (c.Ready) c.Step();
             foreach (var t in timers.Where(t => t.at <= Time.time).ToArray()) { timers.Remove(t); t.action(); }
             SendAll("LateUpdate");
+            GUI.shown.Clear();
+            GUI.depth = 0;
+            SendAll("OnGUI");
+            GUI.pendingClick = null;
             EndFrame();
+            Input.EndFrame();
         }
 
         static void EndFrame()

@@ -9,7 +9,10 @@ namespace UnityEngine
 
     public partial class Texture2D : Texture
     {
+        Color[] pixels;
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public void SetPixels(Color[] colors) => pixels = (Color[])colors.Clone();
+        public void Apply() { }
     }
 
     public partial class RenderTexture : Texture

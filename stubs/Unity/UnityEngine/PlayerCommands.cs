@@ -1,0 +1,243 @@
+// Stand-in for Unity's player: the typed commands (one a line) that drive a run, and the pointer events
+// they send, as Unity's EventSystem and StandaloneInputModule would:
+//   frames N | key NAME | click TEXT | rclick TEXT | hover TEXT | drag TEXT TO-TEXT | type TEXT | screen | quit
+// TEXT is the shown text (IShownText) or the name of an active object, the first found depth-first over the
+// root objects (or an OnGUI button); "drag" takes "quoted" texts, or finds where to split unquoted ones.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public static partial class Player
+    {
+        static TextWriter output = Console.Out;
+        static GameObject lastClicked;
+        static float lastClickTime = -1f;
+        static bool eligibleForClick;
+
+        /// <summary>Runs the commands read from input until "quit", Application.Quit or the end of the input.</summary>
+        public static void Run(TextReader input, TextWriter writer = null)
+        {
+            output = writer ?? Console.Out;
+            string line;
+            while (!Application.quitting && (line = input.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                var space = line.IndexOf(' ');
+                var (command, arg) = space < 0 ? (line, "") : (line[..space], line[(space + 1)..].Trim());
+                if (command == "quit") break;
+                try { Execute(command, arg); }
+                catch (Exception e) when (e is ArgumentException or FormatException) { output.WriteLine($"! {e.Message}"); }
+            }
+        }
+
+        static void Execute(string command, string arg)
+        {
+            switch (command)
+            {
+                case "frames":
+                    for (var n = int.Parse(arg); n > 0 && !Application.quitting; n--) RunFrame();
+                    break;
+                case "key":
+                    var key = Enum.Parse<KeyCode>(arg, true);
+                    Input.Press(key);
+                    RunFrame();
+                    Input.Release(key);
+                    break;
+                case "click": Click(arg, PointerEventData.InputButton.Left); break;
+                case "rclick": Click(arg, PointerEventData.InputButton.Right); break;
+                case "hover":
+                    var target = Find(arg) ?? throw new ArgumentException($"nothing shows '{arg}'");
+                    RunFrame(() => MoveTo(target));
+                    break;
+                case "drag": Drag(arg); break;
+                case "type":
+                    var field = (EventSystem.current?.currentSelectedGameObject?.GetComponent<ITextInput>())
+                        ?? GameObject.AllInScene().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<ITextInput>()).FirstOrDefault(t => t.isFocused)
+                        ?? throw new ArgumentException("no input field has the focus");
+                    field.TypeText(arg);
+                    RunFrame();
+                    break;
+                case "screen": PrintScreen(); break;
+                default: throw new ArgumentException($"unknown command '{command}'");
+            }
+        }
+
+        static string Plain(string text) => Regex.Replace(Regex.Replace(text ?? "", "<[^>]*>", ""), @"\s+", " ").Trim();
+
+        internal static string ShownText(GameObject go) =>
+            go.components.OfType<IShownText>().Where(t => t is not Behaviour b || b.enabled).Select(t => Plain(t.ShownText)).FirstOrDefault(t => t.Length > 0);
+
+        static bool Hidden(GameObject go) => go.components.OfType<CanvasGroup>().Any(g => g.enabled && g.alpha <= 0f);
+
+        static IEnumerable<(GameObject go, int depth)> Visible(GameObject go, int depth)
+        {
+            if (!go.activeInHierarchy || Hidden(go)) yield break;
+            yield return (go, depth);
+            foreach (var child in go.transform.children.ToArray())
+                foreach (var item in Visible(child.gameObject, depth + 1)) yield return item;
+        }
+
+        static IEnumerable<GameObject> VisibleObjects => GameObject.roots.ToArray().SelectMany(r => Visible(r, 0)).Select(v => v.go);
+
+        /// <summary>The first visible object showing the text or named so (exactly, then ignoring case).</summary>
+        static GameObject Find(string text)
+        {
+            text = Plain(text);
+            foreach (var comparison in new[] { StringComparison.Ordinal, StringComparison.OrdinalIgnoreCase })
+            {
+                var found = VisibleObjects.FirstOrDefault(g => string.Equals(ShownText(g), text, comparison) || string.Equals(g.name, text, comparison));
+                if (found != null) return found;
+            }
+            return null;
+        }
+
+        static bool TakesClicks(GameObject go) => go.components.Any(c => c is IPointerClickHandler or IPointerDownHandler or ITextInput && c is not Behaviour { enabled: false });
+
+        static void PrintScreen()
+        {
+            output.WriteLine($"--- screen (frame {Time.frameCount}) ---");
+            var printed = new Dictionary<GameObject, int>();
+            foreach (var root in GameObject.roots.ToArray())
+                foreach (var (go, _) in Visible(root, 0))
+                {
+                    var text = ShownText(go);
+                    var clicks = TakesClicks(go);
+                    if (text == null && !clicks) continue;
+                    var depth = 0;
+                    for (var t = go.transform.parent; t != null; t = t.parent)
+                        if (printed.TryGetValue(t.gameObject, out var d)) { depth = d + 1; break; }
+                    printed[go] = depth;
+                    if (text?.Length > 200) text = text[..200] + "...";
+                    var focused = go.components.OfType<ITextInput>().Any(i => i.isFocused) ? " (focused)" : "";
+                    output.WriteLine($"{new string(' ', 2 * depth)}{(clicks ? $"[{go.name}]" : go.name)}{(text != null ? ": " + text : "")}{focused}");
+                }
+            foreach (var (text, button, depth) in GUI.shown)
+                output.WriteLine($"{new string(' ', 2 * depth)}{(button ? "[GUI button]" : "GUI")}: {Plain(text)}");
+            output.WriteLine("---");
+        }
+
+        static PointerEventData Pointer => EventSystem.current?.pointer ?? noSystem;
+        static readonly PointerEventData noSystem = new(null);
+
+        /// <summary>The screen point of an object: the middle of its rectangle, or its place seen by the camera.</summary>
+        static Vector2 ScreenPoint(GameObject go)
+        {
+            if (go.transform is RectTransform rt)
+            {
+                var corners = new Vector3[4];
+                rt.GetWorldCorners(corners);
+                var canvas = go.GetComponentInParent<Canvas>();
+                var mid = (corners[0] + corners[2]) / 2f;
+                if (canvas != null && canvas.rootCanvas.renderMode == RenderMode.ScreenSpaceOverlay) return mid;
+            }
+            var cam = Object.FindObjectOfType<Camera>();
+            var world = go.transform is RectTransform r ? r.TransformPoint(r.rect.center) : go.transform.position;
+            return cam != null ? cam.WorldToScreenPoint(world) : world;
+        }
+
+        /// <summary>Moves the pointer onto the object: exit for what it leaves, enter for what it now hovers.</summary>
+        static void MoveTo(GameObject target)
+        {
+            var data = Pointer;
+            var position = ScreenPoint(target);
+            data.delta = position - data.position;
+            data.position = position;
+            Input.mousePosition = position;
+            var now = new List<GameObject>();
+            for (var t = target.transform; t != null; t = t.parent) now.Add(t.gameObject);
+            foreach (var go in data.hovered.Where(g => g != null && !now.Contains(g)).ToArray())
+                ExecuteEvents.Execute(go, data, ExecuteEvents.pointerExitHandler);
+            var before = data.hovered.ToArray();
+            data.hovered.Clear();
+            data.hovered.AddRange(now);
+            data.pointerEnter = target;
+            foreach (var go in now.Where(g => !before.Contains(g)))
+                ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
+        }
+
+        static KeyCode MouseKey(PointerEventData.InputButton button) => KeyCode.Mouse0 + (int)button;
+
+        static void Press(GameObject target, PointerEventData.InputButton button)
+        {
+            MoveTo(target);
+            var data = Pointer;
+            Input.Press(MouseKey(button));
+            data.Reset();
+            data.button = button;
+            data.pressPosition = data.position;
+            data.dragging = false;
+            eligibleForClick = true;
+            var system = EventSystem.current;
+            if (system != null && ExecuteEvents.GetEventHandler<ISelectHandler>(target) != system.currentSelectedGameObject) system.SetSelectedGameObject(null);
+            var pressed = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
+            data.clickCount = pressed == lastClicked && Time.time - lastClickTime < 0.3f ? data.clickCount + 1 : 1;
+            data.pointerPress = pressed;
+            data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(target);
+            if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
+        }
+
+        static void Release(GameObject over, PointerEventData.InputButton button)
+        {
+            var data = Pointer;
+            Input.Release(MouseKey(button));
+            ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+            var clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
+            if (eligibleForClick && data.pointerPress != null && data.pointerPress == clickHandler)
+            {
+                lastClicked = data.pointerPress;
+                lastClickTime = Time.time;
+                ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
+            }
+            else if (data.dragging) ExecuteEvents.ExecuteHierarchy(over, data, ExecuteEvents.dropHandler);
+            if (data.dragging) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
+            data.pointerPress = data.pointerDrag = null;
+            data.dragging = false;
+        }
+
+        static void Click(string text, PointerEventData.InputButton button)
+        {
+            var target = Find(text);
+            if (target == null && GUI.shown.Any(s => s.button && Plain(s.text) == Plain(text)))
+            {
+                GUI.pendingClick = GUI.shown.First(s => s.button && Plain(s.text) == Plain(text)).text;
+                RunFrame();
+                return;
+            }
+            if (target == null) throw new ArgumentException($"nothing shows '{text}'");
+            RunFrame(() => Press(target, button));
+            RunFrame(() => { if (target) Release(target, button); else Input.Release(MouseKey(button)); });
+        }
+
+        static void Drag(string arg)
+        {
+            var quoted = Regex.Matches(arg, "\"([^\"]*)\"").Select(m => m.Groups[1].Value).ToArray();
+            GameObject from = null, to = null;
+            if (quoted.Length == 2) (from, to) = (Find(quoted[0]), Find(quoted[1]));
+            else
+            {
+                var words = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                for (var i = 1; i < words.Length && (from == null || to == null); i++)
+                    (from, to) = (Find(string.Join(' ', words[..i])), Find(string.Join(' ', words[i..])));
+            }
+            if (from == null || to == null) throw new ArgumentException($"cannot drag '{arg}'");
+            RunFrame(() => Press(from, PointerEventData.InputButton.Left));
+            RunFrame(() =>
+            {
+                MoveTo(to);
+                var data = Pointer;
+                if (data.pointerDrag == null) return;
+                data.dragging = true;
+                eligibleForClick = false;
+                ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
+                ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
+            });
+            RunFrame(() => Release(to, PointerEventData.InputButton.Left));
+        }
+    }
+}
