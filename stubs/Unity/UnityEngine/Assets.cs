@@ -42,12 +42,11 @@ namespace UnityEngine
         readonly List<Vector3> verts = new();
         readonly List<int> tris = new();
         readonly List<Vector2> uv = new();
-        public Vector3[] vertices => verts.ToArray();
-        public int[] triangles => tris.ToArray();
-        public Vector2[] uvs => uv.ToArray();
         public void SetVertices(List<Vector3> inVertices) { verts.Clear(); verts.AddRange(inVertices); }
         public void SetTriangles(List<int> inTriangles, int submesh) { tris.Clear(); tris.AddRange(inTriangles); }
         public void SetUVs(int channel, List<Vector2> inUVs) { uv.Clear(); uv.AddRange(inUVs); }
+        public void GetVertices(List<Vector3> vertices) { vertices.Clear(); vertices.AddRange(verts); }
+        public void GetTriangles(List<int> triangles, int submesh) { triangles.Clear(); triangles.AddRange(tris); }
         public void RecalculateNormals() { }
         public void RecalculateBounds() { }
     }

@@ -8,6 +8,7 @@ namespace UnityEngine
         public float x, y, z, w;
 
         public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+        public Vector4(float x, float y) : this(x, y, 0f, 0f) { }
 
         public static Vector4 zero => new(0f, 0f, 0f, 0f);
         public static Vector4 one => new(1f, 1f, 1f, 1f);
