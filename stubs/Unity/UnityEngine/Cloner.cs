@@ -63,7 +63,7 @@ namespace UnityEngine
         }
 
         static bool Serialized(FieldInfo f) =>
-            f.DeclaringType.Assembly == Stand || (f.IsPublic && !f.IsInitOnly && !f.IsNotSerialized) || f.IsDefined(typeof(SerializeField));
+            f.DeclaringType.Assembly == Stand || (f.IsPublic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute))) || f.IsDefined(typeof(SerializeField));
 
         static void CopyFields(object from, object to, Dictionary<object, object> map, int depth = 0)
         {
@@ -99,7 +99,7 @@ namespace UnityEngine
                 copy = list;
                 return true;
             }
-            if (!type.IsSerializable || type.Assembly.GetName().Name.StartsWith("System")) return false;
+            if (!type.IsDefined(typeof(SerializableAttribute), false) || type.Assembly.GetName().Name.StartsWith("System")) return false;
             copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
                 ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
             CopyFields(v, copy, map, depth + 1);

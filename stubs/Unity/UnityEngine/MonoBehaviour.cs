@@ -43,16 +43,18 @@ namespace UnityEngine
         readonly System.Collections.Generic.Stack<IEnumerator> stack = new();
         internal bool done;
         float resumeAt;
+        int resumeFrame;
         Coroutine waitFor;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
 
         internal bool Runs(IEnumerator routine) => stack.Contains(routine);
-        internal bool Ready => !done && Time.time >= resumeAt && (waitFor == null || waitFor.done);
+        internal bool Ready => !done && Time.frameCount >= resumeFrame && Time.time >= resumeAt - 1e-4f && (waitFor == null || waitFor.done);
 
         internal void Step()
         {
             waitFor = null;
+            resumeFrame = Time.frameCount + 1;
             while (!done && stack.Count > 0)
             {
                 var top = stack.Peek();
