@@ -8,10 +8,6 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData(EventSystem eventSystem) => currentEventSystem = eventSystem;
         public EventSystem currentEventSystem { get; }
-        public bool used { get; private set; }
-        public void Use() => used = true;
-        internal void Reset() => used = false;
-        public GameObject selectedObject => currentEventSystem?.currentSelectedGameObject;
     }
 
     public partial class PointerEventData : BaseEventData
@@ -25,11 +21,9 @@ namespace UnityEngine.EventSystems
         public Vector2 pressPosition { get; set; }
         public InputButton button { get; set; }
         public int clickCount { get; set; }
-        public bool dragging { get; set; }
+        internal bool dragging;
         public Camera pressEventCamera => null;
-        public Camera enterEventCamera => null;
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
+        internal GameObject pointerEnter, pointerPress;
         public GameObject pointerDrag { get; set; }
         public List<GameObject> hovered { get; } = new();
     }

@@ -13,7 +13,6 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDestroy() { }
         protected virtual void OnRectTransformDimensionsChange() { }
         public virtual bool IsActive() => isActiveAndEnabled;
-        public bool IsDestroyed() => this == null;
     }
 
     public partial class EventSystem : UIBehaviour

@@ -7,7 +7,6 @@ namespace UnityEngine
     public sealed partial class Sprite : Object
     {
         public Rect rect { get; internal set; } = new(0f, 0f, 64f, 64f);
-        public Texture2D texture { get; internal set; }
     }
 
     public sealed partial class Shader : Object
@@ -21,10 +20,8 @@ namespace UnityEngine
         readonly Dictionary<string, Color> colors = new();
         public Material(Shader shader) { this.shader = shader; name = shader?.name; }
         public Material(Material source) : this(source.shader) { name = source.name; foreach (var (k, v) in source.colors) colors[k] = v; }
-        public Shader shader { get; set; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        internal Shader shader;
         public void SetColor(string name, Color value) => colors[name] = value;
-        public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.white;
     }
 
     public sealed partial class Font : Object

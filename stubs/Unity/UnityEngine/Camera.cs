@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public sealed partial class Camera : Behaviour
     {
-        public float fieldOfView { get; set; } = 60f;
+        internal float fieldOfView = 60f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
         public RenderTexture targetTexture { get; set; }

@@ -13,11 +13,10 @@ namespace UnityEngine
         public RenderMode renderMode { get => mode; set { mode = value; Fit(); } }
         public float scaleFactor { get => scale; set { scale = value; Fit(); } }
         public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
         public bool pixelPerfect { get; set; }
 
-        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
-        public Canvas rootCanvas
+        internal bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
+        internal Canvas rootCanvas
         {
             get
             {
@@ -44,6 +43,5 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 }

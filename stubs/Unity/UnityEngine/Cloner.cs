@@ -38,7 +38,6 @@ namespace UnityEngine
         {
             var copy = new GameObject(source.name, true, source.transform is RectTransform);
             copy.SetActive(source.activeSelf);
-            copy.tag = source.tag;
             copy.layer = source.layer;
             map[source] = copy;
             map[source.transform] = copy.transform;

@@ -31,13 +31,11 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)components[0];
-        public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public GameObject gameObject => this;
 
         public bool activeSelf => active;
         public bool activeInHierarchy => active && !destroyed && (transform.parent is { } p ? p.gameObject.activeInHierarchy : !isAsset);
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -70,7 +68,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => Live.OfType<T>().FirstOrDefault();
         public Component GetComponent(Type type) => Live.FirstOrDefault(type.IsInstanceOfType);
-        public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
         public T[] GetComponents<T>() => Live.OfType<T>().ToArray();
         public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(Live.OfType<T>()); }
 
@@ -87,13 +84,11 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Subtree(includeInactive).SelectMany(g => g.Live.OfType<T>()).ToArray();
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
 
-        public T GetComponentInParent<T>() => GetComponentsInParent<T>().FirstOrDefault();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        public T GetComponentInParent<T>()
         {
-            var found = new List<T>();
             for (var t = transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.Live.OfType<T>());
-            return found.ToArray();
+                if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent<T>() is { } c) return c;
+            return default;
         }
 
         /// <summary>The first active object named so, or at the path "a/b/c" from a root.</summary>

@@ -21,10 +21,8 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get; internal set; } = new(Screen.width / 2f, Screen.height / 2f);
         public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);

@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value; }
 
-        public int GetInstanceID() => instanceId;
         public override int GetHashCode() => instanceId;
         public override bool Equals(object other) => other is Object o ? this == o : other is null && destroyed;
         public override string ToString() => $"{name} ({GetType().Name})";
@@ -40,11 +39,9 @@ namespace UnityEngine
 
         internal virtual void DestroyNow() => destroyed = true;
 
-        public static void DontDestroyOnLoad(Object target) { }
-
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
-        public static T[] FindObjectsOfType<T>() where T : Object
+        internal static T[] FindObjectsOfType<T>() where T : Object
         {
             var found = new List<T>();
             foreach (var go in GameObject.AllInScene())

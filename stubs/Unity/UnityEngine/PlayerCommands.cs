@@ -168,7 +168,6 @@ namespace UnityEngine
             MoveTo(target);
             var data = Pointer;
             Input.Press(MouseKey(button));
-            data.Reset();
             data.button = button;
             data.pressPosition = data.position;
             data.dragging = false;

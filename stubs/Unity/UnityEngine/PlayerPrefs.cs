@@ -40,13 +40,9 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) => Get(key, "int") is { } v ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
         public static void SetFloat(string key, float value) => Set(key, "float:" + value.ToString("R", CultureInfo.InvariantCulture));
         public static float GetFloat(string key, float defaultValue = 0f) => Get(key, "float") is { } v ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
-        public static void SetString(string key, string value) => Set(key, "string:" + value.Replace("\n", " "));
-        public static string GetString(string key, string defaultValue = "") => Get(key, "string") ?? defaultValue;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
 
-        public static void Save()
+        static void Save()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
             File.WriteAllLines(FilePath, Values.Select(kv => kv.Key + "=" + kv.Value));

@@ -36,7 +36,7 @@ namespace UnityEngine
             }
         }
 
-        public override Vector3 localPosition
+        internal override Vector3 localPosition
         {
             get { var a = AnchorPoint + anchored; return new Vector3(a.x, a.y, localPos.z); }
             set { anchored = (Vector2)value - AnchorPoint; localPos.z = value.z; }

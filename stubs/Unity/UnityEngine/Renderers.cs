@@ -1,11 +1,11 @@
-// Stand-in for Unity's renderers and audio source (Renderer, MeshRenderer, MeshFilter, SpriteRenderer,
-// AudioSource): nothing is drawn or heard; they hold what the client sets.
+// Stand-in for Unity's renderers, colliders and audio source (Renderer, MeshRenderer, MeshFilter, SpriteRenderer,
+// PolygonCollider2D, AudioSource) and ScreenCapture: nothing is drawn, heard or captured; they hold what the client sets.
 namespace UnityEngine
 {
     public partial class Renderer : Component
     {
         Material own;
-        public Material sharedMaterial { get; set; }
+        Material sharedMaterial;
         /// <summary>This renderer's own copy of its material, made on first use as in Unity.</summary>
         public Material material
         {
@@ -13,7 +13,6 @@ namespace UnityEngine
             set => own = sharedMaterial = value;
         }
         public int sortingOrder { get; set; }
-        public bool enabled { get; set; } = true;
     }
 
     public sealed partial class MeshRenderer : Renderer { }
@@ -21,7 +20,6 @@ namespace UnityEngine
     public sealed partial class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     public sealed partial class MeshFilter : Component
@@ -33,11 +31,30 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public bool loop { get; set; }
-        public bool isPlaying { get; private set; }
+        internal bool isPlaying;
         public float time { get; set; }
         public void Play() => isPlaying = clip != null;
         public void Stop() => isPlaying = false;
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
+    }
+}
+
+namespace UnityEngine
+{
+    /// <summary>Stand-in for Unity's PolygonCollider2D: the outline paths (no physics runs).</summary>
+    public sealed partial class PolygonCollider2D : Behaviour
+    {
+        readonly System.Collections.Generic.List<Vector2[]> paths = new();
+        public int pathCount
+        {
+            get => paths.Count;
+            set { while (paths.Count > value) paths.RemoveAt(paths.Count - 1); while (paths.Count < value) paths.Add(new Vector2[0]); }
+        }
+        public void SetPath(int index, Vector2[] points) => paths[index] = (Vector2[])points.Clone();
+    }
+
+    /// <summary>Stand-in for Unity's ScreenCapture: there is no renderer, so no picture is taken.</summary>
+    public static partial class ScreenCapture
+    {
+        public static void CaptureScreenshot(string filename) => Debug.LogWarning($"No screenshot '{filename}': the stand-in draws nothing");
     }
 }

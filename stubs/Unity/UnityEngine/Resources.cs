@@ -64,7 +64,7 @@ namespace UnityEngine
         static Object Placeholder(Type type, string path)
         {
             var name = path.Split('/', '\\').Last();
-            Object o = type == typeof(Sprite) ? new Sprite { texture = new Texture2D(64, 64) }
+            Object o = type == typeof(Sprite) ? new Sprite()
                 : type == typeof(Texture2D) || type == typeof(Texture) ? new Texture2D(64, 64)
                 : type == typeof(Material) ? new Material((Shader)null)
                 : type == typeof(Font) ? new Font(name)

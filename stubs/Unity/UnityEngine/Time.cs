@@ -7,8 +7,7 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float fixedTime => time;
         public static float deltaTime => Player.FrameTime;
-        public static float fixedDeltaTime => Player.FrameTime;
-        public static int frameCount { get; private set; }
+        internal static int frameCount { get; private set; }
         internal static void BeginFrame() { frameCount++; time += deltaTime; }
     }
 }

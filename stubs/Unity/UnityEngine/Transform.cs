@@ -17,9 +17,9 @@ namespace UnityEngine
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
-        public virtual Vector3 localPosition { get => localPos; set => localPos = value; }
+        internal virtual Vector3 localPosition { get => localPos; set => localPos = value; }
         public Vector3 localScale { get => scale; set => scale = value; }
-        public Vector3 lossyScale => parentT == null ? scale : Vector3.Scale(parentT.lossyScale, scale);
+        internal Vector3 lossyScale => parentT == null ? scale : Vector3.Scale(parentT.lossyScale, scale);
 
         public Vector3 position
         {
@@ -27,8 +27,8 @@ namespace UnityEngine
             set => localPosition = parentT == null ? value : parentT.InverseTransformPoint(value);
         }
 
-        public Vector3 TransformPoint(Vector3 p) => position + Vector3.Scale(lossyScale, p);
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 TransformPoint(Vector3 p) => position + Vector3.Scale(lossyScale, p);
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             var s = lossyScale;
             var d = p - position;
@@ -79,12 +79,6 @@ namespace UnityEngine
                 if (t == null) return null;
             }
             return t;
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; t != null; t = t.parentT) if (t == p) return true;
-            return false;
         }
 
         internal virtual void CopyFrom(Transform t)

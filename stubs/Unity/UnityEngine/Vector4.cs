@@ -11,7 +11,6 @@ namespace UnityEngine
         public Vector4(float x, float y) : this(x, y, 0f, 0f) { }
 
         public static Vector4 zero => new(0f, 0f, 0f, 0f);
-        public static Vector4 one => new(1f, 1f, 1f, 1f);
 
         public static Vector4 operator +(Vector4 a, Vector4 b) => new(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
         public static Vector4 operator -(Vector4 a, Vector4 b) => new(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
