@@ -28,7 +28,7 @@ namespace UnityEngine
 
         internal override void OnAttached() => Fit();
 
-        void Fit()
+        internal void Fit()
         {
             if (owner == null || mode != RenderMode.ScreenSpaceOverlay || !isRootCanvas || transform is not RectTransform rt) return;
             rt.anchorMin = rt.anchorMax = rt.pivot = new Vector2(0.5f, 0.5f);

@@ -61,8 +61,15 @@ namespace UnityEngine
             return copy;
         }
 
-        static bool Serialized(FieldInfo f) =>
-            f.DeclaringType.Assembly == Stand || (f.IsPublic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute))) || f.IsDefined(typeof(SerializeField));
+        static bool Serialized(FieldInfo f) => f.DeclaringType.Assembly == Stand
+            || ((f.IsPublic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute))) || f.IsDefined(typeof(SerializeField))) && Serializable(f.FieldType);
+
+        /// <summary>What Unity serializes: simple values, engine objects, [Serializable] classes, and arrays and lists of these.</summary>
+        static bool Serializable(Type t) =>
+            t.IsArray ? Serializable(t.GetElementType())
+            : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? Serializable(t.GetGenericArguments()[0])
+            : t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || typeof(Events.UnityEventBase).IsAssignableFrom(t)
+              || t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !t.Assembly.GetName().Name.StartsWith("System");
 
         static void CopyFields(object from, object to, Dictionary<object, object> map, int depth = 0)
         {

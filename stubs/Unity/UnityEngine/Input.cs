@@ -17,7 +17,6 @@ namespace UnityEngine
     public static partial class Input
     {
         internal static readonly HashSet<KeyCode> held = new(), down = new(), up = new();
-        internal static float scroll;
 
         public static Vector3 mousePosition { get; internal set; } = new(Screen.width / 2f, Screen.height / 2f);
         public static bool anyKey => held.Count > 0;
@@ -26,7 +25,8 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);
-        public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? scroll : 0f;
+        /// <summary>No typed command moves the wheel or a joystick, so every axis rests at 0.</summary>
+        public static float GetAxis(string axisName) => 0f;
 
         internal static void Press(KeyCode key) { if (held.Add(key)) down.Add(key); }
         internal static void Release(KeyCode key) { if (held.Remove(key)) up.Add(key); }
@@ -36,7 +36,6 @@ namespace UnityEngine
         {
             down.Clear();
             up.Clear();
-            scroll = 0f;
         }
     }
 }

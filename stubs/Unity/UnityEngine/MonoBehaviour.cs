@@ -58,7 +58,15 @@ namespace UnityEngine
             while (!done && stack.Count > 0)
             {
                 var top = stack.Peek();
-                if (!top.MoveNext()) { stack.Pop(); continue; }
+                try
+                {
+                    if (!top.MoveNext()) { stack.Pop(); continue; }
+                }
+                catch (System.Exception e)
+                {
+                    Debug.LogException(e);
+                    break;
+                }
                 switch (top.Current)
                 {
                     case IEnumerator nested: stack.Push(nested); continue;

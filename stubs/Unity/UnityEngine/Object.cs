@@ -27,13 +27,8 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays);
-        /// <summary>Destroys at the end of the frame (or at once if no frame runs).</summary>
-        public static void Destroy(Object obj, float t = 0f)
-        {
-            if (IsNull(obj)) return;
-            if (t > 0f) Player.After(t, () => Destroy(obj));
-            else Player.QueueDestroy(obj);
-        }
+        /// <summary>Destroys at the end of the frame.</summary>
+        public static void Destroy(Object obj) { if (!IsNull(obj)) Player.QueueDestroy(obj); }
 
         public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) obj.DestroyNow(); }
 

@@ -60,7 +60,8 @@ namespace UnityEngine
                     var field = (EventSystem.current?.currentSelectedGameObject?.GetComponent<ITextInput>())
                         ?? GameObject.AllInScene().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<ITextInput>()).FirstOrDefault(t => t.isFocused)
                         ?? throw new ArgumentException("no input field has the focus");
-                    field.TypeText(arg);
+                    try { field.TypeText(arg); }
+                    catch (Exception e) { Debug.LogException(e); }
                     RunFrame();
                     break;
                 case "screen": PrintScreen(); break;

@@ -14,6 +14,7 @@ namespace UnityEngine
             width = w;
             height = h;
             fullScreen = fullscreen;
+            foreach (var canvas in Object.FindObjectsOfType<Canvas>()) canvas.Fit();
         }
     }
 

@@ -42,6 +42,7 @@ namespace UnityEngine
             if (p == this || p == parentT && p != null) return;
             var world = position;
             var worldScale = lossyScale;
+            var size = this is RectTransform r ? r.rect.size : default;
             var wasActive = gameObject.activeInHierarchy;
             if (parentT != null) parentT.children.Remove(this);
             else GameObject.roots.Remove(gameObject);
@@ -55,6 +56,7 @@ namespace UnityEngine
                 position = world;
             }
             if (wasActive != gameObject.activeInHierarchy) Lifecycle.ActivationChanged(gameObject, !wasActive);
+            if (this is RectTransform rt && rt.rect.size != size) rt.DimensionsChanged();
         }
 
         List<Transform> Siblings => parentT != null ? parentT.children : null;
