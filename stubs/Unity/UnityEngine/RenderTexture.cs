@@ -1,10 +1,10 @@
-// Stand-in for Unity (UnityEngine.Texture, Texture2D, RenderTexture): images as sizes only (no pixels are drawn).
+// Stand-in for Unity (UnityEngine.Texture, Texture2D, RenderTexture): images as sizes and pixels; nothing is drawn.
 namespace UnityEngine
 {
     public partial class Texture : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
+        public int width { get; internal set; }
+        public int height { get; internal set; }
     }
 
     public partial class Texture2D : Texture
@@ -18,5 +18,7 @@ namespace UnityEngine
     public partial class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+        /// <summary>Frees the picture on the graphics card; there is none.</summary>
+        public void Release() { }
     }
 }
