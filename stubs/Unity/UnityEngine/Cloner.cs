@@ -17,8 +17,9 @@ namespace UnityEngine
 
         internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
         {
+            if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             var source = original as GameObject ?? (original as Component)?.gameObject
-                ?? throw new NotSupportedException($"Instantiate of {original?.GetType().Name}");
+                ?? throw new NotSupportedException($"Instantiate of a {original.GetType().Name}");
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var copy = CopyTree(source, map);
             foreach (var (from, to) in map)
