@@ -18,10 +18,17 @@ namespace UnityEngine
     public partial class Material : Object
     {
         readonly Dictionary<string, Color> colors = new();
+        readonly Dictionary<string, float> floats = new();
         public Material(Shader shader) { this.shader = shader; name = shader?.name; }
-        public Material(Material source) : this(source.shader) { name = source.name; foreach (var (k, v) in source.colors) colors[k] = v; }
+        public Material(Material source) : this(source.shader)
+        {
+            name = source.name;
+            foreach (var (k, v) in source.colors) colors[k] = v;
+            foreach (var (k, v) in source.floats) floats[k] = v;
+        }
         internal Shader shader;
         public void SetColor(string name, Color value) => colors[name] = value;
+        public void SetFloat(string name, float value) => floats[name] = value;
     }
 
     public sealed partial class Font : Object

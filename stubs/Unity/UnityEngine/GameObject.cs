@@ -120,13 +120,12 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (destroyed) return;
-            if (activeInHierarchy) Lifecycle.ActivationChanged(this, false);
-            foreach (var child in transform.children.ToArray()) child.gameObject.DestroyNow();
             foreach (var c in components.ToArray()) c.OnRemoved();
-            transform.SetParent(null);
-            roots.Remove(this);
-            foreach (var c in components) c.destroyed = true;
+            foreach (var child in transform.children.ToArray()) child.gameObject.DestroyNow();
             destroyed = true;
+            foreach (var c in components) c.destroyed = true;
+            if (transform.parentT != null) transform.parentT.children.Remove(transform);
+            else roots.Remove(this);
         }
     }
 }

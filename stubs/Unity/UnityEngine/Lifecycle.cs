@@ -19,8 +19,6 @@ namespace UnityEngine
             return methods[(type, message)] = m;
         }
 
-        internal static bool Has(MonoBehaviour mb, string message) => Find(mb.GetType(), message) != null;
-
         internal static void Send(Component c, string message)
         {
             var m = Find(c.GetType(), message);
@@ -63,7 +61,7 @@ namespace UnityEngine
             c.OnAttached();
             if (c is not MonoBehaviour mb) return;
             Wake(mb);
-            if (mb.enabled && mb.isActiveAndEnabled) Enable(mb);
+            if (mb.isActiveAndEnabled) Enable(mb);
         }
 
         /// <summary>The object and its active children became active (Awake, OnEnable) or inactive (OnDisable).</summary>

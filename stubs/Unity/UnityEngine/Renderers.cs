@@ -1,4 +1,4 @@
-// Stand-in for Unity's renderers, colliders and audio source (Renderer, MeshRenderer, MeshFilter, SpriteRenderer,
+// Stand-in for Unity's renderers, colliders and audio source (Renderer, MeshRenderer, MeshFilter, SpriteRenderer, ParticleSystem,
 // PolygonCollider2D, AudioSource) and ScreenCapture: nothing is drawn, heard or captured; they hold what the client sets.
 namespace UnityEngine
 {
@@ -20,6 +20,7 @@ namespace UnityEngine
     public sealed partial class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
     }
 
     public sealed partial class MeshFilter : Component
@@ -40,6 +41,31 @@ namespace UnityEngine
 
 namespace UnityEngine
 {
+    /// <summary>Stand-in for Unity's ParticleSystem: its settings; no particle is simulated or drawn.</summary>
+    public sealed partial class ParticleSystem : Component
+    {
+        ParticleSystem.MinMaxGradient startColor = Color.white;
+        internal bool isPlaying;
+
+        public uint randomSeed { get; set; }
+        public MainModule main => new(this);
+        public void Play() => isPlaying = true;
+
+        /// <summary>A view of the system's main settings: setting through a copy changes the system, as in Unity.</summary>
+        public partial struct MainModule
+        {
+            readonly ParticleSystem system;
+            internal MainModule(ParticleSystem system) => this.system = system;
+            public MinMaxGradient startColor { get => system.startColor; set => system.startColor = value; }
+        }
+
+        public partial struct MinMaxGradient
+        {
+            public Color color { get; set; }
+            public static implicit operator MinMaxGradient(Color color) => new() { color = color };
+        }
+    }
+
     /// <summary>Stand-in for Unity's PolygonCollider2D: the outline paths (no physics runs).</summary>
     public sealed partial class PolygonCollider2D : Behaviour
     {
