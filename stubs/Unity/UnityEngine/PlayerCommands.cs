@@ -3,6 +3,8 @@
 //   frames N | key NAME | click TEXT | rclick TEXT | hover TEXT | drag TEXT TO-TEXT | type TEXT | screen | quit
 // TEXT is the shown text (IShownText) or the name of an active object, the first found depth-first over the
 // root objects (or an OnGUI button); "drag" takes "quoted" texts, or finds where to split unquoted ones.
+// A click takes two frames (press, release); two clicks on one object within 0.3 s of game time (18 frames)
+// are a double click (clickCount 2), as in Unity.
 using System;
 using System.Collections.Generic;
 using System.IO;
