@@ -10,6 +10,7 @@ namespace UnityEngine
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
         public RenderTexture targetTexture { get; set; }
+        public Color backgroundColor { get; set; }
 
         int Width => targetTexture != null ? targetTexture.width : Screen.width;
         int Height => targetTexture != null ? targetTexture.height : Screen.height;

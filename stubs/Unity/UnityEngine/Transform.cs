@@ -1,5 +1,6 @@
 // Stand-in for Unity (UnityEngine.Transform): the hierarchy (parent, ordered children, Find by path)
-// and position and scale (no rotation: the client never rotates).
+// and position and scale; a rotation is kept but does not turn positions (the client only copies the
+// camera's, which never turns).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -19,6 +20,7 @@ namespace UnityEngine
 
         internal virtual Vector3 localPosition { get => localPos; set => localPos = value; }
         public Vector3 localScale { get => scale; set => scale = value; }
+        public Quaternion rotation { get; set; } = Quaternion.identity;
         internal Vector3 lossyScale => parentT == null ? scale : Vector3.Scale(parentT.lossyScale, scale);
 
         public Vector3 position
