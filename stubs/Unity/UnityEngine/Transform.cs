@@ -89,6 +89,7 @@ namespace UnityEngine
         {
             localPos = t.localPos;
             scale = t.scale;
+            rotation = t.rotation;
         }
 
         /// <summary>Puts a RectTransform in place of the plain Transform, as AddComponent&lt;RectTransform&gt; does.</summary>
@@ -98,6 +99,7 @@ namespace UnityEngine
             t.parentT = parentT;
             t.localPos = localPos;
             t.scale = scale;
+            t.rotation = rotation;
             t.children.AddRange(children);
             foreach (var c in children) c.parentT = t;
             if (parentT != null) parentT.children[parentT.children.IndexOf(this)] = t;
