@@ -106,7 +106,7 @@ namespace UnityEngine
                 copy = list;
                 return true;
             }
-            if (!type.IsDefined(typeof(SerializableAttribute), false) || type.Assembly.GetName().Name.StartsWith("System")) return false;
+            if (!type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != Stand || type.Assembly.GetName().Name.StartsWith("System")) return false;
             copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
                 ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
             CopyFields(v, copy, map, depth + 1);
