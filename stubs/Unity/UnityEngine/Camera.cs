@@ -6,10 +6,11 @@ namespace UnityEngine
 {
     public sealed partial class Camera : Behaviour
     {
-        public float fieldOfView { get; set; } = 60f;
+        internal float fieldOfView = 60f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
         public RenderTexture targetTexture { get; set; }
+        public Color backgroundColor { get; set; }
 
         int Width => targetTexture != null ? targetTexture.width : Screen.width;
         int Height => targetTexture != null ? targetTexture.height : Screen.height;

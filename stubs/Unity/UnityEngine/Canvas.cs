@@ -13,11 +13,10 @@ namespace UnityEngine
         public RenderMode renderMode { get => mode; set { mode = value; Fit(); } }
         public float scaleFactor { get => scale; set { scale = value; Fit(); } }
         public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
         public bool pixelPerfect { get; set; }
 
-        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
-        public Canvas rootCanvas
+        internal bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
+        internal Canvas rootCanvas
         {
             get
             {
@@ -29,7 +28,7 @@ namespace UnityEngine
 
         internal override void OnAttached() => Fit();
 
-        void Fit()
+        internal void Fit()
         {
             if (owner == null || mode != RenderMode.ScreenSpaceOverlay || !isRootCanvas || transform is not RectTransform rt) return;
             rt.anchorMin = rt.anchorMax = rt.pivot = new Vector2(0.5f, 0.5f);

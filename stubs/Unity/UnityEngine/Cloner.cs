@@ -17,8 +17,9 @@ namespace UnityEngine
 
         internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
         {
+            if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             var source = original as GameObject ?? (original as Component)?.gameObject
-                ?? throw new NotSupportedException($"Instantiate of {original?.GetType().Name}");
+                ?? throw new NotSupportedException($"Instantiate of a {original.GetType().Name}");
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var copy = CopyTree(source, map);
             foreach (var (from, to) in map)
@@ -38,7 +39,6 @@ namespace UnityEngine
         {
             var copy = new GameObject(source.name, true, source.transform is RectTransform);
             copy.SetActive(source.activeSelf);
-            copy.tag = source.tag;
             copy.layer = source.layer;
             map[source] = copy;
             map[source.transform] = copy.transform;
@@ -62,8 +62,15 @@ namespace UnityEngine
             return copy;
         }
 
-        static bool Serialized(FieldInfo f) =>
-            f.DeclaringType.Assembly == Stand || (f.IsPublic && !f.IsInitOnly && !f.IsNotSerialized) || f.IsDefined(typeof(SerializeField));
+        static bool Serialized(FieldInfo f) => f.DeclaringType.Assembly == Stand
+            || ((f.IsPublic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute))) || f.IsDefined(typeof(SerializeField))) && Serializable(f.FieldType);
+
+        /// <summary>What Unity serializes: simple values, engine objects, [Serializable] classes, and arrays and lists of these.</summary>
+        static bool Serializable(Type t) =>
+            t.IsArray ? Serializable(t.GetElementType())
+            : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? Serializable(t.GetGenericArguments()[0])
+            : t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || typeof(Events.UnityEventBase).IsAssignableFrom(t)
+              || t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !t.Assembly.GetName().Name.StartsWith("System");
 
         static void CopyFields(object from, object to, Dictionary<object, object> map, int depth = 0)
         {
@@ -99,7 +106,7 @@ namespace UnityEngine
                 copy = list;
                 return true;
             }
-            if (!type.IsSerializable || type.Assembly.GetName().Name.StartsWith("System")) return false;
+            if (!type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != Stand || type.Assembly.GetName().Name.StartsWith("System")) return false;
             copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
                 ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
             CopyFields(v, copy, map, depth + 1);

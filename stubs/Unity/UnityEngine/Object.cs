@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value; }
 
-        public int GetInstanceID() => instanceId;
         public override int GetHashCode() => instanceId;
         public override bool Equals(object other) => other is Object o ? this == o : other is null && destroyed;
         public override string ToString() => $"{name} ({GetType().Name})";
@@ -28,23 +27,16 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays);
-        /// <summary>Destroys at the end of the frame (or at once if no frame runs).</summary>
-        public static void Destroy(Object obj, float t = 0f)
-        {
-            if (IsNull(obj)) return;
-            if (t > 0f) Player.After(t, () => Destroy(obj));
-            else Player.QueueDestroy(obj);
-        }
+        /// <summary>Destroys at the end of the frame.</summary>
+        public static void Destroy(Object obj) { if (!IsNull(obj)) Player.QueueDestroy(obj); }
 
         public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) obj.DestroyNow(); }
 
         internal virtual void DestroyNow() => destroyed = true;
 
-        public static void DontDestroyOnLoad(Object target) { }
-
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
-        public static T[] FindObjectsOfType<T>() where T : Object
+        internal static T[] FindObjectsOfType<T>() where T : Object
         {
             var found = new List<T>();
             foreach (var go in GameObject.AllInScene())

@@ -1,5 +1,6 @@
 // Stand-in for Unity (UnityEngine.Transform): the hierarchy (parent, ordered children, Find by path)
-// and position and scale (no rotation: the client never rotates).
+// and position and scale; a rotation is kept but does not turn positions (the client only copies the
+// camera's, which never turns).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -17,9 +18,10 @@ namespace UnityEngine
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
-        public virtual Vector3 localPosition { get => localPos; set => localPos = value; }
+        internal virtual Vector3 localPosition { get => localPos; set => localPos = value; }
         public Vector3 localScale { get => scale; set => scale = value; }
-        public Vector3 lossyScale => parentT == null ? scale : Vector3.Scale(parentT.lossyScale, scale);
+        public Quaternion rotation { get; set; } = Quaternion.identity;
+        internal Vector3 lossyScale => parentT == null ? scale : Vector3.Scale(parentT.lossyScale, scale);
 
         public Vector3 position
         {
@@ -27,8 +29,8 @@ namespace UnityEngine
             set => localPosition = parentT == null ? value : parentT.InverseTransformPoint(value);
         }
 
-        public Vector3 TransformPoint(Vector3 p) => position + Vector3.Scale(lossyScale, p);
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 TransformPoint(Vector3 p) => position + Vector3.Scale(lossyScale, p);
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             var s = lossyScale;
             var d = p - position;
@@ -42,6 +44,7 @@ namespace UnityEngine
             if (p == this || p == parentT && p != null) return;
             var world = position;
             var worldScale = lossyScale;
+            var size = this is RectTransform r ? r.rect.size : default;
             var wasActive = gameObject.activeInHierarchy;
             if (parentT != null) parentT.children.Remove(this);
             else GameObject.roots.Remove(gameObject);
@@ -55,6 +58,7 @@ namespace UnityEngine
                 position = world;
             }
             if (wasActive != gameObject.activeInHierarchy) Lifecycle.ActivationChanged(gameObject, !wasActive);
+            if (this is RectTransform rt && rt.rect.size != size) rt.DimensionsChanged();
         }
 
         List<Transform> Siblings => parentT != null ? parentT.children : null;
@@ -81,16 +85,11 @@ namespace UnityEngine
             return t;
         }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; t != null; t = t.parentT) if (t == p) return true;
-            return false;
-        }
-
         internal virtual void CopyFrom(Transform t)
         {
             localPos = t.localPos;
             scale = t.scale;
+            rotation = t.rotation;
         }
 
         /// <summary>Puts a RectTransform in place of the plain Transform, as AddComponent&lt;RectTransform&gt; does.</summary>
@@ -100,6 +99,7 @@ namespace UnityEngine
             t.parentT = parentT;
             t.localPos = localPos;
             t.scale = scale;
+            t.rotation = rotation;
             t.children.AddRange(children);
             foreach (var c in children) c.parentT = t;
             if (parentT != null) parentT.children[parentT.children.IndexOf(this)] = t;
