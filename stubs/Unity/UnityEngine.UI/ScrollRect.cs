@@ -1,0 +1,106 @@
+// Stand-in for Unity (UnityEngine.UI.ScrollRect): moves its content within the viewport; the normalized
+// positions (0 bottom/left, 1 top/right) are read from and written to the content's place, dragging moves
+// the content, and position changes are reported once a frame (LateUpdate) and mirrored on the scrollbars.
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public partial class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    {
+        public enum MovementType { Unrestricted, Elastic, Clamped }
+        public partial class ScrollRectEvent : UnityEvent<Vector2> { }
+
+        Vector2 reported = new(-1f, -1f), dragStart, contentStart;
+
+        public RectTransform content { get; set; }
+        public RectTransform viewport { get; set; }
+        public bool horizontal { get; set; } = true;
+        public bool vertical { get; set; } = true;
+        public MovementType movementType { get; set; } = MovementType.Elastic;
+        public float scrollSensitivity { get; set; } = 1f;
+        public Scrollbar horizontalScrollbar { get; set; }
+        public Scrollbar verticalScrollbar { get; set; }
+        public ScrollRectEvent onValueChanged { get; set; } = new();
+
+        public float horizontalNormalizedPosition { get => Get(0); set => Set(0, value); }
+        public float verticalNormalizedPosition { get => Get(1); set => Set(1, value); }
+        public Vector2 normalizedPosition => new(Get(0), Get(1));
+
+        RectTransform View => viewport != null ? viewport : transform as RectTransform;
+
+        static (float min, float size) Extent(RectTransform rt, int axis)
+        {
+            var corners = new Vector3[4];
+            rt.GetWorldCorners(corners);
+            return (corners[0][axis], corners[2][axis] - corners[0][axis]);
+        }
+
+        float Get(int axis)
+        {
+            if (content == null) return 0f;
+            var (cMin, cSize) = Extent(content, axis);
+            var (vMin, vSize) = Extent(View, axis);
+            var hidden = cSize - vSize;
+            return hidden <= 0.001f ? (vMin > cMin + 0.001f ? 1f : 0f) : (vMin - cMin) / hidden;
+        }
+
+        void Set(int axis, float value)
+        {
+            if (content == null) return;
+            var (cMin, cSize) = Extent(content, axis);
+            var (vMin, vSize) = Extent(View, axis);
+            var moved = content.anchoredPosition;
+            moved[axis] += vMin - value * (cSize - vSize) - cMin;
+            content.anchoredPosition = moved;
+        }
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            horizontalScrollbar?.onValueChanged.AddListener(SetHorizontal);
+            verticalScrollbar?.onValueChanged.AddListener(SetVertical);
+        }
+
+        protected override void OnDisable()
+        {
+            horizontalScrollbar?.onValueChanged.RemoveListener(SetHorizontal);
+            verticalScrollbar?.onValueChanged.RemoveListener(SetVertical);
+            base.OnDisable();
+        }
+
+        void SetHorizontal(float value) => horizontalNormalizedPosition = value;
+        void SetVertical(float value) => verticalNormalizedPosition = value;
+
+        void LateUpdate()
+        {
+            var now = normalizedPosition;
+            if (now == reported) return;
+            reported = now;
+            horizontalScrollbar?.Set(now.x, false);
+            verticalScrollbar?.Set(now.y, false);
+            onValueChanged?.Invoke(now);
+        }
+
+        public virtual void OnBeginDrag(PointerEventData eventData)
+        {
+            dragStart = eventData.position;
+            contentStart = content != null ? content.anchoredPosition : default;
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (content == null) return;
+            var delta = eventData.position - dragStart;
+            content.anchoredPosition = contentStart + new Vector2(horizontal ? delta.x : 0f, vertical ? delta.y : 0f);
+            if (movementType == MovementType.Unrestricted) return;
+            for (var axis = 0; axis < 2; axis++)
+            {
+                var p = Get(axis);
+                if (p < 0f || p > 1f) Set(axis, Mathf.Clamp01(p));
+            }
+        }
+
+        public virtual void OnEndDrag(PointerEventData eventData) { }
+    }
+}
