@@ -7,7 +7,6 @@ namespace UnityEngine
     public sealed partial class Sprite : Object
     {
         public Rect rect { get; internal set; } = new(0f, 0f, 64f, 64f);
-        public Texture2D texture { get; internal set; }
     }
 
     public sealed partial class Shader : Object
@@ -21,10 +20,8 @@ namespace UnityEngine
         readonly Dictionary<string, Color> colors = new();
         public Material(Shader shader) { this.shader = shader; name = shader?.name; }
         public Material(Material source) : this(source.shader) { name = source.name; foreach (var (k, v) in source.colors) colors[k] = v; }
-        public Shader shader { get; set; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        internal Shader shader;
         public void SetColor(string name, Color value) => colors[name] = value;
-        public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.white;
     }
 
     public sealed partial class Font : Object
@@ -42,12 +39,11 @@ namespace UnityEngine
         readonly List<Vector3> verts = new();
         readonly List<int> tris = new();
         readonly List<Vector2> uv = new();
-        public Vector3[] vertices => verts.ToArray();
-        public int[] triangles => tris.ToArray();
-        public Vector2[] uvs => uv.ToArray();
         public void SetVertices(List<Vector3> inVertices) { verts.Clear(); verts.AddRange(inVertices); }
         public void SetTriangles(List<int> inTriangles, int submesh) { tris.Clear(); tris.AddRange(inTriangles); }
         public void SetUVs(int channel, List<Vector2> inUVs) { uv.Clear(); uv.AddRange(inUVs); }
+        public void GetVertices(List<Vector3> vertices) { vertices.Clear(); vertices.AddRange(verts); }
+        public void GetTriangles(List<int> triangles, int submesh) { triangles.Clear(); triangles.AddRange(tris); }
         public void RecalculateNormals() { }
         public void RecalculateBounds() { }
     }
