@@ -27,6 +27,7 @@ namespace TMPro
         public float wordSpacing { get; set; }
         public TextAlignmentOptions alignment { get; set; }
         public TextOverflowModes overflowMode { get; set; }
+        public bool richText { get; set; } = true;
         /// <summary>Left, top, right, bottom.</summary>
         public Vector4 margin { get; set; }
 

@@ -25,18 +25,10 @@ namespace UnityEngine.UI
         public void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             var hits = GetComponentsInChildren<Graphic>()
-                .Where(g => g.enabled && g.raycastTarget && !Blocked(g) && RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, eventData.position))
+                .Where(g => g.enabled && g.raycastTarget && !Selectable.AnyGroup(g, c => !c.blocksRaycasts) && RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, eventData.position))
                 .Reverse().ToList();
             for (var i = 0; i < hits.Count; i++)
                 resultAppendList.Add(new RaycastResult { gameObject = hits[i].gameObject, depth = i, screenPosition = eventData.position });
-        }
-
-        static bool Blocked(Graphic g)
-        {
-            for (var t = g.transform; t != null; t = t.parent)
-                foreach (var group in t.GetComponents<CanvasGroup>())
-                    if (group.enabled && (!group.blocksRaycasts || group.ignoreParentGroups)) return !group.blocksRaycasts;
-            return false;
         }
     }
 }

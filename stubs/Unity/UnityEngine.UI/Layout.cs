@@ -25,6 +25,9 @@ namespace UnityEngine.UI
         public float preferredHeight { get; set; } = -1f;
         public float flexibleWidth { get; set; } = -1f;
         public float flexibleHeight { get; set; } = -1f;
+
+        /// <summary>Called by the layout before it reads the heights.</summary>
+        public virtual void CalculateLayoutInputVertical() { }
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -34,7 +37,7 @@ namespace UnityEngine.UI
         public TextAnchor childAlignment { get; set; }
 
         protected RectTransform Rect => transform as RectTransform;
-        protected float Padding(int axis) => axis == 0 ? padding.horizontal : padding.vertical;
+        protected float Padding(int axis) => axis == 0 ? padding.left + padding.right : padding.top + padding.bottom;
         protected float Start(int axis) => axis == 0 ? padding.left : padding.top;
         /// <summary>Where the free space goes along an axis: 0 all after the children (left/top), 1 all before.</summary>
         protected float Align(int axis) => (axis == 0 ? (int)childAlignment % 3 : (int)childAlignment / 3) * 0.5f;
@@ -261,6 +264,7 @@ namespace UnityEngine.UI
                 pref = axis == 0 ? text.preferredWidth : text.preferredHeight;
             if (Active<LayoutElement>(rt) is { } e)
             {
+                if (axis == 1) e.CalculateLayoutInputVertical();
                 var (eMin, ePref) = axis == 0 ? (e.minWidth, e.preferredWidth) : (e.minHeight, e.preferredHeight);
                 if (eMin >= 0f) min = eMin;
                 if (ePref >= 0f) pref = ePref;

@@ -1,6 +1,7 @@
 // Stand-in for Unity (UnityEngine.UI.Selectable, ColorBlock, Toggle, Slider, Scrollbar): controls that take
 // pointer input when interactable (and not under a non-interactable CanvasGroup) and report value changes.
 using System;
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -29,11 +30,15 @@ namespace UnityEngine.UI
 
         public virtual bool IsInteractable()
         {
-            if (!interactable) return false;
-            for (var t = transform; t != null; t = t.parent)
-                foreach (var group in t.GetComponents<CanvasGroup>())
-                    if (group.enabled && (!group.interactable || group.ignoreParentGroups)) return group.interactable;
-            return true;
+            return interactable && !AnyGroup(this, g => !g.interactable);
+        }
+
+        /// <summary>Whether an enabled CanvasGroup on the object or a parent matches.</summary>
+        internal static bool AnyGroup(Component c, Func<CanvasGroup, bool> match)
+        {
+            for (var t = c.transform; t != null; t = t.parent)
+                if (t.GetComponents<CanvasGroup>().Any(g => g.enabled && match(g))) return true;
+            return false;
         }
 
         protected bool Usable(PointerEventData eventData) => IsActive() && IsInteractable() && (eventData == null || eventData.button == PointerEventData.InputButton.Left);
