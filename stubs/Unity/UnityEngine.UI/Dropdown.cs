@@ -36,7 +36,7 @@ namespace UnityEngine.UI
                 value = Mathf.Clamp(value, 0, options.Count - 1);
                 if (options.Count == 0 || value == current) return;
                 current = value;
-                RefreshShownValue();
+                Refresh();
                 onValueChanged?.Invoke(current);
             }
         }
@@ -45,19 +45,19 @@ namespace UnityEngine.UI
 
         string IShownText.ShownText => captionText == null ? Shown : null;
 
-        public void RefreshShownValue() { if (captionText != null) captionText.text = Shown; }
+        void Refresh() { if (captionText != null) captionText.text = Shown; }
 
         public void ClearOptions()
         {
             options.Clear();
             current = 0;
-            RefreshShownValue();
+            Refresh();
         }
 
         public void AddOptions(List<string> texts)
         {
             foreach (var text in texts) options.Add(new OptionData(text));
-            RefreshShownValue();
+            Refresh();
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)

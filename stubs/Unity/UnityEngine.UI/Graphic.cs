@@ -20,7 +20,7 @@ namespace UnityEngine.UI
 
     public partial class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum Type { Simple, Sliced, Tiled }
 
         public Sprite sprite { get; set; }
         public Type type { get; set; }

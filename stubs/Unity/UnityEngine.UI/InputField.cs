@@ -16,7 +16,6 @@ namespace UnityEngine.UI
 
         public Text textComponent { get; set; }
         public Graphic placeholder { get; set; }
-        public int characterLimit { get; set; }
         public OnChangeEvent onValueChanged { get; set; } = new();
         public SubmitEvent onEndEdit { get; set; } = new();
         public bool isFocused => focused;
@@ -27,7 +26,6 @@ namespace UnityEngine.UI
             set
             {
                 value ??= "";
-                if (characterLimit > 0 && value.Length > characterLimit) value = value[..characterLimit];
                 if (value == current) return;
                 current = value;
                 Show();

@@ -134,9 +134,9 @@ namespace UnityEngine.UI
 
     public partial class GridLayoutGroup : LayoutGroup
     {
-        public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
-        public enum Axis { Horizontal, Vertical }
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+        public enum Corner { UpperLeft }
+        public enum Axis { Horizontal }
+        public enum Constraint { Flexible, FixedColumnCount }
 
         public Vector2 cellSize { get; set; } = new(100f, 100f);
         public Vector2 spacing { get; set; }
@@ -145,21 +145,14 @@ namespace UnityEngine.UI
         public Constraint constraint { get; set; }
         public int constraintCount { get; set; } = 2;
 
-        int Fitting(int axis) => Math.Max(1, (int)Math.Floor((Rect.rect.size[axis] - Padding(axis) + spacing[axis] + 0.001f) / (cellSize[axis] + spacing[axis])));
-
-        /// <summary>Columns and rows for n cells: as constrained, else as many as fit along the start axis.</summary>
-        (int columns, int rows) Grid(int n)
-        {
-            int Other(int count) => Math.Max(1, (n + count - 1) / count);
-            if (constraint == Constraint.FixedColumnCount) return (constraintCount, Other(constraintCount));
-            if (constraint == Constraint.FixedRowCount) return (Other(constraintCount), constraintCount);
-            return startAxis == Axis.Horizontal ? (Fitting(0), Other(Fitting(0))) : (Other(Fitting(1)), Fitting(1));
-        }
+        /// <summary>Cells fill rows from the upper left: as many columns as constrained, else as fit the width.</summary>
+        int Columns => constraint == Constraint.FixedColumnCount ? Math.Max(1, constraintCount)
+            : Math.Max(1, (int)Math.Floor((Rect.rect.width - Padding(0) + spacing.x + 0.001f) / (cellSize.x + spacing.x)));
 
         internal override (float min, float preferred) Sizes(int axis)
         {
             var n = Children.Count;
-            var count = axis == 0 && constraint == Constraint.Flexible ? (int)Math.Ceiling(Math.Sqrt(n)) : axis == 0 ? Grid(n).columns : Grid(n).rows;
+            var count = axis == 1 ? (n + Columns - 1) / Columns : constraint == Constraint.Flexible ? (int)Math.Ceiling(Math.Sqrt(n)) : Columns;
             var size = Padding(axis) + count * cellSize[axis] + Math.Max(0, count - 1) * spacing[axis];
             return (axis == 0 && constraint == Constraint.Flexible ? Padding(0) + cellSize.x : size, size);
         }
@@ -167,25 +160,19 @@ namespace UnityEngine.UI
         internal override void SetChildren(int axis)
         {
             var children = Children;
-            var (columns, rows) = Grid(children.Count);
-            int n = children.Count, across = startAxis == Axis.Horizontal ? Math.Min(columns, n) : Math.Min(rows, n);
-            var lines = Math.Max(1, (axis == 0) == (startAxis == Axis.Horizontal) ? across : (n + across - 1) / Math.Max(1, across));
+            var columns = Columns;
+            var lines = axis == 0 ? Math.Min(columns, children.Count) : (children.Count + columns - 1) / columns;
             var used = lines * cellSize[axis] + Math.Max(0, lines - 1) * spacing[axis];
             var start = Start(axis) + (Rect.rect.size[axis] - Padding(axis) - used) * Align(axis);
-            var flip = axis == 0 ? (int)startCorner % 2 == 1 : (int)startCorner / 2 == 1;
             for (var i = 0; i < children.Count; i++)
-            {
-                var index = startAxis == Axis.Horizontal ? (axis == 0 ? i % columns : i / columns) : (axis == 0 ? i / rows : i % rows);
-                if (flip) index = lines - 1 - index;
-                Place(children[i], axis, start + index * (cellSize[axis] + spacing[axis]), cellSize[axis]);
-            }
+                Place(children[i], axis, start + (axis == 0 ? i % columns : i / columns) * (cellSize[axis] + spacing[axis]), cellSize[axis]);
         }
     }
 
     [RequireComponent(typeof(RectTransform))]
     public partial class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
+        public enum FitMode { Unconstrained, PreferredSize }
 
         public FitMode horizontalFit { get; set; }
         public FitMode verticalFit { get; set; }
@@ -203,7 +190,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public partial class AspectRatioFitter : UIBehaviour
     {
-        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth }
+        public enum AspectMode { None, HeightControlsWidth }
 
         float ratio = 1f;
         AspectMode mode;
@@ -215,7 +202,6 @@ namespace UnityEngine.UI
         {
             if (!IsActive() || transform is not RectTransform rt || ratio <= 0f) return;
             if (mode == AspectMode.HeightControlsWidth) rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, rt.rect.height * ratio);
-            else if (mode == AspectMode.WidthControlsHeight) rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, rt.rect.width / ratio);
         }
 
         protected override void OnEnable() { base.OnEnable(); Apply(); }

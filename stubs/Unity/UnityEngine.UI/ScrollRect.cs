@@ -1,6 +1,6 @@
 // Stand-in for Unity (UnityEngine.UI.ScrollRect): moves its content within the viewport; the normalized
 // positions (0 bottom/left, 1 top/right) are read from and written to the content's place, dragging moves
-// the content, and position changes are reported once a frame (LateUpdate) and mirrored on the scrollbars.
+// the content (kept within the view), and position changes are reported once a frame (LateUpdate) and mirrored on the scrollbars.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -8,7 +8,7 @@ namespace UnityEngine.UI
 {
     public partial class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
+        public enum MovementType { Elastic, Clamped }
         public partial class ScrollRectEvent : UnityEvent<Vector2> { }
 
         Vector2 reported = new(-1f, -1f), dragStart, contentStart;
@@ -25,7 +25,6 @@ namespace UnityEngine.UI
 
         public float horizontalNormalizedPosition { get => Get(0); set => Set(0, value); }
         public float verticalNormalizedPosition { get => Get(1); set => Set(1, value); }
-        public Vector2 normalizedPosition => new(Get(0), Get(1));
 
         RectTransform View => viewport != null ? viewport : transform as RectTransform;
 
@@ -74,7 +73,7 @@ namespace UnityEngine.UI
 
         void LateUpdate()
         {
-            var now = normalizedPosition;
+            var now = new Vector2(Get(0), Get(1));
             if (now == reported) return;
             reported = now;
             horizontalScrollbar?.Set(now.x, false);
@@ -93,7 +92,6 @@ namespace UnityEngine.UI
             if (content == null) return;
             var delta = eventData.position - dragStart;
             content.anchoredPosition = contentStart + new Vector2(horizontal ? delta.x : 0f, vertical ? delta.y : 0f);
-            if (movementType == MovementType.Unrestricted) return;
             for (var axis = 0; axis < 2; axis++)
             {
                 var p = Get(axis);

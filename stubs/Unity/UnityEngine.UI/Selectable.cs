@@ -28,7 +28,7 @@ namespace UnityEngine.UI
             disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1f, fadeDuration = 0.1f,
         };
 
-        public virtual bool IsInteractable()
+        protected bool IsInteractable()
         {
             return interactable && !AnyGroup(this, g => !g.interactable);
         }
@@ -100,19 +100,16 @@ namespace UnityEngine.UI
 
     public partial class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         public partial class SliderEvent : UnityEvent<float> { }
 
         float current, min, max = 1f;
         bool whole;
 
-        public Direction direction { get; set; }
         public SliderEvent onValueChanged { get; set; } = new();
         public float minValue { get => min; set { min = value; Set(current); } }
         public float maxValue { get => max; set { max = value; Set(current); } }
         public bool wholeNumbers { get => whole; set { whole = value; Set(current); } }
         public float value { get => current; set => Set(value); }
-        public float normalizedValue { get => Mathf.Approximately(min, max) ? 0f : Mathf.InverseLerp(min, max, current); set => this.value = Mathf.Lerp(min, max, value); }
 
         void Set(float v)
         {
@@ -123,12 +120,8 @@ namespace UnityEngine.UI
             onValueChanged?.Invoke(v);
         }
 
-        void FollowPointer(PointerEventData eventData)
-        {
-            var vertical = direction is Direction.BottomToTop or Direction.TopToBottom;
-            var t = Along(eventData, vertical ? 1 : 0);
-            normalizedValue = direction is Direction.RightToLeft or Direction.TopToBottom ? 1f - t : t;
-        }
+        /// <summary>Left to right: the pointer's place along the slider sets the value.</summary>
+        void FollowPointer(PointerEventData eventData) => value = Mathf.Lerp(min, max, Along(eventData, 0));
 
         public override void OnPointerDown(PointerEventData eventData)
         {
@@ -147,7 +140,6 @@ namespace UnityEngine.UI
         float current;
 
         public ScrollEvent onValueChanged { get; set; } = new();
-        public float size { get; set; } = 0.2f;
         public float value { get => current; set => Set(value, true); }
 
         internal void Set(float v, bool notify)
