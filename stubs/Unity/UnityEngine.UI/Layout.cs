@@ -36,13 +36,13 @@ namespace UnityEngine.UI
         public RectOffset padding { get; set; } = new();
         public TextAnchor childAlignment { get; set; }
 
-        protected RectTransform Rect => transform as RectTransform;
+        protected RectTransform rectTransform => transform as RectTransform;
         protected float Padding(int axis) => axis == 0 ? padding.left + padding.right : padding.top + padding.bottom;
         protected float Start(int axis) => axis == 0 ? padding.left : padding.top;
         /// <summary>Where the free space goes along an axis: 0 all after the children (left/top), 1 all before.</summary>
         protected float Align(int axis) => (axis == 0 ? (int)childAlignment % 3 : (int)childAlignment / 3) * 0.5f;
 
-        protected List<RectTransform> Children => Rect.children.OfType<RectTransform>()
+        protected List<RectTransform> Children => rectTransform.children.OfType<RectTransform>()
             .Where(c => c.gameObject.activeInHierarchy && LayoutRebuilder.Active<LayoutElement>(c) is not { ignoreLayout: true }).ToList();
 
         /// <summary>Minimum and preferred size of the group along an axis.</summary>
@@ -66,7 +66,7 @@ namespace UnityEngine.UI
             child.anchoredPosition = p;
         }
 
-        void LateUpdate() => LayoutRebuilder.RebuildRootOnce(Rect);
+        void LateUpdate() => LayoutRebuilder.RebuildRootOnce(rectTransform);
     }
 
     public abstract partial class HorizontalOrVerticalLayoutGroup : LayoutGroup
@@ -100,7 +100,7 @@ namespace UnityEngine.UI
         internal override void SetChildren(int axis)
         {
             var children = Children;
-            var inner = Rect.rect.size[axis] - Padding(axis);
+            var inner = rectTransform.rect.size[axis] - Padding(axis);
             var sizes = children.Select(c => Of(c, axis)).ToList();
             if (axis != MainAxis)
             {
@@ -136,7 +136,7 @@ namespace UnityEngine.UI
     {
         public enum Corner { UpperLeft }
         public enum Axis { Horizontal }
-        public enum Constraint { Flexible, FixedColumnCount }
+        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
 
         public Vector2 cellSize { get; set; } = new(100f, 100f);
         public Vector2 spacing { get; set; }
@@ -145,9 +145,13 @@ namespace UnityEngine.UI
         public Constraint constraint { get; set; }
         public int constraintCount { get; set; } = 2;
 
-        /// <summary>Cells fill rows from the upper left: as many columns as constrained, else as fit the width.</summary>
-        int Columns => constraint == Constraint.FixedColumnCount ? Math.Max(1, constraintCount)
-            : Math.Max(1, (int)Math.Floor((Rect.rect.width - Padding(0) + spacing.x + 0.001f) / (cellSize.x + spacing.x)));
+        /// <summary>Cells fill rows from the upper left: as many columns as constrained (or as the rows need), else as fit the width.</summary>
+        int Columns => constraint switch
+        {
+            Constraint.FixedColumnCount => Math.Max(1, constraintCount),
+            Constraint.FixedRowCount => Math.Max(1, (Children.Count + constraintCount - 1) / Math.Max(1, constraintCount)),
+            _ => Math.Max(1, (int)Math.Floor((rectTransform.rect.width - Padding(0) + spacing.x + 0.001f) / (cellSize.x + spacing.x))),
+        };
 
         internal override (float min, float preferred) Sizes(int axis)
         {
@@ -163,7 +167,7 @@ namespace UnityEngine.UI
             var columns = Columns;
             var lines = axis == 0 ? Math.Min(columns, children.Count) : (children.Count + columns - 1) / columns;
             var used = lines * cellSize[axis] + Math.Max(0, lines - 1) * spacing[axis];
-            var start = Start(axis) + (Rect.rect.size[axis] - Padding(axis) - used) * Align(axis);
+            var start = Start(axis) + (rectTransform.rect.size[axis] - Padding(axis) - used) * Align(axis);
             for (var i = 0; i < children.Count; i++)
                 Place(children[i], axis, start + (axis == 0 ? i % columns : i / columns) * (cellSize[axis] + spacing[axis]), cellSize[axis]);
         }
@@ -190,7 +194,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public partial class AspectRatioFitter : UIBehaviour
     {
-        public enum AspectMode { None, HeightControlsWidth }
+        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth }
 
         float ratio = 1f;
         AspectMode mode;
@@ -202,6 +206,7 @@ namespace UnityEngine.UI
         {
             if (!IsActive() || transform is not RectTransform rt || ratio <= 0f) return;
             if (mode == AspectMode.HeightControlsWidth) rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, rt.rect.height * ratio);
+            else if (mode == AspectMode.WidthControlsHeight) rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, rt.rect.width / ratio);
         }
 
         protected override void OnEnable() { base.OnEnable(); Apply(); }
