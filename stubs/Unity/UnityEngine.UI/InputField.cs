@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public partial class InputField : Selectable, IPointerClickHandler, IShownText, ITextInput
+    public partial class InputField : Selectable, IPointerClickHandler, ISelectHandler, IDeselectHandler, IShownText, ITextInput
     {
         public partial class OnChangeEvent : UnityEvent<string> { }
         public partial class SubmitEvent : UnityEvent<string> { }
@@ -62,8 +62,8 @@ namespace UnityEngine.UI
         }
 
         public virtual void OnPointerClick(PointerEventData eventData) { if (Usable(eventData)) Focus(); }
-        public override void OnSelect(BaseEventData eventData) => Focus();
-        public override void OnDeselect(BaseEventData eventData) => EndEdit();
+        public virtual void OnSelect(BaseEventData eventData) => Focus();
+        public virtual void OnDeselect(BaseEventData eventData) => EndEdit();
         public void TypeText(string typed) { if (IsInteractable()) text = current + typed; }
 
         void Update()

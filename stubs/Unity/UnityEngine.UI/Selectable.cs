@@ -18,7 +18,7 @@ namespace UnityEngine.UI
         public float fadeDuration { get; set; }
     }
 
-    public partial class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    public partial class Selectable : UIBehaviour, IPointerDownHandler
     {
         public bool interactable { get; set; } = true;
         public Graphic targetGraphic { get; set; }
@@ -28,10 +28,7 @@ namespace UnityEngine.UI
             disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1f, fadeDuration = 0.1f,
         };
 
-        protected bool IsInteractable()
-        {
-            return interactable && !AnyGroup(this, g => !g.interactable);
-        }
+        protected bool IsInteractable() => interactable && !AnyGroup(this, g => !g.interactable);
 
         /// <summary>Whether an enabled CanvasGroup on the object or a parent matches.</summary>
         internal static bool AnyGroup(Component c, Func<CanvasGroup, bool> match)
@@ -48,23 +45,15 @@ namespace UnityEngine.UI
             if (Usable(eventData) && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject);
         }
 
-        public virtual void OnPointerUp(PointerEventData eventData) { }
-        public virtual void OnPointerEnter(PointerEventData eventData) { }
-        public virtual void OnPointerExit(PointerEventData eventData) { }
-        public virtual void OnSelect(BaseEventData eventData) { }
-        public virtual void OnDeselect(BaseEventData eventData) { }
 
         /// <summary>The pointer's place along an axis of this object's rectangle, 0 to 1.</summary>
-        protected float Along(PointerEventData eventData, int axis, RectTransform area = null)
+        protected float Along(PointerEventData eventData, int axis)
         {
-            area ??= rectTransform;
             var corners = new Vector3[4];
-            area.GetWorldCorners(corners);
+            ((RectTransform)transform).GetWorldCorners(corners);
             var length = corners[2][axis] - corners[0][axis];
             return length <= 0f ? 0.5f : Mathf.Clamp01((eventData.position[axis] - corners[0][axis]) / length);
         }
-
-        RectTransform rectTransform => transform as RectTransform;
     }
 
     public partial class Toggle : Selectable, IPointerClickHandler
