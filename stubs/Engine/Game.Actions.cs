@@ -8,6 +8,7 @@ using Telmetra.StarDynasties.Engine.Actions;
 using Telmetra.StarDynasties.Engine.Evaluator;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
+using Telmetra.StarDynasties.Engine.GameplayComponents.GalacticCouncilGroups;
 
 namespace Telmetra.StarDynasties.Engine
 {
@@ -53,7 +54,7 @@ namespace Telmetra.StarDynasties.Engine
         public void CurrentUpdateOrDecisionSeen()
         {
             if (State.PlayerQueue.Count == 0) return;
-            var (_, decision) = State.PlayerQueue[0];
+            var decision = State.PlayerQueue[0].Decision;
             State.PlayerQueue.RemoveAt(0);
             isHeadShown = false;
             if (decision != null && decision.Chosen == null) decision.ChooseDefault();
@@ -98,7 +99,7 @@ namespace Telmetra.StarDynasties.Engine
         partial void OnTickAdvanced()
         {
             Profiling.Run("Turn rules", State.RunTurnRules);
-            if (State.HasPlayerWon) End();
+            if (Victory.HasPlayerWon(State)) End();
         }
 
         partial void OnPlayerTurnStarting()

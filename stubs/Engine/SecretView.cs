@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
+using Telmetra.StarDynasties.Engine.GameplayComponents.TimeGroups;
 
 namespace Telmetra.StarDynasties.Engine
 {
@@ -28,7 +29,7 @@ namespace Telmetra.StarDynasties.Engine
         {
             get
             {
-                foreach (var p in Perpetrators) return System.Math.Min(3, 1 + (p.State.Tick - Time.Tick) / 2);
+                foreach (var p in Perpetrators) return System.Math.Min(3, 1 + (p.State.Tick - Time.Tick) / Periods.SecretHardening);
                 return 3;
             }
         }

@@ -10,6 +10,7 @@ using Telmetra.StarDynasties.Engine.StandIn;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Views.Views;
+using Telmetra.StarDynasties.Engine.GameplayComponents.RiskGroups;
 
 namespace Telmetra.StarDynasties.Engine.AI
 {
@@ -52,34 +53,18 @@ namespace Telmetra.StarDynasties.Engine.AI
             }
         }
 
-        private static float HouseStrength(GameState state, HouseView house) =>
-            house == null ? 0f : house.Systems.Sum(s => state.SystemStrength(s).Total);
-
         /// <summary>Utility = gain × gain weight − risk × risk weight − cost × cost weight.</summary>
         internal static CalculationNodeView Utility(CharacterActionView action, EntityView target)
         {
-            var state = action.Actor.State;
             var targetCharacter = CharacterActionView.TargetCharacter(target);
-            float gain, risk;
-            switch (action.Kind)
+            float gain = action.Kind switch
             {
-                case ActionKind.Attack:
-                    gain = 10f;
-                    risk = 10f * HouseStrength(state, targetCharacter?.House) / System.Math.Max(1f, HouseStrength(state, action.Actor.House));
-                    break;
-                case ActionKind.LevyTax:
-                    gain = System.Math.Min(CharacterActionView.TaxAmount, targetCharacter?.Wealth ?? 0f) / 3f;
-                    risk = 4f;
-                    break;
-                case ActionKind.SendGift:
-                    gain = 2f;
-                    risk = 0f;
-                    break;
-                default:
-                    gain = 3f;
-                    risk = 0f;
-                    break;
-            }
+                ActionKind.Attack => 10f,
+                ActionKind.LevyTax => System.Math.Min(CharacterActionView.TaxAmount, targetCharacter?.Wealth ?? 0f) / 3f,
+                ActionKind.SendGift => 2f,
+                _ => 3f,
+            };
+            float risk = Risk.Of(action, targetCharacter);
             var cost = action.Cost;
             var parameters = new ICalculationParam[] { new CalculationParam("Gain weight", 1f), new CalculationParam("Risk weight", 1f), new CalculationParam("Cost weight", 0.05f) };
             return new CalculationNodeView("Utility", n => n.Child(0) * n.Param(0) - n.Child(1) * n.Param(1) - n.Child(2) * n.Param(2), parameters,

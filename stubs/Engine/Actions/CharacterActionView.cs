@@ -8,6 +8,8 @@ using Telmetra.StarDynasties.Engine.StandIn;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Views.Views;
+using Telmetra.StarDynasties.Engine.Codex.TopicGroups;
+using Telmetra.StarDynasties.Engine.Descriptions;
 
 namespace Telmetra.StarDynasties.Engine.Actions
 {
@@ -53,19 +55,13 @@ namespace Telmetra.StarDynasties.Engine.Actions
 
         public LazyText Title => LazyText.Get(GetTitle(null));
 
-        public LazyText Description => Kind switch
-        {
-            ActionKind.Attack => LazyText.Get("Gather a fleet and take the star system by force. Its ruler's realm will defend it."),
-            ActionKind.LevyTax => LazyText.Get("Demand ", TaxAmount, " from the house ruling a system of your faction."),
-            ActionKind.SendGift => LazyText.Get("Give ", GiftAmount, " to the head of another house."),
-            _ => LazyText.Get("Host the nobles of your realm; your house gains respect."),
-        };
+        public LazyText Description => ActionDescriptions.Of(Kind);
 
         /// <summary>Why it cannot be done, or what choosing will ask for.</summary>
         public LazyText Tooltip => InvalidReason != null ? LazyText.Get("<nv>", InvalidReason, "</nv>")
             : NeedsSystemChoice ? LazyText.Get("You will choose the star system.") : LazyText.Get();
 
-        public string HelpTopic => Kind == ActionKind.Attack ? "war" : null;
+        public string HelpTopic => ActionTopics.Of(Kind);
 
         internal const float TaxAmount = 30f, GiftAmount = 25f;
 

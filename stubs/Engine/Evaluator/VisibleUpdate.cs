@@ -8,6 +8,7 @@ using Telmetra.StarDynasties.Engine.Simulation.Morality;
 using Telmetra.StarDynasties.Engine.Simulation.SocialStatus;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
+using Telmetra.StarDynasties.Engine.Views.Messages;
 
 namespace Telmetra.StarDynasties.Engine.Evaluator
 {
@@ -74,7 +75,7 @@ namespace Telmetra.StarDynasties.Engine.Evaluator
 
         public bool HasShownExplanation => ShownBecause != null;
 
-        public void AppendShownExplanation(LazyText text) => text.Append("Shown because ", ShownBecause ?? "it was asked for", ".");
+        public void AppendShownExplanation(LazyText text) => UpdateMessages.AppendShownExplanation(text, ShownBecause);
 
         /// <summary>Adds an involved character with the change of happiness the update brings them.</summary>
         internal VisibleUpdate Involve(CharacterView character, float happiness)

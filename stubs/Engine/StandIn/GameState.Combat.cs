@@ -1,12 +1,13 @@
 // Stand-in for the Star Dynasties engine: the state's part for combat: each system's military strength
-// (from its lanes and whether it is a capital, less the losses it has not yet recovered), the buildups
-// and battles going on, and conquest.
+// (less the losses it has not yet recovered), the buildups and battles going on, and conquest.
 using System.Collections.Generic;
 using System.Linq;
 using Telmetra.StarDynasties.Engine.Simulation.Combat.Buildup;
 using Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution;
 using Telmetra.StarDynasties.Engine.Simulation.Military;
 using Telmetra.StarDynasties.Engine.Views;
+using Telmetra.StarDynasties.Engine.CalculatedDataObjects.Data.Stars;
+using Telmetra.StarDynasties.Engine.GameplayComponents.TimeGroups;
 
 namespace Telmetra.StarDynasties.Engine.StandIn
 {
@@ -21,37 +22,21 @@ namespace Telmetra.StarDynasties.Engine.StandIn
 
         internal FleetStrength SystemStrength(StarSystemView system)
         {
-            if (!system.IsColonized) return FleetStrength.Zero;
-            var full = new FleetStrength(2f + system.LaneList.Count, 1f + system.LaneList.Count * 0.5f, system.IsCapitalSystem ? 2f : 0.5f);
+            var full = StarMilitary.Full(system);
             return SystemLosses.TryGetValue(system, out var lost) ? full - lost : full;
         }
 
         internal void AddSystemLosses(StarSystemView system, FleetStrength lost) =>
             SystemLosses[system] = (SystemLosses.TryGetValue(system, out var old) ? old : FleetStrength.Zero) + lost;
 
-        /// <summary>Each turn a system wins back a fifth of its strength.</summary>
+        /// <summary>Each turn a system wins back part of its full strength.</summary>
         internal void RecoverSystemLosses()
         {
             foreach (var system in SystemLosses.Keys.ToList())
             {
-                var full = new FleetStrength(2f + system.LaneList.Count, 1f + system.LaneList.Count * 0.5f, system.IsCapitalSystem ? 2f : 0.5f);
-                var left = SystemLosses[system] - full * 0.2f;
+                var left = SystemLosses[system] - StarMilitary.Full(system) * (1f / Periods.LossRecovery);
                 if (left.Total <= 0.01f) SystemLosses.Remove(system); else SystemLosses[system] = left;
             }
-        }
-
-        /// <summary>Steps along lanes between the two systems; int.MaxValue when not connected.</summary>
-        internal int LaneDistance(StarSystemView from, StarSystemView to)
-        {
-            if (from == to) return 0;
-            var seen = new HashSet<StarSystemView> { from };
-            var frontier = new List<StarSystemView> { from };
-            for (int steps = 1; frontier.Count > 0; steps++)
-            {
-                frontier = frontier.SelectMany(s => s.LaneList).Where(seen.Add).ToList();
-                if (frontier.Contains(to)) return steps;
-            }
-            return int.MaxValue;
         }
 
         internal bool IsInAnyFleet(StarSystemView system)

@@ -1,26 +1,31 @@
 // Stand-in for the Star Dynasties engine: the state's part for updates and decisions: the log of what
 // happened, the player's queue of updates and decisions still to be seen, and the plain rules that raise
-// them: actions done, births and deaths, battles and conquests, the heir's marriage, AI wars.
+// them: actions done, battles and conquests, the heir's marriage.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Telmetra.StarDynasties.Engine.Actions;
 using Telmetra.StarDynasties.Engine.Evaluator;
+using Telmetra.StarDynasties.Engine.GameplayComponents.MessageGroups;
+using Telmetra.StarDynasties.Engine.Orders;
 using Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution;
 using Telmetra.StarDynasties.Engine.Simulation.Morality;
 using Telmetra.StarDynasties.Engine.Simulation.SocialStatus;
+using Telmetra.StarDynasties.Engine.Updates;
 using Telmetra.StarDynasties.Engine.Views;
+using Telmetra.StarDynasties.Modes.Main;
 
 namespace Telmetra.StarDynasties.Engine.StandIn
 {
     public partial class GameState
     {
         internal readonly List<VisibleUpdate> UpdateLog = new List<VisibleUpdate>();
-        /// <summary>What the player still has to see, in order; a decision goes with its update.</summary>
-        internal readonly List<(VisibleUpdate Update, DecisionView Decision)> PlayerQueue = new List<(VisibleUpdate, DecisionView)>();
+        /// <summary>What the player still has to see, in order.</summary>
+        internal readonly List<QueuedItem> PlayerQueue = new List<QueuedItem>();
         /// <summary>Set by the game: shows the head of the queue when it is not being shown yet.</summary>
         internal Action PlayerQueueChanged;
-        private VisibleUpdate lastCombatUpdate;
+        /// <summary>The update that led to the battle being fought, if any.</summary>
+        internal VisibleUpdate CombatCause;
 
         internal VisibleUpdate AddUpdate(string name, StarSystemView location, int importance, object[] summary,
             object[] description = null, VisibleUpdate cause = null, params string[] parameters)
@@ -30,17 +35,17 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             return update;
         }
 
-        /// <summary>Puts the update (and decision) before the player: it concerns the player's realm.</summary>
-        internal void ShowPlayer(VisibleUpdate update, DecisionView decision = null, string because = "it concerns your realm")
+        /// <summary>Puts the update (and decision) before the player.</summary>
+        internal void ShowPlayer(VisibleUpdate update, DecisionView decision = null, string because = ShownReasons.Realm)
         {
             update.ShownBecause = because;
-            PlayerQueue.Add((update, decision));
+            PlayerQueue.Add(new QueuedItem(update, decision));
             PlayerQueueChanged?.Invoke();
         }
 
-        private bool ConcernsPlayer(CharacterView c) => c != null && (c.House == PlayerHouse || PlayerFaction != null && c.Faction == PlayerFaction);
+        internal bool ConcernsPlayer(CharacterView c) => c != null && (c.House == PlayerHouse || PlayerFaction != null && c.Faction == PlayerFaction);
 
-        private DecisionView.ChoiceView Choice(DecisionView decision, object[] title, object[] description, Cost cost, Action apply, params CharacterView[] related)
+        internal DecisionView.ChoiceView Choice(DecisionView decision, object[] title, object[] description, Cost cost, Action apply, params CharacterView[] related)
         {
             var choice = new DecisionView.ChoiceView(PlayerCharacter, title, description, cost, apply);
             choice.Related.AddRange(related.Where(r => r != null));
@@ -57,42 +62,40 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             VisibleUpdate update;
             switch (action.Kind)
             {
+                case ActionKind.Attack when actor != PlayerCharacter:
+                    update = AddUpdate(UpdateNames.AttackLaunched, system, 3, new object[] { actor, " attacks ", system, "." });
+                    update.Involve(actor, 0f).Involve(character, -0.2f);
+                    if (ConcernsPlayer(character)) ShowPlayer(update);
+                    AttackOrder.Start(this, actor, actor, system, update);
+                    break;
                 case ActionKind.Attack:
-                    if (actor != PlayerCharacter)
-                    {
-                        update = AddUpdate("Combat.AttackLaunchedUpdate", system, 3, new object[] { actor, " attacks ", system, "." });
-                        update.Involve(actor, 0f).Involve(character, -0.2f);
-                        if (ConcernsPlayer(character)) ShowPlayer(update);
-                        StartAttack(actor, actor, system, update);
-                        break;
-                    }
-                    update = AddUpdate("Combat.Assign.CommanderDecisionUpdate", system, 4,
+                    update = AddUpdate(UpdateNames.CommanderDecision, system, 4,
                         new object[] { actor, " prepares to attack ", system, ". Who will command the fleet?" });
                     var decision = new DecisionView(update);
                     foreach (var member in actor.House.Members.Where(m => m.IsAlive && m.IsAdult).Take(4))
                     {
                         var commander = member;
                         Choice(decision, new object[] { commander }, new object[] { commander, " commands the fleet." }, new Cost(0f, 0),
-                            () => StartAttack(actor, commander, system, update), commander);
+                            () => AttackOrder.Start(this, actor, commander, system, update), commander);
                     }
                     update.Involve(actor, 0f).Involve(character, -0.2f);
-                    ShowPlayer(update, decision, "you gave the order");
+                    ShowPlayer(update, decision, ShownReasons.Order);
                     break;
                 case ActionKind.LevyTax:
                     float tax = Math.Min(CharacterActionView.TaxAmount, character.Wealth);
                     character.Wealth -= tax;
                     actor.Wealth += tax;
-                    update = AddUpdate("EconomySys.TaxLeviedUpdate", system, 2, new object[] { actor, " levies ", tax.ToString("n0"), " from ", character, " of ", system, "." });
+                    update = AddUpdate(UpdateNames.TaxLevied, system, 2, new object[] { actor, " levies ", tax.ToString("n0"), " from ", character, " of ", system, "." });
                     update.Involve(actor, 0.05f).Involve(character, -0.2f);
                     update.StatusEventList.Add(new SocialStatusEventView(actor, -1, "levying tax on a vassal"));
                     break;
                 case ActionKind.SendGift:
                     character.Wealth += CharacterActionView.GiftAmount;
-                    update = AddUpdate("Diplomacy.GiftSentUpdate", character.Location, 2, new object[] { actor, " sends a gift to ", character, "." });
+                    update = AddUpdate(UpdateNames.GiftSent, character.Location, 2, new object[] { actor, " sends a gift to ", character, "." });
                     update.Involve(actor, 0f).Involve(character, 0.2f);
                     break;
                 default:
-                    update = AddUpdate("Court.FeastHeldUpdate", actor.Location, 2, new object[] { actor, " holds a feast at the court of ", actor.House, "." });
+                    update = AddUpdate(UpdateNames.FeastHeld, actor.Location, 2, new object[] { actor, " holds a feast at the court of ", actor.House, "." });
                     update.Involve(actor, 0.1f);
                     foreach (var guest in actor.House.Members.Where(m => m.IsAlive && m != actor).Take(3)) update.Involve(guest, 0.1f);
                     update.StatusEventList.Add(new SocialStatusEventView(actor, 1, "a generous feast"));
@@ -106,34 +109,23 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             if (actor != PlayerCharacter && action.Kind != ActionKind.Attack && character != null && character.House == PlayerHouse) ShowPlayer(update);
         }
 
-        private void StartAttack(CharacterView actor, CharacterView commander, StarSystemView target, VisibleUpdate cause)
-        {
-            if (target.RulingHouse == null || target.CurrentRuler == null) return;
-            lastCombatUpdate = cause;
-            var attacker = NewFleet(actor, target);
-            attacker.Commander = commander;
-            var defender = NewFleet(target.CurrentRuler, target);
-            CombatBuildup.Start(attacker, defender, target);
-        }
-
         /// <summary>A battle is over: its update, and for a won attack of the player the choice of the new ruler.</summary>
         internal void CombatConcluded(Combat combat)
         {
             bool won = combat.AttackerWon == true;
             var winner = won ? combat.AttackerFleet.Leader : combat.DefenderFleet.Leader;
-            var update = AddUpdate("Combat.BattleResultUpdate", combat.LocationView, 4,
-                new object[] { "The battle at ", combat.LocationView, " is won by ", winner, "." }, null, lastCombatUpdate, "IgnoreInPlayerCombat");
+            var update = AddUpdate(UpdateNames.BattleResult, combat.LocationView, 4,
+                new object[] { "The battle at ", combat.LocationView, " is won by ", winner, "." }, null, CombatCause, UpdateNames.IgnoreInPlayerCombat);
             update.Involve(combat.AttackerFleet.Leader, won ? 0.3f : -0.3f).Involve(combat.DefenderFleet.Leader, won ? -0.3f : 0.3f);
             update.StatusEventList.Add(new SocialStatusEventView(winner, 1, "victory in battle"));
-            lastCombatUpdate = null;
+            CombatCause = null;
             if (ConcernsPlayer(combat.AttackerFleet.Leader) || ConcernsPlayer(combat.DefenderFleet.Leader)) ShowPlayer(update);
             if (won && combat.AttackerFleet.Leader == PlayerCharacter) DetermineRuler(combat.LocationView, update);
         }
 
         private void DetermineRuler(StarSystemView system, VisibleUpdate cause)
         {
-            var update = AddUpdate("Politics.Wars.SystemConquered.DetermineRulerDecisionUpdate", system, 4,
-                new object[] { system, " is yours. Who will rule it?" }, null, cause);
+            var update = AddUpdate(UpdateNames.DetermineRulerDecision, system, 4, new object[] { system, " is yours. Who will rule it?" }, null, cause);
             var decision = new DecisionView(update);
             Choice(decision, new object[] { "Rule it yourself" }, new object[] { PlayerHouse, " keeps ", system, "." }, new Cost(0f, 0), () => { }, PlayerCharacter);
             foreach (var house in Houses.Where(h => h != PlayerHouse && h.Faction == PlayerFaction && h.CurrentHead != null).Take(3))
@@ -150,62 +142,36 @@ namespace Telmetra.StarDynasties.Engine.StandIn
         /// <summary>A system changed hands by force.</summary>
         internal void Conquered(StarSystemView system, CharacterView winner, CharacterView loser)
         {
-            var update = AddUpdate("Politics.Wars.SystemConquered.UnjustifiedAnnexationUpdate", system, 3,
-                new object[] { winner, " has annexed ", system, loser == null ? "." : " from " }.Concat(loser == null ? new object[0] : new object[] { loser, "." }).ToArray());
+            var summary = loser == null ? new object[] { winner, " has annexed ", system, "." } : new object[] { winner, " has annexed ", system, " from ", loser, "." };
+            var update = AddUpdate(UpdateNames.Annexation, system, 3, summary);
             update.Involve(winner, 0.3f).Involve(loser, -0.5f);
             update.MoralActOutcomeList.Add(new MoralActOutcomeView(winner, loser, MoralActType.Crime, -2));
             AddSecret(winner, loser, new object[] { winner, " took ", system, " by force." });
             if (winner != PlayerCharacter && (ConcernsPlayer(winner) || ConcernsPlayer(loser))) ShowPlayer(update);
         }
 
-        /// <summary>The rules of a turn for this part of the state; world time has just advanced.</summary>
-        internal void RunTurnRules()
+        /// <summary>A match for the player's unmarried adult heir, chosen by the player.</summary>
+        internal void SeekMatchForHeir()
         {
-            foreach (var house in Houses)
-                if (house.CurrentHead != null) house.CurrentHead.Wealth += house.FinalIncomeThisTick;
-            foreach (var character in Characters) character.ActionPoints = CharacterView.MaxActionPoints;
-            RecoverSystemLosses();
-
-            foreach (var born in Characters.Where(c => c.BirthTick == Tick && ConcernsPlayer(c)).ToList())
-            {
-                var update = AddUpdate("Family.BirthUpdate", born.Location, born.House == PlayerHouse ? 3 : 1,
-                    new object[] { born, " is born to ", (object)born.Mother ?? born.Father, "." });
-                update.Involve(born.Mother, 0.3f).Involve(born.Father, 0.3f).Involve(born, 0f);
-                if (born.House == PlayerHouse) ShowPlayer(update);
-            }
-            foreach (var dead in Characters.Where(c => c.DeathTick == Tick && ConcernsPlayer(c)).ToList())
-            {
-                var update = AddUpdate("HealthSys.DeathUpdate", dead.Location, dead.IsHead || dead.House == PlayerHouse ? 4 : 2,
-                    new object[] { dead, " has died at the age of ", dead.AgeInYears, "." });
-                update.Involve(dead, 0f);
-                foreach (var kin in dead.Spouses.Concat(dead.Children).Where(k => k.IsAlive).Take(3)) update.Involve(kin, -0.4f);
-                if (dead.House == PlayerHouse) ShowPlayer(update);
-            }
-
-            // Every fourth turn the player's unmarried adult heir may be married.
             var heir = PlayerHouse?.Heir;
-            if (Tick % 4 == 0 && heir != null && heir.IsAdult && !heir.IsMarried)
+            if (heir == null || !heir.IsAdult || heir.IsMarried) return;
+            var partners = Characters.Where(c => c.IsAlive && c.IsAdult && !c.IsMarried && c.House != PlayerHouse && c.Sex != heir.Sex)
+                .OrderBy(c => Math.Abs(c.AgeInYears - heir.AgeInYears)).Take(3).ToList();
+            if (partners.Count == 0) return;
+            var update = AddUpdate(UpdateNames.MarriageDecision, heir.Location, 3, new object[] { "A match is sought for ", heir, "." });
+            update.Involve(heir, 0f);
+            var decision = new DecisionView(update);
+            foreach (var partner in partners)
             {
-                var partners = Characters.Where(c => c.IsAlive && c.IsAdult && !c.IsMarried && c.House != PlayerHouse && c.Sex != heir.Sex)
-                    .OrderBy(c => Math.Abs(c.AgeInYears - heir.AgeInYears)).Take(3).ToList();
-                if (partners.Count > 0)
-                {
-                    var update = AddUpdate("Marriage.ChooseMarriagePartnerDecisionUpdate", heir.Location, 3, new object[] { "A match is sought for ", heir, "." });
-                    update.Involve(heir, 0f);
-                    var decision = new DecisionView(update);
-                    foreach (var partner in partners)
-                    {
-                        var p = partner;
-                        Choice(decision, new object[] { "Marry ", p }, new object[] { heir, " marries ", p, " of ", p.House, "." }, new Cost(10f, 0), () => Marry(heir, p), p);
-                    }
-                    Choice(decision, new object[] { "Not now" }, new object[] { heir, " stays unmarried for now." }, new Cost(0f, 0), () => { });
-                    ShowPlayer(update, decision);
-                }
+                var p = partner;
+                Choice(decision, new object[] { "Marry ", p }, new object[] { heir, " marries ", p, " of ", p.House, "." }, new Cost(10f, 0), () => Marry(heir, p), p);
             }
-
-            AI.GameAI.RunTurn(this);
-            RecordStats();
+            Choice(decision, new object[] { "Not now" }, new object[] { heir, " stays unmarried for now." }, new Cost(0f, 0), () => { });
+            ShowPlayer(update, decision);
         }
+
+        /// <summary>The rules of a turn for this part of the state; world time has just advanced.</summary>
+        internal void RunTurnRules() => Tempus.TurnRules.Run(this);
 
         /// <summary>What happened since the last turn began: this turn's updates.</summary>
         internal List<VisibleUpdate> TurnSummary() => UpdateLog.Where(u => u.TimeOccurred.Tick == Tick).ToList();

@@ -5,6 +5,9 @@ using System.Linq;
 using Telmetra.StarDynasties.Engine.Diagnostics;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
+using Telmetra.StarDynasties.Engine.GameplayComponents.IndividualGroups;
+using Telmetra.StarDynasties.Engine.GameplayComponents.MessageGroups;
+using Telmetra.StarDynasties.Engine.Updates;
 
 namespace Telmetra.StarDynasties.Engine.Views.Views
 {
@@ -16,7 +19,7 @@ namespace Telmetra.StarDynasties.Engine.Views.Views
             {
                 case CharacterView c:
                     yield return new DebugAction("Give 100 wealth", () => c.Wealth += 100f);
-                    yield return new DebugAction("Restore action points", () => c.ActionPoints = CharacterView.MaxActionPoints);
+                    yield return new DebugAction("Restore action points", () => c.ActionPoints = Allowance.ActionPoints);
                     if (visibility == DebugVisibility.Internal && c.IsAlive && !c.IsPlayerCharacter) yield return new DebugAction("Kill", () => c.DeathTick = State.Tick);
                     break;
                 case StarSystemView s when s.RulingHouse != State.PlayerHouse && State.PlayerCharacter != null:
@@ -54,9 +57,9 @@ namespace Telmetra.StarDynasties.Engine.Views.Views
             {
                 yield return new DebugAction("Raise an update about " + GetName(), () =>
                 {
-                    var update = State.AddUpdate("Debug.StoryEventUpdate", this as StarSystemView, 1, new object[] { "A story event about ", this, "." });
+                    var update = State.AddUpdate(UpdateNames.StoryEvent, this as StarSystemView, 1, new object[] { "A story event about ", this, "." });
                     if (this is CharacterView c) update.Involve(c, 0f);
-                    State.ShowPlayer(update, null, "it was raised from the developer tools");
+                    State.ShowPlayer(update, null, ShownReasons.DevTools);
                 });
             }
         }

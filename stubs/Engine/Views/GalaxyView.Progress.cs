@@ -5,12 +5,14 @@ using System.Linq;
 using Telmetra.StarDynasties.Engine.Memory.Collections;
 using Telmetra.StarDynasties.Engine.Simulation.Core.Components;
 using Telmetra.StarDynasties.Engine.Suggestions;
+using Telmetra.StarDynasties.Engine.ModProviders;
+using Telmetra.StarDynasties.Engine.Views.Calculators;
 
 namespace Telmetra.StarDynasties.Engine.Views
 {
     public partial class GalaxyView
     {
-        public IEnumerable<IPlayerSuggestion> Suggestions => PlayerSuggestion.For(State).ToList();
+        public IEnumerable<IPlayerSuggestion> Suggestions => SuggestionProvider.For(State).ToList();
 
         public IEnumerable<SecretView> KnownSecrets => State.Secrets.Where(s =>
             s.Perpetrators.Concat(s.Victims).Any(c => c.House == State.PlayerHouse || c.Faction != null && c.Faction == State.PlayerFaction)).ToList();
@@ -20,7 +22,7 @@ namespace Telmetra.StarDynasties.Engine.Views
         {
             var list = PooledList<float>.Get();
             if (State.StatHistory.TryGetValue(type, out var history)) list.AddRange(history);
-            list.Add(State.CurrentStat(type));
+            list.Add(ProgressCalculator.Stat(State, type));
             return list;
         }
     }

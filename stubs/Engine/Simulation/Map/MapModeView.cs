@@ -9,17 +9,16 @@ using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Utility;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Views.Views;
+using Telmetra.StarDynasties.Engine.Mapmodes;
 
 namespace Telmetra.StarDynasties.Engine.Simulation.Map
 {
     public sealed partial class MapModeView
     {
-        internal enum Kind { Realms, Expansion, Military, Wealth, Diplomacy }
-
         private readonly GameState state;
-        private readonly Kind kind;
+        private readonly MapModeKind kind;
 
-        internal MapModeView(GameState state, Kind kind)
+        internal MapModeView(GameState state, MapModeKind kind)
         {
             this.state = state;
             this.kind = kind;
@@ -30,10 +29,10 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Map
 
         private string Description => kind switch
         {
-            Kind.Realms => "Realms: each star system in the colour of its faction",
-            Kind.Expansion => "Expansion: the systems your house can reach and attack",
-            Kind.Military => "Military: the strength of each system's fleet",
-            Kind.Wealth => "Wealth: how rich each system's ruler is",
+            MapModeKind.Realms => "Realms: each star system in the colour of its faction",
+            MapModeKind.Expansion => "Expansion: the systems your house can reach and attack",
+            MapModeKind.Military => "Military: the strength of each system's fleet",
+            MapModeKind.Wealth => "Wealth: how rich each system's ruler is",
             _ => "Diplomacy: your own realm, your league, and the others",
         };
 
@@ -64,10 +63,10 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Map
             float maxWealth = Math.Max(1f, state.StarSystems.Max(s => s.CurrentRuler?.Wealth ?? 0f));
             color = kind switch
             {
-                Kind.Realms => FactionColor(system.Faction),
-                Kind.Expansion => !system.IsColonized ? None : IsReachable(system) ? High : system.RulingHouse == state.PlayerHouse ? Low : None,
-                Kind.Military => system.IsColonized ? Shade(state.SystemStrength(system).Total / maxStrength, Low, High) : None,
-                Kind.Wealth => system.IsColonized ? Shade((system.CurrentRuler?.Wealth ?? 0f) / maxWealth, Low, High) : None,
+                MapModeKind.Realms => FactionColor(system.Faction),
+                MapModeKind.Expansion => !system.IsColonized ? None : IsReachable(system) ? High : system.RulingHouse == state.PlayerHouse ? Low : None,
+                MapModeKind.Military => system.IsColonized ? Shade(state.SystemStrength(system).Total / maxStrength, Low, High) : None,
+                MapModeKind.Wealth => system.IsColonized ? Shade((system.CurrentRuler?.Wealth ?? 0f) / maxWealth, Low, High) : None,
                 _ => system.Faction == null ? None : system.Faction == state.PlayerFaction ? new RGBColor(0.2f, 0.7f, 0.2f, 0.6f)
                     : system.League != null && system.League == state.PlayerLeague ? new RGBColor(0.2f, 0.5f, 0.8f, 0.6f) : new RGBColor(0.7f, 0.2f, 0.2f, 0.6f),
             };
@@ -75,14 +74,14 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Map
 
         public RGBColor GetBorderColor(FactionView faction, bool isHighlighted, EntityView focus)
         {
-            var color = kind == Kind.Realms ? FactionColor(faction) : faction == state.PlayerFaction ? new RGBColor(0.2f, 0.7f, 0.2f) : None;
+            var color = kind == MapModeKind.Realms ? FactionColor(faction) : faction == state.PlayerFaction ? new RGBColor(0.2f, 0.7f, 0.2f) : None;
             return isHighlighted || focus is FactionView f && f == faction ? new RGBColor(color.R, color.G, color.B, 1f) : color;
         }
 
         public LazyText GetText(StarSystemView system, EntityView focus) => kind switch
         {
-            Kind.Military when system.IsColonized => LazyText.Get(state.SystemStrength(system).ToString()),
-            Kind.Wealth when system.CurrentRuler != null => LazyText.Get(Math.Floor(system.CurrentRuler.Wealth).ToString("n0")),
+            MapModeKind.Military when system.IsColonized => LazyText.Get(state.SystemStrength(system).ToString()),
+            MapModeKind.Wealth when system.CurrentRuler != null => LazyText.Get(Math.Floor(system.CurrentRuler.Wealth).ToString("n0")),
             _ => LazyText.Get(),
         };
 
@@ -91,8 +90,8 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Map
             var text = LazyText.Get(system);
             if (system.Faction != null) text.Append(Environment.NewLine, "Faction: ", system.Faction);
             if (system.CurrentRuler != null) text.Append(Environment.NewLine, "Ruler: ", system.CurrentRuler);
-            if (kind == Kind.Military || kind == Kind.Expansion) text.Append(Environment.NewLine, "Strength: ", state.SystemStrength(system));
-            if (kind == Kind.Expansion && IsReachable(system)) text.Append(Environment.NewLine, "Your house can attack it.");
+            if (kind == MapModeKind.Military || kind == MapModeKind.Expansion) text.Append(Environment.NewLine, "Strength: ", state.SystemStrength(system));
+            if (kind == MapModeKind.Expansion && IsReachable(system)) text.Append(Environment.NewLine, "Your house can attack it.");
             return text;
         }
 
@@ -104,6 +103,6 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Map
         }
 
         internal static IList<MapModeView> All(GameState state) =>
-            Enum.GetValues(typeof(Kind)).Cast<Kind>().Select(k => new MapModeView(state, k)).ToList();
+            Enum.GetValues(typeof(MapModeKind)).Cast<MapModeKind>().Select(k => new MapModeView(state, k)).ToList();
     }
 }

@@ -7,6 +7,7 @@ using Telmetra.StarDynasties.Engine.Actions;
 using Telmetra.StarDynasties.Engine.Simulation.Military;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
+using Telmetra.StarDynasties.Engine.Products;
 
 namespace Telmetra.StarDynasties.Engine.Simulation.Combat.Buildup
 {
@@ -24,7 +25,7 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.Buildup
         }
 
         internal const int DefenderMovesAfterLaunch = 2;
-        public static readonly FleetStrength MercUnitStrength = new FleetStrength(2f, 1f, 0.5f);
+        public FleetStrength MercUnitStrength => Mercenaries.UnitStrength;
 
         private readonly CombatBuildup owner;
         private readonly StarSystemView target;
@@ -58,7 +59,7 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.Buildup
         public event Action BuildupEnded;
         public event Action<BuildupEventLoggedEventArgs> BuildupEventLogged;
 
-        public Cost GetMercCost(int units) => new Cost(units * 25f, 0);
+        public Cost GetMercCost(int units) => Mercenaries.Price(units);
 
         public void HireMercs(int units)
         {

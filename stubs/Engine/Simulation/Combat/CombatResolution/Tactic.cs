@@ -1,6 +1,7 @@
 // Stand-in for the Star Dynasties engine: the tactics of combat resolution, their effects and what they counter.
 using System.Collections.Generic;
 using Telmetra.StarDynasties.Engine.Text;
+using Telmetra.StarDynasties.Engine.Definitions;
 
 namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution
 {
@@ -41,27 +42,14 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution
         public IList<ITacticEffect> EffectList { get; }
         internal readonly TacticEffectKind[] Counters;
 
-        private Tactic(string name, TacticEffectKind[] counters, params TacticEffect[] effects)
+        internal Tactic(string name, TacticEffectKind[] counters, params TacticEffect[] effects)
         {
             Name = name;
             Counters = counters;
             EffectList = effects;
         }
 
-        /// <summary>The tactics every side can pick; each counters (removes) some kinds of the enemy's effects.</summary>
-        internal static readonly IList<Tactic> All = new[]
-        {
-            new Tactic("Combat.Tactic.Assault", new[] { TacticEffectKind.RollBonus },
-                new TacticEffect(TacticEffectKind.DamageBonus, 0.25f)),
-            new Tactic("Combat.Tactic.Hold", new[] { TacticEffectKind.DamageBonus },
-                new TacticEffect(TacticEffectKind.DamageReduction, 0.25f)),
-            new Tactic("Combat.Tactic.Flank", new[] { TacticEffectKind.DamageReduction },
-                new TacticEffect(TacticEffectKind.DirectDamage, 2f)),
-            new Tactic("Combat.Tactic.Barrage", new[] { TacticEffectKind.DirectDamage },
-                new TacticEffect(TacticEffectKind.RollBonus, 0.1f)),
-            new Tactic("Combat.Tactic.Retreat", new TacticEffectKind[0],
-                new TacticEffect(TacticEffectKind.Withdraw, 0f)),
-        };
+        internal static IList<Tactic> All => TacticDefinitions.All;
 
         internal bool IsRetreat => Name == "Combat.Tactic.Retreat";
 

@@ -1,0 +1,16 @@
+// Stand-in for the Star Dynasties engine: the codex topic that explains each kind of action.
+using Telmetra.StarDynasties.Engine.Actions;
+
+namespace Telmetra.StarDynasties.Engine.Codex.TopicGroups
+{
+    internal static class ActionTopics
+    {
+        public static string Of(ActionKind kind) => kind switch
+        {
+            ActionKind.Attack => null,
+            ActionKind.LevyTax => CodexTopics.Tax,
+            ActionKind.SendGift => CodexTopics.Opinion,
+            _ => CodexTopics.Happiness,
+        };
+    }
+}

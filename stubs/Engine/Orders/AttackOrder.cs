@@ -1,0 +1,20 @@
+// Stand-in for the Star Dynasties engine: an order to attack a star system: the attacker's fleet (led by the
+// actor, commanded by the chosen commander) against the fleet of the system's ruler; the buildup starts.
+using Telmetra.StarDynasties.Engine.Evaluator;
+using Telmetra.StarDynasties.Engine.StandIn;
+using Telmetra.StarDynasties.Engine.Views;
+
+namespace Telmetra.StarDynasties.Engine.Orders
+{
+    internal static class AttackOrder
+    {
+        public static void Start(GameState state, CharacterView actor, CharacterView commander, StarSystemView target, VisibleUpdate cause)
+        {
+            if (target.CurrentRuler == null || state.CombatBuildup.Current != null || state.CombatResolution.Current != null) return;
+            state.CombatCause = cause;
+            var attacker = state.NewFleet(actor, target);
+            attacker.Commander = commander;
+            state.CombatBuildup.Start(attacker, state.NewFleet(target.CurrentRuler, target), target);
+        }
+    }
+}
