@@ -10,6 +10,8 @@ using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Views.Views;
 using Telmetra.StarDynasties.Engine.Codex.TopicGroups;
 using Telmetra.StarDynasties.Engine.Descriptions;
+using Telmetra.StarDynasties.Engine.Currencies;
+using Telmetra.StarDynasties.Engine.Relations;
 
 namespace Telmetra.StarDynasties.Engine.Actions
 {
@@ -115,7 +117,7 @@ namespace Telmetra.StarDynasties.Engine.Actions
             {
                 case ActionKind.Attack:
                     if (system == null || !system.IsColonized) return "Only a colonized star system can be attacked.";
-                    if (Actor.Faction != null && system.Faction == Actor.Faction || system.RulingHouse == Actor.House) return system.GetName() + " belongs to your own realm.";
+                    if (Realm.Contains(Actor, system)) return system.GetName() + " belongs to your own realm.";
                     if (!system.LaneList.Any(n => n.RulingHouse == Actor.House)) return "No system of your house has a lane to " + system.GetName() + ".";
                     if (State.CombatBuildup.Current != null || State.CombatResolution.Current != null) return "A battle is already being fought.";
                     return null;

@@ -9,6 +9,7 @@ using Telmetra.StarDynasties.Engine.Simulation.SocialStatus;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Views.Messages;
+using Telmetra.StarDynasties.Engine.Graphs.Story;
 
 namespace Telmetra.StarDynasties.Engine.Evaluator
 {
@@ -92,9 +93,7 @@ namespace Telmetra.StarDynasties.Engine.Evaluator
     /// <summary>The updates that follow from one another (a cause and what came of it).</summary>
     public sealed partial class VisibleUpdateGraph
     {
-        private static int nextId;
-
-        public int ID { get; } = ++nextId;
+        public int ID { get; } = StoryGraphs.NextId();
         internal readonly List<VisibleUpdate> Roots = new List<VisibleUpdate>();
         internal int Count;
 

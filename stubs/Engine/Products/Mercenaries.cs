@@ -1,6 +1,7 @@
 // Stand-in for the Star Dynasties engine: mercenaries, bought by the unit during a combat buildup.
 using Telmetra.StarDynasties.Engine.Actions;
 using Telmetra.StarDynasties.Engine.Simulation.Military;
+using Telmetra.StarDynasties.Engine.Currencies;
 
 namespace Telmetra.StarDynasties.Engine.Products
 {

@@ -8,6 +8,7 @@ using Telmetra.StarDynasties.Engine.Simulation.Military;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.CalculatedDataObjects.Data.Stars;
 using Telmetra.StarDynasties.Engine.GameplayComponents.TimeGroups;
+using Telmetra.StarDynasties.Engine.Simulation.House;
 
 namespace Telmetra.StarDynasties.Engine.StandIn
 {
@@ -45,14 +46,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             return buildup != null && (buildup.AttackingFleetView.IsMember(system) || buildup.DefendingFleetView.IsMember(system));
         }
 
-        /// <summary>A fleet for the leader at the battle's location, holding the systems of the leader's house.</summary>
-        internal FleetView NewFleet(CharacterView leader, StarSystemView location)
-        {
-            var fleet = new FleetView(this, leader, location);
-            foreach (var system in StarSystems.Where(s => s.RulingHouse == leader.House)) fleet.Join(system);
-            if (location.RulingHouse != null && location.RulingHouse.Faction == leader.Faction) fleet.Join(location);
-            return fleet;
-        }
+        internal FleetView NewFleet(CharacterView leader, StarSystemView location) => HouseFleets.Raise(this, leader, location);
 
         /// <summary>The system passes to the winner's house.</summary>
         internal void Conquer(StarSystemView system, CharacterView winner)

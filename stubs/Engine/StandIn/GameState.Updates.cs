@@ -14,16 +14,20 @@ using Telmetra.StarDynasties.Engine.Simulation.SocialStatus;
 using Telmetra.StarDynasties.Engine.Updates;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Modes.Main;
+using Telmetra.StarDynasties.Engine.Currencies;
+using Telmetra.StarDynasties.Engine.State.History;
+using Telmetra.StarDynasties.Engine.Views.Events;
+using Telmetra.StarDynasties.Engine.Simulation.Character;
 
 namespace Telmetra.StarDynasties.Engine.StandIn
 {
     public partial class GameState
     {
-        internal readonly List<VisibleUpdate> UpdateLog = new List<VisibleUpdate>();
+        internal readonly UpdateHistory UpdateLog = new UpdateHistory();
         /// <summary>What the player still has to see, in order.</summary>
         internal readonly List<QueuedItem> PlayerQueue = new List<QueuedItem>();
         /// <summary>Set by the game: shows the head of the queue when it is not being shown yet.</summary>
-        internal Action PlayerQueueChanged;
+        internal PlayerQueueChangedHandler PlayerQueueChanged;
         /// <summary>The update that led to the battle being fought, if any.</summary>
         internal VisibleUpdate CombatCause;
 
@@ -43,7 +47,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             PlayerQueueChanged?.Invoke();
         }
 
-        internal bool ConcernsPlayer(CharacterView c) => c != null && (c.House == PlayerHouse || PlayerFaction != null && c.Faction == PlayerFaction);
+        internal bool ConcernsPlayer(CharacterView c) => Concern.OfPlayer(this, c);
 
         internal DecisionView.ChoiceView Choice(DecisionView decision, object[] title, object[] description, Cost cost, Action apply, params CharacterView[] related)
         {
@@ -174,6 +178,6 @@ namespace Telmetra.StarDynasties.Engine.StandIn
         internal void RunTurnRules() => Tempus.TurnRules.Run(this);
 
         /// <summary>What happened since the last turn began: this turn's updates.</summary>
-        internal List<VisibleUpdate> TurnSummary() => UpdateLog.Where(u => u.TimeOccurred.Tick == Tick).ToList();
+        internal List<VisibleUpdate> TurnSummary() => UpdateLog.OfTurn(Tick);
     }
 }

@@ -9,6 +9,8 @@ using Telmetra.StarDynasties.Engine.Simulation.Morality;
 using Telmetra.StarDynasties.Engine.Simulation.SocialStatus;
 using Telmetra.StarDynasties.Engine.Suggestions;
 using Telmetra.StarDynasties.Engine.Text;
+using Telmetra.StarDynasties.Engine.Currencies;
+using Telmetra.StarDynasties.Engine.Decisions;
 
 namespace Telmetra.StarDynasties.Engine.Views
 {
@@ -68,6 +70,6 @@ namespace Telmetra.StarDynasties.Engine.Views
         }
 
         /// <summary>Used when the player moves on without choosing: the first choice that can be taken.</summary>
-        internal void ChooseDefault() => SetChoice(Choices.FirstOrDefault(c => !c.IsDisabled && c.CanPayCost));
+        internal void ChooseDefault() => SetChoice(DecisionRules.DefaultChoice(this));
     }
 }

@@ -6,6 +6,7 @@ using Telmetra.StarDynasties.Engine.OrdersBuildMenus;
 using Telmetra.StarDynasties.Engine.Simulation.Combat.Buildup;
 using Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution;
 using Telmetra.StarDynasties.Engine.Views.Views;
+using Telmetra.StarDynasties.Engine.Views.Actors;
 
 namespace Telmetra.StarDynasties.Engine.Views
 {
@@ -15,6 +16,6 @@ namespace Telmetra.StarDynasties.Engine.Views
 
         public CombatResolution CombatResolution => State.CombatResolution;
 
-        public IEnumerable<CharacterActionView> GetActions(EntityView focus) => ActionMenu.For(State.PlayerCharacter, focus);
+        public IEnumerable<CharacterActionView> GetActions(EntityView focus) => ActionMenu.For(ActionActor.Of(State), focus);
     }
 }

@@ -8,6 +8,7 @@ using Telmetra.StarDynasties.Engine.Simulation.Military;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Products;
+using Telmetra.StarDynasties.Engine.Currencies;
 
 namespace Telmetra.StarDynasties.Engine.Simulation.Combat.Buildup
 {

@@ -3,7 +3,7 @@
 using System.Collections.Generic;
 using Telmetra.StarDynasties.Engine.Views;
 
-namespace Telmetra.StarDynasties.Engine.Actions
+namespace Telmetra.StarDynasties.Engine.Currencies
 {
     public sealed partial class Cost
     {
