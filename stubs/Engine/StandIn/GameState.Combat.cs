@@ -40,6 +40,9 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             }
         }
 
+        /// <summary>Steps along lanes between the two systems; int.MaxValue when not connected.</summary>
+        internal int LaneDistance(StarSystemView from, StarSystemView to) => Geometry.LaneGeometry.Distance(from, to);
+
         internal bool IsInAnyFleet(StarSystemView system)
         {
             var buildup = CombatBuildup.Current;

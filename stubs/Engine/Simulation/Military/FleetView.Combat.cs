@@ -5,7 +5,6 @@ using System.Linq;
 using Telmetra.StarDynasties.Engine.Memory.Collections;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
-using Telmetra.StarDynasties.Engine.Geometry;
 
 namespace Telmetra.StarDynasties.Engine.Simulation.Military
 {
@@ -44,7 +43,7 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Military
             foreach (var system in taking) State.AddSystemLosses(system, losses * (1f / taking.Count));
         }
 
-        private bool IsInReach(StarSystemView system) => LaneGeometry.Distance(system, Location) <= ParticipationReach;
+        private bool IsInReach(StarSystemView system) => State.LaneDistance(system, Location) <= ParticipationReach;
 
         public bool IsMember(StarSystemView system) => Members.Contains(system);
 
