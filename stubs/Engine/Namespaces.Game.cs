@@ -7,7 +7,6 @@ namespace Telmetra.StarDynasties.Engine.Options { internal static class Namespac
 namespace Telmetra.StarDynasties.Engine.Ownership { internal static class NamespaceMarker { } }
 namespace Telmetra.StarDynasties.Engine.SaveManagement { internal static class NamespaceMarker { } }
 namespace Telmetra.StarDynasties.Engine.Settings { internal static class NamespaceMarker { } }
-namespace Telmetra.StarDynasties.Engine.Simulation.Character { internal static class NamespaceMarker { } }
 namespace Telmetra.StarDynasties.Engine.Stubs { internal static class NamespaceMarker { } }
 namespace Telmetra.StarDynasties.Engine.Types { internal static class NamespaceMarker { } }
 namespace Telmetra.StarDynasties.Engine.Views.StarSystemViews { internal static class NamespaceMarker { } }

@@ -8,6 +8,8 @@ using Telmetra.StarDynasties.Engine.Simulation.Morality;
 using Telmetra.StarDynasties.Engine.Simulation.SocialStatus;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
+using Telmetra.StarDynasties.Engine.Views.Messages;
+using Telmetra.StarDynasties.Engine.Graphs.Story;
 
 namespace Telmetra.StarDynasties.Engine.Evaluator
 {
@@ -74,7 +76,7 @@ namespace Telmetra.StarDynasties.Engine.Evaluator
 
         public bool HasShownExplanation => ShownBecause != null;
 
-        public void AppendShownExplanation(LazyText text) => text.Append("Shown because ", ShownBecause ?? "it was asked for", ".");
+        public void AppendShownExplanation(LazyText text) => UpdateMessages.AppendShownExplanation(text, ShownBecause);
 
         /// <summary>Adds an involved character with the change of happiness the update brings them.</summary>
         internal VisibleUpdate Involve(CharacterView character, float happiness)
@@ -91,9 +93,7 @@ namespace Telmetra.StarDynasties.Engine.Evaluator
     /// <summary>The updates that follow from one another (a cause and what came of it).</summary>
     public sealed partial class VisibleUpdateGraph
     {
-        private static int nextId;
-
-        public int ID { get; } = ++nextId;
+        public int ID { get; } = StoryGraphs.NextId();
         internal readonly List<VisibleUpdate> Roots = new List<VisibleUpdate>();
         internal int Count;
 
