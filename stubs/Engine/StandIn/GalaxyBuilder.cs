@@ -31,14 +31,16 @@ namespace Telmetra.StarDynasties.Engine.StandIn
         {
             State.Seed = Config.Seed;
             State.Difficulty = Config.Difficulty;
-            State.Tick = 0;
+            // A galaxy of some age starts that many years back and lives them before the player's first turn.
+            State.Tick = -2 * Math.Max(0, Config.AgeOfGalaxyInYears);
             BuildMap();
             Progress(30);
             BuildPolities();
             Progress(70);
             foreach (var house in State.Houses) BuildFamily(house);
+            State.ReseedRandom();
+            while (State.Tick < 0) State.AdvanceTick();
             Progress(90);
-            State.Random = new Random(Config.Seed ^ 0x5eed);
         }
 
         private string NewName(int syllables) => CharacterNameGenerator.GetName(Random, syllables);

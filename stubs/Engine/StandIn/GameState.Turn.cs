@@ -13,10 +13,14 @@ namespace Telmetra.StarDynasties.Engine.StandIn
 
         public TutorialStateManager Tutorial { get; internal set; } = new TutorialStateManager();
 
+        /// <summary>The random source of a turn comes from the seed and the tick, so a loaded game goes on as the saved one would.</summary>
+        internal void ReseedRandom() => Random = new System.Random(unchecked(Seed * 31 + Tick));
+
         internal void AdvanceTick()
         {
             foreach (var character in Characters.Where(c => c.IsAlive)) character.LastTickHappiness = character.Happiness;
             Tick++;
+            ReseedRandom();
             foreach (var character in Characters.Where(c => c.IsAlive).ToList())
             {
                 int age = character.AgeInYears;

@@ -235,7 +235,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             tutorial.CurrentlyShownMessageType = t["shown"] == null ? null : Type.GetType((string)t["shown"]);
             foreach (var d in t["data"].AsObject()) tutorial.Data[Enum.Parse<TutorialDataKey>(d.Key)] = Get<EntityView>(d.Value);
             ReadExtra(state, root);
-            state.Random = new Random(state.Seed ^ state.Tick);
+            state.ReseedRandom();
             return state;
         }
     }
