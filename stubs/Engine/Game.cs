@@ -28,7 +28,7 @@ namespace Telmetra.StarDynasties.Engine
 
         public TutorialStateManager TutorialStateManager => State.Tutorial;
 
-        public bool IsRunning { get; private set; }
+        internal bool IsRunning { get; private set; }
 
         /// <summary>True while the player's turn waits for the player (the world does not move).</summary>
         public bool IsInPlayerTurn { get; private set; }
@@ -95,7 +95,7 @@ namespace Telmetra.StarDynasties.Engine
         }
 
         /// <summary>Ends the game: GameEnding, then the game stops.</summary>
-        public void End()
+        internal void End()
         {
             GameEnding?.Invoke(this, new GameEndingEventArgs());
             Stop();

@@ -7,7 +7,7 @@ namespace Telmetra.StarDynasties.Engine
     {
         public static Version Version { get; } = new Version(1, 0, 0, 0);
 
-        public static bool IsStarted { get; private set; }
+        internal static bool IsStarted { get; private set; }
 
         public static void Start() => IsStarted = true;
 

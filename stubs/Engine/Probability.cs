@@ -22,8 +22,5 @@ namespace Telmetra.StarDynasties.Engine
             }
             return weights.Count - 1;
         }
-
-        /// <summary>One of the items, each as likely.</summary>
-        internal T Pick<T>(IList<T> items) => items[Random.Next(items.Count)];
     }
 }

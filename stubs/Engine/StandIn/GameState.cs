@@ -142,8 +142,5 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             b.LaneList.Add(a);
         }
 
-        public EntityView FindEntity(int id) =>
-            (EntityView)Characters.Find(e => e.ID == id) ?? (EntityView)StarSystems.Find(e => e.ID == id) ??
-            (EntityView)Houses.Find(e => e.ID == id) ?? (EntityView)Factions.Find(e => e.ID == id) ?? Leagues.Find(e => e.ID == id);
     }
 }

@@ -64,7 +64,7 @@ namespace Telmetra.StarDynasties.Engine.Views
         /// <summary>Sits on the council of the faction: an adult member of its leading house other than the head.</summary>
         public bool IsCouncilMember => IsAlive && IsAdult && !IsHead && House != null && House.IsLeadingHouse;
 
-        public override CharacterView GetCharacterAtTime(WorldTime time) => this;
+        internal override CharacterView GetCharacterAtTime(WorldTime time) => this;
 
         public override HouseView GetHouseAtTime(WorldTime time) => HouseHistory.At(TickOf(time));
 
@@ -78,8 +78,6 @@ namespace Telmetra.StarDynasties.Engine.Views
                 ? home : GetLocationAtTime(time);
         }
 
-        public int GetSkill(HouseRole role) => SkillLevels[(int)role];
-
-        public IReadOnlyList<string> Traits => TraitList;
+        internal int GetSkill(HouseRole role) => SkillLevels[(int)role];
     }
 }

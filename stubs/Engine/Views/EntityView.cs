@@ -39,7 +39,7 @@ namespace Telmetra.StarDynasties.Engine.Views.Views
         public StarSystemView GetStarSystem() => GetStarSystemAtTime(null);
 
         /// <summary>The character who stands for the entity: itself, or its head, leader, archon or ruler.</summary>
-        public abstract CharacterView GetCharacterAtTime(WorldTime time);
+        internal abstract CharacterView GetCharacterAtTime(WorldTime time);
 
         public abstract HouseView GetHouseAtTime(WorldTime time);
 

@@ -28,7 +28,7 @@ namespace Telmetra.StarDynasties.Engine.Views
 
         public HouseView GetLeadingHouseAtTime(WorldTime time) => LeadingHouseHistory.At(TickOf(time));
 
-        public IEnumerable<HouseView> Houses => State.Houses.Where(h => h.Faction == this);
+        internal IEnumerable<HouseView> Houses => State.Houses.Where(h => h.Faction == this);
 
         public CharacterView CurrentLeader => LeadingHouse?.CurrentHead;
 
@@ -69,7 +69,7 @@ namespace Telmetra.StarDynasties.Engine.Views
 
         public bool AtWarWith(FactionView other) => other != null && State.IsAtWar(this, other);
 
-        public override CharacterView GetCharacterAtTime(WorldTime time) => time == null ? CurrentLeader : GetLeadingHouseAtTime(time)?.GetCharacterAtTime(time);
+        internal override CharacterView GetCharacterAtTime(WorldTime time) => time == null ? CurrentLeader : GetLeadingHouseAtTime(time)?.GetCharacterAtTime(time);
 
         public override HouseView GetHouseAtTime(WorldTime time) => GetLeadingHouseAtTime(time);
 

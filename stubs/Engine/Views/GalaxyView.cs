@@ -55,7 +55,7 @@ namespace Telmetra.StarDynasties.Engine.Views
         }
 
         /// <summary>The galaxy as an entity belongs to no one.</summary>
-        public override CharacterView GetCharacterAtTime(WorldTime time) => null;
+        internal override CharacterView GetCharacterAtTime(WorldTime time) => null;
 
         public override HouseView GetHouseAtTime(WorldTime time) => null;
 

@@ -66,7 +66,7 @@ namespace Telmetra.StarDynasties.Engine.Views
 
         public LeagueView League => Faction?.League;
 
-        public IEnumerable<StarSystemView> Systems => State.StarSystems.Where(s => s.RulingHouse == this);
+        internal IEnumerable<StarSystemView> Systems => State.StarSystems.Where(s => s.RulingHouse == this);
 
         public bool IsRulingHouse => Systems.Any();
 
@@ -101,7 +101,7 @@ namespace Telmetra.StarDynasties.Engine.Views
         /// <summary>How many members the house can keep without strain: four, and two for each system it rules.</summary>
         public int FairPopulationLimit => 4 + 2 * Systems.Count();
 
-        public override CharacterView GetCharacterAtTime(WorldTime time) => time == null ? CurrentHead : HeadHistory.At(time.Tick);
+        internal override CharacterView GetCharacterAtTime(WorldTime time) => time == null ? CurrentHead : HeadHistory.At(time.Tick);
 
         public override HouseView GetHouseAtTime(WorldTime time) => this;
 

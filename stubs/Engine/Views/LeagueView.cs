@@ -20,7 +20,7 @@ namespace Telmetra.StarDynasties.Engine.Views.Views
 
         public FactionView GetMasterFactionAtTime(WorldTime time) => MasterFactionHistory.At(TickOf(time));
 
-        public IEnumerable<FactionView> Factions => State.Factions.Where(f => f.League == this);
+        internal IEnumerable<FactionView> Factions => State.Factions.Where(f => f.League == this);
 
         public HouseView ArchonHouse => MasterFaction?.LeadingHouse;
 
@@ -40,7 +40,7 @@ namespace Telmetra.StarDynasties.Engine.Views.Views
 
         public int NumSystems => State.StarSystems.Count(s => s.League == this);
 
-        public override CharacterView GetCharacterAtTime(WorldTime time) => time == null ? CurrentArchon : GetMasterFactionAtTime(time)?.GetCharacterAtTime(time);
+        internal override CharacterView GetCharacterAtTime(WorldTime time) => time == null ? CurrentArchon : GetMasterFactionAtTime(time)?.GetCharacterAtTime(time);
 
         public override HouseView GetHouseAtTime(WorldTime time) => GetMasterFactionAtTime(time)?.GetLeadingHouseAtTime(time);
 

@@ -88,7 +88,7 @@ namespace Telmetra.StarDynasties.Engine.Views
             return list;
         }
 
-        public override CharacterView GetCharacterAtTime(WorldTime time) => time == null ? CurrentRuler : GetHouseAtTime(time)?.GetCharacterAtTime(time);
+        internal override CharacterView GetCharacterAtTime(WorldTime time) => time == null ? CurrentRuler : GetHouseAtTime(time)?.GetCharacterAtTime(time);
 
         public override HouseView GetHouseAtTime(WorldTime time) => RulerHistory.At(TickOf(time));
 

@@ -4,7 +4,7 @@ namespace Telmetra.StarDynasties.Engine.Views
 {
     public sealed partial class WorldTime
     {
-        public const int StartYear = 2500;
+        private const int StartYear = 2500;
 
         public int Tick { get; }
 
@@ -16,8 +16,6 @@ namespace Telmetra.StarDynasties.Engine.Views
         public int Month => (Tick % 2 + 2) % 2 == 0 ? 0 : 6;
 
         public bool IsLaterThan(WorldTime other) => Tick > other.Tick;
-
-        public static WorldTime FromDate(int year, int month) => new WorldTime((year - StartYear) * 2 + (month >= 6 ? 1 : 0));
 
         public override bool Equals(object obj) => obj is WorldTime other && other.Tick == Tick;
 
