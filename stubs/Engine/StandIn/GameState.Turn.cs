@@ -42,15 +42,18 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 if (house.HeadCharacter == null || !house.HeadCharacter.IsAlive) house.HeadCharacter = house.Heir;
         }
 
-        /// <summary>A tutorial game: every lock closed, and the entities the tutorial's messages point at.</summary>
+        /// <summary>A tutorial game: every lock closed, the entities the tutorial's messages point at, and a war to learn on.</summary>
         internal void SetUpTutorial()
         {
             Tutorial.IsTutorialGame = true;
             Tutorial.LockAll();
             var home = PlayerHomeSystem;
             var near = StarSystems.Where(s => s.RulingHouse != PlayerHouse).OrderBy(s => GalaxyBuilder.Distance(s, home)).ToList();
-            Tutorial.Data[TutorialDataKey.StarSystem] = near.FirstOrDefault(s => s.Faction != PlayerFaction) ?? near.FirstOrDefault();
-            Tutorial.Data[TutorialDataKey.CaptureSpySystem] = near.Skip(1).FirstOrDefault(s => s.Faction != PlayerFaction) ?? near.FirstOrDefault();
+            var target = near.FirstOrDefault(s => s.IsColonized && s.Faction != PlayerFaction) ?? near.FirstOrDefault();
+            Tutorial.Data[TutorialDataKey.StarSystem] = target;
+            Tutorial.Data[TutorialDataKey.CaptureSpySystem] = near.FirstOrDefault(s => s != target && s.IsColonized && s.Faction != PlayerFaction) ?? target;
+            // The scenario's war: the player's faction against the faction of the target system.
+            if (target?.Faction != null && PlayerFaction != null) SetWar(PlayerFaction, target.Faction, true);
             Tutorial.Data[TutorialDataKey.VassalSystem] = StarSystems.FirstOrDefault(s => s.Faction == PlayerFaction && s.RulingHouse != PlayerHouse) ?? home;
             Tutorial.Data[TutorialDataKey.Character] = (Tutorial.Data[TutorialDataKey.VassalSystem] as StarSystemView)?.CurrentRuler ?? PlayerCharacter;
         }
