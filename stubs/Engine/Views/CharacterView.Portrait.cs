@@ -13,8 +13,6 @@ namespace Telmetra.StarDynasties.Engine.Views
 
         int IPortrait.ID => ID * 2 + Appearance.Variant;
 
-        public bool IsVisible => true;
-
         public RankInHouse GetRankInHouseAtTime(WorldTime time) =>
             House == null ? RankInHouse.Member : House.CurrentHead == this ? RankInHouse.HeadOfHouse : House.Heir == this ? RankInHouse.Important : RankInHouse.Member;
 
