@@ -62,7 +62,7 @@ namespace Telmetra.StarDynasties.Engine
         }
 
         /// <summary>This turn's updates, most recent last.</summary>
-        public List<VisibleUpdate> GetTurnSummary() => State.TurnSummary();
+        public TurnSummaryList GetTurnSummary() => new TurnSummaryList(State.TurnSummary());
 
         /// <summary>Does the player's action now; an action on a star system to be chosen first asks the player which.</summary>
         public void SetNextPlayerAction(CharacterActionView action)
@@ -74,7 +74,7 @@ namespace Telmetra.StarDynasties.Engine
                 if (candidates.Count > 0)
                 {
                     actionAwaitingSystem = action;
-                    PlayerChooseStarSystemRequested?.Invoke(this, new PlayerChooseStarSystemRequestEventArgs(candidates,
+                    PlayerChooseStarSystemRequested?.Invoke(this, new PlayerChooseStarSystemRequestEventArgs(action, candidates,
                         LazyText.Get("Choose the star system: ", action.GetTitle(null)), true));
                     return;
                 }

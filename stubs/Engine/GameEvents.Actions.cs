@@ -2,6 +2,7 @@
 // decisions, actions and star system choices.
 using System;
 using System.Collections.Generic;
+using Telmetra.StarDynasties.Engine.Actions;
 using Telmetra.StarDynasties.Engine.Evaluator;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
@@ -33,8 +34,11 @@ namespace Telmetra.StarDynasties.Engine
 
     public sealed partial class PlayerChooseStarSystemRequestEventArgs : EventArgs
     {
-        internal PlayerChooseStarSystemRequestEventArgs(IList<StarSystemView> candidates, LazyText text, bool canCancel)
+        private readonly CharacterActionView action;
+
+        internal PlayerChooseStarSystemRequestEventArgs(CharacterActionView action, IList<StarSystemView> candidates, LazyText text, bool canCancel)
         {
+            this.action = action;
             CandidateList = candidates;
             Text = text;
             CanCancel = canCancel;
@@ -43,5 +47,15 @@ namespace Telmetra.StarDynasties.Engine
         public IList<StarSystemView> CandidateList { get; }
         public LazyText Text { get; }
         public bool CanCancel { get; }
+
+        public bool IsValid(StarSystemView system) => action.WhyNot(system) == null;
+
+        /// <summary>What choosing the system would mean, or why it cannot be chosen.</summary>
+        public void AppendInfo(StarSystemView system, LazyText text)
+        {
+            var whyNot = action.WhyNot(system);
+            if (whyNot != null) text.Append("<nv>", whyNot, "</nv>");
+            else text.Append(action.GetTitle(null).TrimEnd('.'), " ", system, System.Environment.NewLine, "Ruler: ", system.CurrentRuler, System.Environment.NewLine, "Strength: ", action.Actor.State.SystemStrength(system));
+        }
     }
 }

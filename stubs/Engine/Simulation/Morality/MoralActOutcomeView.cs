@@ -2,6 +2,8 @@
 // it is done and how strongly, as actions and updates show it.
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
+using Telmetra.StarDynasties.Engine.GameplayComponents;
+using Telmetra.StarDynasties.Engine.Utility;
 
 namespace Telmetra.StarDynasties.Engine.Simulation.Morality
 {
@@ -9,6 +11,12 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Morality
 
     public sealed partial class MoralActOutcomeView
     {
+        public static readonly ITextElement ThouShaltElement = new Icon("ThouShalt", "moral_thoushalt", RGBColors.White, LazyText.Get("Did as a ruler should"), null);
+        public static readonly ITextElement ThouShaltNotElement = new Icon("ThouShaltNot", "moral_thoushaltnot", RGBColors.White, LazyText.Get("Broke a social taboo"), null);
+        public static readonly ITextElement FavourElement = new Icon("Favour", "moral_favour", RGBColors.White, LazyText.Get("Did a favour"), null);
+        public static readonly ITextElement CrimeElement = new Icon("Crime", "moral_crime", RGBColors.White, LazyText.Get("Committed a crime"), null);
+        public static readonly ITextElement BalanceElement = new Icon("Balance", "moral_balance", RGBColors.White, LazyText.Get("Rights and wrongs cancel out"), null);
+
         internal MoralActOutcomeView(CharacterView actor, CharacterView target, MoralActType type, int strength)
         {
             Actor = actor;

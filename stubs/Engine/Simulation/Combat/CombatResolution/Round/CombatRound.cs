@@ -105,7 +105,8 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution.Round
 
         /// <summary>
         /// Each side rolls 0 to 0.5 (plus roll bonuses); every kind of vessel deals its strength times
-        /// (0.1 + roll), raised by the side's damage bonuses and lowered by the enemy's damage reductions.
+        /// (0.1 + roll), raised by the side's damage bonuses and lowered by the enemy's damage reductions;
+        /// what it destroys is spread over the enemy's kinds of vessel.
         /// </summary>
         public sealed class DamageStepResult
         {
@@ -117,10 +118,10 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution.Round
                 BaseDefenderDamageRoll = (float)combat.Random.NextDouble() * 0.5f;
                 AttackerDamageRoll = Roll(BaseAttackerDamageRoll, attackerEffects, AttackerDamageRollEffectList);
                 DefenderDamageRoll = Roll(BaseDefenderDamageRoll, defenderEffects, DefenderDamageRollEffectList);
-                AttackerDamageDealt = Deal(AttackerStartFleetStrength, AttackerDamageRoll, attackerEffects, defenderEffects,
+                AttackerDamageDealt = Deal(AttackerStartFleetStrength, DefenderStartFleetStrength, AttackerDamageRoll, attackerEffects, defenderEffects,
                     BaseAttackerDamageDealtByType, AttackerDamageDealtByType, AttackerDamageDealtEffectList, AttackerDirectDamageDealtEffectList, out float aDirect);
                 AttackerDirectDamageDealt = aDirect;
-                DefenderDamageDealt = Deal(DefenderStartFleetStrength, DefenderDamageRoll, defenderEffects, attackerEffects,
+                DefenderDamageDealt = Deal(DefenderStartFleetStrength, AttackerStartFleetStrength, DefenderDamageRoll, defenderEffects, attackerEffects,
                     BaseDefenderDamageDealtByType, DefenderDamageDealtByType, DefenderDamageDealtEffectList, DefenderDirectDamageDealtEffectList, out float dDirect);
                 DefenderDirectDamageDealt = dDirect;
             }
@@ -133,22 +134,25 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution.Round
                 return roll;
             }
 
-            private static float Deal(FleetStrength start, float roll, IList<ITacticEffect> own, IList<ITacticEffect> enemy,
-                float[] baseByType, float[] byType, IList<ITacticEffect>[] effectsByType, IList<ITacticEffect> directEffects, out float direct)
+            /// <summary>What each kind of vessel destroys, spread over the enemy's kinds of vessel as they stand.</summary>
+            private static float Deal(FleetStrength start, FleetStrength enemy, float roll, IList<ITacticEffect> own, IList<ITacticEffect> enemyEffects,
+                FleetStrength[] baseByType, FleetStrength[] byType, IList<ITacticEffect>[] effectsByType, IList<ITacticEffect> directEffects, out float direct)
             {
                 float total = 0f;
                 direct = 0f;
+                var spread = enemy.Total > 0 ? enemy * (1f / enemy.Total) : FleetStrength.Zero;
                 for (int i = 0; i < FleetStrength.VesselCount; i++)
                 {
                     effectsByType[i] = new List<ITacticEffect>();
-                    baseByType[i] = start[(Vessel)i] * (0.1f + roll);
+                    float dealt = start[(Vessel)i] * (0.1f + roll);
+                    baseByType[i] = spread * dealt;
                     float factor = 1f;
                     foreach (TacticEffect e in own)
                         if (e.Kind == TacticEffectKind.DamageBonus) { factor += e.Amount; effectsByType[i].Add(e); }
-                    foreach (TacticEffect e in enemy)
+                    foreach (TacticEffect e in enemyEffects)
                         if (e.Kind == TacticEffectKind.DamageReduction) { factor -= e.Amount; effectsByType[i].Add(e); }
                     byType[i] = baseByType[i] * Math.Max(0f, factor);
-                    total += byType[i];
+                    total += dealt * Math.Max(0f, factor);
                 }
                 foreach (TacticEffect e in own)
                     if (e.Kind == TacticEffectKind.DirectDamage) { direct += e.Amount; directEffects.Add(e); }
@@ -169,10 +173,10 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution.Round
             public float DefenderDirectDamageDealt { get; }
             public IList<ITacticEffect> AttackerDirectDamageDealtEffectList { get; } = new List<ITacticEffect>();
             public IList<ITacticEffect> DefenderDirectDamageDealtEffectList { get; } = new List<ITacticEffect>();
-            public float[] BaseAttackerDamageDealtByType { get; } = new float[FleetStrength.VesselCount];
-            public float[] BaseDefenderDamageDealtByType { get; } = new float[FleetStrength.VesselCount];
-            public float[] AttackerDamageDealtByType { get; } = new float[FleetStrength.VesselCount];
-            public float[] DefenderDamageDealtByType { get; } = new float[FleetStrength.VesselCount];
+            public FleetStrength[] BaseAttackerDamageDealtByType { get; } = new FleetStrength[FleetStrength.VesselCount];
+            public FleetStrength[] BaseDefenderDamageDealtByType { get; } = new FleetStrength[FleetStrength.VesselCount];
+            public FleetStrength[] AttackerDamageDealtByType { get; } = new FleetStrength[FleetStrength.VesselCount];
+            public FleetStrength[] DefenderDamageDealtByType { get; } = new FleetStrength[FleetStrength.VesselCount];
             public IList<ITacticEffect>[] AttackerDamageDealtEffectList { get; } = new IList<ITacticEffect>[FleetStrength.VesselCount];
             public IList<ITacticEffect>[] DefenderDamageDealtEffectList { get; } = new IList<ITacticEffect>[FleetStrength.VesselCount];
         }
