@@ -162,6 +162,9 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 State.PlayerCharacter = head;
                 if (Config.PlayerPortrait is Engine.Appearance.DynamicPortrait portrait) head.Appearance = Appearance.From(portrait);
                 head.SkillLevels[(int)Config.PlayerSkillStrength] += 4;
+                // The difficulty moves every skill of the player's character: easy +2, normal none, medium -1, hard -2.
+                int shift = Config.Difficulty switch { Difficulty.Easy => 2, Difficulty.Medium => -1, Difficulty.Hard => -2, _ => 0 };
+                for (int i = 0; i < head.SkillLevels.Length; i++) head.SkillLevels[i] = Math.Max(1, head.SkillLevels[i] + shift);
                 head.TraitList.Clear();
                 head.TraitList.AddRange(Config.ChosenStartingTraitList.Select(t => t.Title));
             }
