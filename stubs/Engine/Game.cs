@@ -65,7 +65,7 @@ namespace Telmetra.StarDynasties.Engine
             IsInPlayerTurn = false;
             Tick();
             if (!IsRunning) return;
-            if (State.PlayerCharacter == null || !State.PlayerCharacter.IsAlive && State.PlayerHouse?.CurrentHead == null)
+            if (State.PlayerCharacter == null || !State.PlayerCharacter.IsAlive)
             {
                 End();
                 return;

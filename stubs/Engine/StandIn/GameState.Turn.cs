@@ -1,8 +1,10 @@
 // Stand-in for the Star Dynasties engine: the plain rules of a turn: world time moves one tick, the old
-// may die, couples may have children, a dead head's heir takes over the house.
+// may die, the unmarried marry, couples have children, a dead head's heir takes over the house (and the
+// player's part), what a house or faction that died out held passes on.
 using System.Linq;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.Views;
+using Telmetra.StarDynasties.Engine.Views.Views;
 
 namespace Telmetra.StarDynasties.Engine.StandIn
 {
@@ -25,12 +27,29 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             {
                 int age = character.AgeInYears;
                 // From sixty, one chance in (120 - age) each half year.
-                if (age >= 60 && Random.Next(System.Math.Max(2, 120 - age)) == 0 && character != PlayerCharacter) character.DeathTick = Tick;
+                if (age >= 60 && Random.Next(System.Math.Max(2, 120 - age)) == 0) character.DeathTick = Tick;
+            }
+            // Unmarried adults marry, now and then, someone of another house (of their faction when they can);
+            // the wife joins the husband's house.
+            bool Single(CharacterView c) => c.IsAlive && c.AgeInYears is >= 18 and <= 40 && !c.SpouseList.Any(s => s.IsAlive);
+            foreach (var man in Characters.Where(c => c.Sex == BiologicalSex.Male && Single(c)).ToList())
+            {
+                if (Random.Next(6) != 0) continue;
+                var wife = Characters.Where(c => c.Sex == BiologicalSex.Female && Single(c) && c.House != man.House)
+                    .OrderBy(c => c.Faction == man.Faction ? 0 : 1).ThenBy(c => c.ID).FirstOrDefault();
+                if (wife == null) continue;
+                Marry(man, wife);
+                wife.House?.MemberList.Remove(wife);
+                wife.House = man.House;
+                man.House?.MemberList.Add(wife);
+                wife.Location = man.Location;
             }
             foreach (var mother in Characters.Where(c => c.IsAlive && c.Sex == BiologicalSex.Female && c.AgeInYears is >= 18 and <= 42).ToList())
             {
                 var father = mother.SpouseList.FirstOrDefault(s => s.IsAlive);
-                if (father == null || Random.Next(10) != 0) continue;
+                // One chance in eight each half year; none while the house is twice as large as it can keep.
+                if (father == null || Random.Next(8) != 0) continue;
+                if (mother.House != null && mother.House.MemberList.Count(m => m.IsAlive) >= 2 * mother.House.FairPopulationLimit) continue;
                 var sex = Random.Next(2) == 0 ? BiologicalSex.Male : BiologicalSex.Female;
                 var child = AddChild(father, mother, Simulation.Appearance.CharacterNameGenerator.GetFirstName(Random, sex));
                 child.Sex = sex;
@@ -40,6 +59,19 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             }
             foreach (var house in Houses)
                 if (house.HeadCharacter == null || !house.HeadCharacter.IsAlive) house.HeadCharacter = house.Heir;
+            // A house that died out leaves its systems to its faction's leading house, or empty; a faction whose
+            // leading house died out is led by its house with the most systems; a league likewise by its largest faction.
+            foreach (var house in Houses.Where(h => h.HeadCharacter == null))
+            {
+                var heirHouse = house.Faction?.LeadingHouse is HouseView leading && leading != house && leading.HeadCharacter != null ? leading : null;
+                foreach (var system in StarSystems.Where(s => s.RulingHouse == house)) system.RulingHouse = heirHouse;
+            }
+            foreach (var faction in Factions.Where(f => f.LeadingHouse != null && f.LeadingHouse.HeadCharacter == null))
+                faction.LeadingHouse = faction.Houses.Where(h => h.HeadCharacter != null).OrderByDescending(h => h.Systems.Count()).FirstOrDefault() ?? faction.LeadingHouse;
+            foreach (var league in Leagues.Where(l => l.MasterFaction != null && l.MasterFaction.IsDead))
+                league.MasterFaction = league.Factions.Where(f => !f.IsDead).OrderByDescending(f => f.Systems.Count()).FirstOrDefault() ?? league.MasterFaction;
+            // The player plays on as the new head of the house; with no one left the line has ended.
+            if (PlayerCharacter != null && !PlayerCharacter.IsAlive && PlayerCharacter.House?.HeadCharacter is CharacterView heir) PlayerCharacter = heir;
         }
 
         /// <summary>A tutorial game: every lock closed, the entities the tutorial's messages point at, and a war to learn on.</summary>

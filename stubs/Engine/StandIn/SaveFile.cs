@@ -41,7 +41,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 ["houses"] = Array(state.Houses, h => new JsonObject
                 {
                     ["id"] = h.ID, ["name"] = h.Name, ["flag"] = WriteFlag(h.Flag), ["factions"] = WriteHistory(h.FactionHistory),
-                    ["home"] = h.HomeSystem?.ID, ["heads"] = WriteHistory(h.HeadHistory), ["members"] = Ids(h.MemberList),
+                    ["home"] = h.FirstHome?.ID, ["heads"] = WriteHistory(h.HeadHistory), ["members"] = Ids(h.MemberList),
                 }),
                 ["characters"] = Array(state.Characters, c => new JsonObject
                 {

@@ -27,7 +27,14 @@ namespace Telmetra.StarDynasties.Engine.Views
             internal set => FactionHistory.Set(State.Tick, value);
         }
 
-        public StarSystemView HomeSystem { get; internal set; }
+        /// <summary>The system the house sits in: its first home while it rules it, else another it rules, else that first home.</summary>
+        public StarSystemView HomeSystem
+        {
+            get => FirstHome == null || FirstHome.RulingHouse == this ? FirstHome : Systems.FirstOrDefault() ?? FirstHome;
+            internal set => FirstHome = value;
+        }
+
+        internal StarSystemView FirstHome { get; private set; }
 
         public IReadOnlyList<CharacterView> Members => MemberList;
 
