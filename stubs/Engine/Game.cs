@@ -74,7 +74,7 @@ namespace Telmetra.StarDynasties.Engine
         }
 
         /// <summary>Advances world time one tick and runs the rules of the turn.</summary>
-        public void Tick()
+        internal void Tick()
         {
             GameTickStarting?.Invoke(this, new GameTickStartingEventArgs(State.Tick + 1));
             State.AdvanceTick();
@@ -91,7 +91,7 @@ namespace Telmetra.StarDynasties.Engine
         {
             IsInPlayerTurn = true;
             OnPlayerTurnStarting();
-            PlayerTurnStarted?.Invoke(this, new PlayerTurnStartedEventArgs(GalaxyView.Turn));
+            PlayerTurnStarted?.Invoke(this, new PlayerTurnStartedEventArgs());
         }
 
         /// <summary>Ends the game: GameEnding, then the game stops.</summary>

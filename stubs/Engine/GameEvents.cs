@@ -53,9 +53,6 @@ namespace Telmetra.StarDynasties.Engine
 
     public class PlayerTurnStartedEventArgs : EventArgs
     {
-        public PlayerTurnStartedEventArgs(int turn) { Turn = turn; }
-
-        public int Turn { get; }
     }
 
     public class GameEndingEventArgs : EventArgs
