@@ -58,7 +58,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 ["tutorial"] = WriteTutorial(state.Tutorial),
             };
             WriteExtra(state, root);
-            File.WriteAllText(filename, root.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
+            File.WriteAllText(filename, root.ToJsonString());
         }
 
         /// <summary>Where other parts of the stand-in write their own state.</summary>
