@@ -77,8 +77,16 @@ namespace Telmetra.StarDynasties.Engine
         internal void Tick()
         {
             GameTickStarting?.Invoke(this, new GameTickStartingEventArgs(State.Tick + 1));
-            State.AdvanceTick();
-            OnTickAdvanced();
+            try
+            {
+                State.AdvanceTick();
+                OnTickAdvanced();
+            }
+            catch (Exception exception)
+            {
+                Error.Fatal(exception);
+                throw;
+            }
         }
 
         /// <summary>Where other parts of the stand-in run their own rules of the turn.</summary>
