@@ -19,19 +19,19 @@ namespace Telmetra.StarDynasties.Engine.ModProviders
             if (player == null || !player.IsAlive) yield break;
             if (player.ActionPoints > 0)
                 yield return new PlayerSuggestion(new Icon("Actions", "suggestion_actions", RGBColors.White,
-                    LazyText.Get("You have ", player.ActionPoints, " action points left this turn."), player), new SuggestedInfoView(player, "Actions"));
+                    LazyText.Get("You have ", player.ActionPoints, " action points left this turn."), player), new SuggestedInfoView(player));
             var attack = new CharacterActionView(ActionKind.Attack, player, null);
             var target = state.StarSystems.Where(s => attack.WhyNot(s) == null).OrderBy(s => state.SystemStrength(s).Total).FirstOrDefault();
             if (target != null && attack.CanPayCost)
                 yield return new PlayerSuggestion(new Icon("Attack", "suggestion_attack", RGBColors.White,
-                    LazyText.Get(target, " is within reach of your house; its strength is ", state.SystemStrength(target), "."), target), new SuggestedInfoView(target, "Military"));
+                    LazyText.Get(target, " is within reach of your house; its strength is ", state.SystemStrength(target), "."), target), new SuggestedInfoView(target));
             var heir = state.PlayerHouse?.Heir;
             if (heir != null && heir.IsAdult && !heir.IsMarried)
                 yield return new PlayerSuggestion(new Icon("Marriage", "suggestion_marriage", RGBColors.White,
-                    LazyText.Get("Your heir ", heir, " is not married."), heir), new SuggestedInfoView(heir, "Family"));
+                    LazyText.Get("Your heir ", heir, " is not married."), heir), new SuggestedInfoView(heir));
             if (player.Wealth < 25f)
                 yield return new PlayerSuggestion(new Icon("Money", "suggestion_money", RGBColors.White,
-                    LazyText.Get("Your purse is nearly empty; your vassals could be taxed."), player.House), new SuggestedInfoView(player.House, "Accounts"));
+                    LazyText.Get("Your purse is nearly empty; your vassals could be taxed."), player.House), new SuggestedInfoView(player.House));
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Telmetra.StarDynasties.Engine.OrdersBuildMenus
 {
     internal static class ActionMenu
     {
-        public static IEnumerable<CharacterActionView> For(CharacterView actor, EntityView focus)
+        public static IEnumerable<CharacterActionView> For(CharacterView actor, object focus)
         {
             if (actor == null || !actor.IsAlive) return Enumerable.Empty<CharacterActionView>();
             var items = new List<(ActionKind Kind, EntityView Target)>();

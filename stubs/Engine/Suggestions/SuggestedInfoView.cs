@@ -1,5 +1,6 @@
 // Stand-in for the Star Dynasties engine: information the engine suggests looking at: an entity and the
-// sub-panels of its panel to open.
+// sub-panels of its panel to open (none: the stand-in names no panel types of the front-end).
+using System;
 using System.Collections.Generic;
 using Telmetra.StarDynasties.Engine.Views.Views;
 
@@ -7,13 +8,9 @@ namespace Telmetra.StarDynasties.Engine.Suggestions
 {
     public sealed partial class SuggestedInfoView
     {
-        internal SuggestedInfoView(EntityView entity, params string[] infoSequence)
-        {
-            EntityView = entity;
-            InfoSequence = infoSequence;
-        }
+        internal SuggestedInfoView(EntityView entity) => EntityView = entity;
 
         public EntityView EntityView { get; }
-        public IEnumerable<string> InfoSequence { get; }
+        public IEnumerable<Type> InfoSequence => Type.EmptyTypes;
     }
 }

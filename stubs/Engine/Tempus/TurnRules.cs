@@ -1,7 +1,6 @@
 // Stand-in for the Star Dynasties engine: the order of the rules of a turn, once world time has advanced:
 // income, action points, recovery from losses, births and deaths, the heir's match, the AI, the measures.
 using Telmetra.StarDynasties.Engine.AI;
-using Telmetra.StarDynasties.Engine.GameplayComponents.IndividualGroups;
 using Telmetra.StarDynasties.Engine.GameplayComponents.TimeGroups;
 using Telmetra.StarDynasties.Engine.Orders.Economy;
 using Telmetra.StarDynasties.Engine.Simulation.Events;
@@ -14,7 +13,7 @@ namespace Telmetra.StarDynasties.Tempus
         public static void Run(GameState state)
         {
             Income.Pay(state);
-            foreach (var character in state.Characters) character.ActionPoints = Allowance.ActionPoints;
+            foreach (var character in state.Characters) character.ActionPoints = character.ActionPointsPerTurn;
             state.RecoverSystemLosses();
             LifeEvents.Raise(state);
             if (state.Tick % Periods.MarriageSearch == 0) state.SeekMatchForHeir();

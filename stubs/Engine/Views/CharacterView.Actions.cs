@@ -11,7 +11,19 @@ namespace Telmetra.StarDynasties.Engine.Views
 
         public int ActionPoints { get; internal set; } = Allowance.ActionPoints;
 
-        public LazyText ActionPointsBreakdown => LazyText.Get("Action points: <v>", ActionPoints, "</v> of ", Allowance.ActionPoints,
-            System.Environment.NewLine, "Every character has ", Allowance.ActionPoints, " action points each turn; actions spend them.");
+        /// <summary>The heads of houses have one more action point each turn.</summary>
+        public int APModifierThisTurn => IsHead ? Allowance.HeadBonus : 0;
+
+        internal int ActionPointsPerTurn => Allowance.ActionPoints + APModifierThisTurn;
+
+        public LazyText ActionPointsBreakdown
+        {
+            get
+            {
+                var text = LazyText.Get("Action points left: <v>", ActionPoints, "</v>", System.Environment.NewLine, "Each turn: ", Allowance.ActionPoints);
+                if (APModifierThisTurn != 0) text.Append(System.Environment.NewLine, "Head of ", House, ": +", APModifierThisTurn);
+                return text;
+            }
+        }
     }
 }

@@ -41,7 +41,7 @@ namespace Telmetra.StarDynasties.Engine.Views
             public IEnumerable<MoralActOutcomeView> MoralActOutcomes => Outcomes;
             public IEnumerable<SocialStatusEventView> SocialStatusEvents => StatusEvents;
             public IEnumerable<CharacterView> RelatedCharacters => Related;
-            public IEnumerable<SuggestedInfoView> SuggestedInfo => Related.Select(c => new SuggestedInfoView(c, "Details"));
+            public IEnumerable<SuggestedInfoView> SuggestedInfo => Related.Select(c => new SuggestedInfoView(c));
             internal readonly List<MoralActOutcomeView> Outcomes = new List<MoralActOutcomeView>();
             internal readonly List<SocialStatusEventView> StatusEvents = new List<SocialStatusEventView>();
             internal readonly List<CharacterView> Related = new List<CharacterView>();

@@ -5,7 +5,6 @@ using System.Linq;
 using Telmetra.StarDynasties.Engine.Diagnostics;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
-using Telmetra.StarDynasties.Engine.GameplayComponents.IndividualGroups;
 using Telmetra.StarDynasties.Engine.GameplayComponents.MessageGroups;
 using Telmetra.StarDynasties.Engine.Updates;
 
@@ -19,7 +18,7 @@ namespace Telmetra.StarDynasties.Engine.Views.Views
             {
                 case CharacterView c:
                     yield return new DebugAction("Give 100 wealth", () => c.Wealth += 100f);
-                    yield return new DebugAction("Restore action points", () => c.ActionPoints = Allowance.ActionPoints);
+                    yield return new DebugAction("Restore action points", () => c.ActionPoints = c.ActionPointsPerTurn);
                     if (visibility == DebugVisibility.Internal && c.IsAlive && !c.IsPlayerCharacter) yield return new DebugAction("Kill", () => c.DeathTick = State.Tick);
                     break;
                 case StarSystemView s when s.RulingHouse != State.PlayerHouse && State.PlayerCharacter != null:

@@ -16,6 +16,6 @@ namespace Telmetra.StarDynasties.Engine.Views
 
         public CombatResolution CombatResolution => State.CombatResolution;
 
-        public IEnumerable<CharacterActionView> GetActions(EntityView focus) => ActionMenu.For(ActionActor.Of(State), focus);
+        public IEnumerable<CharacterActionView> GetActions(object focus) => ActionMenu.For(ActionActor.Of(State), focus);
     }
 }

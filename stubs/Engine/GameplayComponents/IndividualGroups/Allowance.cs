@@ -5,5 +5,6 @@ namespace Telmetra.StarDynasties.Engine.GameplayComponents.IndividualGroups
     {
         public const float StartingWealth = 100f;
         public const int ActionPoints = 3;
+        public const int HeadBonus = 1;
     }
 }
