@@ -1,5 +1,5 @@
 // Stand-in for the Star Dynasties engine: the states an entity is in at a time (head of a house, married,
-// at war, recovering from losses), shown as icons in groups.
+// at war, ruling, fallen, recovering from losses), shown as icons in groups.
 using System.Collections.Generic;
 using System.Linq;
 using Telmetra.StarDynasties.Engine.GameplayComponents;
@@ -36,6 +36,15 @@ namespace Telmetra.StarDynasties.Engine.Simulation.States
                     var battle = state.CombatBuildup.Current;
                     if (battle != null && (battle.AttackingFleetView.Leader == c || battle.DefendingFleetView.Leader == c))
                         yield return new EntityState(2, "At war", "state_war", LazyText.Get("Leads a fleet"), c);
+                    break;
+                case HouseView h:
+                    if (h.IsRulingHouse) yield return new EntityState(0, "Ruling", "state_ruling", LazyText.Get(h, " rules ", h.Systems.Count(), " systems"), h);
+                    if (state.CombatBuildup.Current is var b && b != null && (b.AttackingFleetView.Leader.House == h || b.DefendingFleetView.Leader.House == h))
+                        yield return new EntityState(2, "At war", "state_war", LazyText.Get("Its fleet is gathering for battle"), h);
+                    break;
+                case FactionView f:
+                    if (f.IsDead) yield return new EntityState(0, "Fallen", "state_dead", LazyText.Get(f, " holds no star system"), f);
+                    else if (f.CapitalSystem != null && f.CapitalSystem.Faction != f) yield return new EntityState(0, "Capital lost", "state_war", LazyText.Get(f, " has lost its capital"), f.CapitalSystem);
                     break;
                 case StarSystemView s:
                     if (state.SystemLosses.TryGetValue(s, out var lost))
