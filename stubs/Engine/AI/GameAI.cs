@@ -103,8 +103,8 @@ namespace Telmetra.StarDynasties.Engine.AI
             foreach (var head in state.Houses.Select(h => h.CurrentHead).Where(c => c != null && c.IsAlive && c != state.PlayerCharacter).ToList())
             {
                 var options = PossibleActions(head)
-                    // The AI houses leave the player's realm alone.
-                    .Where(o => !(o.Action.Kind == ActionKind.Attack && o.Target is StarSystemView s && s.Faction != null && s.Faction == state.PlayerFaction))
+                    // The AI's wars are fought outside the player's realm: its houses neither attack nor are attacked.
+                    .Where(o => !(o.Action.Kind == ActionKind.Attack && (state.ConcernsPlayer(head) || o.Target is StarSystemView s && s.Faction != null && s.Faction == state.PlayerFaction)))
                     .Select(o => (o.Action, o.Target, Utility: Utility(o.Action, o.Target))).ToList();
                 var best = Best(options);
                 var log = new AILogNodeView(LazyText.Get(state.CurrentTime, ": ", best.Action == null ? (object)"waits" : Title(best.Action, best.Target)),

@@ -10,6 +10,7 @@ using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Views.Views;
 using Telmetra.StarDynasties.Engine.Codex.TopicGroups;
 using Telmetra.StarDynasties.Engine.Descriptions;
+using Telmetra.StarDynasties.Engine.GameplayComponents.TimeGroups;
 using Telmetra.StarDynasties.Engine.Currencies;
 using Telmetra.StarDynasties.Engine.Relations;
 
@@ -118,12 +119,15 @@ namespace Telmetra.StarDynasties.Engine.Actions
                 case ActionKind.Attack:
                     if (system == null || !system.IsColonized) return "Only a colonized star system can be attacked.";
                     if (Realm.Contains(Actor, system)) return system.GetName() + " belongs to your own realm.";
-                    if (!system.LaneList.Any(n => n.RulingHouse == Actor.House)) return "No system of your house has a lane to " + system.GetName() + ".";
+                    if (!system.LaneList.Any(n => Realm.Contains(Actor, n))) return "No system of your realm has a lane to " + system.GetName() + ".";
                     if (State.CombatBuildup.Current != null || State.CombatResolution.Current != null) return "A battle is already being fought.";
                     return null;
                 case ActionKind.LevyTax:
+                    if (Actor.Faction == null || Actor.Faction.LeadingHouse != Actor.House || !Actor.IsHead) return "Only the head of a faction's leading house levies tax.";
                     if (system == null || !system.IsColonized || system.Faction != Actor.Faction || system.RulingHouse == Actor.House)
                         return "Tax can only be levied on a house ruling a system of your faction.";
+                    if (State.LastTaxed.TryGetValue(system.RulingHouse, out int taxed) && State.Tick - taxed < Periods.TaxRest)
+                        return system.RulingHouse.GetName() + " was taxed less than " + Periods.TaxRest + " turns ago.";
                     if (system.CurrentRuler == null || system.CurrentRuler.Wealth < 1f) return system.GetName() + "'s ruler has no money left.";
                     return null;
                 case ActionKind.SendGift:

@@ -30,6 +30,8 @@ namespace Telmetra.StarDynasties.Engine.StandIn
         internal PlayerQueueChangedHandler PlayerQueueChanged;
         /// <summary>The update that led to the battle being fought, if any.</summary>
         internal VisibleUpdate CombatCause;
+        /// <summary>When each house was last taxed.</summary>
+        internal readonly Dictionary<HouseView, int> LastTaxed = new Dictionary<HouseView, int>();
 
         internal VisibleUpdate AddUpdate(string name, StarSystemView location, int importance, object[] summary,
             object[] description = null, VisibleUpdate cause = null, params string[] parameters)
@@ -89,6 +91,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                     float tax = Math.Min(CharacterActionView.TaxAmount, character.Wealth);
                     character.Wealth -= tax;
                     actor.Wealth += tax;
+                    LastTaxed[system.RulingHouse] = Tick;
                     update = AddUpdate(UpdateNames.TaxLevied, system, 2, new object[] { actor, " levies ", tax.ToString("n0"), " from ", character, " of ", system, "." });
                     update.Involve(actor, 0.05f).Involve(character, -0.2f);
                     update.StatusEventList.Add(new SocialStatusEventView(actor, -1, "levying tax on a vassal"));

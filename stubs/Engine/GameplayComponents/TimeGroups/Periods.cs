@@ -7,6 +7,8 @@ namespace Telmetra.StarDynasties.Engine.GameplayComponents.TimeGroups
         public const int MarriageSearch = 4;
         /// <summary>A secret gets harder to discover every this many turns.</summary>
         public const int SecretHardening = 2;
+        /// <summary>A house is taxed at most once in this many turns.</summary>
+        public const int TaxRest = 4;
         /// <summary>A system wins back its losses over this many turns.</summary>
         public const int LossRecovery = 5;
     }

@@ -10,6 +10,7 @@ using Telmetra.StarDynasties.Engine.Utility;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Views.Views;
 using Telmetra.StarDynasties.Engine.Mapmodes;
+using Telmetra.StarDynasties.Engine.Relations;
 
 namespace Telmetra.StarDynasties.Engine.Simulation.Map
 {
@@ -30,7 +31,7 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Map
         private string Description => kind switch
         {
             MapModeKind.Realms => "Realms: each star system in the colour of its faction",
-            MapModeKind.Expansion => "Expansion: the systems your house can reach and attack",
+            MapModeKind.Expansion => "Expansion: the systems your realm can reach and attack",
             MapModeKind.Military => "Military: the strength of each system's fleet",
             MapModeKind.Wealth => "Wealth: how rich each system's ruler is",
             _ => "Diplomacy: your own realm, your league, and the others",
@@ -54,7 +55,7 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Map
         }
 
         private bool IsReachable(StarSystemView system) =>
-            state.PlayerHouse != null && system.RulingHouse != state.PlayerHouse && system.LaneList.Any(l => l.RulingHouse == state.PlayerHouse);
+            state.PlayerCharacter != null && system.IsColonized && !Realm.Contains(state.PlayerCharacter, system) && system.LaneList.Any(l => Realm.Contains(state.PlayerCharacter, l));
 
         public void GetColors(StarSystemView system, out RGBColor color, out RGBColor contrastColor, EntityView focus)
         {
@@ -91,7 +92,7 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Map
             if (system.Faction != null) text.Append(Environment.NewLine, "Faction: ", system.Faction);
             if (system.CurrentRuler != null) text.Append(Environment.NewLine, "Ruler: ", system.CurrentRuler);
             if (kind == MapModeKind.Military || kind == MapModeKind.Expansion) text.Append(Environment.NewLine, "Strength: ", state.SystemStrength(system));
-            if (kind == MapModeKind.Expansion && IsReachable(system)) text.Append(Environment.NewLine, "Your house can attack it.");
+            if (kind == MapModeKind.Expansion && IsReachable(system)) text.Append(Environment.NewLine, "Your realm can attack it.");
             return text;
         }
 
