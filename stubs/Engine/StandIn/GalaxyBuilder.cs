@@ -31,14 +31,16 @@ namespace Telmetra.StarDynasties.Engine.StandIn
         {
             State.Seed = Config.Seed;
             State.Difficulty = Config.Difficulty;
-            State.Tick = 0;
+            // A galaxy of some age starts that many years back and lives them before the player's first turn.
+            State.Tick = -2 * Math.Max(0, Config.AgeOfGalaxyInYears);
             BuildMap();
             Progress(30);
             BuildPolities();
             Progress(70);
             foreach (var house in State.Houses) BuildFamily(house);
+            State.ReseedRandom();
+            while (State.Tick < 0) State.AdvanceTick();
             Progress(90);
-            State.Random = new Random(Config.Seed ^ 0x5eed);
         }
 
         private string NewName(int syllables) => CharacterNameGenerator.GetName(Random, syllables);
@@ -160,6 +162,9 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 State.PlayerCharacter = head;
                 if (Config.PlayerPortrait is Engine.Appearance.DynamicPortrait portrait) head.Appearance = Appearance.From(portrait);
                 head.SkillLevels[(int)Config.PlayerSkillStrength] += 4;
+                // The difficulty moves every skill of the player's character: easy +2, normal none, medium -1, hard -2.
+                int shift = Config.Difficulty switch { Difficulty.Easy => 2, Difficulty.Medium => -1, Difficulty.Hard => -2, _ => 0 };
+                for (int i = 0; i < head.SkillLevels.Length; i++) head.SkillLevels[i] = Math.Max(1, head.SkillLevels[i] + shift);
                 head.TraitList.Clear();
                 head.TraitList.AddRange(Config.ChosenStartingTraitList.Select(t => t.Title));
             }
