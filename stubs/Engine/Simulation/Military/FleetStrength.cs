@@ -11,7 +11,7 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Military
 {
     public readonly partial struct FleetStrength : IEquatable<FleetStrength>
     {
-        public static readonly int VesselCount = Enum.GetValues(typeof(Vessel)).Length;
+        internal static readonly int VesselCount = Enum.GetValues(typeof(Vessel)).Length;
         public static readonly FleetStrength Zero = new FleetStrength(new float[VesselCount]);
 
         public static readonly RGBColor InterceptorColor = new RGBColor(0.4f, 0.8f, 1f);
