@@ -64,7 +64,7 @@ namespace Telmetra.StarDynasties.Engine.Actions
         public LazyText Tooltip => InvalidReason != null ? LazyText.Get("<nv>", InvalidReason, "</nv>")
             : NeedsSystemChoice ? LazyText.Get("You will choose the star system.") : LazyText.Get();
 
-        public HelpTopic HelpTopic => ActionTopics.Of(Kind) is string id ? new HelpTopic(id) : null;
+        public HelpTopic HelpTopic => new HelpTopic(ActionTopics.Of(Kind));
 
         internal const float TaxAmount = 30f, GiftAmount = 25f;
 

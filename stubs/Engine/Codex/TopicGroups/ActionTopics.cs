@@ -7,9 +7,9 @@ namespace Telmetra.StarDynasties.Engine.Codex.TopicGroups
     {
         public static string Of(ActionKind kind) => kind switch
         {
-            ActionKind.Attack => null,
+            ActionKind.Attack => CodexTopics.Military,
             ActionKind.LevyTax => CodexTopics.Tax,
-            ActionKind.SendGift => CodexTopics.Opinion,
+            ActionKind.SendGift => CodexTopics.Diplomacy,
             _ => CodexTopics.Happiness,
         };
     }
