@@ -26,6 +26,16 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution
 
         public void AppendOutOfContextTo(LazyText text, TextContext context) => text.Append(ToString());
 
+        /// <summary>The effects of a kind, as a tactic that counters them names them.</summary>
+        public static string Describe(TacticEffectKind kind) => kind switch
+        {
+            TacticEffectKind.DamageBonus => "damage bonuses",
+            TacticEffectKind.DamageReduction => "damage reductions",
+            TacticEffectKind.RollBonus => "roll bonuses",
+            TacticEffectKind.DirectDamage => "additional damage",
+            _ => "withdrawal",
+        };
+
         public override string ToString() => Kind switch
         {
             TacticEffectKind.DamageBonus => $"+{Amount * 100:n0}% damage dealt",
@@ -65,7 +75,7 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution
         public void AppendEffectList(LazyText text)
         {
             foreach (var effect in EffectList) text.Append(System.Environment.NewLine + "  ", effect.ToString());
-            if (Counters.Length > 0) text.Append(System.Environment.NewLine + "  Counters: " + string.Join(", ", Counters));
+            if (Counters.Length > 0) text.Append(System.Environment.NewLine + "  Counters the enemy's " + string.Join(", ", System.Array.ConvertAll(Counters, TacticEffect.Describe)));
         }
 
         public override string ToString() => GetTitle();
