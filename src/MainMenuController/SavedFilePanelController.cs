@@ -1,5 +1,5 @@
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.GameLoader;
+using static Telmetra.StarDynasties.Engine.GameLoader;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.UI;
 using TMPro;

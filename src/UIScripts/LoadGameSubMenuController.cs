@@ -1,4 +1,4 @@
-using Telmetra.StarDynasties.Engine.GameLoader;
+using static Telmetra.StarDynasties.Engine.GameLoader;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.UI;
 using System;

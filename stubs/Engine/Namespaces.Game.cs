@@ -38,3 +38,6 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Traits { internal static clas
 namespace Telmetra.StarDynasties.Engine.Starmap { internal static class NamespaceMarker { } }
 namespace Telmetra.StarDynasties.Engine.Views.Components { internal static class NamespaceMarker { } }
 namespace Telmetra.StarDynasties.Engine.Views.Data { internal static class NamespaceMarker { } }
+namespace Telmetra.StarDynasties.Engine.Commands { internal static class NamespaceMarker { } }
+namespace Telmetra.StarDynasties.Engine.Commands.DataStructures { internal static class NamespaceMarker { } }
+namespace Telmetra.StarDynasties.Engine.Evaluators { internal static class NamespaceMarker { } }

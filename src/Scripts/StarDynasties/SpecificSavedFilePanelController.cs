@@ -1,6 +1,6 @@
 using System;
 using Telmetra.StarDynasties.Engine.Utility;
-using Telmetra.StarDynasties.Engine.GameLoader;
+using static Telmetra.StarDynasties.Engine.GameLoader;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.UI;
 using TMPro;
