@@ -2,13 +2,12 @@
 // doing an action (at once, or after the player has chosen its star system), and the player's queue of
 // updates and decisions ("story mode" while any is left to see).
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Telmetra.StarDynasties.Engine.Actions;
 using Telmetra.StarDynasties.Engine.Evaluator;
+using Telmetra.StarDynasties.Engine.GameplayComponents.GalacticCouncilGroups;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
-using Telmetra.StarDynasties.Engine.GameplayComponents.GalacticCouncilGroups;
 
 namespace Telmetra.StarDynasties.Engine
 {
@@ -79,7 +78,8 @@ namespace Telmetra.StarDynasties.Engine
                     return;
                 }
             }
-            Complete(action, action.Execute(null));
+            action.Execute(null);
+            Complete();
         }
 
         /// <summary>The player's answer to PlayerChooseStarSystemRequested; null cancels.</summary>
@@ -87,10 +87,12 @@ namespace Telmetra.StarDynasties.Engine
         {
             var action = actionAwaitingSystem;
             actionAwaitingSystem = null;
-            if (action != null) Complete(action, system != null && action.Execute(system));
+            if (action == null) return;
+            if (system != null) action.Execute(system);
+            Complete();
         }
 
-        private void Complete(CharacterActionView action, bool done)
+        private void Complete()
         {
             PlayerActionCompleted?.Invoke(this, new PlayerActionCompletedEventArgs());
             ShowQueueHead();
