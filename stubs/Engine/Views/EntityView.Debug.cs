@@ -21,6 +21,10 @@ namespace Telmetra.StarDynasties.Engine.Views.Views
                     yield return new DebugAction("Restore action points", () => c.ActionPoints = c.ActionPointsPerTurn);
                     if (visibility == DebugVisibility.Internal && c.IsAlive && !c.IsPlayerCharacter) yield return new DebugAction("Kill", () => c.DeathTick = State.Tick);
                     break;
+                case GalaxyView:
+                    yield return new DebugAction("Run the AI's turn", () => AI.GameAI.RunTurn(State));
+                    if (State.PlayerCharacter != null) yield return new DebugAction("Give the player 1000 wealth", () => State.PlayerCharacter.Wealth += 1000f);
+                    break;
                 case StarSystemView s when s.RulingHouse != State.PlayerHouse && State.PlayerCharacter != null:
                     yield return new DebugAction("Give to player's house", () => State.Conquer(s, State.PlayerCharacter));
                     break;
@@ -38,7 +42,8 @@ namespace Telmetra.StarDynasties.Engine.Views.Views
         public IEnumerable<DebugGetData> GetDebugGetDatas(DebugVisibility visibility)
         {
             yield return new DebugGetData("Updates about " + GetName(), () => LazyText.Get(string.Join(System.Environment.NewLine,
-                State.UpdateLog.Where(u => u.Location == this || u.RelatedCharacterViewList.Contains(this as CharacterView)).Select(u => u.TimeOccurred + ": " + u.Summary))));
+                State.UpdateLog.Where(u => this is GalaxyView || u.Location == this || u.RelatedCharacterViewList.Contains(this as CharacterView))
+                    .Select(u => u.TimeOccurred + ": " + u.Summary))));
             if (this is CharacterView c)
                 yield return new DebugGetData("AI report", () => LazyText.Get(c.GetAIPerformanceReport()));
         }
