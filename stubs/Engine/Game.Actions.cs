@@ -2,10 +2,10 @@
 // doing an action (at once, or after the player has chosen its star system), and the player's queue of
 // updates and decisions ("story mode" while any is left to see).
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Telmetra.StarDynasties.Engine.Actions;
 using Telmetra.StarDynasties.Engine.Evaluator;
+using Telmetra.StarDynasties.Engine.GameplayComponents.GalacticCouncilGroups;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
 
@@ -53,7 +53,7 @@ namespace Telmetra.StarDynasties.Engine
         public void CurrentUpdateOrDecisionSeen()
         {
             if (State.PlayerQueue.Count == 0) return;
-            var (_, decision) = State.PlayerQueue[0];
+            var decision = State.PlayerQueue[0].Decision;
             State.PlayerQueue.RemoveAt(0);
             isHeadShown = false;
             if (decision != null && decision.Chosen == null) decision.ChooseDefault();
@@ -61,7 +61,7 @@ namespace Telmetra.StarDynasties.Engine
         }
 
         /// <summary>This turn's updates, most recent last.</summary>
-        public List<VisibleUpdate> GetTurnSummary() => State.TurnSummary();
+        public TurnSummaryList GetTurnSummary() => new TurnSummaryList(State.TurnSummary());
 
         /// <summary>Does the player's action now; an action on a star system to be chosen first asks the player which.</summary>
         public void SetNextPlayerAction(CharacterActionView action)
@@ -73,12 +73,13 @@ namespace Telmetra.StarDynasties.Engine
                 if (candidates.Count > 0)
                 {
                     actionAwaitingSystem = action;
-                    PlayerChooseStarSystemRequested?.Invoke(this, new PlayerChooseStarSystemRequestEventArgs(candidates,
+                    PlayerChooseStarSystemRequested?.Invoke(this, new PlayerChooseStarSystemRequestEventArgs(action, candidates,
                         LazyText.Get("Choose the star system: ", action.GetTitle(null)), true));
                     return;
                 }
             }
-            Complete(action, action.Execute(null));
+            action.Execute(null);
+            Complete();
         }
 
         /// <summary>The player's answer to PlayerChooseStarSystemRequested; null cancels.</summary>
@@ -86,10 +87,12 @@ namespace Telmetra.StarDynasties.Engine
         {
             var action = actionAwaitingSystem;
             actionAwaitingSystem = null;
-            if (action != null) Complete(action, system != null && action.Execute(system));
+            if (action == null) return;
+            if (system != null) action.Execute(system);
+            Complete();
         }
 
-        private void Complete(CharacterActionView action, bool done)
+        private void Complete()
         {
             PlayerActionCompleted?.Invoke(this, new PlayerActionCompletedEventArgs());
             ShowQueueHead();
@@ -98,7 +101,7 @@ namespace Telmetra.StarDynasties.Engine
         partial void OnTickAdvanced()
         {
             Profiling.Run("Turn rules", State.RunTurnRules);
-            if (State.HasPlayerWon) End();
+            if (Victory.HasPlayerWon(State)) End();
         }
 
         partial void OnPlayerTurnStarting()

@@ -41,7 +41,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 ["houses"] = Array(state.Houses, h => new JsonObject
                 {
                     ["id"] = h.ID, ["name"] = h.Name, ["flag"] = WriteFlag(h.Flag), ["factions"] = WriteHistory(h.FactionHistory),
-                    ["home"] = h.HomeSystem?.ID, ["heads"] = WriteHistory(h.HeadHistory), ["members"] = Ids(h.MemberList),
+                    ["home"] = h.FirstHome?.ID, ["heads"] = WriteHistory(h.HeadHistory), ["members"] = Ids(h.MemberList),
                 }),
                 ["characters"] = Array(state.Characters, c => new JsonObject
                 {
@@ -58,7 +58,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 ["tutorial"] = WriteTutorial(state.Tutorial),
             };
             WriteExtra(state, root);
-            File.WriteAllText(filename, root.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
+            File.WriteAllText(filename, root.ToJsonString());
         }
 
         /// <summary>Where other parts of the stand-in write their own state.</summary>
@@ -235,7 +235,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             tutorial.CurrentlyShownMessageType = t["shown"] == null ? null : Type.GetType((string)t["shown"]);
             foreach (var d in t["data"].AsObject()) tutorial.Data[Enum.Parse<TutorialDataKey>(d.Key)] = Get<EntityView>(d.Value);
             ReadExtra(state, root);
-            state.Random = new Random(state.Seed ^ state.Tick);
+            state.ReseedRandom();
             return state;
         }
     }

@@ -9,6 +9,8 @@ using Telmetra.StarDynasties.Engine.Simulation.Morality;
 using Telmetra.StarDynasties.Engine.Simulation.SocialStatus;
 using Telmetra.StarDynasties.Engine.Suggestions;
 using Telmetra.StarDynasties.Engine.Text;
+using Telmetra.StarDynasties.Engine.Currencies;
+using Telmetra.StarDynasties.Engine.Decisions;
 
 namespace Telmetra.StarDynasties.Engine.Views
 {
@@ -39,7 +41,7 @@ namespace Telmetra.StarDynasties.Engine.Views
             public IEnumerable<MoralActOutcomeView> MoralActOutcomes => Outcomes;
             public IEnumerable<SocialStatusEventView> SocialStatusEvents => StatusEvents;
             public IEnumerable<CharacterView> RelatedCharacters => Related;
-            public IEnumerable<SuggestedInfoView> SuggestedInfo => Related.Select(c => new SuggestedInfoView(c, "Details"));
+            public IEnumerable<SuggestedInfoView> SuggestedInfo => Related.Select(c => new SuggestedInfoView(c));
             internal readonly List<MoralActOutcomeView> Outcomes = new List<MoralActOutcomeView>();
             internal readonly List<SocialStatusEventView> StatusEvents = new List<SocialStatusEventView>();
             internal readonly List<CharacterView> Related = new List<CharacterView>();
@@ -68,6 +70,6 @@ namespace Telmetra.StarDynasties.Engine.Views
         }
 
         /// <summary>Used when the player moves on without choosing: the first choice that can be taken.</summary>
-        internal void ChooseDefault() => SetChoice(Choices.FirstOrDefault(c => !c.IsDisabled && c.CanPayCost));
+        internal void ChooseDefault() => SetChoice(DecisionRules.DefaultChoice(this));
     }
 }

@@ -5,6 +5,8 @@ using System.Linq;
 using Telmetra.StarDynasties.Engine.Diagnostics;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
+using Telmetra.StarDynasties.Engine.GameplayComponents.MessageGroups;
+using Telmetra.StarDynasties.Engine.Updates;
 
 namespace Telmetra.StarDynasties.Engine.Views.Views
 {
@@ -16,8 +18,12 @@ namespace Telmetra.StarDynasties.Engine.Views.Views
             {
                 case CharacterView c:
                     yield return new DebugAction("Give 100 wealth", () => c.Wealth += 100f);
-                    yield return new DebugAction("Restore action points", () => c.ActionPoints = CharacterView.MaxActionPoints);
+                    yield return new DebugAction("Restore action points", () => c.ActionPoints = c.ActionPointsPerTurn);
                     if (visibility == DebugVisibility.Internal && c.IsAlive && !c.IsPlayerCharacter) yield return new DebugAction("Kill", () => c.DeathTick = State.Tick);
+                    break;
+                case GalaxyView:
+                    yield return new DebugAction("Run the AI's turn", () => AI.GameAI.RunTurn(State));
+                    if (State.PlayerCharacter != null) yield return new DebugAction("Give the player 1000 wealth", () => State.PlayerCharacter.Wealth += 1000f);
                     break;
                 case StarSystemView s when s.RulingHouse != State.PlayerHouse && State.PlayerCharacter != null:
                     yield return new DebugAction("Give to player's house", () => State.Conquer(s, State.PlayerCharacter));
@@ -36,7 +42,8 @@ namespace Telmetra.StarDynasties.Engine.Views.Views
         public IEnumerable<DebugGetData> GetDebugGetDatas(DebugVisibility visibility)
         {
             yield return new DebugGetData("Updates about " + GetName(), () => LazyText.Get(string.Join(System.Environment.NewLine,
-                State.UpdateLog.Where(u => u.Location == this || u.RelatedCharacterViewList.Contains(this as CharacterView)).Select(u => u.TimeOccurred + ": " + u.Summary))));
+                State.UpdateLog.Where(u => this is GalaxyView || u.Location == this || u.RelatedCharacterViewList.Contains(this as CharacterView))
+                    .Select(u => u.TimeOccurred + ": " + u.Summary))));
             if (this is CharacterView c)
                 yield return new DebugGetData("AI report", () => LazyText.Get(c.GetAIPerformanceReport()));
         }
@@ -54,9 +61,9 @@ namespace Telmetra.StarDynasties.Engine.Views.Views
             {
                 yield return new DebugAction("Raise an update about " + GetName(), () =>
                 {
-                    var update = State.AddUpdate("Debug.StoryEventUpdate", this as StarSystemView, 1, new object[] { "A story event about ", this, "." });
+                    var update = State.AddUpdate(UpdateNames.StoryEvent, this as StarSystemView, 1, new object[] { "A story event about ", this, "." });
                     if (this is CharacterView c) update.Involve(c, 0f);
-                    State.ShowPlayer(update, null, "it was raised from the developer tools");
+                    State.ShowPlayer(update, null, ShownReasons.DevTools);
                 });
             }
         }

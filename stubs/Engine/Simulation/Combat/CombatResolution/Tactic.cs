@@ -1,6 +1,7 @@
 // Stand-in for the Star Dynasties engine: the tactics of combat resolution, their effects and what they counter.
 using System.Collections.Generic;
 using Telmetra.StarDynasties.Engine.Text;
+using Telmetra.StarDynasties.Engine.Definitions;
 
 namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution
 {
@@ -25,6 +26,16 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution
 
         public void AppendOutOfContextTo(LazyText text, TextContext context) => text.Append(ToString());
 
+        /// <summary>The effects of a kind, as a tactic that counters them names them.</summary>
+        public static string Describe(TacticEffectKind kind) => kind switch
+        {
+            TacticEffectKind.DamageBonus => "damage bonuses",
+            TacticEffectKind.DamageReduction => "damage reductions",
+            TacticEffectKind.RollBonus => "roll bonuses",
+            TacticEffectKind.DirectDamage => "additional damage",
+            _ => "withdrawal",
+        };
+
         public override string ToString() => Kind switch
         {
             TacticEffectKind.DamageBonus => $"+{Amount * 100:n0}% damage dealt",
@@ -41,27 +52,14 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution
         public IList<ITacticEffect> EffectList { get; }
         internal readonly TacticEffectKind[] Counters;
 
-        private Tactic(string name, TacticEffectKind[] counters, params TacticEffect[] effects)
+        internal Tactic(string name, TacticEffectKind[] counters, params TacticEffect[] effects)
         {
             Name = name;
             Counters = counters;
             EffectList = effects;
         }
 
-        /// <summary>The tactics every side can pick; each counters (removes) some kinds of the enemy's effects.</summary>
-        internal static readonly IList<Tactic> All = new[]
-        {
-            new Tactic("Combat.Tactic.Assault", new[] { TacticEffectKind.RollBonus },
-                new TacticEffect(TacticEffectKind.DamageBonus, 0.25f)),
-            new Tactic("Combat.Tactic.Hold", new[] { TacticEffectKind.DamageBonus },
-                new TacticEffect(TacticEffectKind.DamageReduction, 0.25f)),
-            new Tactic("Combat.Tactic.Flank", new[] { TacticEffectKind.DamageReduction },
-                new TacticEffect(TacticEffectKind.DirectDamage, 2f)),
-            new Tactic("Combat.Tactic.Barrage", new[] { TacticEffectKind.DirectDamage },
-                new TacticEffect(TacticEffectKind.RollBonus, 0.1f)),
-            new Tactic("Combat.Tactic.Retreat", new TacticEffectKind[0],
-                new TacticEffect(TacticEffectKind.Withdraw, 0f)),
-        };
+        internal static IList<Tactic> All => TacticDefinitions.All;
 
         internal bool IsRetreat => Name == "Combat.Tactic.Retreat";
 
@@ -77,7 +75,7 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution
         public void AppendEffectList(LazyText text)
         {
             foreach (var effect in EffectList) text.Append(System.Environment.NewLine + "  ", effect.ToString());
-            if (Counters.Length > 0) text.Append(System.Environment.NewLine + "  Counters: " + string.Join(", ", Counters));
+            if (Counters.Length > 0) text.Append(System.Environment.NewLine + "  Counters the enemy's " + string.Join(", ", System.Array.ConvertAll(Counters, TacticEffect.Describe)));
         }
 
         public override string ToString() => GetTitle();
