@@ -1,6 +1,5 @@
 // Stand-in for the Star Dynasties engine: appends of values with their markup (positive, negative, neutral, colour-coded
 // by sign, signed, or in a given colour); the front-end's MarkupTranslator turns the tags into colours.
-using System;
 using System.Globalization;
 using Telmetra.StarDynasties.Engine.Text.Mokens;
 using Telmetra.StarDynasties.Engine.Utility;
@@ -21,7 +20,7 @@ namespace Telmetra.StarDynasties.Engine.Text
         /// <summary>The value in the colour of its sign.</summary>
         public static LazyText AppendColorCoded(this LazyText text, double value, string suffix = null) => text.AppendTagged(MarkupTags.ColorCoded, Format(value, null), suffix);
 
-        /// <summary>The value in the colour of its sign, with a plus sign when it is not negative.</summary>
+        /// <summary>The value in the colour of its sign, with a plus sign when it is positive.</summary>
         public static LazyText AppendColorCodedSigned(this LazyText text, double value, string format = null, string suffix = null) => text.AppendTagged(MarkupTags.Signed, Format(value, format), suffix);
 
         public static LazyText AppendInColor(this LazyText text, RGBColor color, params object[] parts) => text.Append("<color=#" + color.ToHex() + ">").Append(parts).Append("</color>");
