@@ -35,6 +35,10 @@ namespace Telmetra.StarDynasties.Engine.UI
         public event Action<CharacterView> ShowFamilyTreeRequested;
 
         internal void OnEntityClicked(ViewBase entity, PointerData pointerData) => EntityClicked?.Invoke(entity, pointerData);
+
+        internal void OnShowFamilyTreeRequested(CharacterView character) { if (character != null) ShowFamilyTreeRequested?.Invoke(character); }
+
+        internal void OnShowHierarchyRequested(HouseView house) { if (house != null) ShowHierarchyRequested?.Invoke(house); }
     }
 
     /// <summary>Makes one kind of sub-panel for the entities it is valid for.</summary>
@@ -65,7 +69,8 @@ namespace Telmetra.StarDynasties.Engine.UI
         public IEntitySubPanelSubController Create(IEntitySubPanelController controller) => create(controller);
     }
 
-    /// <summary>The overview sub-panel: who or what the entity is, where it belongs, and a button to focus on it.</summary>
+    /// <summary>The overview sub-panel: who or what the entity is, where it belongs, and buttons to focus on it and to
+    /// show the family tree of its character and the feudal hierarchy of its house.</summary>
     internal sealed class OverviewSubPanel : IEntitySubPanelSubController
     {
         private const float ButtonHeight = 32f;
@@ -73,7 +78,6 @@ namespace Telmetra.StarDynasties.Engine.UI
         private readonly UIManager manager;
         private readonly IEntitySubPanelController controller;
         private ILabelController summary;
-        private IButtonController focusButton;
         private EntityView entity;
         private UISize size;
 
@@ -89,9 +93,9 @@ namespace Telmetra.StarDynasties.Engine.UI
         {
             size = drawArea;
             summary = controller.AddLabel(new Label(), new UIRect(0, 0, drawArea.Width, drawArea.Height - ButtonHeight), TextType.Body, TextAdjustment.UpperLeft);
-            focusButton = controller.AddButton(new Button(), new UIRect(0, drawArea.Height - ButtonHeight, drawArea.Width, ButtonHeight));
-            focusButton.Set("FOCUS");
-            focusButton.Clicked += (sender, pointer) => { if (entity != null) manager.OnEntityClicked(entity, pointer); };
+            AddButton(0, "FOCUS", pointer => manager.OnEntityClicked(entity, pointer));
+            AddButton(1, "FAMILY", pointer => manager.OnShowFamilyTreeRequested(entity.GetCharacter()));
+            AddButton(2, "HIERARCHY", pointer => manager.OnShowHierarchyRequested(entity.GetHouse()));
             return size;
         }
 
@@ -107,6 +111,14 @@ namespace Telmetra.StarDynasties.Engine.UI
             AppendLine(text, "System", entity.GetStarSystem(), entity);
             summary.SetText(text);
             return size;
+        }
+
+        private void AddButton(int column, string text, Action<PointerData> clicked)
+        {
+            float width = size.Width / 3;
+            var button = controller.AddButton(new Button(), new UIRect(column * width, size.Height - ButtonHeight, width, ButtonHeight));
+            button.Set(text);
+            button.Clicked += (sender, pointer) => { if (entity != null) clicked(pointer); };
         }
 
         private static void AppendLine(LazyText text, string label, EntityView related, EntityView entity)
