@@ -12,6 +12,7 @@ namespace Telmetra.StarDynasties.Engine.Memory
         private static readonly Dictionary<Type, Stack<DisposablePooledObject>> Pools = new Dictionary<Type, Stack<DisposablePooledObject>>();
 
         private bool inPool;
+        private int capacity;
 
         /// <summary>Takes a released object of type T from its pool (keeping at most capacity), or creates one.</summary>
         protected static T Get<T>(Func<T> create, int capacity) where T : DisposablePooledObject
@@ -26,8 +27,6 @@ namespace Telmetra.StarDynasties.Engine.Memory
             }
         }
 
-        private int capacity;
-
         /// <summary>Clears the object's references before it goes back to the pool.</summary>
         protected virtual void OnRelease() { }
 
@@ -38,7 +37,7 @@ namespace Telmetra.StarDynasties.Engine.Memory
             inPool = true;
             lock (Pools)
             {
-                var pool = Pools[GetType()];
+                if (!Pools.TryGetValue(GetType(), out var pool)) Pools[GetType()] = pool = new Stack<DisposablePooledObject>();
                 if (pool.Count < capacity) pool.Push(this);
             }
         }
