@@ -36,7 +36,7 @@ namespace Telmetra.StarDynasties.Engine
         /// <summary>True while the world is not moving, so the front-end may read and act.</summary>
         public bool IsStatic => !IsRunning || IsInPlayerTurn;
 
-        public bool CanSave => IsStatic;
+        public bool CanSave() => IsStatic;
 
         public event EventHandler<PlayerTurnStartedEventArgs> PlayerTurnStarted;
 

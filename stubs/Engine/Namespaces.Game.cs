@@ -33,7 +33,6 @@ namespace Telmetra.StarDynasties.Engine.Politics { internal static class Namespa
 namespace Telmetra.StarDynasties.Engine.Services.MessageBoxServices { internal static class NamespaceMarker { } }
 namespace Telmetra.StarDynasties.Engine.Simulation.Generators { internal static class NamespaceMarker { } }
 namespace Telmetra.StarDynasties.Engine.Simulation.Interfaces { internal static class NamespaceMarker { } }
-namespace Telmetra.StarDynasties.Engine.Simulation.Politics { internal static class NamespaceMarker { } }
 namespace Telmetra.StarDynasties.Engine.Simulation.Traits { internal static class NamespaceMarker { } }
 namespace Telmetra.StarDynasties.Engine.Starmap { internal static class NamespaceMarker { } }
 namespace Telmetra.StarDynasties.Engine.Views.Components { internal static class NamespaceMarker { } }

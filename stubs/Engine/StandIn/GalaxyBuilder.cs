@@ -1,5 +1,6 @@
 // Stand-in for the Star Dynasties engine: builds a new galaxy from the seed and the player's choices
 // (star systems and lanes, leagues, factions, houses and their families). The same seed gives the same galaxy.
+using Telmetra.StarDynasties.Engine.Simulation.Politics;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -96,7 +97,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             for (int f = 0; f < FactionCount; f++)
             {
                 bool isPlayer = f == 0;
-                var faction = State.AddFaction(isPlayer && !string.IsNullOrEmpty(Config.FactionName) ? Config.FactionName : NewName(2) + " " + (f % 2 == 0 ? "Realm" : "Compact"));
+                var faction = State.AddFaction(isPlayer && !string.IsNullOrEmpty(Config.FactionName) ? Config.FactionName : "the " + NewName(2) + " " + FactionNameSet.FactionNameEndingList[f % FactionNameSet.FactionNameEndingList.Count]);
                 var territory = State.StarSystems.Where(s => capitals.OrderBy(c => Distance(c, s)).First() == capitals[f])
                     .OrderBy(s => Distance(s, capitals[f])).ToList();
                 int colonized = Math.Max(1, territory.Count * 3 / 4);

@@ -10,6 +10,11 @@ namespace Telmetra.StarDynasties.Engine.Text
         RGBColor Color { get; }
     }
 
+    /// <summary>What a LazyText appends by its name and link (the views).</summary>
+    public partial interface ITextAppendable
+    {
+    }
+
     /// <summary>A short text or icon with a longer text shown on hover, about an object (a view) that a click goes to.</summary>
     public partial interface ITextElement
     {

@@ -22,6 +22,8 @@ namespace Telmetra.StarDynasties.Engine.Utility
         }
 
         /// <summary>The text with its first letter in upper case.</summary>
+        public static bool IsNullOrEmpty(this string text) => string.IsNullOrEmpty(text);
+
         public static string UpperFirst(this string text) => string.IsNullOrEmpty(text) ? text : char.ToUpperInvariant(text[0]) + text.Substring(1);
 
         /// <summary>Fisher-Yates shuffle with the given random source.</summary>

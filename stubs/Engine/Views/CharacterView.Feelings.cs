@@ -44,8 +44,11 @@ namespace Telmetra.StarDynasties.Engine.Views
 
         public int LastAPHappinessBonus => (int)Math.Round(LastTickHappiness * 2f);
 
-        /// <summary>The feelings the character's happiness is made of.</summary>
-        public IEnumerable<Feeling> GetEmotionHierarchy()
+        /// <summary>The feelings the character's happiness is made of: in groups, or else each feeling alone.</summary>
+        public IEnumerable<Feeling> GetEmotionHierarchy(bool grouped = true) =>
+            grouped ? EmotionGroups() : EmotionGroups().SelectMany(f => f.ChildFeelingList.Count == 0 ? new[] { f } : f.ChildFeelingList);
+
+        private IEnumerable<Feeling> EmotionGroups()
         {
             var family = new List<Feeling>();
             foreach (var spouse in SpouseList)

@@ -27,6 +27,9 @@ namespace Telmetra.StarDynasties.Engine.Views
             internal set => HouseHistory.Set(State.Tick, value);
         }
 
+        /// <summary>The given name, and the house's name after it as the surname.</summary>
+        public override string GetName(bool showSurname = false) => showSurname && House != null ? Name + " " + House.Name : Name;
+
         public StarSystemView Location
         {
             get => LocationHistory.Current;

@@ -3,9 +3,11 @@
 // faction, league and star system, now or at a past time).
 using Telmetra.StarDynasties.Engine.StandIn;
 
+using Telmetra.StarDynasties.Engine.Text;
+
 namespace Telmetra.StarDynasties.Engine.Views.Views
 {
-    public abstract partial class EntityView : ViewBase
+    public abstract partial class EntityView : ViewBase, ITextAppendable
     {
         internal readonly GameState State;
 
@@ -26,7 +28,7 @@ namespace Telmetra.StarDynasties.Engine.Views.Views
         /// <summary>The stand-in's galaxy has no fog: every entity is known to the player.</summary>
         public bool IsVisible => true;
 
-        public virtual string GetName(bool isFull = false) => Name;
+        public virtual string GetName(bool showSurname = false) => Name;
 
         public CharacterView GetCharacter() => GetCharacterAtTime(null);
 

@@ -1,6 +1,8 @@
 // Stand-in for the Star Dynasties engine: a house's military: the strength of the systems it rules (as combat
 // counts it), what they hold when whole, what they win back next turn, and the head's bonuses.
 using System.Linq;
+using Telmetra.StarDynasties.Engine.CalculatedDataObjects.Data.Stars;
+using Telmetra.StarDynasties.Engine.GameplayComponents.TimeGroups;
 using Telmetra.StarDynasties.Engine.Simulation.Military;
 using Telmetra.StarDynasties.Engine.Simulation.Roles;
 using Telmetra.StarDynasties.Engine.Text;
@@ -13,8 +15,15 @@ namespace Telmetra.StarDynasties.Engine.Views
 
         public FleetStrength MaxMilitaryStrength => Systems.Aggregate(FleetStrength.Zero, (sum, s) => sum + State.SystemStrength(s) + Lost(s));
 
-        /// <summary>What the systems win back next turn: a fifth of their whole strength, at most what they lost.</summary>
-        public float MilitaryIncreaseNextTick => Systems.Sum(s => System.Math.Min(Lost(s).Total, (State.SystemStrength(s) + Lost(s)).Total * 0.2f));
+        /// <summary>What the systems win back next turn.</summary>
+        public FleetStrength MilitaryIncreaseNextTick => Systems.Aggregate(FleetStrength.Zero, (sum, s) => sum + Regained(s));
+
+        /// <summary>What the system wins back next turn, as GameState.RecoverSystemLosses counts it.</summary>
+        private FleetStrength Regained(StarSystemView system)
+        {
+            var lost = Lost(system);
+            return lost - (lost - StarMilitary.Full(system) * (1f / Periods.LossRecovery));
+        }
 
         private FleetStrength Lost(StarSystemView system) => State.SystemLosses.TryGetValue(system, out var lost) ? lost : FleetStrength.Zero;
 
