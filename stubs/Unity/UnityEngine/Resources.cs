@@ -11,8 +11,8 @@
 // A component's other keys set its fields or properties of that name: numbers, booleans, strings, enum
 // names, [x,y(,z,w)] for vectors, [r,g,b,a] for colours, [l,r,t,b] for RectOffset, [[time,value],...] for
 // AnimationCurve, arrays for arrays and lists, objects for serializable classes. A GameObject or component
-// reference is the path of an object of the prefab from its root ("" for the root, "A/B" below it); another
-// asset reference is its Resources path. Types are looked up by full or plain name in the loaded assemblies.
+// reference is the path of an object of the prefab from its root ("" for the root, "A/B" below it), or
+// "@" and the Resources path of another prefab ("@Map/Region"); another asset reference is its Resources path. Types are looked up by full or plain name in the loaded assemblies.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -153,7 +153,8 @@ namespace UnityEngine
             {
                 var path = v.GetString();
                 if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) return Resources.Load(path, type);
-                var t = path == "" ? root.transform : root.transform.Find(path) ?? throw new ArgumentException($"Prefab {root.name} has no '{path}'");
+                var t = path.StartsWith('@') ? Resources.Load<GameObject>(path[1..])?.transform ?? throw new ArgumentException($"No prefab '{path[1..]}'")
+                    : path == "" ? root.transform : root.transform.Find(path) ?? throw new ArgumentException($"Prefab {root.name} has no '{path}'");
                 return type == typeof(GameObject) ? t.gameObject : t.GetComponent(type);
             }
             if (type.IsArray)
