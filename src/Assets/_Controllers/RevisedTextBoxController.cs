@@ -41,7 +41,7 @@ internal class RevisedTextBoxController : TopLevelWindowController {
         TextBox = UIFactory.CreateWithComponent<TextRenderer>(content);
         scrollViewController.SetContents(content);
         UIFactory.SetCustomStretch(content, 0f, 0f, 1f, 1f);
-        UIFactory.AddContentSizeFitter(content, fitHorizontal:ContentSizeFitter.FitMode.Unconstrained, fitVertical: ContentSizeFitter.FitMode.PreferredSize);
+        UIFactory.AddContentSizeFitter(content, horizontalFit: ContentSizeFitter.FitMode.Unconstrained, verticalFit: ContentSizeFitter.FitMode.PreferredSize);
 
         UIFactory.SetSize(gameObject, Size);
     }

@@ -62,7 +62,7 @@ internal class StarSystemTooltipController : PooledBehaviour {
         UIFactory.AddContentSizeFitter(gameObject, ContentSizeFitter.FitMode.Unconstrained, ContentSizeFitter.FitMode.PreferredSize);
         UIFactory.AddLayoutGroup<VerticalLayoutGroup>(gameObject,
                     padding: new RectOffset(2, 2, 2, 2), childAlignment: TextAnchor.UpperLeft,
-                    controlChildWidth: true, controlChildHeight: true,
+                    childControlWidth: true, childControlHeight: true,
                     childForceExpandWidth: true, childForceExpandHeight: true);
 
         // Star System Summary.
@@ -72,7 +72,7 @@ internal class StarSystemTooltipController : PooledBehaviour {
         PowerProjectionSection = UIFactory.CreateEmpty("Power Projection", gameObject);
         UIFactory.AddLayoutGroup<VerticalLayoutGroup>(PowerProjectionSection,
             padding: new RectOffset(2, 2, 4, 2), childAlignment: TextAnchor.UpperLeft,
-            controlChildWidth: true, controlChildHeight: true,
+            childControlWidth: true, childControlHeight: true,
             childForceExpandWidth: true, childForceExpandHeight: true);
         var powerProjectionHeaderText = UIFactory.CreateWithComponent<TextRenderer>(PowerProjectionSection);
         powerProjectionHeaderText.InitializeTextRenderer(null, TextType.Dialogue, TextAlignmentOptions.Center, LazyText.Get("Military Power Projection"), TextLinkMode.Inactive);
@@ -247,7 +247,7 @@ internal class StarSystemTooltipController : PooledBehaviour {
         var cell = UIFactory.CreateEmpty("Power Projection Cell", PowerProjectionGrid);
         UIFactory.AddLayoutGroup<HorizontalLayoutGroup>(cell,
             padding: new RectOffset(2, 2, 2, 2), childAlignment: TextAnchor.UpperLeft,
-            controlChildWidth: true, controlChildHeight: true,
+            childControlWidth: true, childControlHeight: true,
             childForceExpandWidth: true, childForceExpandHeight: true);
         var characterCard = MainManager.GlobalObjectPool.Get<CharacterCardController>(cell);
         characterCard.InitializeCharacterCardController(GameManager, true, true, true, true);

@@ -3,6 +3,8 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Serialization;
 
+public delegate void PointerEventHandler(object sender, PointerEventData eventData);
+
 internal class PointerEnterHandler : ExtendedBehaviour, IPointerEnterHandler {
     public event PointerEventHandler PointerEntered;
 

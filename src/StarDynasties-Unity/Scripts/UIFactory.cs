@@ -1,0 +1,266 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Builds the interface: UI objects with a RectTransform under a parent, their layout components, their place and
+/// size against the parent, and the standard colours, sprites and materials.
+/// </summary>
+internal class UIFactory
+{
+    public static readonly UIFactory Instance = new UIFactory();
+
+    // Standard colours
+    public static readonly Color _TextNormalColor = new Color(0.86f, 0.9f, 0.92f);
+    public static readonly Color _TextFixedColor = new Color(0.6f, 0.68f, 0.72f);
+    public static readonly Color _TextInfoColor = new Color(0.45f, 0.85f, 1f);
+    public static readonly Color _TextLinkColor = new Color(1f, 0.72f, 0.3f);
+    public static readonly Color _TextLoreColor = new Color(0.78f, 0.7f, 0.55f);
+    public static readonly Color _TextBackgroundColor = new Color(0f, 0f, 0f, 0.35f);
+    public static readonly Color _ZeroValue = new Color(0.7f, 0.7f, 0.7f);
+    public static readonly Color _GeneralIconColor = new Color(0.82f, 0.43f, 0f);
+    public static readonly Color _BorderColor = new Color(0.82f, 0.43f, 0f);
+    public static readonly Color _ButtonColorNormal = new Color(0.02f, 0.14f, 0.16f, 0.9f);
+    public static readonly Color _ButtonColorHighlighted = new Color(0.1f, 0.3f, 0.34f, 0.9f);
+    public static readonly Color _ButtonColorPressed = new Color(0.82f, 0.43f, 0f, 0.9f);
+    public static readonly Color _ButtonColorDisabled = new Color(0.3f, 0.3f, 0.3f, 0.6f);
+    public static readonly Color _ChoiceColorNormal = new Color(0f, 0f, 0f, 0.5f);
+    public static readonly Color _ChoiceColorHighlighted = new Color(1f, 0.5f, 0f, 0.5f);
+    public static readonly Color _ChoiceColorPressed = new Color(1f, 0.5f, 0f, 0.25f);
+    public static readonly Color _ChoiceColorDisabled = new Color(0.5f, 0.5f, 0.5f, 0.5f);
+    private static readonly Color GeneralBackgroundColor = new Color(0.02f, 0.14f, 0.16f, 0.9f);
+    private static readonly Color TooltipBackgroundColor = new Color(0f, 0.05f, 0.07f, 0.95f);
+    private static readonly Color HighlightColor = new Color(1f, 0.85f, 0.3f);
+
+    public const float _TitleHeight = 32f;
+    public const float _TooltipDelayTime = 0.5f;
+    public static readonly Vector2 _OffsetFromMousePosition = new Vector2(16f, -16f);
+
+    // Art
+    public static readonly Sprite _BorderSprite = Resources.Load<Sprite>("UI/Border");
+    public static readonly Sprite _TooltipBorderSpriteThin = Resources.Load<Sprite>("UI/TooltipBorderThin");
+    private static readonly Sprite _TooltipBorderSprite = Resources.Load<Sprite>("UI/TooltipBorder");
+    public static readonly Sprite _ButtonSprite = Resources.Load<Sprite>("UI/Button");
+    public static readonly Material _DarkBlur = Resources.Load<Material>("Materials/DarkBlur");
+    public static readonly Material _NormalBlur = Resources.Load<Material>("Materials/NormalBlur");
+    public static readonly Font _StandardFont = Resources.Load<Font>("Fonts/Standard");
+
+    public Sprite TooltipBorderSprite => _TooltipBorderSprite;
+    public Sprite TooltipBorderSpriteThin => _TooltipBorderSpriteThin;
+
+    public static string InHighlightColor(string text)
+    {
+        return "<color=#" + HighlightColor.ToHex() + ">" + text + "</color>";
+    }
+
+    // Creating objects
+    public static GameObject CreateEmpty(GameObject parent)
+    {
+        return CreateEmpty("GameObject", parent);
+    }
+
+    public static GameObject CreateEmpty(string name = "GameObject", GameObject parent = null)
+    {
+        var gameObject = new GameObject(name ?? "GameObject", typeof(RectTransform));
+        if (parent != null)
+        {
+            gameObject.transform.SetParent(parent.transform, false);
+            gameObject.layer = parent.layer;
+        }
+        return gameObject;
+    }
+
+    public static T CreateWithComponent<T>(GameObject parent = null) where T : Component
+    {
+        return CreateWithComponent<T>(typeof(T).Name, parent);
+    }
+
+    public static T CreateWithComponent<T>(string name, GameObject parent) where T : Component
+    {
+        return CreateEmpty(name, parent).AddComponent<T>();
+    }
+
+    // Layout components
+    public static T AddLayoutGroup<T>(GameObject gameObject, RectOffset padding = null, TextAnchor childAlignment = TextAnchor.UpperLeft,
+        bool childForceExpandWidth = true, bool childForceExpandHeight = true, bool childControlWidth = true, bool childControlHeight = true,
+        float spacing = 0f, bool? controlChildSize = null, bool? childForceExpand = null) where T : HorizontalOrVerticalLayoutGroup
+    {
+        T layoutGroup = gameObject.GetAddComponent<T>();
+        layoutGroup.padding = padding ?? new RectOffset();
+        layoutGroup.childAlignment = childAlignment;
+        layoutGroup.childForceExpandWidth = childForceExpand ?? childForceExpandWidth;
+        layoutGroup.childForceExpandHeight = childForceExpand ?? childForceExpandHeight;
+        layoutGroup.childControlWidth = controlChildSize ?? childControlWidth;
+        layoutGroup.childControlHeight = controlChildSize ?? childControlHeight;
+        layoutGroup.spacing = spacing;
+        return layoutGroup;
+    }
+
+    public static LayoutElement AddLayoutElement(GameObject gameObject)
+    {
+        return AddLayoutElement(gameObject, -1f);
+    }
+
+    public static LayoutElement AddLayoutElement(GameObject gameObject, float minWidth = -1f, float minHeight = -1f, float preferredWidth = -1f,
+        float preferredHeight = -1f, float flexibleWidth = -1f, float flexibleHeight = -1f)
+    {
+        LayoutElement layoutElement = gameObject.GetAddComponent<LayoutElement>();
+        layoutElement.SetConcise(minWidth, minHeight, preferredWidth, preferredHeight, flexibleWidth, flexibleHeight);
+        return layoutElement;
+    }
+
+    public static LayoutElement AddLayoutElement(GameObject gameObject, bool ignoreLayout = false, bool flexibleWidth = false)
+    {
+        LayoutElement layoutElement = AddLayoutElement(gameObject, flexibleWidth: flexibleWidth ? 1f : -1f);
+        layoutElement.ignoreLayout = ignoreLayout;
+        return layoutElement;
+    }
+
+    public static AspectRatioFitter AddAspectLayoutElement(GameObject gameObject, float aspectRatio)
+    {
+        AspectRatioFitter fitter = gameObject.GetAddComponent<AspectRatioFitter>();
+        fitter.aspectMode = AspectRatioFitter.AspectMode.WidthControlsHeight;
+        fitter.aspectRatio = aspectRatio;
+        return fitter;
+    }
+
+    public static ContentSizeFitter AddContentSizeFitter(GameObject gameObject,
+        ContentSizeFitter.FitMode horizontalFit = ContentSizeFitter.FitMode.PreferredSize,
+        ContentSizeFitter.FitMode verticalFit = ContentSizeFitter.FitMode.PreferredSize)
+    {
+        ContentSizeFitter fitter = gameObject.GetAddComponent<ContentSizeFitter>();
+        fitter.SetConcise(horizontalFit, verticalFit);
+        return fitter;
+    }
+
+    /// <summary>Lets clicks pass through a decoration to what is below it.</summary>
+    public static CanvasGroup AddCanvasGroup(GameObject gameObject)
+    {
+        CanvasGroup canvasGroup = gameObject.GetAddComponent<CanvasGroup>();
+        canvasGroup.interactable = false;
+        canvasGroup.blocksRaycasts = false;
+        return canvasGroup;
+    }
+
+    // Backgrounds and borders
+    public static GameObject AddBorder(GameObject gameObject, bool thin = false, Color? color = null)
+    {
+        Image border = CreateWithComponent<Image>("Border", gameObject);
+        border.SetConcise(color ?? _BorderColor, thin ? _TooltipBorderSpriteThin : _BorderSprite, null, Image.Type.Sliced);
+        border.raycastTarget = false;
+        AddLayoutElement(border.gameObject, ignoreLayout: true);
+        SetCustomStretch(border.gameObject);
+        return border.gameObject;
+    }
+
+    public static void AddGeneralBackground(GameObject gameObject)
+    {
+        gameObject.GetAddComponent<Image>().SetConcise(GeneralBackgroundColor, null, _NormalBlur);
+    }
+
+    public static void AddTooltipBackground(GameObject gameObject)
+    {
+        gameObject.GetAddComponent<Image>().SetConcise(TooltipBackgroundColor, null, _DarkBlur);
+    }
+
+    public static void AddTextBackground(GameObject gameObject, Color? color = null)
+    {
+        gameObject.GetAddComponent<Image>().color = color ?? _TextBackgroundColor;
+    }
+
+    // Places and sizes against the parent. Positions are the anchored position from the named point of the parent
+    // (y grows upwards); a width or height below zero keeps the current one.
+    public static void SetPositionInFixedParent(GameObject gameObject, Rect rect)
+    {
+        // rect is measured from the parent's top left corner, y growing downwards
+        SetPosition(gameObject, new Vector2(0f, 1f), rect.x, -rect.y, rect.width, rect.height);
+    }
+
+    public static void SetPositionFromTopLeft(GameObject gameObject, float x, float y, float width = -1f, float height = -1f)
+    {
+        SetPosition(gameObject, new Vector2(0f, 1f), x, y, width, height);
+    }
+
+    public static void SetPositionFromTopMiddle(GameObject gameObject, float x, float y)
+    {
+        SetPosition(gameObject, new Vector2(0.5f, 1f), x, y, -1f, -1f);
+    }
+
+    public static void SetPositionFromTopRight(GameObject gameObject, float x, float y, float width = -1f, float height = -1f)
+    {
+        SetPosition(gameObject, new Vector2(1f, 1f), x, y, width, height);
+    }
+
+    public static void SetPositionFromBottomLeft(GameObject gameObject, float x, float y)
+    {
+        SetPosition(gameObject, new Vector2(0f, 0f), x, y, -1f, -1f);
+    }
+
+    public static void SetPositionFromBottomMiddle(GameObject gameObject, float x, float y)
+    {
+        SetPosition(gameObject, new Vector2(0.5f, 0f), x, y, -1f, -1f);
+    }
+
+    public static void SetPositionFromBottomRight(GameObject gameObject, float x, float y)
+    {
+        SetPosition(gameObject, new Vector2(1f, 0f), x, y, -1f, -1f);
+    }
+
+    public static void SetAtMidpoint(GameObject gameObject, float x, float y)
+    {
+        SetPosition(gameObject, new Vector2(0.5f, 0.5f), x, y, -1f, -1f);
+    }
+
+    private static void SetPosition(GameObject gameObject, Vector2 point, float x, float y, float width, float height)
+    {
+        RectTransform rectTransform = GetRectTransform(gameObject);
+        rectTransform.anchorMin = point;
+        rectTransform.anchorMax = point;
+        rectTransform.pivot = point;
+        rectTransform.anchoredPosition = new Vector2(x, y);
+        SetSize(gameObject, width, height);
+    }
+
+    /// <summary>Stretches between anchors given as fractions of the parent, with no offset.</summary>
+    public static void SetCustomStretch(GameObject gameObject, float minX = 0f, float minY = 0f, float maxX = 1f, float maxY = 1f)
+    {
+        RectTransform rectTransform = GetRectTransform(gameObject);
+        rectTransform.anchorMin = new Vector2(minX, minY);
+        rectTransform.anchorMax = new Vector2(maxX, maxY);
+        rectTransform.offsetMin = Vector2.zero;
+        rectTransform.offsetMax = Vector2.zero;
+    }
+
+    /// <summary>Stretches to keep rect's share of refRect (both measured from the top left, y downwards) as the parent resizes.</summary>
+    public static void SetCustomStretch(GameObject gameObject, Rect refRect, Rect rect)
+    {
+        SetCustomStretch(gameObject,
+            (rect.xMin - refRect.xMin) / refRect.width, 1f - (rect.yMax - refRect.yMin) / refRect.height,
+            (rect.xMax - refRect.xMin) / refRect.width, 1f - (rect.yMin - refRect.yMin) / refRect.height);
+    }
+
+    public static void SetSize(GameObject gameObject, Vector2 size)
+    {
+        SetSize(gameObject, size.x, size.y);
+    }
+
+    /// <summary>Sets sizeDelta; a width or height below zero keeps the current one.</summary>
+    public static void SetSize(GameObject gameObject, float width, float height)
+    {
+        RectTransform rectTransform = GetRectTransform(gameObject);
+        Vector2 size = rectTransform.sizeDelta;
+        rectTransform.sizeDelta = new Vector2(width < 0f ? size.x : width, height < 0f ? size.y : height);
+    }
+
+    /// <summary>Sets the size of the rect itself, whatever the anchors.</summary>
+    public static void SetSizeNew(GameObject gameObject, float width, float height)
+    {
+        RectTransform rectTransform = GetRectTransform(gameObject);
+        rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
+        rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
+    }
+
+    private static RectTransform GetRectTransform(GameObject gameObject)
+    {
+        return gameObject.GetAddComponent<RectTransform>();
+    }
+}
