@@ -8,6 +8,7 @@ using Telmetra.StarDynasties.Engine.Views.Views;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Assets.Scripts;
 
 internal class CharacterPanelController : FixedEntityPanel
 {

@@ -10,6 +10,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Assets.Scripts.UI;
 
 // ReSharper disable RedundantNameQualifier
 // ReSharper disable once CheckNamespace

@@ -1,5 +1,3 @@
-namespace Telmetra.StarDynasties.UnityClient.UI
-{
     using UnityEngine.EventSystems;
     using Telmetra.StarDynasties.Engine.Memory;
     using Telmetra.StarDynasties.Engine.Views.Views;
@@ -28,4 +26,3 @@ namespace Telmetra.StarDynasties.UnityClient.UI
         public PointerEventData PointerEventData { get; private set; }
         public bool CancelRequested;
     }
-}

@@ -7,6 +7,7 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Assets.Scripts;
 
 /// <summary>
 /// A fixed-size panel for presenting details about a character

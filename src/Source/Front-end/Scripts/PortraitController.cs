@@ -13,6 +13,7 @@ using Telmetra.StarDynasties.Engine.Utility;
 using Telmetra.StarDynasties.Engine.Views;
 
 using log4net;
+using Telmetra.StarDynasties.UnityClient.UI.ViewManagement;
 
 internal class PortraitController : PooledGalaxyUpdateLinkedBehaviour,
 IHoveredEntityChangedHandler

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Telmetra.StarDynasties.UnityClient.UI.ViewManagement;
 
 class ResourceManager
 {

@@ -5,8 +5,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-namespace Assets
-{
     internal class ButtonController : ExtendedBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
     {
         public Color ColorNormal { get; private set; }
@@ -284,4 +282,3 @@ namespace Assets
             Disabled
         }
     }
-}

@@ -1,8 +1,6 @@
 using Telmetra.StarDynasties.Engine.UI;
 using UnityEngine;
 
-namespace Assets
-{
     internal static class ColorManager
     {
         public static readonly Color Background;
@@ -144,4 +142,3 @@ namespace Assets
             }
         }
     }
-}

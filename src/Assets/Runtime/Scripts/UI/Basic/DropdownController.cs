@@ -5,8 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-namespace Assets
-{
     internal class DropdownController : ExtendedBehaviour
     {
         public int Value
@@ -104,4 +102,3 @@ namespace Assets
             }
         }
     }
-}

@@ -6,8 +6,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-namespace Assets
-{
     internal interface IDynamicListViewController
     {
         int NumItems { get; }
@@ -239,4 +237,3 @@ namespace Assets
 			return retVal;
 		}
     }
-}

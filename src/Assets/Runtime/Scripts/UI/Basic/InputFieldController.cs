@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-namespace Assets
-{
     internal class InputFieldController : ExtendedBehaviour
     {
 		private InputField InputField;
@@ -62,4 +60,3 @@ namespace Assets
 			}
 		}
     }
-}

@@ -1,6 +1,6 @@
 using Telmetra.StarDynasties.Engine.UI;
 using Telmetra.StarDynasties.Engine.Views;
-using Telmetra.StarDynasties.Tempus;
+using Assets.Scripts;
 using UnityEngine;
 using UnityEngine.UI;
 using Telmetra.StarDynasties.Engine;

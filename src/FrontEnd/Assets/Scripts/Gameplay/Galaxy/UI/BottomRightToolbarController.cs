@@ -8,6 +8,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Assets.Scripts.UI;
 
 internal class BottomRightToolbarController : GalaxyUpdateLinkedBehaviour {
 	public const float Height = 120f;

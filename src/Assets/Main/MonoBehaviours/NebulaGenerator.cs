@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// A nebula of the galaxy map: the particle system on the same object, scattered again from the game's seed so that
+/// a game always shows the same nebulae.
+/// </summary>
+internal class NebulaGenerator : ExtendedBehaviour
+{
+    public void InitializeNebulaGenerator(int seed)
+    {
+        ParticleSystem particles = GetComponent<ParticleSystem>();
+        particles.Stop();
+        particles.randomSeed = (uint)seed;
+        particles.Play();
+    }
+}

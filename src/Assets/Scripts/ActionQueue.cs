@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Concurrent;
+
+/// <summary>
+/// Runs work on the front-end's thread: actions added from any thread (the engine raises its events on its own)
+/// are run in order in the next Update.
+/// </summary>
+internal class ActionQueue : ExtendedBehaviour
+{
+    private readonly ConcurrentQueue<Action> Actions = new ConcurrentQueue<Action>();
+
+    public void Add(Action action)
+    {
+        Actions.Enqueue(action);
+    }
+
+    private void Update()
+    {
+        // Only what was queued before this frame; actions queued meanwhile wait for the next one.
+        for (int count = Actions.Count; count > 0 && Actions.TryDequeue(out Action action); count--)
+        {
+            action();
+        }
+    }
+}
