@@ -1,0 +1,6 @@
+/// <summary>Where the hovered entity is being hovered.</summary>
+internal enum HoveredEntityContext
+{
+    Text,
+    Portrait
+}
