@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Concurrent;
+using UnityEngine;
 
 /// <summary>
 /// Runs work on the front-end's thread: actions added from any thread (the engine raises its events on its own)
 /// are run in order in the next Update.
 /// </summary>
-internal class ActionQueue : ExtendedBehaviour
+internal class ActionQueue : MonoBehaviour
 {
     private readonly ConcurrentQueue<Action> Actions = new ConcurrentQueue<Action>();
 

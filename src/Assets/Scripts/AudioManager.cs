@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Plays the music and the sound effects (clips under Resources/Audio) at the volumes of the options.
 /// </summary>
-internal class AudioManager : ExtendedBehaviour
+internal class AudioManager : MonoBehaviour
 {
     private const float FadeTime = 1f;
 

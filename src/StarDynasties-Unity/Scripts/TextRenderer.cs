@@ -120,8 +120,9 @@ internal class TextRenderer : TextMeshProUGUI
         fontSize = FontConfigMap[TextType].FontSize;
     }
 
-    public void SetText(LazyText text)
+    public void SetText(LazyText text, TextLinkMode? linkMode = null)
     {
+        LinkMode = linkMode ?? LinkMode;
         Source = text;
         RawText = null;
         Render();

@@ -29,7 +29,6 @@ internal class UIFactory
     public static readonly Color _ChoiceColorDisabled = new Color(0.5f, 0.5f, 0.5f, 0.5f);
     private static readonly Color GeneralBackgroundColor = new Color(0.02f, 0.14f, 0.16f, 0.9f);
     private static readonly Color TooltipBackgroundColor = new Color(0f, 0.05f, 0.07f, 0.95f);
-    private static readonly Color HighlightColor = new Color(1f, 0.85f, 0.3f);
 
     public const float _TitleHeight = 32f;
     public const float _TooltipDelayTime = 0.5f;
@@ -49,7 +48,7 @@ internal class UIFactory
 
     public static string InHighlightColor(string text)
     {
-        return "<color=#" + HighlightColor.ToHex() + ">" + text + "</color>";
+        return "<color=#FFD94D>" + text + "</color>";
     }
 
     // Creating objects
@@ -84,7 +83,7 @@ internal class UIFactory
         bool childForceExpandWidth = true, bool childForceExpandHeight = true, bool childControlWidth = true, bool childControlHeight = true,
         float spacing = 0f, bool? controlChildSize = null, bool? childForceExpand = null) where T : HorizontalOrVerticalLayoutGroup
     {
-        T layoutGroup = gameObject.GetAddComponent<T>();
+        T layoutGroup = GetOrAdd<T>(gameObject);
         layoutGroup.padding = padding ?? new RectOffset();
         layoutGroup.childAlignment = childAlignment;
         layoutGroup.childForceExpandWidth = childForceExpand ?? childForceExpandWidth;
@@ -103,8 +102,13 @@ internal class UIFactory
     public static LayoutElement AddLayoutElement(GameObject gameObject, float minWidth = -1f, float minHeight = -1f, float preferredWidth = -1f,
         float preferredHeight = -1f, float flexibleWidth = -1f, float flexibleHeight = -1f)
     {
-        LayoutElement layoutElement = gameObject.GetAddComponent<LayoutElement>();
-        layoutElement.SetConcise(minWidth, minHeight, preferredWidth, preferredHeight, flexibleWidth, flexibleHeight);
+        LayoutElement layoutElement = GetOrAdd<LayoutElement>(gameObject);
+        layoutElement.minWidth = minWidth;
+        layoutElement.minHeight = minHeight;
+        layoutElement.preferredWidth = preferredWidth;
+        layoutElement.preferredHeight = preferredHeight;
+        layoutElement.flexibleWidth = flexibleWidth;
+        layoutElement.flexibleHeight = flexibleHeight;
         return layoutElement;
     }
 
@@ -117,7 +121,7 @@ internal class UIFactory
 
     public static AspectRatioFitter AddAspectLayoutElement(GameObject gameObject, float aspectRatio)
     {
-        AspectRatioFitter fitter = gameObject.GetAddComponent<AspectRatioFitter>();
+        AspectRatioFitter fitter = GetOrAdd<AspectRatioFitter>(gameObject);
         fitter.aspectMode = AspectRatioFitter.AspectMode.WidthControlsHeight;
         fitter.aspectRatio = aspectRatio;
         return fitter;
@@ -127,15 +131,16 @@ internal class UIFactory
         ContentSizeFitter.FitMode horizontalFit = ContentSizeFitter.FitMode.PreferredSize,
         ContentSizeFitter.FitMode verticalFit = ContentSizeFitter.FitMode.PreferredSize)
     {
-        ContentSizeFitter fitter = gameObject.GetAddComponent<ContentSizeFitter>();
-        fitter.SetConcise(horizontalFit, verticalFit);
+        ContentSizeFitter fitter = GetOrAdd<ContentSizeFitter>(gameObject);
+        fitter.horizontalFit = horizontalFit;
+        fitter.verticalFit = verticalFit;
         return fitter;
     }
 
     /// <summary>Lets clicks pass through a decoration to what is below it.</summary>
     public static CanvasGroup AddCanvasGroup(GameObject gameObject)
     {
-        CanvasGroup canvasGroup = gameObject.GetAddComponent<CanvasGroup>();
+        CanvasGroup canvasGroup = GetOrAdd<CanvasGroup>(gameObject);
         canvasGroup.interactable = false;
         canvasGroup.blocksRaycasts = false;
         return canvasGroup;
@@ -145,7 +150,8 @@ internal class UIFactory
     public static GameObject AddBorder(GameObject gameObject, bool thin = false, Color? color = null)
     {
         Image border = CreateWithComponent<Image>("Border", gameObject);
-        border.SetConcise(color ?? _BorderColor, thin ? _TooltipBorderSpriteThin : _BorderSprite, null, Image.Type.Sliced);
+        SetImage(border, color ?? _BorderColor, thin ? _TooltipBorderSpriteThin : _BorderSprite, null);
+        border.type = Image.Type.Sliced;
         border.raycastTarget = false;
         AddLayoutElement(border.gameObject, ignoreLayout: true);
         SetCustomStretch(border.gameObject);
@@ -154,17 +160,17 @@ internal class UIFactory
 
     public static void AddGeneralBackground(GameObject gameObject)
     {
-        gameObject.GetAddComponent<Image>().SetConcise(GeneralBackgroundColor, null, _NormalBlur);
+        SetImage(GetOrAdd<Image>(gameObject), GeneralBackgroundColor, null, _NormalBlur);
     }
 
     public static void AddTooltipBackground(GameObject gameObject)
     {
-        gameObject.GetAddComponent<Image>().SetConcise(TooltipBackgroundColor, null, _DarkBlur);
+        SetImage(GetOrAdd<Image>(gameObject), TooltipBackgroundColor, null, _DarkBlur);
     }
 
     public static void AddTextBackground(GameObject gameObject, Color? color = null)
     {
-        gameObject.GetAddComponent<Image>().color = color ?? _TextBackgroundColor;
+        GetOrAdd<Image>(gameObject).color = color ?? _TextBackgroundColor;
     }
 
     // Places and sizes against the parent. Positions are the anchored position from the named point of the parent
@@ -261,6 +267,19 @@ internal class UIFactory
 
     private static RectTransform GetRectTransform(GameObject gameObject)
     {
-        return gameObject.GetAddComponent<RectTransform>();
+        return GetOrAdd<RectTransform>(gameObject);
+    }
+
+    private static T GetOrAdd<T>(GameObject gameObject) where T : Component
+    {
+        T component = gameObject.GetComponent<T>();
+        return component != null ? component : gameObject.AddComponent<T>();
+    }
+
+    private static void SetImage(Image image, Color color, Sprite sprite, Material material)
+    {
+        image.color = color;
+        image.sprite = sprite;
+        image.material = material;
     }
 }

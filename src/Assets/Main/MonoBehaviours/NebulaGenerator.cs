@@ -4,7 +4,7 @@ using UnityEngine;
 /// A nebula of the galaxy map: the particle system on the same object, scattered again from the game's seed so that
 /// a game always shows the same nebulae.
 /// </summary>
-internal class NebulaGenerator : ExtendedBehaviour
+internal class NebulaGenerator : MonoBehaviour
 {
     public void InitializeNebulaGenerator(int seed)
     {

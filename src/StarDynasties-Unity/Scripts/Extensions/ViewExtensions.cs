@@ -1,0 +1,41 @@
+using Telmetra.StarDynasties.Engine.UI;
+using Telmetra.StarDynasties.Engine.Utility;
+using UnityEngine;
+
+/// <summary>Turns the engine's colours and interface geometry into Unity's, and back.</summary>
+internal static class ViewExtensions
+{
+    /// <summary>The backdrops a star system's close-up can have.</summary>
+    public enum StarBackground
+    {
+        Dark,
+        Nebula,
+        Cluster
+    }
+
+    public static Color ToColor(this RGBColor color)
+    {
+        return new Color(color.R, color.G, color.B, color.A);
+    }
+
+    /// <summary>A rect measured from the parent's top left corner, as UIFactory.SetPositionInFixedParent takes it.</summary>
+    public static Rect ToRect(this UIRect rect)
+    {
+        return new Rect(rect.X, rect.Y, rect.Width, rect.Height);
+    }
+
+    public static UIRect ToUIRect(this Rect rect)
+    {
+        return new UIRect(rect.x, rect.y, rect.width, rect.height);
+    }
+
+    public static Vector2 ToVector2(this UISize size)
+    {
+        return new Vector2(size.Width, size.Height);
+    }
+
+    public static Vector2 ToVector2(this UIPoint point)
+    {
+        return new Vector2(point.X, point.Y);
+    }
+}
