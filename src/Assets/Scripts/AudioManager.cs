@@ -30,7 +30,6 @@ internal class AudioManager : MonoBehaviour
     private void Awake()
     {
         MusicSource = gameObject.AddComponent<AudioSource>();
-        MusicSource.loop = true;
         EffectSource = gameObject.AddComponent<AudioSource>();
         SeparateEffectsSource = gameObject.AddComponent<AudioSource>();
         ReloadSettings();
@@ -52,18 +51,16 @@ internal class AudioManager : MonoBehaviour
         EffectSource.Play();
     }
 
-    /// <summary>Plays an effect over whatever else is playing.</summary>
+    /// <summary>Plays an effect alongside the one playing.</summary>
     public void PlayEffectSeperately(string name)
     {
-        SeparateEffectsSource.PlayOneShot(GetClip(name), 1f);
+        SeparateEffectsSource.clip = GetClip(name);
+        SeparateEffectsSource.Play();
     }
 
     public void FadeoutEffect()
     {
-        if (EffectSource.isPlaying)
-        {
-            StartCoroutine(FadeOut(EffectSource, null));
-        }
+        StartCoroutine(FadeOut(EffectSource, null));
     }
 
     public void StartMusicImmediately(AudioClip clip)
@@ -76,7 +73,7 @@ internal class AudioManager : MonoBehaviour
 
     public void StartMusicFadeoutCurrent(AudioClip clip)
     {
-        if (MusicSource.isPlaying)
+        if (MusicSource.clip != null)
         {
             StartCoroutine(FadeOut(MusicSource, clip));
         }

@@ -30,7 +30,6 @@ internal class CameraPool : ExtendedBehaviour
     /// <summary>Clears the camera to the colour of a star system's background, or to nothing for a transparent render.</summary>
     public void SetCameraBackground(GameManager gameManager, Camera camera, ViewExtensions.StarBackground background, bool transparent)
     {
-        camera.clearFlags = CameraClearFlags.SolidColor;
         camera.backgroundColor = transparent ? Color.clear : BackgroundColor(background);
     }
 

@@ -9,7 +9,6 @@ internal class NebulaGenerator : MonoBehaviour
     public void InitializeNebulaGenerator(int seed)
     {
         ParticleSystem particles = GetComponent<ParticleSystem>();
-        particles.Stop();
         particles.randomSeed = (uint)seed;
         particles.Play();
     }
