@@ -30,7 +30,7 @@ internal class CameraPool : ExtendedBehaviour
     /// <summary>Clears the camera to the colour of a star system's background, or to nothing for a transparent render.</summary>
     public void SetCameraBackground(GameManager gameManager, Camera camera, ViewExtensions.StarBackground background, bool transparent)
     {
-        camera.backgroundColor = transparent ? Color.clear : BackgroundColor(background);
+        camera.backgroundColor = transparent ? new Color(0f, 0f, 0f, 0f) : BackgroundColor(background);
     }
 
     /// <summary>The texture that shows the star system's flag, made once per game.</summary>

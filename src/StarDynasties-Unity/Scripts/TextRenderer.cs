@@ -82,7 +82,6 @@ internal class TextRenderer : TextMeshProUGUI
         this.alignment = textAlignmentOptions ?? alignment;
         LinkMode = linkMode ?? textLinkMode;
         this.color = color ?? textColor ?? UIFactory._TextNormalColor;
-        richText = true;
         FitToContent = fitToContent;
         UnderlineColor = underlineColor;
         if (GameManager != null && LinkMode == TextLinkMode.Active)
