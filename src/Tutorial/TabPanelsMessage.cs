@@ -1,4 +1,3 @@
-
 using UnityEngine;
 
 internal class TabPanelsMessage : TutorialMessage
