@@ -37,6 +37,7 @@ internal class TextRenderer : TextMeshProUGUI
     private string RawText;
     private LazyText BackingTooltip;
     private Color? UnderlineColor;
+    private TextLinkMode LinkMode;
     private bool FitToContent;
     private LazyText Provider;
     private string ProvidedText;
@@ -44,7 +45,6 @@ internal class TextRenderer : TextMeshProUGUI
     public GameObject ContainerObject => Container != null ? Container : gameObject;
     public LayoutElement ContainerLayoutElement => ContainerObject.GetAddComponent<LayoutElement>();
     public TextType TextType { get; private set; }
-    public TextLinkMode LinkMode { get; private set; }
     public EntityDragHandler DragHandler { get; private set; }
     /// <summary>Links cut off by truncation keep their closing tag.</summary>
     public bool FixTruncatedLinks { get; set; }
