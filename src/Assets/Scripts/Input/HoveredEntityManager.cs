@@ -12,7 +12,7 @@ namespace Telmetra.StarDynasties.UnityClient.UI.ViewManagement
     using Telmetra.StarDynasties.Engine.Memory.Pooling;
     using Telmetra.StarDynasties.Engine.Views;
     using Telmetra.StarDynasties.Engine.Views.Views;
-    using Telmetra.StarDynasties.Utility;
+    using Telmetra.StarDynasties.Engine.Utility;
 
     internal class HoveredEntityManager : ExtendedBehaviour
     {
