@@ -1,3 +1,4 @@
+using Telmetra.StarDynasties.Engine.UI;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -9,26 +10,26 @@ internal class UIFactory
 {
     public static readonly UIFactory Instance = new UIFactory();
 
-    // Standard colours
-    public static readonly Color _TextNormalColor = new Color(0.86f, 0.9f, 0.92f);
-    public static readonly Color _TextFixedColor = new Color(0.6f, 0.68f, 0.72f);
-    public static readonly Color _TextInfoColor = new Color(0.45f, 0.85f, 1f);
-    public static readonly Color _TextLinkColor = new Color(1f, 0.72f, 0.3f);
+    // Standard colours: the game's palette
+    public static readonly Color _TextNormalColor = ColorLibrary.TextNormal.ToColor();
+    public static readonly Color _TextFixedColor = ColorLibrary.TextDarker.ToColor();
+    public static readonly Color _TextInfoColor = ColorLibrary.Cyan.ToColor();
+    public static readonly Color _TextLinkColor = ColorLibrary.TextTooltipped.ToColor();
     public static readonly Color _TextLoreColor = new Color(0.78f, 0.7f, 0.55f);
     public static readonly Color _TextBackgroundColor = new Color(0f, 0f, 0f, 0.35f);
-    public static readonly Color _ZeroValue = new Color(0.7f, 0.7f, 0.7f);
-    public static readonly Color _GeneralIconColor = new Color(0.82f, 0.43f, 0f);
-    public static readonly Color _BorderColor = new Color(0.82f, 0.43f, 0f);
-    public static readonly Color _ButtonColorNormal = new Color(0.02f, 0.14f, 0.16f, 0.9f);
-    public static readonly Color _ButtonColorHighlighted = new Color(0.1f, 0.3f, 0.34f, 0.9f);
-    public static readonly Color _ButtonColorPressed = new Color(0.82f, 0.43f, 0f, 0.9f);
-    public static readonly Color _ButtonColorDisabled = new Color(0.3f, 0.3f, 0.3f, 0.6f);
+    public static readonly Color _ZeroValue = ColorLibrary.TextDarker.ToColor();
+    public static readonly Color _GeneralIconColor = ColorLibrary.UIHighlighted.ToColor();
+    public static readonly Color _BorderColor = ColorLibrary.UIHighlighted.ToColor();
+    public static readonly Color _ButtonColorNormal = ColorLibrary.Header.ToColor();
+    public static readonly Color _ButtonColorHighlighted = ColorLibrary.UIHighlightedDarker.ToColor();
+    public static readonly Color _ButtonColorPressed = ColorLibrary.UIHighlighted.ToColor();
+    public static readonly Color _ButtonColorDisabled = ColorLibrary.Disabled.ToColor();
     public static readonly Color _ChoiceColorNormal = new Color(0f, 0f, 0f, 0.5f);
     public static readonly Color _ChoiceColorHighlighted = new Color(1f, 0.5f, 0f, 0.5f);
     public static readonly Color _ChoiceColorPressed = new Color(1f, 0.5f, 0f, 0.25f);
     public static readonly Color _ChoiceColorDisabled = new Color(0.5f, 0.5f, 0.5f, 0.5f);
-    private static readonly Color GeneralBackgroundColor = new Color(0.02f, 0.14f, 0.16f, 0.9f);
-    private static readonly Color TooltipBackgroundColor = new Color(0f, 0.05f, 0.07f, 0.95f);
+    private static readonly Color GeneralBackgroundColor = ColorLibrary.Background.ToColor();
+    private static readonly Color TooltipBackgroundColor = ColorLibrary.TextBox.ToColor();
 
     public const float _TitleHeight = 32f;
     public const float _TooltipDelayTime = 0.5f;
@@ -48,7 +49,7 @@ internal class UIFactory
 
     public static string InHighlightColor(string text)
     {
-        return "<color=#FFD94D>" + text + "</color>";
+        return "<color=#" + ColorLibrary.TextHighlighted.ToHex() + ">" + text + "</color>";
     }
 
     // Creating objects
