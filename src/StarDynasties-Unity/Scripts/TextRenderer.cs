@@ -33,6 +33,7 @@ internal class TextRenderer : TextMeshProUGUI
     private GameObject Container;
     private GameManager GameManager;
     private TooltipController TooltipController;
+    private PointerClickHandler LinkClickHandler;
     private LazyText Source;
     private string RawText;
     private LazyText BackingTooltip;
@@ -89,7 +90,6 @@ internal class TextRenderer : TextMeshProUGUI
             if (DragHandler == null)
             {
                 DragHandler = gameObject.AddComponent<EntityDragHandler>();
-                gameObject.AddComponent<PointerClickHandler>().PointerClicked += OnPointerClicked;
             }
             DragHandler.InitializeEntityDragHandler(GameManager);
         }
@@ -194,6 +194,12 @@ internal class TextRenderer : TextMeshProUGUI
         if (FitToContent)
         {
             ContainerLayoutElement.preferredHeight = Math.Max(GetPreferredValues(rectTransform.rect.width, 0f).y, FontConfigMap[TextType].MinimumPixelHeight);
+        }
+        // Only a text with a link takes clicks; any other leaves them to what it lies on.
+        if (LinkMode == TextLinkMode.Active && GameManager != null && LinkClickHandler == null && FirstLink() != null)
+        {
+            LinkClickHandler = gameObject.AddComponent<PointerClickHandler>();
+            LinkClickHandler.PointerClicked += OnPointerClicked;
         }
         UpdateTooltip();
     }
