@@ -13,7 +13,7 @@ internal class AudioManager : MonoBehaviour
     private AudioSource MusicSource;
     private AudioSource EffectSource;
     private AudioSource SeparateEffectsSource;
-    private AudioSource FadingSource;
+    private readonly HashSet<AudioSource> FadingSources = new HashSet<AudioSource>();
 
     public float MusicVolume
     {
@@ -86,26 +86,22 @@ internal class AudioManager : MonoBehaviour
     /// <summary>Stops a fade of the source; the fade sees it and ends.</summary>
     private void CancelFade(AudioSource source)
     {
-        if (FadingSource == source)
-        {
-            FadingSource = null;
-        }
+        FadingSources.Remove(source);
     }
 
     private IEnumerator FadeOut(AudioSource source, AudioClip next)
     {
-        FadingSource = source;
+        FadingSources.Add(source);
         float startVolume = source.volume;
-        for (float time = 0f; time < FadeTime && FadingSource == source; time += Time.deltaTime)
+        for (float time = 0f; time < FadeTime && FadingSources.Contains(source); time += Time.deltaTime)
         {
             source.volume = startVolume * (1f - time / FadeTime);
             yield return null;
         }
-        if (FadingSource != source)
+        if (!FadingSources.Remove(source))
         {
             yield break;
         }
-        FadingSource = null;
         source.Stop();
         if (next != null)
         {
