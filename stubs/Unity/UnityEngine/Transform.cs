@@ -1,5 +1,6 @@
 // Stand-in for Unity (UnityEngine.Transform): the hierarchy (parent, ordered children, Find by path)
-// and position and scale (no rotation: the client never rotates).
+// and position and scale; a rotation is kept but does not turn positions (the client only copies the
+// camera's, which never turns).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -19,6 +20,7 @@ namespace UnityEngine
 
         internal virtual Vector3 localPosition { get => localPos; set => localPos = value; }
         public Vector3 localScale { get => scale; set => scale = value; }
+        public Quaternion rotation { get; set; } = Quaternion.identity;
         internal Vector3 lossyScale => parentT == null ? scale : Vector3.Scale(parentT.lossyScale, scale);
 
         public Vector3 position
@@ -87,6 +89,7 @@ namespace UnityEngine
         {
             localPos = t.localPos;
             scale = t.scale;
+            rotation = t.rotation;
         }
 
         /// <summary>Puts a RectTransform in place of the plain Transform, as AddComponent&lt;RectTransform&gt; does.</summary>
@@ -96,6 +99,7 @@ namespace UnityEngine
             t.parentT = parentT;
             t.localPos = localPos;
             t.scale = scale;
+            t.rotation = rotation;
             t.children.AddRange(children);
             foreach (var c in children) c.parentT = t;
             if (parentT != null) parentT.children[parentT.children.IndexOf(this)] = t;
