@@ -36,13 +36,13 @@ namespace UnityEngine.UI
         public RectOffset padding { get; set; } = new();
         public TextAnchor childAlignment { get; set; }
 
-        protected RectTransform Rect => transform as RectTransform;
+        protected RectTransform rectTransform => transform as RectTransform;
         protected float Padding(int axis) => axis == 0 ? padding.left + padding.right : padding.top + padding.bottom;
         protected float Start(int axis) => axis == 0 ? padding.left : padding.top;
         /// <summary>Where the free space goes along an axis: 0 all after the children (left/top), 1 all before.</summary>
         protected float Align(int axis) => (axis == 0 ? (int)childAlignment % 3 : (int)childAlignment / 3) * 0.5f;
 
-        protected List<RectTransform> Children => Rect.children.OfType<RectTransform>()
+        protected List<RectTransform> Children => rectTransform.children.OfType<RectTransform>()
             .Where(c => c.gameObject.activeInHierarchy && LayoutRebuilder.Active<LayoutElement>(c) is not { ignoreLayout: true }).ToList();
 
         /// <summary>Minimum and preferred size of the group along an axis.</summary>
@@ -66,7 +66,7 @@ namespace UnityEngine.UI
             child.anchoredPosition = p;
         }
 
-        void LateUpdate() => LayoutRebuilder.RebuildRootOnce(Rect);
+        void LateUpdate() => LayoutRebuilder.RebuildRootOnce(rectTransform);
     }
 
     public abstract partial class HorizontalOrVerticalLayoutGroup : LayoutGroup
@@ -100,7 +100,7 @@ namespace UnityEngine.UI
         internal override void SetChildren(int axis)
         {
             var children = Children;
-            var inner = Rect.rect.size[axis] - Padding(axis);
+            var inner = rectTransform.rect.size[axis] - Padding(axis);
             var sizes = children.Select(c => Of(c, axis)).ToList();
             if (axis != MainAxis)
             {
@@ -134,8 +134,8 @@ namespace UnityEngine.UI
 
     public partial class GridLayoutGroup : LayoutGroup
     {
-        public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
-        public enum Axis { Horizontal, Vertical }
+        public enum Corner { UpperLeft }
+        public enum Axis { Horizontal }
         public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
 
         public Vector2 cellSize { get; set; } = new(100f, 100f);
@@ -145,21 +145,18 @@ namespace UnityEngine.UI
         public Constraint constraint { get; set; }
         public int constraintCount { get; set; } = 2;
 
-        int Fitting(int axis) => Math.Max(1, (int)Math.Floor((Rect.rect.size[axis] - Padding(axis) + spacing[axis] + 0.001f) / (cellSize[axis] + spacing[axis])));
-
-        /// <summary>Columns and rows for n cells: as constrained, else as many as fit along the start axis.</summary>
-        (int columns, int rows) Grid(int n)
+        /// <summary>Cells fill rows from the upper left: as many columns as constrained (or as the rows need), else as fit the width.</summary>
+        int Columns => constraint switch
         {
-            int Other(int count) => Math.Max(1, (n + count - 1) / count);
-            if (constraint == Constraint.FixedColumnCount) return (constraintCount, Other(constraintCount));
-            if (constraint == Constraint.FixedRowCount) return (Other(constraintCount), constraintCount);
-            return startAxis == Axis.Horizontal ? (Fitting(0), Other(Fitting(0))) : (Other(Fitting(1)), Fitting(1));
-        }
+            Constraint.FixedColumnCount => Math.Max(1, constraintCount),
+            Constraint.FixedRowCount => Math.Max(1, (Children.Count + constraintCount - 1) / Math.Max(1, constraintCount)),
+            _ => Math.Max(1, (int)Math.Floor((rectTransform.rect.width - Padding(0) + spacing.x + 0.001f) / (cellSize.x + spacing.x))),
+        };
 
         internal override (float min, float preferred) Sizes(int axis)
         {
             var n = Children.Count;
-            var count = axis == 0 && constraint == Constraint.Flexible ? (int)Math.Ceiling(Math.Sqrt(n)) : axis == 0 ? Grid(n).columns : Grid(n).rows;
+            var count = axis == 1 ? (n + Columns - 1) / Columns : constraint == Constraint.Flexible ? (int)Math.Ceiling(Math.Sqrt(n)) : Columns;
             var size = Padding(axis) + count * cellSize[axis] + Math.Max(0, count - 1) * spacing[axis];
             return (axis == 0 && constraint == Constraint.Flexible ? Padding(0) + cellSize.x : size, size);
         }
@@ -167,25 +164,19 @@ namespace UnityEngine.UI
         internal override void SetChildren(int axis)
         {
             var children = Children;
-            var (columns, rows) = Grid(children.Count);
-            int n = children.Count, across = startAxis == Axis.Horizontal ? Math.Min(columns, n) : Math.Min(rows, n);
-            var lines = Math.Max(1, (axis == 0) == (startAxis == Axis.Horizontal) ? across : (n + across - 1) / Math.Max(1, across));
+            var columns = Columns;
+            var lines = axis == 0 ? Math.Min(columns, children.Count) : (children.Count + columns - 1) / columns;
             var used = lines * cellSize[axis] + Math.Max(0, lines - 1) * spacing[axis];
-            var start = Start(axis) + (Rect.rect.size[axis] - Padding(axis) - used) * Align(axis);
-            var flip = axis == 0 ? (int)startCorner % 2 == 1 : (int)startCorner / 2 == 1;
+            var start = Start(axis) + (rectTransform.rect.size[axis] - Padding(axis) - used) * Align(axis);
             for (var i = 0; i < children.Count; i++)
-            {
-                var index = startAxis == Axis.Horizontal ? (axis == 0 ? i % columns : i / columns) : (axis == 0 ? i / rows : i % rows);
-                if (flip) index = lines - 1 - index;
-                Place(children[i], axis, start + index * (cellSize[axis] + spacing[axis]), cellSize[axis]);
-            }
+                Place(children[i], axis, start + (axis == 0 ? i % columns : i / columns) * (cellSize[axis] + spacing[axis]), cellSize[axis]);
         }
     }
 
     [RequireComponent(typeof(RectTransform))]
     public partial class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
+        public enum FitMode { Unconstrained, PreferredSize }
 
         public FitMode horizontalFit { get; set; }
         public FitMode verticalFit { get; set; }

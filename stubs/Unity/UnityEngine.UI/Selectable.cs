@@ -18,7 +18,7 @@ namespace UnityEngine.UI
         public float fadeDuration { get; set; }
     }
 
-    public partial class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    public partial class Selectable : UIBehaviour, IPointerDownHandler
     {
         public bool interactable { get; set; } = true;
         public Graphic targetGraphic { get; set; }
@@ -28,10 +28,7 @@ namespace UnityEngine.UI
             disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1f, fadeDuration = 0.1f,
         };
 
-        public virtual bool IsInteractable()
-        {
-            return interactable && !AnyGroup(this, g => !g.interactable);
-        }
+        protected bool IsInteractable() => interactable && !AnyGroup(this, g => !g.interactable);
 
         /// <summary>Whether an enabled CanvasGroup on the object or a parent matches.</summary>
         internal static bool AnyGroup(Component c, Func<CanvasGroup, bool> match)
@@ -48,23 +45,15 @@ namespace UnityEngine.UI
             if (Usable(eventData) && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject);
         }
 
-        public virtual void OnPointerUp(PointerEventData eventData) { }
-        public virtual void OnPointerEnter(PointerEventData eventData) { }
-        public virtual void OnPointerExit(PointerEventData eventData) { }
-        public virtual void OnSelect(BaseEventData eventData) { }
-        public virtual void OnDeselect(BaseEventData eventData) { }
 
         /// <summary>The pointer's place along an axis of this object's rectangle, 0 to 1.</summary>
-        protected float Along(PointerEventData eventData, int axis, RectTransform area = null)
+        protected float Along(PointerEventData eventData, int axis)
         {
-            area ??= rectTransform;
             var corners = new Vector3[4];
-            area.GetWorldCorners(corners);
+            ((RectTransform)transform).GetWorldCorners(corners);
             var length = corners[2][axis] - corners[0][axis];
             return length <= 0f ? 0.5f : Mathf.Clamp01((eventData.position[axis] - corners[0][axis]) / length);
         }
-
-        RectTransform rectTransform => transform as RectTransform;
     }
 
     public partial class Toggle : Selectable, IPointerClickHandler
@@ -100,19 +89,16 @@ namespace UnityEngine.UI
 
     public partial class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         public partial class SliderEvent : UnityEvent<float> { }
 
         float current, min, max = 1f;
         bool whole;
 
-        public Direction direction { get; set; }
         public SliderEvent onValueChanged { get; set; } = new();
         public float minValue { get => min; set { min = value; Set(current); } }
         public float maxValue { get => max; set { max = value; Set(current); } }
         public bool wholeNumbers { get => whole; set { whole = value; Set(current); } }
         public float value { get => current; set => Set(value); }
-        public float normalizedValue { get => Mathf.Approximately(min, max) ? 0f : Mathf.InverseLerp(min, max, current); set => this.value = Mathf.Lerp(min, max, value); }
 
         void Set(float v)
         {
@@ -123,12 +109,8 @@ namespace UnityEngine.UI
             onValueChanged?.Invoke(v);
         }
 
-        void FollowPointer(PointerEventData eventData)
-        {
-            var vertical = direction is Direction.BottomToTop or Direction.TopToBottom;
-            var t = Along(eventData, vertical ? 1 : 0);
-            normalizedValue = direction is Direction.RightToLeft or Direction.TopToBottom ? 1f - t : t;
-        }
+        /// <summary>Left to right: the pointer's place along the slider sets the value.</summary>
+        void FollowPointer(PointerEventData eventData) => value = Mathf.Lerp(min, max, Along(eventData, 0));
 
         public override void OnPointerDown(PointerEventData eventData)
         {
@@ -147,7 +129,6 @@ namespace UnityEngine.UI
         float current;
 
         public ScrollEvent onValueChanged { get; set; } = new();
-        public float size { get; set; } = 0.2f;
         public float value { get => current; set => Set(value, true); }
 
         internal void Set(float v, bool notify)
