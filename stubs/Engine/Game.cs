@@ -28,7 +28,7 @@ namespace Telmetra.StarDynasties.Engine
 
         public TutorialStateManager TutorialStateManager => State.Tutorial;
 
-        public bool IsRunning { get; private set; }
+        internal bool IsRunning { get; private set; }
 
         /// <summary>True while the player's turn waits for the player (the world does not move).</summary>
         public bool IsInPlayerTurn { get; private set; }
@@ -65,7 +65,7 @@ namespace Telmetra.StarDynasties.Engine
             IsInPlayerTurn = false;
             Tick();
             if (!IsRunning) return;
-            if (State.PlayerCharacter == null || !State.PlayerCharacter.IsAlive && State.PlayerHouse?.CurrentHead == null)
+            if (State.PlayerCharacter == null || !State.PlayerCharacter.IsAlive)
             {
                 End();
                 return;
@@ -74,7 +74,7 @@ namespace Telmetra.StarDynasties.Engine
         }
 
         /// <summary>Advances world time one tick and runs the rules of the turn.</summary>
-        public void Tick()
+        internal void Tick()
         {
             GameTickStarting?.Invoke(this, new GameTickStartingEventArgs(State.Tick + 1));
             State.AdvanceTick();
@@ -91,11 +91,11 @@ namespace Telmetra.StarDynasties.Engine
         {
             IsInPlayerTurn = true;
             OnPlayerTurnStarting();
-            PlayerTurnStarted?.Invoke(this, new PlayerTurnStartedEventArgs(GalaxyView.Turn));
+            PlayerTurnStarted?.Invoke(this, new PlayerTurnStartedEventArgs());
         }
 
         /// <summary>Ends the game: GameEnding, then the game stops.</summary>
-        public void End()
+        internal void End()
         {
             GameEnding?.Invoke(this, new GameEndingEventArgs());
             Stop();

@@ -27,7 +27,14 @@ namespace Telmetra.StarDynasties.Engine.Views
             internal set => FactionHistory.Set(State.Tick, value);
         }
 
-        public StarSystemView HomeSystem { get; internal set; }
+        /// <summary>The system the house sits in: its first home while it rules it, else another it rules, else that first home.</summary>
+        public StarSystemView HomeSystem
+        {
+            get => FirstHome == null || FirstHome.RulingHouse == this ? FirstHome : Systems.FirstOrDefault() ?? FirstHome;
+            internal set => FirstHome = value;
+        }
+
+        internal StarSystemView FirstHome { get; private set; }
 
         public IReadOnlyList<CharacterView> Members => MemberList;
 
@@ -66,7 +73,7 @@ namespace Telmetra.StarDynasties.Engine.Views
 
         public LeagueView League => Faction?.League;
 
-        public IEnumerable<StarSystemView> Systems => State.StarSystems.Where(s => s.RulingHouse == this);
+        internal IEnumerable<StarSystemView> Systems => State.StarSystems.Where(s => s.RulingHouse == this);
 
         public bool IsRulingHouse => Systems.Any();
 
@@ -101,7 +108,7 @@ namespace Telmetra.StarDynasties.Engine.Views
         /// <summary>How many members the house can keep without strain: four, and two for each system it rules.</summary>
         public int FairPopulationLimit => 4 + 2 * Systems.Count();
 
-        public override CharacterView GetCharacterAtTime(WorldTime time) => time == null ? CurrentHead : HeadHistory.At(time.Tick);
+        internal override CharacterView GetCharacterAtTime(WorldTime time) => time == null ? CurrentHead : HeadHistory.At(time.Tick);
 
         public override HouseView GetHouseAtTime(WorldTime time) => this;
 
