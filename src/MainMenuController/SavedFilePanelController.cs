@@ -39,7 +39,7 @@ internal class SavedFilePanelController : PooledBehaviour
 		Text.overflowMode = TextOverflowModes.Truncate;
 
 		var factionFlag = UIFactory.CreateEmpty("Faction Flag", savedGameContainer);
-		factionFlag.AddLayoutElement(width: 64, height: 64);
+		factionFlag.AddLayoutElement(preferredWidth: 64, preferredHeight: 64);
 		FactionFlagBackground = factionFlag.AddComponent<Image>();
 		var factionEmblemImage = UIFactory.CreateEmpty("Emblem", factionFlag);
 		UIFactory.SetCustomStretch(factionEmblemImage, 0, 0, 1, 1);

@@ -127,6 +127,12 @@ internal class TextRenderer : TextMeshProUGUI
         Render();
     }
 
+    public void SetText(LazyText text, Color textColor)
+    {
+        color = textColor;
+        SetText(text);
+    }
+
     public void SetTextExt(string value)
     {
         Source = null;

@@ -6,9 +6,9 @@ using UnityEngine.UI;
 /// Builds the interface: UI objects with a RectTransform under a parent, their layout components, their place and
 /// size against the parent, and the standard colours, sprites and materials.
 /// </summary>
-internal class UIFactory
+internal static class UIFactory
 {
-    public static readonly UIFactory Instance = new UIFactory();
+    public static readonly StandardSprites Instance = new StandardSprites();
 
     // Standard colours: the game's palette
     public static readonly Color _TextNormalColor = ColorLibrary.TextNormal.ToColor();
@@ -44,8 +44,12 @@ internal class UIFactory
     public static readonly Material _NormalBlur = Resources.Load<Material>("Materials/NormalBlur");
     public static readonly Font _StandardFont = Resources.Load<Font>("Fonts/Standard");
 
-    public Sprite TooltipBorderSprite => _TooltipBorderSprite;
-    public Sprite TooltipBorderSpriteThin => _TooltipBorderSpriteThin;
+    /// <summary>The tooltip borders, as the panels ask for them.</summary>
+    public sealed class StandardSprites
+    {
+        public Sprite TooltipBorderSprite => _TooltipBorderSprite;
+        public Sprite TooltipBorderSpriteThin => _TooltipBorderSpriteThin;
+    }
 
     public static string InHighlightColor(string text)
     {
@@ -53,7 +57,7 @@ internal class UIFactory
     }
 
     // Creating objects
-    public static GameObject CreateEmpty(GameObject parent)
+    public static GameObject CreateEmpty(this GameObject parent)
     {
         return CreateEmpty("GameObject", parent);
     }
@@ -69,7 +73,12 @@ internal class UIFactory
         return gameObject;
     }
 
-    public static T CreateWithComponent<T>(GameObject parent = null) where T : Component
+    public static T CreateWithComponent<T>() where T : Component
+    {
+        return CreateWithComponent<T>(typeof(T).Name, null);
+    }
+
+    public static T CreateWithComponent<T>(this GameObject parent) where T : Component
     {
         return CreateWithComponent<T>(typeof(T).Name, parent);
     }
@@ -80,27 +89,29 @@ internal class UIFactory
     }
 
     // Layout components
-    public static T AddLayoutGroup<T>(GameObject gameObject, RectOffset padding = null, TextAnchor childAlignment = TextAnchor.UpperLeft,
+    public static T AddLayoutGroup<T>(this GameObject gameObject, RectOffset padding = null, TextAnchor childAlignment = TextAnchor.UpperLeft,
         bool childForceExpandWidth = true, bool childForceExpandHeight = true, bool childControlWidth = true, bool childControlHeight = true,
-        float spacing = 0f, bool? controlChildSize = null, bool? childForceExpand = null) where T : HorizontalOrVerticalLayoutGroup
+        float spacing = 0f, bool? controlChildSize = null, bool? childForceExpand = null,
+        // other names callers give the same settings
+        bool? forceExpandWidth = null, bool? forceExpandHeight = null, bool? expandChildWidth = null, bool? expandChildHeight = null) where T : HorizontalOrVerticalLayoutGroup
     {
         T layoutGroup = GetOrAdd<T>(gameObject);
         layoutGroup.padding = padding ?? new RectOffset();
         layoutGroup.childAlignment = childAlignment;
-        layoutGroup.childForceExpandWidth = childForceExpand ?? childForceExpandWidth;
-        layoutGroup.childForceExpandHeight = childForceExpand ?? childForceExpandHeight;
-        layoutGroup.childControlWidth = controlChildSize ?? childControlWidth;
-        layoutGroup.childControlHeight = controlChildSize ?? childControlHeight;
+        layoutGroup.childForceExpandWidth = childForceExpand ?? forceExpandWidth ?? childForceExpandWidth;
+        layoutGroup.childForceExpandHeight = childForceExpand ?? forceExpandHeight ?? childForceExpandHeight;
+        layoutGroup.childControlWidth = controlChildSize ?? expandChildWidth ?? childControlWidth;
+        layoutGroup.childControlHeight = controlChildSize ?? expandChildHeight ?? childControlHeight;
         layoutGroup.spacing = spacing;
         return layoutGroup;
     }
 
-    public static LayoutElement AddLayoutElement(GameObject gameObject)
+    public static LayoutElement AddLayoutElement(this GameObject gameObject)
     {
         return AddLayoutElement(gameObject, -1f);
     }
 
-    public static LayoutElement AddLayoutElement(GameObject gameObject, float minWidth = -1f, float minHeight = -1f, float preferredWidth = -1f,
+    public static LayoutElement AddLayoutElement(this GameObject gameObject, float minWidth = -1f, float minHeight = -1f, float preferredWidth = -1f,
         float preferredHeight = -1f, float flexibleWidth = -1f, float flexibleHeight = -1f)
     {
         LayoutElement layoutElement = GetOrAdd<LayoutElement>(gameObject);
@@ -113,14 +124,14 @@ internal class UIFactory
         return layoutElement;
     }
 
-    public static LayoutElement AddLayoutElement(GameObject gameObject, bool ignoreLayout = false, bool flexibleWidth = false)
+    public static LayoutElement AddLayoutElement(this GameObject gameObject, bool ignoreLayout = false, bool flexibleWidth = false)
     {
         LayoutElement layoutElement = AddLayoutElement(gameObject, flexibleWidth: flexibleWidth ? 1f : -1f);
         layoutElement.ignoreLayout = ignoreLayout;
         return layoutElement;
     }
 
-    public static AspectRatioFitter AddAspectLayoutElement(GameObject gameObject, float aspectRatio)
+    public static AspectRatioFitter AddAspectLayoutElement(this GameObject gameObject, float aspectRatio)
     {
         AspectRatioFitter fitter = GetOrAdd<AspectRatioFitter>(gameObject);
         fitter.aspectMode = AspectRatioFitter.AspectMode.WidthControlsHeight;
@@ -128,7 +139,7 @@ internal class UIFactory
         return fitter;
     }
 
-    public static ContentSizeFitter AddContentSizeFitter(GameObject gameObject,
+    public static ContentSizeFitter AddContentSizeFitter(this GameObject gameObject,
         ContentSizeFitter.FitMode horizontalFit = ContentSizeFitter.FitMode.PreferredSize,
         ContentSizeFitter.FitMode verticalFit = ContentSizeFitter.FitMode.PreferredSize)
     {
@@ -139,7 +150,7 @@ internal class UIFactory
     }
 
     /// <summary>Lets clicks pass through a decoration to what is below it.</summary>
-    public static CanvasGroup AddCanvasGroup(GameObject gameObject)
+    public static CanvasGroup AddCanvasGroup(this GameObject gameObject)
     {
         CanvasGroup canvasGroup = GetOrAdd<CanvasGroup>(gameObject);
         canvasGroup.interactable = false;
@@ -148,7 +159,7 @@ internal class UIFactory
     }
 
     // Backgrounds and borders
-    public static GameObject AddBorder(GameObject gameObject, bool thin = false, Color? color = null)
+    public static GameObject AddBorder(this GameObject gameObject, bool thin = false, Color? color = null)
     {
         Image border = CreateWithComponent<Image>("Border", gameObject);
         SetImage(border, color ?? _BorderColor, thin ? _TooltipBorderSpriteThin : _BorderSprite, null);
@@ -159,60 +170,60 @@ internal class UIFactory
         return border.gameObject;
     }
 
-    public static void AddGeneralBackground(GameObject gameObject)
+    public static void AddGeneralBackground(this GameObject gameObject)
     {
         SetImage(GetOrAdd<Image>(gameObject), GeneralBackgroundColor, null, _NormalBlur);
     }
 
-    public static void AddTooltipBackground(GameObject gameObject)
+    public static void AddTooltipBackground(this GameObject gameObject)
     {
         SetImage(GetOrAdd<Image>(gameObject), TooltipBackgroundColor, null, _DarkBlur);
     }
 
-    public static void AddTextBackground(GameObject gameObject, Color? color = null)
+    public static void AddTextBackground(this GameObject gameObject, Color? color = null)
     {
         GetOrAdd<Image>(gameObject).color = color ?? _TextBackgroundColor;
     }
 
     // Places and sizes against the parent. Positions are the anchored position from the named point of the parent
     // (y grows upwards); a width or height below zero keeps the current one.
-    public static void SetPositionInFixedParent(GameObject gameObject, Rect rect)
+    public static void SetPositionInFixedParent(this GameObject gameObject, Rect rect)
     {
         // rect is measured from the parent's top left corner, y growing downwards
         SetPosition(gameObject, new Vector2(0f, 1f), rect.x, -rect.y, rect.width, rect.height);
     }
 
-    public static void SetPositionFromTopLeft(GameObject gameObject, float x, float y, float width = -1f, float height = -1f)
+    public static void SetPositionFromTopLeft(this GameObject gameObject, float x, float y, float width = -1f, float height = -1f)
     {
         SetPosition(gameObject, new Vector2(0f, 1f), x, y, width, height);
     }
 
-    public static void SetPositionFromTopMiddle(GameObject gameObject, float x, float y)
+    public static void SetPositionFromTopMiddle(this GameObject gameObject, float x, float y)
     {
         SetPosition(gameObject, new Vector2(0.5f, 1f), x, y, -1f, -1f);
     }
 
-    public static void SetPositionFromTopRight(GameObject gameObject, float x, float y, float width = -1f, float height = -1f)
+    public static void SetPositionFromTopRight(this GameObject gameObject, float x, float y, float width = -1f, float height = -1f)
     {
         SetPosition(gameObject, new Vector2(1f, 1f), x, y, width, height);
     }
 
-    public static void SetPositionFromBottomLeft(GameObject gameObject, float x, float y)
+    public static void SetPositionFromBottomLeft(this GameObject gameObject, float x, float y)
     {
         SetPosition(gameObject, new Vector2(0f, 0f), x, y, -1f, -1f);
     }
 
-    public static void SetPositionFromBottomMiddle(GameObject gameObject, float x, float y)
+    public static void SetPositionFromBottomMiddle(this GameObject gameObject, float x, float y)
     {
         SetPosition(gameObject, new Vector2(0.5f, 0f), x, y, -1f, -1f);
     }
 
-    public static void SetPositionFromBottomRight(GameObject gameObject, float x, float y)
+    public static void SetPositionFromBottomRight(this GameObject gameObject, float x, float y)
     {
         SetPosition(gameObject, new Vector2(1f, 0f), x, y, -1f, -1f);
     }
 
-    public static void SetAtMidpoint(GameObject gameObject, float x, float y)
+    public static void SetAtMidpoint(this GameObject gameObject, float x, float y)
     {
         SetPosition(gameObject, new Vector2(0.5f, 0.5f), x, y, -1f, -1f);
     }
@@ -228,30 +239,30 @@ internal class UIFactory
     }
 
     /// <summary>Stretches between anchors given as fractions of the parent, with no offset.</summary>
-    public static void SetCustomStretch(GameObject gameObject, float minX = 0f, float minY = 0f, float maxX = 1f, float maxY = 1f)
+    public static void SetCustomStretch(this GameObject gameObject, float anchorMinX = 0f, float anchorMinY = 0f, float anchorMaxX = 1f, float anchorMaxY = 1f)
     {
         RectTransform rectTransform = GetRectTransform(gameObject);
-        rectTransform.anchorMin = new Vector2(minX, minY);
-        rectTransform.anchorMax = new Vector2(maxX, maxY);
+        rectTransform.anchorMin = new Vector2(anchorMinX, anchorMinY);
+        rectTransform.anchorMax = new Vector2(anchorMaxX, anchorMaxY);
         rectTransform.offsetMin = Vector2.zero;
         rectTransform.offsetMax = Vector2.zero;
     }
 
     /// <summary>Stretches to keep rect's share of refRect (both measured from the top left, y downwards) as the parent resizes.</summary>
-    public static void SetCustomStretch(GameObject gameObject, Rect refRect, Rect rect)
+    public static void SetCustomStretch(this GameObject gameObject, Rect refRect, Rect rect)
     {
         SetCustomStretch(gameObject,
             (rect.xMin - refRect.xMin) / refRect.width, 1f - (rect.yMax - refRect.yMin) / refRect.height,
             (rect.xMax - refRect.xMin) / refRect.width, 1f - (rect.yMin - refRect.yMin) / refRect.height);
     }
 
-    public static void SetSize(GameObject gameObject, Vector2 size)
+    public static void SetSize(this GameObject gameObject, Vector2 size)
     {
         SetSize(gameObject, size.x, size.y);
     }
 
     /// <summary>Sets sizeDelta; a width or height below zero keeps the current one.</summary>
-    public static void SetSize(GameObject gameObject, float width, float height)
+    public static void SetSize(this GameObject gameObject, float width, float height = -1f)
     {
         RectTransform rectTransform = GetRectTransform(gameObject);
         Vector2 size = rectTransform.sizeDelta;
@@ -259,7 +270,7 @@ internal class UIFactory
     }
 
     /// <summary>Sets the size of the rect itself, whatever the anchors.</summary>
-    public static void SetSizeNew(GameObject gameObject, float width, float height)
+    public static void SetSizeNew(this GameObject gameObject, float width, float height)
     {
         RectTransform rectTransform = GetRectTransform(gameObject);
         rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);

@@ -29,7 +29,7 @@ internal class EntityLabel : ExtendedBehaviour {
 
 	private void Awake() {
 		// horizontal layout
-		UIFactory.AddLayoutGroup<HorizontalLayoutGroup>(gameObject, childForceExpandWidth: true, childForceExpandHeight: true, childControlHeight: true, childControlWidth: true);
+		UIFactory.AddLayoutGroup<HorizontalLayoutGroup>(gameObject, forceExpandWidth: true, forceExpandHeight: true, expandChildHeight: true, expandChildWidth: true);
 		Text = TextRenderer.CreateWithinContainer(gameObject, UIFactory._TextBackgroundColor);
 		Text.ContainerLayoutElement.SetConcise(preferredWidth: 1075f, preferredHeight: 32f);
 

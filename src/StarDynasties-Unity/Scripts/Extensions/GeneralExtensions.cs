@@ -384,12 +384,12 @@ public static class GeneralExtensions
     /// <param name="sprite"></param>
     /// <param name="material"></param>
     /// <param name="imageType"></param>
-    public static Image SetConcise(this Image image, Color color, Sprite sprite = null, Material material = null, Image.Type imageType = Image.Type.Simple)
+    public static Image SetConcise(this Image image, Color color, Sprite sprite = null, Material material = null, Image.Type type = Image.Type.Simple)
     {
         image.color = color;
         image.sprite = sprite;
         image.material = material;
-        image.type = imageType;
+        image.type = type;
         return image;
     }
     /// <summary>
@@ -449,7 +449,7 @@ public static class GeneralExtensions
     }
     public static void SetConcise(
         this LayoutElement layoutElement,
-        bool ignoreLayout = false,
+        bool ignoreLayout,
         float minWidth = 0,
         float minHeight = 0,
         float preferredWidth = 0,

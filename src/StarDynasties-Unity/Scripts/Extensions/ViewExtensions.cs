@@ -29,6 +29,11 @@ internal static class ViewExtensions
         return new UIRect(rect.x, rect.y, rect.width, rect.height);
     }
 
+    public static UISize ToUISize(this Vector2 size)
+    {
+        return new UISize(size.x, size.y);
+    }
+
     public static Vector2 ToVector2(this UISize size)
     {
         return new Vector2(size.Width, size.Height);

@@ -1,5 +1,6 @@
-/// <summary>Something the GameManager updates after every game tick.</summary>
+/// <summary>Something the GameManager updates after every game tick (while active, unless it allows inactive updates).</summary>
 internal interface IContentUpdater
 {
+    bool AllowInactiveUpdate { get; }
     void UpdateContents();
 }
