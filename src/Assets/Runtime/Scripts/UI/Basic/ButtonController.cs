@@ -7,6 +7,8 @@ using UnityEngine.UI;
 
     internal class ButtonController : ExtendedBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
     {
+        public const float _StandardButtonHeight = 32f;
+
         public Color ColorNormal { get; private set; }
         public Color ColorHighlighted { get; private set; }
         public Color ColorPressed { get; private set; }
@@ -211,7 +213,7 @@ using UnityEngine.UI;
             }
         }
 
-        public void SetTooltip(TooltipController tooltipController, LazyText tooltip)
+        public void SetTooltip(TooltipController tooltipController, LazyText tooltip = null)
         {
             TooltipController = tooltipController;
             Tooltip = tooltip;
