@@ -633,7 +633,7 @@ internal class RevisedUpdatePanelController : ExtendedBehaviour, IUpdatePanelCon
         Vector3[] corners = new Vector3[4];
         ContextImage.GetComponent<RectTransform>().GetWorldCorners(corners);
         Vector2 newPosition = new Vector2(Math.Max(0f, Math.Min(MainManager.UIScaleManager.ScaledScreenWidth - panelSize.x, corners[1].x / MainManager.UIScaleManager.ScaleMultiplier - 1f)),
-            Math.Min(0, Math.Max(MainManager.UIScaleManager.ScaledScreenHeight * -1f + panelSize.y, -1f * GameManager.MainUICanvas.transform.rect.height + (corners[1].y / MainManager.UIScaleManager.ScaleMultiplier))));
+            Math.Min(0, Math.Max(MainManager.UIScaleManager.ScaledScreenHeight * -1f + panelSize.y, -1f * GameManager.MainUICanvas.transform.AsRectTransform().rect.height + (corners[1].y / MainManager.UIScaleManager.ScaleMultiplier))));
         UpdateContextPanel.GetComponent<RectTransform>().anchoredPosition = newPosition;
     }
 
