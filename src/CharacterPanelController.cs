@@ -63,7 +63,7 @@ internal class CharacterPanelController : FixedEntityPanel
         SubPanelButtonListView = UIFactory.CreateWithComponent<EntitySubPanelListController>(AreasFeelingsSection);
         UIFactory.AddLayoutElement(SubPanelButtonListView.gameObject, 0f, 0f, 115f, 0f, 0f, 1000f);
         FeelingsSection = UIFactory.CreateEmpty("Feelings Section", AreasFeelingsSection);
-        UIFactory.AddLayoutGroup<VerticalLayoutGroup>(FeelingsSection, null, TextAnchor.UpperLeft, childForceExpandHeight: true, childForceExpandWidth: true, childControlHeight: true, childControlWidth: true, 4f);
+        UIFactory.AddLayoutGroup<VerticalLayoutGroup>(FeelingsSection, null, TextAnchor.UpperLeft, childForceExpandHeight: true, childForceExpandWidth: true, childControlHeight: true, childControlWidth: true, spacing: 4f);
         HappinessControl = UIFactory.CreateWithComponent<FeelingControl>(FeelingsSection);
         ApprovalControl = UIFactory.CreateWithComponent<FeelingControl>(FeelingsSection);
         ApprovalReplacementText = TextRenderer.CreateWithinContainer(FeelingsSection);

@@ -24,7 +24,7 @@ internal class DomainSummaryDataController : GalaxyUpdateLinkedBehaviour
         name = "Data Card";
 
         NameRelationship = TextRenderer.CreateWithinContainer(gameObject, null);
-        Seperator = UIFactory.CreateWithComponent<Image>("Seperator", gameObject).SetConcise(UI.ColorLibrary.Seperator.ToColor());
+        Seperator = UIFactory.CreateWithComponent<Image>("Seperator", gameObject).SetConcise(ColorLibrary.Seperator.ToColor());
         DataText = TextRenderer.CreateWithinContainer(gameObject, null);
         HeadPortrait = UIFactory.CreateWithComponent<DecoratedPortraitController>(gameObject);
     }

@@ -71,7 +71,7 @@ internal class RevTurnSummaryController : TopLevelWindowController, IListViewCon
 
     public void InitializeRevTurnSummaryController(GameManager gameManager) {
         SetTitle("Recent Events");
-        InitializeTopLevelWindowController(gameManager, header: HeaderType.Window);
+        InitializeTopLevelWindowController(gameManager, headerType: WindowController.HeaderType.Window);
         TooltipController.InitializeTooltipController(GameManager);
 
         name = "Turn Summary Panel";

@@ -47,7 +47,7 @@ internal class RevisedTextBoxController : TopLevelWindowController {
     }
 
     public void InitializeRevisedTextBoxController(GameManager gameManager) {
-        InitializeTopLevelWindowController(gameManager, header: HeaderType.Window);
+        InitializeTopLevelWindowController(gameManager, headerType: WindowController.HeaderType.Window);
         TextBox.InitializeTextRenderer(gameManager, TextType.Body, TextAlignmentOptions.TopLeft, null, TextLinkMode.Active);
     }
 

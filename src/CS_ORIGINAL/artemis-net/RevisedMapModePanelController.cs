@@ -6,6 +6,7 @@ using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.Simulation.Map;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using Telmetra.StarDynasties.Engine.UI;
 
 // ReSharper disable RedundantNameQualifier
 // ReSharper disable once CheckNamespace

@@ -23,7 +23,7 @@ internal class TutorialWindow : TopLevelWindowController
 
 	public void InitializeRevisedTutorialWindow(GameManager gameManager, TutorialMessage message)
 	{
-		InitializeTopLevelWindowController(gameManager, gameManager.TutorialCanvas, WindowBackgroundController.ShadowType.Normal, WindowBackgroundController.SigilType.Normal, true, HeaderType.Window, true, false);
+		InitializeTopLevelWindowController(gameManager, gameManager.TutorialCanvas, WindowBackgroundController.ShadowType.Normal, WindowBackgroundController.SigilType.Normal, true, WindowController.HeaderType.Window, true, false);
 
 		Message = message;
 

@@ -7,6 +7,7 @@ using Telmetra.StarDynasties.Engine;
 using Telmetra.StarDynasties.Engine.UI;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Text;
+using Telmetra.StarDynasties.Engine.Views.Views;
 
 internal class MapLevelContainerController : ExtendedBehaviour, IDragHandler
 {

@@ -1,8 +1,9 @@
 using Telmetra.StarDynasties.Engine.UI;
 using Telmetra.StarDynasties.Engine.Utility;
+using Telmetra.StarDynasties.Engine.Views;
 using UnityEngine;
 
-/// <summary>Turns the engine's colours and interface geometry into Unity's, and back.</summary>
+/// <summary>Turns the engine's colours, interface geometry and map positions into Unity's, and back.</summary>
 internal static class ViewExtensions
 {
     /// <summary>The backdrops a star system's close-up can have.</summary>
@@ -11,6 +12,12 @@ internal static class ViewExtensions
         Dark,
         Nebula,
         Cluster
+    }
+
+    /// <summary>Where the star system lies on the map (the map's plane is z = 0).</summary>
+    public static Vector3 GetPosition(this StarSystemView starSystem)
+    {
+        return new Vector3(starSystem.X, starSystem.Y, 0f);
     }
 
     public static Color ToColor(this RGBColor color)

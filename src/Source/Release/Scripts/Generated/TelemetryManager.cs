@@ -3,6 +3,7 @@ using Telmetra.StarDynasties.Engine.Utility;
 using UnityEngine;
 using Telmetra.StarDynasties.Engine;
 using Telmetra.StarDynasties.Engine.Simulation.Roles;
+using Telmetra.StarDynasties.Engine.Steam;
 
 internal class MainMenuDevHelper : ExtendedBehaviour
 {

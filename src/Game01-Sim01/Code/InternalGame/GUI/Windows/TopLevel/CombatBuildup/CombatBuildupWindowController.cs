@@ -128,7 +128,7 @@ internal class CombatBuildupWindowController : TopLevelWindowController {
     }
 
     public void InitializeCombatBuildupWindowController( GameManager gameManager ) {
-        InitializeTopLevelWindowController( gameManager, null, WindowBackgroundController.ShadowType.Normal, WindowBackgroundController.SigilType.Normal, true, HeaderType.Window, true );
+        InitializeTopLevelWindowController( gameManager, null, WindowBackgroundController.ShadowType.Normal, WindowBackgroundController.SigilType.Normal, true, WindowController.HeaderType.Window, true );
 
         AttackerLabel.InitializeTextRenderer( GameManager,
                                               TextType.LargeButton,
