@@ -78,7 +78,7 @@ internal class ChooseTacticPanelController : ExtendedBehaviour
                 TextButtonListViewController.TextButtonListItemData item = TextButtonListViewController.TextButtonListItemData.Get(description);
                 item.IsButtonEnabled = this.IsSelectionEnabled && (!disableRetreat || this.TacticList[i].Name != "Combat.Tactic.Retreat");
                 item.DisabledColor = new Color(0f, 0f, 0f, 0f);
-                item.HighlightType = (item.IsButtonEnabled ? StyledButtonControllerBase.HighlightTypes.GlobalProgress : StyledButtonControllerBase.HighlightTypes.Disabled);
+                item.HighlightType = (item.IsButtonEnabled ? StyledButtonControllerBase.HighlightTypes.TopAndBottom : StyledButtonControllerBase.HighlightTypes.Off);
                 item.FilmColor = (item.IsButtonEnabled ? new Color(0f, 0f, 0f, 0f) : ColorLibrary.Background.ToColor().SetAlpha(0.125f));
                 pooledList.Add(item);
             }

@@ -18,7 +18,7 @@ internal class EntityPanel : PooledGalaxyUpdateLinkedBehaviour
 
         gameObject.SetSize(320f, -1f);
 
-        if (Settings.UIType == Settings.UITypeOption.Normal)
+        if (Settings.UIType == Settings.UITypeSetting.Standard)
         {
             gameObject.AddComponent<Image>().material = UIFactory._DarkBlur;
         }

@@ -35,7 +35,7 @@ internal class EntitySubPanel : EntityPanel
         {
             TitleText.ContainerLayoutElement.SetConcise(0f, UIFactory._TitleHeight, 0f, 0f, 0f, 0f);
         }
-        if (Settings.UIType == Settings.UITypeSetting.Design)
+        if (Settings.UIType == Settings.UITypeSetting.Standard)
         {
             gameObject.GetComponent<VerticalLayoutGroup>().SetConcise(
                 new RectOffset(2, 2, 0, 2),
