@@ -147,7 +147,7 @@ class EntityViewManager : GalaxyUpdateLinkedBehaviour
     /// Clears the focused entity on one side of the panel manager
     /// </summary>
     /// <param name="onLeftSide">If set to <c>true</c> on left side.</param>
-    public void ClearFocused(bool onLeftSide)
+    public void ClearFocused(bool onLeftSide = true)
     {
         if (GameManager.CanReadState)
         {

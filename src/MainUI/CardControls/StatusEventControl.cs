@@ -43,7 +43,7 @@ internal class StatusEventControl : PooledBehaviour
 	}
 	#endregion
 
-	public void InitializeStatusEventControl(GameManager gameManager, bool showCharacters)
+	public void InitializeStatusEventControl(GameManager gameManager, bool showCharacters = true)
 	{
 		Character.InitializePortraitController(gameManager, true, true, true);
 		TooltipController.InitializeTooltipController(gameManager);

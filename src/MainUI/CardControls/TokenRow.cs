@@ -39,7 +39,7 @@ internal class TokenRow : ExtendedBehaviour
 	}
 	#endregion
 
-	public void InitializeTokenRow(Vector2 size, float maxTokenSpacing, AlignmentType alignment, bool dropShadow)
+	public void InitializeTokenRow(Vector2 size, float maxTokenSpacing, AlignmentType alignment, bool dropShadow = false)
 	{
 		Size = size;
 		MaxTokenSpacing = maxTokenSpacing;

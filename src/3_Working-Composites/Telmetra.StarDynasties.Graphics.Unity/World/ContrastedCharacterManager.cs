@@ -84,7 +84,7 @@ internal class ContrastedCharacterManager : GalaxyUpdateLinkedBehaviour, IHovere
 		UpdateContrastCharacter();
 	}
 
-	public CharacterView DetermineLocalContrast(CharacterView localCharacter, CharacterView localContrastRequest)
+	public CharacterView DetermineLocalContrast(CharacterView localCharacter, CharacterView localContrastRequest = null)
 	{
 		// Without a local request, or when OverridesLocalContrast is true, we use the contrast character
 		// (or null when it is the local character itself); otherwise the local request is used.

@@ -27,7 +27,7 @@ internal class MoralActOutcomeControl : PooledBehaviour
 		TooltipController = (TooltipController)gameObject.AddComponent(typeof(TooltipController));
 	}
 
-	public void InitializeMoralActOutcomeControl(GameManager gameManager, bool showCharacters)
+	public void InitializeMoralActOutcomeControl(GameManager gameManager, bool showCharacters = true)
 	{
 		Actor.InitializePortraitController(gameManager, true, true, true, false);
 		TooltipController.InitializeTooltipController(gameManager);

@@ -119,7 +119,7 @@ internal class RevisedFeelingLayerControl : ExtendedBehaviour, IPointerEnterHand
 		FeelingDescriptionList.Clear();
 	}
 
-	public void Show(Vector2 position, IList<Feeling> feelingList, int showMin, LazyText title = null)
+	public void Show(Vector2 position, IList<Feeling> feelingList, int showMin = 0, LazyText title = null)
 	{
 		List<Feeling> list = new List<Feeling>();
 		if (feelingList.Count <= 26)

@@ -42,7 +42,7 @@ internal class EntityStateBarControl : GalaxyUpdateLinkedBehaviour {
 		TooltipController.InitializeTooltipController(gameManager);
 	}
 
-	public void Set(EntityView entityView, WorldTime atTime) {
+	public void Set(EntityView entityView, WorldTime atTime = null) {
 		EntityView = entityView;
 		AtTime = atTime;
 		UpdateContents();

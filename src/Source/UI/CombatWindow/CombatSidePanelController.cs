@@ -54,7 +54,7 @@ internal class CombatSidePanelController : ExtendedBehaviour
 		AnimatedCanvasGroup = AnimatedStrengthRenderer.ContainerObject.AddComponent<CanvasGroup>();
 	}
 	
-	public void InitializeCombatSidePanelController(GameManager gameManager, bool isAttacker, float width, float fleetLeaderCardHeight, float commanderCardHeight, float participantCardHeight, float modifierTextHeight, bool showAllyOrCommander)
+	public void InitializeCombatSidePanelController(GameManager gameManager, bool isAttacker, float width, float fleetLeaderCardHeight, float commanderCardHeight, float participantCardHeight, float modifierTextHeight, bool showAllyOrCommander = false)
 	{
 		GameManager = gameManager;
 		IsAttacker = isAttacker;

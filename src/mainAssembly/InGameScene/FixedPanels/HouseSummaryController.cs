@@ -59,7 +59,7 @@ internal class HouseSummaryController : GalaxyUpdateLinkedBehaviour
         UIFactory.SetPositionInFixedParent(StatesBarControl.gameObject, new Rect(4f, 4f, 312f, 32f));
     }
 
-    public void InitializeHouseSummaryController(GameManager gameManager, TextLinkMode linkMode, bool isHoverSensitive = true)
+    public void InitializeHouseSummaryController(GameManager gameManager, TextLinkMode linkMode = TextLinkMode.Active, bool isHoverSensitive = true)
     {
         if (gameManager == null)
         {

@@ -27,7 +27,7 @@ internal class CombinedOutcomeStatusEventControl : PooledBehaviour
 		UIFactory.SetCustomStretch(TokenRow.gameObject, 0, 0, 1, 1);
 	}
 
-	public void InitializeCombinedOutcomeStatusEventControl(GameManager gameManager, Vector2 size, float maxTokenSpacing, bool forceShowActor, TokenRow.AlignmentType align = TokenRow.AlignmentType.Left)
+	public void InitializeCombinedOutcomeStatusEventControl(GameManager gameManager, Vector2 size, float maxTokenSpacing = 16f, bool forceShowActor = false, TokenRow.AlignmentType align = TokenRow.AlignmentType.Left)
 	{
 		ForceShowActor = forceShowActor;
 		TooltipController.InitializeTooltipController(gameManager);

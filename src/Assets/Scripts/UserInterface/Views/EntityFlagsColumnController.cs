@@ -68,7 +68,7 @@ class EntityFlagsColumnController : GalaxyUpdateLinkedBehaviour
         InitializeEntityFlagsColumnController(gameManager, DefaultFlagSize, DefaultFlagMargin, DefaultFlagSpacing);
     }
 
-    public void Set(EntityView entity, WorldTime atTime)
+    public void Set(EntityView entity, WorldTime atTime = null)
     {
         Entity = entity;
         AtTime = atTime;

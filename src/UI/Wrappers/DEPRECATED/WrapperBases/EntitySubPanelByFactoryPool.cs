@@ -13,6 +13,8 @@ internal struct ValueTuple<U, V>
         Item2 = item2;
     }
 
+    public static implicit operator ValueTuple<U, V>((U, V) tuple) => new ValueTuple<U, V>(tuple.Item1, tuple.Item2);
+
     public override int GetHashCode()
     {
         return Item1.GetHashCode();

@@ -49,7 +49,7 @@ internal class EntitySubPanelListController : ExtendedBehaviour, IListViewContro
             flexibleHeight: 1000.0f);
     }
 
-    public void InitializeEntitySubPanelListController(GameManager gameManager, EntityPanel entityPanel, EntityView entityView)
+    public void InitializeEntitySubPanelListController(GameManager gameManager, EntityPanel entityPanel, EntityView entityView = null)
     {
         GameManager = gameManager;
         EntityPanel = entityPanel;

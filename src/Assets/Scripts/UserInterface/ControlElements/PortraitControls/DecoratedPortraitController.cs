@@ -216,7 +216,7 @@ class DecoratedPortraitController : PooledGalaxyUpdateLinkedBehaviour, FeelingLa
         UpdateContents();
     }
 
-    public void Set(CharacterView character, CharacterView contrastCharacter, WorldTime atTime = null)
+    public void Set(CharacterView character, CharacterView contrastCharacter = null, WorldTime atTime = null)
     {
         SetCharacter(character, atTime, contrastCharacter);
     }
