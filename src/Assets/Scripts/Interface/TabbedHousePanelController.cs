@@ -159,7 +159,7 @@ internal class TabbedHousePanelController : FixedEntityPanel
             }
             else
             {
-                Heir.SetCharacter(null, null);
+                Heir.SetCharacter(null, (CharacterView)null);
                 HeirName.SetText(LazyText.Get("Unknown heir"));
             }
 
