@@ -1,3 +1,4 @@
+using Telmetra.StarDynasties.Engine;
 using Telmetra.StarDynasties.Engine.UI;
 using Telmetra.StarDynasties.Engine.Utility;
 using Telmetra.StarDynasties.Engine.Views;
@@ -18,6 +19,11 @@ internal static class ViewExtensions
     public static Vector3 GetPosition(this StarSystemView starSystem)
     {
         return new Vector3(starSystem.X, starSystem.Y, 0f);
+    }
+
+    public static Color GetPrimaryColor(this HouseFlag flag, float alpha = 1f)
+    {
+        return new Color(flag.PrimaryColor.R, flag.PrimaryColor.G, flag.PrimaryColor.B, alpha);
     }
 
     public static Color ToColor(this RGBColor color)
