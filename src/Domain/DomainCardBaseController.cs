@@ -76,7 +76,7 @@ internal class DomainCardBaseController : PooledGalaxyUpdateLinkedBehaviour
         Border = UIFactory.CreateWithComponent<Image>("Border", gameObject)
             .SetConcise(ColorManager.HighlightSecondary,
                 sprite: UIFactory._TooltipBorderSpriteThin,
-                imageType: Image.Type.Sliced);
+                type: Image.Type.Sliced);
         UIFactory.SetCustomStretch(Border.gameObject, 0f, 0f, 1f, 1f);
         Border.raycastTarget = false;
 

@@ -21,7 +21,7 @@ internal class SaveSubMenuController : SubMenuController
 		MainMenuController = mainMenuController;
 		SaveMenu = UIFactory.CreateEmpty("Save Menu", menuContainer);
 		SaveMenu.AddComponent<Image>().SetConcise(Color.black, UIFactory._BorderSprite, null, Image.Type.Sliced);
-		SaveMenu.AddComponent<LayoutElement>().SetConcise(width: 340);
+		SaveMenu.AddComponent<LayoutElement>().SetConcise(preferredWidth: 340);
 		SaveMenu.AddLayoutGroup<VerticalLayoutGroup>(null, TextAnchor.MiddleCenter, true, true, true, true, 0);
 
 		var gameSettingsMenuContents = UIFactory.CreateEmpty("Game Settings Menu Contents", SaveMenu);

@@ -31,9 +31,9 @@ internal class SavedFilePanelController : PooledBehaviour
 		savedGameContainer.AddContentSizeFitter(horizontalFit: ContentSizeFitter.FitMode.PreferredSize);
 		savedGameContainer.AddLayoutGroup<HorizontalLayoutGroup>(new RectOffset(2, 2, 2, 2));
 		Portrait = MainManager.GlobalObjectPool.Get<PortraitController>(savedGameContainer);
-		Portrait.LayoutElement.SetConcise(width: 64, height: 64);
+		Portrait.LayoutElement.SetConcise(preferredWidth: 64, preferredHeight: 64);
 		Text = TextRenderer.CreateWithinContainer(savedGameContainer, new Color(0, 0, 0, 0.5f));
-		Text.ContainerLayoutElement.SetConcise(width: 152, height: 64);
+		Text.ContainerLayoutElement.SetConcise(preferredWidth: 152, preferredHeight: 64);
 		Text.margin = new Vector4(4, 4, 4, 4);
 		Text.InitializeTextRenderer(null, TextType.Normal, TextAlignmentOptions.Left);
 		Text.overflowMode = TextOverflowModes.Truncate;

@@ -83,7 +83,7 @@ class EntityViewManager : GalaxyUpdateLinkedBehaviour
     /// <param name="panelManager">Panel manager, to show entity panels into.</param>
     public void InitializeEntityViewManager(GameManager gameManager, PanelManager panelManager)
     {
-        InitializeGalaxyUpdateLinkedBehaviour(gameManager, useMapClickDelay: false);
+        InitializeGalaxyUpdateLinkedBehaviour(gameManager);
 
         this.PanelManager = panelManager;
         IsAcceptingClicks = false;

@@ -38,7 +38,7 @@ internal class LeagueLabel : GalaxyUpdateLinkedBehaviour
 
 	public void InitializeLeagueLabel(GameManager gameManager, TextLinkMode linkMode = TextLinkMode.Active)
 	{
-		InitializeGalaxyUpdateLinkedBehaviour(gameManager, forceInitialUpdate: false);
+		InitializeGalaxyUpdateLinkedBehaviour(gameManager);
 		EntityLabel.InitializeEntityLabel(gameManager, linkMode);
 	}
 

@@ -54,7 +54,7 @@ internal class UpdatePanelsManager : GalaxyUpdateLinkedBehaviour
 
 	public void InitializeUpdatePanelsManager(GameManager gameManager, GameObject updatePanelsParent)
 	{
-		InitializeGalaxyUpdateLinkedBehaviour(gameManager, listenForUpdate: false);
+		InitializeGalaxyUpdateLinkedBehaviour(gameManager);
 		UpdatePanelsParent = updatePanelsParent;
 		FragmentedUpdatePanelController = UIFactory.CreateWithComponent<FragmentedUpdatePanelController>(UpdatePanelsParent);
 		FragmentedUpdatePanelController.InitializeFragmentedUpdatePanelController(GameManager);

@@ -66,7 +66,7 @@ internal class HouseSummaryController : GalaxyUpdateLinkedBehaviour
             LoggingHelper.ErrorPause(Log, NameAndType + " cannot be initialized with gameManager=null");
         }
 
-        InitializeGalaxyUpdateLinkedBehaviour(gameManager, isUpdatingOnTick: false);
+        InitializeGalaxyUpdateLinkedBehaviour(gameManager);
         League.InitializeLeagueLabel(gameManager, linkMode);
         Faction.InitializeFactionLabel(gameManager, linkMode);
         StarSystem.InitializeStarSystemLabel(gameManager, linkMode);

@@ -72,7 +72,7 @@ internal class StarSystemSummaryDataController : GalaxyUpdateLinkedBehaviour {
     /// <param name="spacing">Spacing between child elements.</param>
     public void InitializeStarSystemSummaryDataController(GameManager gameManager, Vector2 size, float textHeight, Vector2 spacing) {
 
-        InitializeGalaxyUpdateLinkedBehaviour(gameManager, runUpdateContentsImmediately: false);
+        InitializeGalaxyUpdateLinkedBehaviour(gameManager);
 
         float colonyImageHeight = size.y - textHeight * 2f - 1f - spacing.y * 3f;
         Rect colonyImageContainerRect = new Rect(0f, 0f, size.x - colonyImageHeight - spacing.x, colonyImageHeight);

@@ -41,7 +41,7 @@ class OptionsSubMenuController : SubMenuController
 
 		OptionsMenu = UIFactory.CreateEmpty("Game Settings Menu", menuContainer);
 		OptionsMenu.AddComponent<Image>().SetConcise(Color.black, UIFactory._BorderSprite, null, Image.Type.Sliced);
-		OptionsMenu.AddComponent<LayoutElement>().SetConcise(0, 0, width: 340);
+		OptionsMenu.AddComponent<LayoutElement>().SetConcise(0, 0, preferredWidth: 340);
 		OptionsMenu.AddLayoutGroup<VerticalLayoutGroup>(null, TextAnchor.MiddleCenter, true, true, true, true);
 
 		TooltipController = OptionsMenu.AddComponent<TooltipController>();

@@ -63,7 +63,7 @@ internal class LeagueSummaryController : GalaxyUpdateLinkedBehaviour
             Log.ErrorPause($"{NameAndType} cannot be initialized with {nameof(gameManager)}=null");
         }
             
-        InitializeGalaxyUpdateLinkedBehaviour(gameManager, isReadyInitially: false);
+        InitializeGalaxyUpdateLinkedBehaviour(gameManager);
 
         LeagueLabel.InitializeLeagueLabel(gameManager, linkMode);
         Faction.InitializeFactionLabel(gameManager, linkMode);

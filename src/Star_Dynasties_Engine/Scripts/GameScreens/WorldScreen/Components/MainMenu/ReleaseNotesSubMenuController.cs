@@ -45,7 +45,7 @@ internal class ReleaseNotesSubMenuController : SubMenuController
     {
         ChooseLogMenu = UIFactory.CreateEmpty("Choose Release Notes Sub Menu", menu);
         ChooseLogMenu.AddComponent<Image>().SetConcise(Color.black, UIFactory._BorderSprite, null, Image.Type.Sliced);
-        ChooseLogMenu.AddComponent<LayoutElement>().SetConcise(width: 340);
+        ChooseLogMenu.AddComponent<LayoutElement>().SetConcise(preferredWidth: 340);
         ChooseLogMenu.AddLayoutGroup<VerticalLayoutGroup>(null, TextAnchor.MiddleCenter, true, true, true, true, 0);
 
         var chooseLogMenuContents = UIFactory.CreateEmpty("Choose Release Notes Menu Contents", ChooseLogMenu);
@@ -54,7 +54,7 @@ internal class ReleaseNotesSubMenuController : SubMenuController
         var chooseLogMenuTitle = TextRenderer.CreateWithinContainer(chooseLogMenuContents);
         chooseLogMenuTitle.InitializeTextRenderer(null, TextType.Heading, TextAlignmentOptions.Center,
             "CHOOSE VERSION".ToLazyText());
-        chooseLogMenuTitle.ContainerLayoutElement.SetConcise(height: 32);
+        chooseLogMenuTitle.ContainerLayoutElement.SetConcise(preferredHeight: 32);
         ChooseLogScrollView = ScrollViewController.Create(chooseLogMenuContents);
         ChooseLogScrollView.SetBorderColor(new Color(0, 0, 0, 0));
         var colorBlock = new ColorBlock
@@ -89,7 +89,7 @@ internal class ReleaseNotesSubMenuController : SubMenuController
 
         SubMenu = UIFactory.CreateEmpty("Release Notes Sub Menu", menu);
         SubMenu.AddComponent<Image>().SetConcise(Color.black, UIFactory._BorderSprite, null, Image.Type.Sliced);
-        SubMenu.AddComponent<LayoutElement>().SetConcise(width: 680);
+        SubMenu.AddComponent<LayoutElement>().SetConcise(preferredWidth: 680);
         SubMenu.AddLayoutGroup<VerticalLayoutGroup>(null, TextAnchor.MiddleCenter, true, true, true, true, 0);
 
         var subMenuContents = UIFactory.CreateEmpty("Release Notes Menu Contents", SubMenu);
@@ -98,7 +98,7 @@ internal class ReleaseNotesSubMenuController : SubMenuController
         SubMenuTitle = TextRenderer.CreateWithinContainer(subMenuContents);
         SubMenuTitle.InitializeTextRenderer(null, TextType.Heading, TextAlignmentOptions.Center,
             ("RELEASE NOTES (" + Main.Version + ")").ToLazyText());
-        SubMenuTitle.ContainerLayoutElement.SetConcise(height: 32);
+        SubMenuTitle.ContainerLayoutElement.SetConcise(preferredHeight: 32);
         ReleaseNoteScrollView = ScrollViewController.Create(subMenuContents);
         ReleaseNoteScrollView.SetBorderColor(new Color(0, 0, 0, 0));
         ReleaseNoteScrollView.SetScrollBarColors(colorBlock, new Color(1, 0.5f, 0.5f, 0.2f));
