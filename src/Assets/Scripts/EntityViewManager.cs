@@ -547,11 +547,11 @@ class EntityViewManager : GalaxyUpdateLinkedBehaviour
     {
         if (PanelManager.LeftPanelController == basePanel)
         {
-            PanelManager.AddPanel(isLeftSide: true, panel: subPanel);
+            PanelManager.AddPanel(onLeftSide: true, panelController: subPanel);
         }
         else
         {
-            PanelManager.AddPanel(isLeftSide: false, panel: subPanel);
+            PanelManager.AddPanel(onLeftSide: false, panelController: subPanel);
         }
     }
 

@@ -102,7 +102,7 @@ class GeneralOpinionController : ExtendedBehaviour, FeelingLayerControl.IParent
             if (FeelingControl == null)
             {
                 FeelingControl = UIFactory.CreateWithComponent<FeelingLayerControl>(GameManager.MainUICanvas);
-                FeelingControl.InitializeFeelingLayerControl(GameManager, IsDirectionLeft, parent: this);
+                FeelingControl.InitializeFeelingLayerControl(GameManager, IsDirectionLeft, rootControl: this);
 
                 FeelingControl.Show(pivotCorner, hierarchy, 0, LazyText.Get("Public's General Opinion of this character: ").AppendColorCoded((int)Math.Round(hierarchy.Sum(f => f.Intensity * 100))));
             }

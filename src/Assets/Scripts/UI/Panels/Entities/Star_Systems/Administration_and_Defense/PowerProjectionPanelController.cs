@@ -37,7 +37,7 @@ internal class PowerProjectionPanelController : ExtendedBehaviour {
     private void Awake() {
         name = "Power Projection Panel";
 
-        this.GetAddComponent<RectTransform>();
+        gameObject.GetAddComponent<RectTransform>();
 
         MilitaryData = TextRenderer.CreateWithinContainer(gameObject, new Color(0f, 0f, 0f, 0.5f));
         MilitaryData.ContainerObject.SetActive(false);
