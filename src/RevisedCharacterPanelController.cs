@@ -46,7 +46,7 @@ internal class RevisedCharacterPanelController : FixedEntityPanel, ISubTabbableE
 	public void InitializeCharacterPanelController(GameManager gameManager)
 	{
 		InitializeFixedEntityPanel(gameManager);
-		Window.InitializeWindowController(GameManager, WindowBackgroundController.ShadowType.NoDownwardShadow, WindowBackgroundController.SigilType.Normal, panelShadows: true, WindowController.HeaderType.Window, navigateButtons: true, navigationButtons: true);
+		Window.InitializeWindowController(GameManager, WindowBackgroundController.ShadowType.NoDownwardShadow, WindowBackgroundController.SigilType.Normal, headerType: WindowController.HeaderType.Window, hasNavigationButtons: true);
 		CharacterSummary.InitializeRevisedCharacterSummaryController(GameManager);
 		TabbedSubPanels.InitializeTabbedSubPanelsController(GameManager, true);
 	}

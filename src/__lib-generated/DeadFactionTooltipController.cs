@@ -31,10 +31,8 @@ internal class DeadFactionTooltipController : PooledBehaviour
         this.Window.InitializeWindowController(gameManager,
             WindowBackgroundController.ShadowType.Normal,
             WindowBackgroundController.SigilType.None,
-            showCloseButton: false,
-            headerType: WindowController.HeaderType.Window,
-            scrollWheelVisible: true,
-            unpaddedContent: false);
+            hasCloseButton: false,
+            headerType: WindowController.HeaderType.Window);
 
         this.Summary.InitializeDeadFactionSummaryController(gameManager);
     }

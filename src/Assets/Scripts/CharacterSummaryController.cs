@@ -123,7 +123,7 @@ namespace Assets.Scripts
             TooltipController.InitializeTooltipController(gameManager);
             InitializeGalaxyUpdateLinkedBehaviour(gameManager, false);
 
-            Card.InitializeCharacterCardController(gameManager, faintedIconEnable: false, emotionEnable: true, linkToCharacterScreenEnable: false, isHoverSensitive: isHoverSensitive);
+            Card.InitializeCharacterCardController(gameManager, isClickable: false, isHoverSensitive: isHoverSensitive);
             League.InitializeLeagueLabel(gameManager, linkMode);
             Faction.InitializeFactionLabel(gameManager, linkMode);
             House.InitializeHouseLabel(gameManager, linkMode);
@@ -155,7 +155,7 @@ namespace Assets.Scripts
         {
             Character = character;
             IsLeft = isLeft;
-            Card.SetCharacter(Character, emotions: null, showHappinessBar: ShowHappinessBar, showApprovalBars: ShowApprovalBars, contrastCharacter: ContrastCharacter);
+            Card.SetCharacter(Character, feelings: null, showHappinessBar: ShowHappinessBar, showContrastCharacter: ShowApprovalBars, contrastCharacter: ContrastCharacter);
             UpdateContents();
         }
 

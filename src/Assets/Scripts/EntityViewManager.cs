@@ -241,7 +241,7 @@ class EntityViewManager : GalaxyUpdateLinkedBehaviour
                 if (characterPanel == null || characterPanel.Character != character)
                 {
                     var newPanel = MainManager.GlobalObjectPool.Get<CharacterPanelController>(this.gameObject);
-                    newPanel.InitializeCharacterPanelController(GameManager, null, null, isBasePanel: true);
+                    newPanel.InitializeCharacterPanelController(GameManager, null, null);
                     newPanel.SetCharacter(character, onLeftSide ? RightCharacter : LeftCharacter, onLeftSide);
                     SetRelatedCharacter(character, onLeftSide);
 

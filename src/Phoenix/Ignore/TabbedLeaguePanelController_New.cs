@@ -135,7 +135,7 @@ internal class TabbedLeaguePanelController : FixedEntityPanel
 
         SummaryController.InitializeLeagueSummaryController(GameManager, TextLinkMode.Active, true);
 
-        EntitySubPanelTabController.InitializeEntitySubPanelTabController(gameManager, this, visibleSize: new Vector2(LeagueSummarySize.x - 4, AreasAndRestSize.y));
+        EntitySubPanelTabController.InitializeEntitySubPanelTabController(gameManager, this, null, new Vector2(LeagueSummarySize.x - 4, AreasAndRestSize.y));
 
         Heir.InitializeCharacterCardController(gameManager);
         LegalArchon.InitializeCharacterCardController(gameManager);

@@ -53,17 +53,17 @@ internal class LeagueLabel : GalaxyUpdateLinkedBehaviour
 	{
 		if (League == null)
 		{
-			EntityLabel.SetText(LazyText.Get(null));
+			EntityLabel.SetText(LazyText.Get(null), false);
 			LeagueEmblemContainer.SetActive(value: false);
 			return;
 		}
 		if (OverrideText != null)
 		{
-			EntityLabel.SetText(OverrideText);
+			EntityLabel.SetText(OverrideText, false);
 		}
 		else
 		{
-			EntityLabel.SetText(LazyText.Get(League), setTooltip: true);
+			EntityLabel.SetText(LazyText.Get(League), linkEntireLabel: true);
 		}
 		if (League.IsVisible)
 		{

@@ -92,7 +92,7 @@ namespace Assets.Scripts.UI
 		{
 			InitializeGalaxyUpdateLinkedBehaviour(gameManager, false);
 
-			PCCard.InitializeCharacterCardController(GameManager, false, nameBelowPortrait: true, shortFormat: true, drawDiameter: true);
+			PCCard.InitializeCharacterCardController(GameManager, false);
 			TooltipController.InitializeTooltipController(GameManager);
 
 			TooltipController.SetTooltipText(YouLabel.ContainerObject, LazyText.Get("You play as the character who is the head of your house.  If that character changes, through illness or death, you will continue playing as the character that takes over the house.", Environment.NewLine, Environment.NewLine).AppendInColor(UIFactory._TextLinkColor, "Click the portrait for more detail"));
@@ -107,7 +107,7 @@ namespace Assets.Scripts.UI
 		{
 			YouLabel.SetText(LazyText.Get(GameManager.Game.GalaxyView.DateTime.ToString("y")));
 
-			PCCard.SetCharacter(GameManager.Game.GalaxyView.PlayerCharacter, includeIcons: true, includeSecrets: true);
+			PCCard.SetCharacter(GameManager.Game.GalaxyView.PlayerCharacter);
 
 			int wealth = (int)Math.Floor(GameManager.Game.GalaxyView.PlayerCharacter.Wealth);
 

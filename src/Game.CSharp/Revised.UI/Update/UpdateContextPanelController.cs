@@ -143,7 +143,7 @@ internal class UpdateContextPanelController : ExtendedBehaviour, IListViewContro
 	{
 		GameManager = gameManager;
 		InitializedTime = Time.time;
-		Window.InitializeWindowController(GameManager, WindowBackgroundController.ShadowType.Normal, WindowBackgroundController.SigilType.Normal, fullscreen: false, WindowController.HeaderType.Window, useInnerBorderImage: true, addDropShadow: false);
+		Window.InitializeWindowController(GameManager, WindowBackgroundController.ShadowType.Normal, WindowBackgroundController.SigilType.Normal, headerType: WindowController.HeaderType.Window);
 		Window.Set("Context");
 		RowList = new List<UpdateRowData>();
 		IList<VisibleUpdate> updateTreeList = graph.UpdateTreeList;

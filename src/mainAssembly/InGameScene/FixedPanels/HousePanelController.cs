@@ -117,8 +117,8 @@ internal class HousePanelController : FixedEntityPanel
         InitializeFixedEntityPanel(gameManager);
         SummaryController.InitializeHouseSummaryController(GameManager, TextLinkMode.Active);
         SubPanelButtonListView.InitializeEntitySubPanelListController(gameManager, this);
-        Heir.InitializeCharacterCardController(gameManager, isIcon: true, showBorder: true, showFleetMembership: true);
-        LegalHead.InitializeCharacterCardController(gameManager, isIcon: true, showBorder: true, showFleetMembership: true);
+        Heir.InitializeCharacterCardController(gameManager);
+        LegalHead.InitializeCharacterCardController(gameManager);
         HeirName.InitializeTextRenderer(gameManager, TextType.Small, TextAlignmentOptions.Center);
         LegalHeadName.InitializeTextRenderer(gameManager, TextType.Small, TextAlignmentOptions.Center);
         MilitaryInfo.InitializeTextRenderer(GameManager, TextType.Small, TextAlignmentOptions.Left, null, TextLinkMode.TooltipOnly);

@@ -71,7 +71,7 @@ internal class HouseSummaryController : GalaxyUpdateLinkedBehaviour
         Faction.InitializeFactionLabel(gameManager, linkMode);
         StarSystem.InitializeStarSystemLabel(gameManager, linkMode);
         HouseLabel.InitializeHouseLabel(gameManager, (linkMode == TextLinkMode.Active) ? TextLinkMode.Active : TextLinkMode.TooltipOnly);
-        Card.InitializeCharacterCardController(gameManager, isIcon: true, showBorder: true, showFleetMembership: false, isHoverSensitive);
+        Card.InitializeCharacterCardController(gameManager, isHoverSensitive: isHoverSensitive);
         Name.InitializeTextRenderer(gameManager, TextType.Heading, TextAlignmentOptions.Center);
         HouseType.InitializeTextRenderer(gameManager, TextType.Small, TextAlignmentOptions.Center);
         StatesBarControl.InitializeEntityStateBarControl(gameManager, new Vector2(312f, 32f), 32f, 56f);

@@ -64,7 +64,7 @@ internal class CharacterTooltipController : PooledBehaviour
 	public void InitializeCharacterTooltipController(GameManager gameManager)
 	{
 		GameManager = gameManager;
-		CharacterSummary.InitializeCharacterSummaryController(gameManager, minHeight: 240);
+		CharacterSummary.InitializeCharacterSummaryController(gameManager, TextLinkMode.Inactive);
 	}
 
 	public void SetCharacter(CharacterView character)

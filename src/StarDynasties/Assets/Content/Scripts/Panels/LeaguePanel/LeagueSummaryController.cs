@@ -117,7 +117,7 @@ internal class LeagueSummaryController : GalaxyUpdateLinkedBehaviour
             Relationship.SetText(LazyText.Get("At Peace With You"));
         }
 
-        Card.SetCharacter(League.CurrentArchon, iconDetails: null);
+        Card.SetCharacter(League.CurrentArchon);
         
         if (League.IsVisible)
         {
