@@ -31,15 +31,15 @@ internal class SavedFilePanelController : PooledBehaviour
 		savedGameContainer.AddContentSizeFitter(horizontalFit: ContentSizeFitter.FitMode.PreferredSize);
 		savedGameContainer.AddLayoutGroup<HorizontalLayoutGroup>(new RectOffset(2, 2, 2, 2));
 		Portrait = MainManager.GlobalObjectPool.Get<PortraitController>(savedGameContainer);
-		Portrait.LayoutElement.SetConcise(width: 64, height: 64);
+		Portrait.LayoutElement.SetConcise(preferredWidth: 64, preferredHeight: 64);
 		Text = TextRenderer.CreateWithinContainer(savedGameContainer, new Color(0, 0, 0, 0.5f));
-		Text.ContainerLayoutElement.SetConcise(width: 152, height: 64);
+		Text.ContainerLayoutElement.SetConcise(preferredWidth: 152, preferredHeight: 64);
 		Text.margin = new Vector4(4, 4, 4, 4);
 		Text.InitializeTextRenderer(null, TextType.Normal, TextAlignmentOptions.Left);
 		Text.overflowMode = TextOverflowModes.Truncate;
 
 		var factionFlag = UIFactory.CreateEmpty("Faction Flag", savedGameContainer);
-		factionFlag.AddLayoutElement(width: 64, height: 64);
+		factionFlag.AddLayoutElement(preferredWidth: 64, preferredHeight: 64);
 		FactionFlagBackground = factionFlag.AddComponent<Image>();
 		var factionEmblemImage = UIFactory.CreateEmpty("Emblem", factionFlag);
 		UIFactory.SetCustomStretch(factionEmblemImage, 0, 0, 1, 1);

@@ -83,7 +83,7 @@ class EntityViewManager : GalaxyUpdateLinkedBehaviour
     /// <param name="panelManager">Panel manager, to show entity panels into.</param>
     public void InitializeEntityViewManager(GameManager gameManager, PanelManager panelManager)
     {
-        InitializeGalaxyUpdateLinkedBehaviour(gameManager, useMapClickDelay: false);
+        InitializeGalaxyUpdateLinkedBehaviour(gameManager);
 
         this.PanelManager = panelManager;
         IsAcceptingClicks = false;
@@ -147,7 +147,7 @@ class EntityViewManager : GalaxyUpdateLinkedBehaviour
     /// Clears the focused entity on one side of the panel manager
     /// </summary>
     /// <param name="onLeftSide">If set to <c>true</c> on left side.</param>
-    public void ClearFocused(bool onLeftSide)
+    public void ClearFocused(bool onLeftSide = true)
     {
         if (GameManager.CanReadState)
         {
@@ -241,7 +241,7 @@ class EntityViewManager : GalaxyUpdateLinkedBehaviour
                 if (characterPanel == null || characterPanel.Character != character)
                 {
                     var newPanel = MainManager.GlobalObjectPool.Get<CharacterPanelController>(this.gameObject);
-                    newPanel.InitializeCharacterPanelController(GameManager, null, null, isBasePanel: true);
+                    newPanel.InitializeCharacterPanelController(GameManager, null, null);
                     newPanel.SetCharacter(character, onLeftSide ? RightCharacter : LeftCharacter, onLeftSide);
                     SetRelatedCharacter(character, onLeftSide);
 
@@ -547,11 +547,11 @@ class EntityViewManager : GalaxyUpdateLinkedBehaviour
     {
         if (PanelManager.LeftPanelController == basePanel)
         {
-            PanelManager.AddPanel(isLeftSide: true, panel: subPanel);
+            PanelManager.AddPanel(onLeftSide: true, panelController: subPanel);
         }
         else
         {
-            PanelManager.AddPanel(isLeftSide: false, panel: subPanel);
+            PanelManager.AddPanel(onLeftSide: false, panelController: subPanel);
         }
     }
 

@@ -41,13 +41,13 @@ internal class RevisedTextBoxController : TopLevelWindowController {
         TextBox = UIFactory.CreateWithComponent<TextRenderer>(content);
         scrollViewController.SetContents(content);
         UIFactory.SetCustomStretch(content, 0f, 0f, 1f, 1f);
-        UIFactory.AddContentSizeFitter(content, fitHorizontal:ContentSizeFitter.FitMode.Unconstrained, fitVertical: ContentSizeFitter.FitMode.PreferredSize);
+        UIFactory.AddContentSizeFitter(content, horizontalFit: ContentSizeFitter.FitMode.Unconstrained, verticalFit: ContentSizeFitter.FitMode.PreferredSize);
 
         UIFactory.SetSize(gameObject, Size);
     }
 
     public void InitializeRevisedTextBoxController(GameManager gameManager) {
-        InitializeTopLevelWindowController(gameManager, header: HeaderType.Window);
+        InitializeTopLevelWindowController(gameManager, headerType: WindowController.HeaderType.Window);
         TextBox.InitializeTextRenderer(gameManager, TextType.Body, TextAlignmentOptions.TopLeft, null, TextLinkMode.Active);
     }
 

@@ -1,6 +1,6 @@
 using Telmetra.StarDynasties.Engine.UI;
 using Telmetra.StarDynasties.Engine.Views;
-using Telmetra.StarDynasties.Tempus;
+using Assets.Scripts;
 using UnityEngine;
 using UnityEngine.UI;
 using Telmetra.StarDynasties.Engine;
@@ -64,7 +64,7 @@ internal class CharacterTooltipController : PooledBehaviour
 	public void InitializeCharacterTooltipController(GameManager gameManager)
 	{
 		GameManager = gameManager;
-		CharacterSummary.InitializeCharacterSummaryController(gameManager, minHeight: 240);
+		CharacterSummary.InitializeCharacterSummaryController(gameManager, TextLinkMode.Inactive);
 	}
 
 	public void SetCharacter(CharacterView character)
