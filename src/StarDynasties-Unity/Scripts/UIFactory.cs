@@ -95,7 +95,7 @@ internal static class UIFactory
         // other names callers give the same settings
         bool? forceExpandWidth = null, bool? forceExpandHeight = null, bool? expandChildWidth = null, bool? expandChildHeight = null) where T : HorizontalOrVerticalLayoutGroup
     {
-        T layoutGroup = GetOrAdd<T>(gameObject);
+        T layoutGroup = gameObject.GetAddComponent<T>();
         layoutGroup.padding = padding ?? new RectOffset();
         layoutGroup.childAlignment = childAlignment;
         layoutGroup.childForceExpandWidth = childForceExpand ?? forceExpandWidth ?? childForceExpandWidth;
@@ -114,13 +114,8 @@ internal static class UIFactory
     public static LayoutElement AddLayoutElement(this GameObject gameObject, float minWidth = -1f, float minHeight = -1f, float preferredWidth = -1f,
         float preferredHeight = -1f, float flexibleWidth = -1f, float flexibleHeight = -1f)
     {
-        LayoutElement layoutElement = GetOrAdd<LayoutElement>(gameObject);
-        layoutElement.minWidth = minWidth;
-        layoutElement.minHeight = minHeight;
-        layoutElement.preferredWidth = preferredWidth;
-        layoutElement.preferredHeight = preferredHeight;
-        layoutElement.flexibleWidth = flexibleWidth;
-        layoutElement.flexibleHeight = flexibleHeight;
+        LayoutElement layoutElement = gameObject.GetAddComponent<LayoutElement>();
+        layoutElement.SetConcise(minWidth, minHeight, preferredWidth, preferredHeight, flexibleWidth, flexibleHeight);
         return layoutElement;
     }
 
@@ -133,7 +128,7 @@ internal static class UIFactory
 
     public static AspectRatioFitter AddAspectLayoutElement(this GameObject gameObject, float aspectRatio)
     {
-        AspectRatioFitter fitter = GetOrAdd<AspectRatioFitter>(gameObject);
+        AspectRatioFitter fitter = gameObject.GetAddComponent<AspectRatioFitter>();
         fitter.aspectMode = AspectRatioFitter.AspectMode.WidthControlsHeight;
         fitter.aspectRatio = aspectRatio;
         return fitter;
@@ -143,16 +138,15 @@ internal static class UIFactory
         ContentSizeFitter.FitMode horizontalFit = ContentSizeFitter.FitMode.PreferredSize,
         ContentSizeFitter.FitMode verticalFit = ContentSizeFitter.FitMode.PreferredSize)
     {
-        ContentSizeFitter fitter = GetOrAdd<ContentSizeFitter>(gameObject);
-        fitter.horizontalFit = horizontalFit;
-        fitter.verticalFit = verticalFit;
+        ContentSizeFitter fitter = gameObject.GetAddComponent<ContentSizeFitter>();
+        fitter.SetConcise(horizontalFit, verticalFit);
         return fitter;
     }
 
     /// <summary>Lets clicks pass through a decoration to what is below it.</summary>
     public static CanvasGroup AddCanvasGroup(this GameObject gameObject)
     {
-        CanvasGroup canvasGroup = GetOrAdd<CanvasGroup>(gameObject);
+        CanvasGroup canvasGroup = gameObject.GetAddComponent<CanvasGroup>();
         canvasGroup.interactable = false;
         canvasGroup.blocksRaycasts = false;
         return canvasGroup;
@@ -162,8 +156,7 @@ internal static class UIFactory
     public static GameObject AddBorder(this GameObject gameObject, bool thin = false, Color? color = null)
     {
         Image border = CreateWithComponent<Image>("Border", gameObject);
-        SetImage(border, color ?? _BorderColor, thin ? _TooltipBorderSpriteThin : _BorderSprite, null);
-        border.type = Image.Type.Sliced;
+        border.SetConcise(color ?? _BorderColor, thin ? _TooltipBorderSpriteThin : _BorderSprite, null, Image.Type.Sliced);
         border.raycastTarget = false;
         AddLayoutElement(border.gameObject, ignoreLayout: true);
         SetCustomStretch(border.gameObject);
@@ -172,17 +165,17 @@ internal static class UIFactory
 
     public static void AddGeneralBackground(this GameObject gameObject)
     {
-        SetImage(GetOrAdd<Image>(gameObject), GeneralBackgroundColor, null, _NormalBlur);
+        gameObject.GetAddComponent<Image>().SetConcise(GeneralBackgroundColor, null, _NormalBlur);
     }
 
     public static void AddTooltipBackground(this GameObject gameObject)
     {
-        SetImage(GetOrAdd<Image>(gameObject), TooltipBackgroundColor, null, _DarkBlur);
+        gameObject.GetAddComponent<Image>().SetConcise(TooltipBackgroundColor, null, _DarkBlur);
     }
 
     public static void AddTextBackground(this GameObject gameObject, Color? color = null)
     {
-        GetOrAdd<Image>(gameObject).color = color ?? _TextBackgroundColor;
+        gameObject.GetAddComponent<Image>().color = color ?? _TextBackgroundColor;
     }
 
     // Places and sizes against the parent. Positions are the anchored position from the named point of the parent
@@ -279,19 +272,6 @@ internal static class UIFactory
 
     private static RectTransform GetRectTransform(GameObject gameObject)
     {
-        return GetOrAdd<RectTransform>(gameObject);
-    }
-
-    private static T GetOrAdd<T>(GameObject gameObject) where T : Component
-    {
-        T component = gameObject.GetComponent<T>();
-        return component != null ? component : gameObject.AddComponent<T>();
-    }
-
-    private static void SetImage(Image image, Color color, Sprite sprite, Material material)
-    {
-        image.color = color;
-        image.sprite = sprite;
-        image.material = material;
+        return gameObject.GetAddComponent<RectTransform>();
     }
 }
