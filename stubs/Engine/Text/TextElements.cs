@@ -44,9 +44,6 @@ namespace Telmetra.StarDynasties.Engine.Text
         public object ContextObject => null;
     }
 
-    /// <summary>Whether a shown text's links can be clicked, only show tooltips, or do nothing.</summary>
-    public enum TextLinkMode { Active, TooltipOnly, Inactive }
-
     /// <summary>Where a text is shown, which decides how much it says about its context.</summary>
     public enum TextContext { Default }
 }
