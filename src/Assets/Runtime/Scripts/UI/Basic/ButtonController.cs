@@ -5,10 +5,10 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-namespace Assets
-{
     internal class ButtonController : ExtendedBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
     {
+        public const float _StandardButtonHeight = 32f;
+
         public Color ColorNormal { get; private set; }
         public Color ColorHighlighted { get; private set; }
         public Color ColorPressed { get; private set; }
@@ -213,7 +213,7 @@ namespace Assets
             }
         }
 
-        public void SetTooltip(TooltipController tooltipController, LazyText tooltip)
+        public void SetTooltip(TooltipController tooltipController, LazyText tooltip = null)
         {
             TooltipController = tooltipController;
             Tooltip = tooltip;
@@ -284,4 +284,3 @@ namespace Assets
             Disabled
         }
     }
-}
