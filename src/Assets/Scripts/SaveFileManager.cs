@@ -18,9 +18,9 @@ public class SaveFileManager
 
     public SaveFileManager()
     {
-        SavesPath = "Saves\\";
+        SavesPath = "Saves/";
         string[] versionNumber = Main.Version.ToString().Split('.');
-        SavesPath = SavesPath + versionNumber[0] + "." + versionNumber[1] + "\\";
+        SavesPath = SavesPath + versionNumber[0] + "." + versionNumber[1] + "/";
         Directory.CreateDirectory(SavesPath);
 
         RefreshSaveFileDictionary();

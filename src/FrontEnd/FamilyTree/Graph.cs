@@ -215,7 +215,7 @@ namespace Telmetra.StarDynasties.FrontEnd.FamilyTree
 					filename = filename.Substring(0, 8);
 			}
 			
-			string filepath = "tmp\\" + filename + ".txt";
+			string filepath = "tmp/" + filename + ".txt";
 			System.IO.File.WriteAllText(filepath, text);
 			System.Diagnostics.Process.Start(filepath);
 		}

@@ -1,5 +1,7 @@
-// Stand-in for Unity (UnityEngine.Events): events with listeners added at run time, and their delegates.
+// Stand-in for Unity (UnityEngine.Events): events with listeners added at run time, and their delegates; a prefab's
+// persistent calls (a method of a component, with no arguments) are called first.
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -10,6 +12,14 @@ namespace UnityEngine.Events
     public abstract partial class UnityEventBase
     {
         public abstract void RemoveAllListeners();
+
+        internal readonly List<(Object target, string method)> persistent = new();
+
+        protected void InvokePersistent()
+        {
+            foreach (var (target, method) in persistent.ToArray())
+                if (target) target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, System.Type.EmptyTypes)?.Invoke(target, null);
+        }
     }
 
     public partial class UnityEvent : UnityEventBase
@@ -18,7 +28,7 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) => calls.Add(call);
         public void RemoveListener(UnityAction call) => calls.Remove(call);
         public override void RemoveAllListeners() => calls.Clear();
-        public void Invoke() { foreach (var call in calls.ToArray()) call(); }
+        public void Invoke() { InvokePersistent(); foreach (var call in calls.ToArray()) call(); }
     }
 
     public partial class UnityEvent<T0> : UnityEventBase
@@ -27,6 +37,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
         public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public override void RemoveAllListeners() => calls.Clear();
-        public void Invoke(T0 arg0) { foreach (var call in calls.ToArray()) call(arg0); }
+        public void Invoke(T0 arg0) { InvokePersistent(); foreach (var call in calls.ToArray()) call(arg0); }
     }
 }

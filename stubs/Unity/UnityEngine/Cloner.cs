@@ -87,7 +87,11 @@ namespace UnityEngine
                 case null or string or Enum: return true;
                 case Object o: copy = map.TryGetValue(o, out var m) ? m : o; return true;
                 case Delegate: return false;
-                case Events.UnityEventBase: copy = Activator.CreateInstance(v.GetType(), true); return true;
+                case Events.UnityEventBase e:
+                    var events = (Events.UnityEventBase)Activator.CreateInstance(v.GetType(), true);
+                    foreach (var (target, method) in e.persistent) events.persistent.Add((map.TryGetValue(target, out var t) ? (Object)t : target, method));
+                    copy = events;
+                    return true;
             }
             var type = v.GetType();
             if (type.IsValueType) return true;

@@ -10,15 +10,17 @@
 //     "children": [ { "name": "Child", ... } ] }
 // A component's other keys set its fields or properties of that name: numbers, booleans, strings, enum
 // names, [x,y(,z,w)] for vectors, [r,g,b,a] for colours, [l,r,t,b] for RectOffset, [[time,value],...] for
-// AnimationCurve, arrays for arrays and lists, objects for serializable classes. A GameObject or component
+// AnimationCurve, arrays for arrays and lists, objects for serializable classes, [{"target": path, "method":
+// "Type.Method"}, ...] for a UnityEvent's persistent calls. A GameObject or component
 // reference is the path of an object of the prefab from its root ("" for the root, "A/B" below it), or
-// "@" and the Resources path of another prefab ("@Map/Region"); another asset reference is its Resources path. Types are looked up by full or plain name in the loaded assemblies.
+// "@" and the Resources path of another prefab ("@Map/Region"); another asset reference is its Resources path. Types are looked up by full or plain name in the assemblies loaded with this one.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Loader;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -117,7 +119,7 @@ namespace UnityEngine
         internal static Type FindType(string name)
         {
             if (types.TryGetValue(name, out var t)) return t;
-            var all = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null); } });
+            var all = AssemblyLoadContext.GetLoadContext(typeof(Prefab).Assembly).Assemblies.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null); } });
             t = all.FirstOrDefault(x => x.FullName == name) ?? all.FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x))
                 ?? all.FirstOrDefault(x => x.Name == name) ?? throw new TypeLoadException($"Prefab type '{name}' not found");
             return types[name] = t;
@@ -156,6 +158,17 @@ namespace UnityEngine
                 var t = path.StartsWith('@') ? Resources.Load<GameObject>(path[1..])?.transform ?? throw new ArgumentException($"No prefab '{path[1..]}'")
                     : path == "" ? root.transform : root.transform.Find(path) ?? throw new ArgumentException($"Prefab {root.name} has no '{path}'");
                 return type == typeof(GameObject) ? t.gameObject : t.GetComponent(type);
+            }
+            if (typeof(Events.UnityEventBase).IsAssignableFrom(type))
+            {
+                var events = (Events.UnityEventBase)Activator.CreateInstance(type, true);
+                foreach (var call in v.EnumerateArray())
+                {
+                    var target = (Transform)Convert(call.GetProperty("target"), typeof(Transform), root);
+                    var method = call.GetProperty("method").GetString();
+                    events.persistent.Add((target.GetComponent(FindType(method[..method.LastIndexOf('.')])), method[(method.LastIndexOf('.') + 1)..]));
+                }
+                return events;
             }
             if (type.IsArray)
             {

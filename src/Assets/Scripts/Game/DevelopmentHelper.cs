@@ -186,7 +186,7 @@ internal class DevelopmentHelper : ExtendedBehaviour
 
 		if (Input.GetKeyDown(KeyCode.Insert))
 		{
-			string dest = Directory.GetCurrentDirectory() + "\\tmp\\" + DateTime.Now.ToString("yyyy-MM-dd-hh-mm-ss-ff") + ".png";
+			string dest = Directory.GetCurrentDirectory() + "/tmp/" + DateTime.Now.ToString("yyyy-MM-dd-hh-mm-ss-ff") + ".png";
 			Log.Info("Screenshot saved to '" + dest + "'");
 			ScreenCapture.CaptureScreenshot(dest);
 		}
@@ -585,7 +585,7 @@ internal class DevelopmentHelper : ExtendedBehaviour
 		this.ItemList.Add(new DebugItemView("AI Performance Analysis", () =>
 		{
 			string txt = character.GetAIPerformanceReport();
-			string filename = "tmp\\performance.txt";
+			string filename = "tmp/performance.txt";
 			File.WriteAllText(filename, txt);
 			Process.Start(filename);
 		}));
@@ -616,7 +616,7 @@ internal class DevelopmentHelper : ExtendedBehaviour
 			}
 		}
 
-		string tempFile = @"tmp\" + filename + ".txt";
+		string tempFile = "tmp/" + filename + ".txt";
 		File.WriteAllText(tempFile, text);
 		Process.Start(tempFile);
 	}

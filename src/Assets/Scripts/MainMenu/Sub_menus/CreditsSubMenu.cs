@@ -68,7 +68,7 @@ class CreditsSubMenuController : SubMenuController
 
         CreditsText = UIFactory.CreateWithComponent<TextRenderer>(textContainer);
         CreditsText.margin = new Vector4(8, 8, 8, 8);
-        CreditsText.InitializeTextRenderer(null, TextType.SmallNonBold, TMPro.TextAlignmentOptions.Top, LazyText.Get(File.ReadAllText("Config\\credits.txt")));
+        CreditsText.InitializeTextRenderer(null, TextType.SmallNonBold, TMPro.TextAlignmentOptions.Top, LazyText.Get(File.ReadAllText("Config/credits.txt")));
 
         CreditsTextScrollView.SetContents(textContainer);
         UIFactory.SetCustomStretch(textContainer, 0.0f, 0.0f, 1.0f, 1.0f);

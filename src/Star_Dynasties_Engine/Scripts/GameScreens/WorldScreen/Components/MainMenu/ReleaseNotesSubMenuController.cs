@@ -17,7 +17,7 @@ internal class ReleaseNotesSubMenuController : SubMenuController
         try
         {
             string releaseNotesText;
-            using (var sr = new StreamReader("Config\\releasenotes.txt"))
+            using (var sr = new StreamReader("Config/releasenotes.txt"))
                 releaseNotesText = sr.ReadToEnd();
             var indexOfEarlierVersions = releaseNotesText.IndexOf("Earlier Versions");
             ChangeLogVersionList.Add(Main.Version.ToString());

@@ -1,0 +1,85 @@
+// Starts the program as the example does (the main scene, the player's folder, typed commands), each run in a
+// load context of its own so that it starts afresh; the player's folder, settings and reports are a temp folder.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace StarDynasties.Tests.Start
+{
+    public sealed class StartRun : IDisposable
+    {
+        public string Folder { get; } = Directory.CreateTempSubdirectory("stardynasties-").FullName;
+
+        /// <summary>A player's folder with the shipped text data and guided scenario; a returning player has
+        /// started before (no guided scenario at the start) and has read this version's release notes.</summary>
+        public StartRun(bool returningPlayer = true)
+        {
+            var resources = Path.Combine(Upward(AppContext.BaseDirectory).First(d => Directory.Exists(Path.Combine(d, "src", "Assets", "Resources"))), "src", "Assets", "Resources");
+            Directory.CreateDirectory(Path.Combine(Folder, "Config"));
+            foreach (var file in Directory.GetFiles(Path.Combine(resources, "Config"))) File.Copy(file, Path.Combine(Folder, "Config", Path.GetFileName(file)));
+            File.Copy(Path.Combine(resources, "tutorial.sav"), Path.Combine(Folder, "tutorial.sav"));
+            if (returningPlayer) File.WriteAllLines(PrefsFile, new[] { "FirstTimeLoad=int:0", "ReleaseNotes_1.0.0.0_Seen=int:1" });
+        }
+
+        public string PrefsFile => Path.Combine(Folder, "playerprefs.txt");
+
+        static System.Collections.Generic.IEnumerable<string> Upward(string dir)
+        {
+            for (var d = new DirectoryInfo(dir); d != null; d = d.Parent) yield return d.FullName;
+        }
+
+        /// <summary>Starts the program and types the commands (one a line); returns all it printed.</summary>
+        public string Run(params string[] commands)
+        {
+            Environment.SetEnvironmentVariable("STARDYNASTIES_PLAYERPREFS", PrefsFile);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Folder);
+            var (cwd, stdout, stderr) = (Directory.GetCurrentDirectory(), Console.Out, Console.Error);
+            var output = new StringWriter();
+            Console.SetOut(output);
+            Console.SetError(output);
+            try
+            {
+                Directory.SetCurrentDirectory(Folder);
+                var copy = new Fresh().LoadFromAssemblyPath(typeof(StartRun).Assembly.Location).GetType(typeof(StartRun).FullName);
+                copy.GetMethod(nameof(Start), BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { string.Join("\n", commands), output });
+            }
+            finally
+            {
+                Console.SetOut(stdout);
+                Console.SetError(stderr);
+                Directory.SetCurrentDirectory(cwd);
+            }
+            return output.ToString();
+        }
+
+        /// <summary>What the example does, run inside the fresh load context.</summary>
+        static void Start(string commands, TextWriter output)
+        {
+            new GameObject("Camera", typeof(Camera));
+            new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
+            new GameObject("UserReportForm", typeof(Canvas)).GetComponent<Canvas>().enabled = false;
+            new GameObject("UserReporting", typeof(UserReportingScript));
+            new GameObject("Main Manager", typeof(MainManager));
+            Player.Run(new StringReader(commands), output);
+        }
+
+        /// <summary>Loads the player's assemblies (and this one) anew; the rest is shared.</summary>
+        sealed class Fresh : AssemblyLoadContext
+        {
+            protected override Assembly Load(AssemblyName name)
+            {
+                var path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+                return name.Name is "UnityEngine" or "Assembly-CSharp" or "Telmetra.StarDynasties.Engine" && File.Exists(path) ? LoadFromAssemblyPath(path) : null;
+            }
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+    }
+}
