@@ -66,12 +66,12 @@ internal class HouseSummaryController : GalaxyUpdateLinkedBehaviour
             LoggingHelper.ErrorPause(Log, NameAndType + " cannot be initialized with gameManager=null");
         }
 
-        InitializeGalaxyUpdateLinkedBehaviour(gameManager, isUpdatingOnTick: false);
+        InitializeGalaxyUpdateLinkedBehaviour(gameManager);
         League.InitializeLeagueLabel(gameManager, linkMode);
         Faction.InitializeFactionLabel(gameManager, linkMode);
         StarSystem.InitializeStarSystemLabel(gameManager, linkMode);
         HouseLabel.InitializeHouseLabel(gameManager, (linkMode == TextLinkMode.Active) ? TextLinkMode.Active : TextLinkMode.TooltipOnly);
-        Card.InitializeCharacterCardController(gameManager, isIcon: true, showBorder: true, showFleetMembership: false, isHoverSensitive);
+        Card.InitializeCharacterCardController(gameManager, isHoverSensitive: isHoverSensitive);
         Name.InitializeTextRenderer(gameManager, TextType.Heading, TextAlignmentOptions.Center);
         HouseType.InitializeTextRenderer(gameManager, TextType.Small, TextAlignmentOptions.Center);
         StatesBarControl.InitializeEntityStateBarControl(gameManager, new Vector2(312f, 32f), 32f, 56f);

@@ -63,7 +63,7 @@ internal class LeagueSummaryController : GalaxyUpdateLinkedBehaviour
             Log.ErrorPause($"{NameAndType} cannot be initialized with {nameof(gameManager)}=null");
         }
             
-        InitializeGalaxyUpdateLinkedBehaviour(gameManager, isReadyInitially: false);
+        InitializeGalaxyUpdateLinkedBehaviour(gameManager);
 
         LeagueLabel.InitializeLeagueLabel(gameManager, linkMode);
         Faction.InitializeFactionLabel(gameManager, linkMode);
@@ -117,7 +117,7 @@ internal class LeagueSummaryController : GalaxyUpdateLinkedBehaviour
             Relationship.SetText(LazyText.Get("At Peace With You"));
         }
 
-        Card.SetCharacter(League.CurrentArchon, iconDetails: null);
+        Card.SetCharacter(League.CurrentArchon);
         
         if (League.IsVisible)
         {
