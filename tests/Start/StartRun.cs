@@ -59,7 +59,7 @@ namespace StarDynasties.Tests.Start
         /// <summary>What the example does, run inside the fresh load context.</summary>
         static void Start(string commands, TextWriter output)
         {
-            new GameObject("Camera", typeof(Camera));
+            new GameObject("Camera", typeof(Camera)).transform.position = new Vector3(0f, 0f, -800f);
             new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
             new GameObject("UserReportForm", typeof(Canvas)).GetComponent<Canvas>().enabled = false;
             new GameObject("UserReporting", typeof(UserReportingScript));
