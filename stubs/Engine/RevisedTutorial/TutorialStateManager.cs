@@ -43,7 +43,12 @@ namespace Telmetra.StarDynasties.Engine.RevisedTutorial
             foreach (var tutorialLock in Locked.ToList()) Unlock(tutorialLock);
         }
 
-        public void Trigger(TutorialEvent tutorialEvent) => EventTriggered?.Invoke(tutorialEvent);
+        /// <summary>In a tutorial game, the game's start cues the scenario's first message.</summary>
+        public void Trigger(TutorialEvent tutorialEvent)
+        {
+            EventTriggered?.Invoke(tutorialEvent);
+            if (tutorialEvent == TutorialEvent.GameBegun && IsTutorialGame) EventTriggered?.Invoke(TutorialEvent.Trigger_GameManagerInitialized);
+        }
 
         public void Increment(TutorialCounter counter) => Counters[counter] = GetValue(counter) + 1;
 
