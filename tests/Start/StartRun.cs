@@ -1,6 +1,7 @@
 // Starts the program as the example does (the main scene, the player's folder, typed commands), each run in a
 // load context of its own so that it starts afresh; the player's folder, settings and reports are a temp folder.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -32,8 +33,9 @@ namespace StarDynasties.Tests.Start
             for (var d = new DirectoryInfo(dir); d != null; d = d.Parent) yield return d.FullName;
         }
 
-        /// <summary>Starts the program and types the commands (one a line); returns all it printed.</summary>
-        public string Run(params string[] commands)
+        /// <summary>Starts the program and types the commands: a line, lines (arrays), or a line made from what
+        /// was printed so far (Func); returns all it printed.</summary>
+        public string Run(params object[] commands)
         {
             Environment.SetEnvironmentVariable("STARDYNASTIES_PLAYERPREFS", PrefsFile);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Folder);
@@ -45,7 +47,7 @@ namespace StarDynasties.Tests.Start
             {
                 Directory.SetCurrentDirectory(Folder);
                 var copy = new Fresh().LoadFromAssemblyPath(typeof(StartRun).Assembly.Location).GetType(typeof(StartRun).FullName);
-                copy.GetMethod(nameof(Start), BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { string.Join("\n", commands), output });
+                copy.GetMethod(nameof(Start), BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { new Typed(commands, output), output });
             }
             finally
             {
@@ -57,14 +59,33 @@ namespace StarDynasties.Tests.Start
         }
 
         /// <summary>What the example does, run inside the fresh load context.</summary>
-        static void Start(string commands, TextWriter output)
+        static void Start(TextReader commands, TextWriter output)
         {
             new GameObject("Camera", typeof(Camera)).transform.position = new Vector3(0f, 0f, -800f);
             new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
             new GameObject("UserReportForm", typeof(Canvas)).GetComponent<Canvas>().enabled = false;
             new GameObject("UserReporting", typeof(UserReportingScript));
             new GameObject("Main Manager", typeof(MainManager));
-            Player.Run(new StringReader(commands), output);
+            Player.Run(commands, output);
+        }
+
+        /// <summary>The screens printed, in order.</summary>
+        public static string[] Screens(string output) => output.Split("--- screen").Skip(1).Select(s => s[..s.IndexOf("\n---\n")]).ToArray();
+
+        sealed class Typed : TextReader
+        {
+            readonly Queue<object> commands;
+            readonly StringWriter output;
+
+            public Typed(object[] commands, StringWriter output)
+            {
+                this.commands = new Queue<object>(Lines(commands));
+                this.output = output;
+            }
+
+            static IEnumerable<object> Lines(object[] commands) => commands.SelectMany(c => c is object[] more ? Lines(more) : new[] { c });
+
+            public override string ReadLine() => commands.Count == 0 ? null : commands.Dequeue() switch { Func<string, string> f => f(output.ToString()), var c => (string)c };
         }
 
         /// <summary>Loads the player's assemblies (and this one) anew; the rest is shared.</summary>

@@ -1,0 +1,147 @@
+// Jobs 1 to 10 of JOBS.md, each started as a player starts the program and read on the printed screen.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+using static StarDynasties.Tests.Start.StartRun;
+
+namespace StarDynasties.Tests.Start
+{
+    [Collection("Unity player")]
+    public class StartTests
+    {
+        static readonly string[] ToMenu = { "frames 3", "key Space", "frames 3" };
+        static readonly string[] MenuButtons = { "GUIDED SCENARIO", "NEW GAME", "OPTIONS", "LOAD GAME", "CHANGE LOG", "FEEDBACK", "CREDITS", "EXIT" };
+
+        /// <summary>NEW GAME, the character named Tomas Vale (house and faction follow the surname), START.</summary>
+        static readonly object[] NewGame =
+        {
+            "click NEW GAME", "frames 2", "screen",
+            (Func<string, string>)(o => "click " + Regex.Matches(o, @"Text: Name\n\[Input Field\]\n  Text: (.*)").Last().Groups[1].Value),
+            Enumerable.Repeat("key Backspace", 30).ToArray(), "type Tomas Vale", "key Return", "screen", "click START", "frames 30",
+        };
+
+        static void Shows(string screen, params string[] texts)
+        {
+            foreach (var text in texts) Assert.Contains(text, screen);
+        }
+
+        [Fact]
+        public void Job1_IntroTextThenAnyKeyThenMenuAndTheFirstStartLoadsTheGuidedScenario()
+        {
+            using var run = new StartRun(returningPlayer: false);
+            var screens = Screens(run.Run("frames 3", "screen", "key Space", "frames 30", "screen", "key Escape", "screen"));
+            Shows(screens[0], "In the 22nd century humanity had a foothold in the stars");
+            Assert.DoesNotContain("NEW GAME", screens[0]);
+            Shows(screens[1], "Welcome", "NEXT");
+            Shows(screens[2], MenuButtons);
+            Shows(screens[2], "RESUME GAME", "SAVE GAME", "v1.0.0.0");
+        }
+
+        [Fact]
+        public void Job2_NewGameWithThePlayersNamesRunsOnTheGalaxyMap()
+        {
+            using var run = new StartRun();
+            var screens = Screens(run.Run(ToMenu, NewGame, "screen", "click Event Handler", "frames 2", "screen", "click Flag", "frames 2", "screen"));
+            Shows(screens[0], "NEW GAME", "STARTING CHARACTER", "PLAYER HOUSE", "GAME SETTINGS", "TRAITS", "START");
+            Shows(screens[1], "Tomas Vale", "House Vale", "the Vale Realm");
+            Shows(screens[2], "END TURN", "Date: Early 2500", " Label: ");
+            Assert.DoesNotContain("GUIDED SCENARIO", screens[2]);
+            Shows(screens[3], "Tomas Vale", "You, Age:");
+            Shows(screens[4], "HOUSE VALE", "Faction: the Vale Realm");
+        }
+
+        [Fact]
+        public void Job3_GuidedScenarioLoadsTheTutorialAndRunsIt()
+        {
+            using var run = new StartRun();
+            var screens = Screens(run.Run(ToMenu, "click GUIDED SCENARIO", "frames 30", "screen", "click NEXT", "frames 2", "screen"));
+            Shows(screens[0], "Welcome", "You lead a noble house among the stars", "Fenhal Label: Fenhal");
+            Assert.DoesNotContain("NEW GAME", screens[0]);
+            Shows(screens[1], "Press Escape at any time to go back to the menu");
+        }
+
+        [Fact]
+        public void Job4_OptionsAreKeptAcrossStarts()
+        {
+            using var run = new StartRun();
+            var first = run.Run(ToMenu, "click OPTIONS", "frames 2", "screen", "click x1.25", "click Never", "frames 2");
+            Shows(Screens(first)[0], "OPTIONS", "MUSIC", "SOUND EFFECTS", "Show Help Messages", "UI SCALING", "AUTOSAVE FREQUENCY", "Never", "1 / 10", "RESET");
+            Shows(first, "UI Scale Multiplier = 1\n", "UI Scale Multiplier Changed to 1.25");
+            Shows(run.Run(ToMenu), "UI Scale Multiplier = 1.25");
+            Shows(File.ReadAllText(run.PrefsFile), "ScaleMultiplier=float:1.25", "AutosaveFrequency=int:0");
+        }
+
+        [Fact]
+        public void Job5_LoadGameListsSavesByDynastyLoadsOneAndDeletesOne()
+        {
+            using var run = new StartRun();
+            run.Run(ToMenu, NewGame, "key Escape", "click SAVE GAME", "frames 2");
+            var screens = Screens(run.Run(ToMenu, "click LOAD GAME", "frames 2", "screen", "click Saved Game Container", "frames 2", "screen",
+                (Func<string, string>)(o => "click " + Regex.Matches(o, @"CHOOSE SAVE\n\[Saved Game Container\]\n  \[Event Handler\]\n  Text: (.*)").Last().Groups[1].Value),
+                "frames 30", "click Flag", "frames 2", "screen"));
+            Shows(screens[0], "CHOOSE DYNASTY", "Last save:");
+            Shows(screens[1], "CHOOSE SAVE", "Turn: 1 (Early 2500)");
+            Shows(screens[2], "END TURN", "HOUSE VALE");
+            screens = Screens(run.Run(ToMenu, "click LOAD GAME", "frames 2", "click Delete Icon", "frames 2", "screen", "click DELETE SAVE", "frames 2", "screen"));
+            Shows(screens[0], "CONFIRM DELETE", "DELETE SAVE");
+            Assert.DoesNotContain("Last save:", screens[1]);
+            Assert.Empty(Directory.GetFiles(Path.Combine(run.Folder, "Saves"), "*.sav", SearchOption.AllDirectories));
+        }
+
+        [Fact]
+        public void Job6_SaveGameDuringAGameThenTheSaveIsInTheLoadList()
+        {
+            using var run = new StartRun();
+            var screens = Screens(run.Run(ToMenu, NewGame, "key Escape", "screen", "click SAVE GAME", "frames 2", "screen", "key Escape", "click LOAD GAME", "frames 2", "screen"));
+            Shows(screens[2], "RESUME GAME", "SAVE GAME");
+            Assert.DoesNotContain("SAVE GAME", screens[3]);
+            Shows(screens[3], "END TURN");
+            Shows(screens[4], "CHOOSE DYNASTY", "Last save:");
+            Assert.Single(Directory.GetFiles(Path.Combine(run.Folder, "Saves", "1.0"), "theValeRealm.sav"));
+        }
+
+        [Fact]
+        public void Job7_ChangeLogAndTheVersionTextShowTheReleaseNotes()
+        {
+            using var run = new StartRun();
+            var screens = Screens(run.Run(ToMenu, "click CHANGE LOG", "frames 2", "screen", "click 0.9.1.0", "frames 2", "screen", "click OK", "click v1.0.0.0", "frames 2", "screen"));
+            Shows(screens[0], "CHOOSE VERSION", "1.0.0.0", "0.9.1.0", "0.9.0.0");
+            Shows(screens[1], "RELEASE NOTES (0.9.1.0)", "Autosave frequency in the options.");
+            Assert.DoesNotContain("First public test", screens[1]);
+            Shows(screens[2], "RELEASE NOTES (1.0.0.0)", "The main menu: new game, guided scenario");
+            Assert.DoesNotContain("Earlier Versions", screens[2]);
+        }
+
+        [Fact]
+        public void Job8_Credits()
+        {
+            using var run = new StartRun();
+            Shows(Screens(run.Run(ToMenu, "click CREDITS", "frames 2", "screen"))[0], "CREDITS", "STAR DYNASTIES Developed by Telmetra");
+        }
+
+        [Fact]
+        public void Job9_FeedbackMakesAUserReport()
+        {
+            using var run = new StartRun();
+            Shows(run.Run(ToMenu, "click FEEDBACK", "frames 2"), "User report saved to " + Path.Combine(run.Folder, "StarDynasties", "UserReports"));
+            Assert.Single(Directory.GetFiles(Path.Combine(run.Folder, "StarDynasties", "UserReports")));
+        }
+
+        [Fact]
+        public void Job10_ExitAsksDuringAGameEscapeGoesToTheMenuAndResumeGameBack()
+        {
+            using var run = new StartRun();
+            var screens = Screens(run.Run(ToMenu, NewGame, "key Escape", "screen", "click RESUME GAME", "frames 2", "screen",
+                "key Escape", "click EXIT", "frames 2", "screen", "click NO", "frames 2", "screen", "click EXIT", "click YES", "frames 2", "screen"));
+            Shows(screens[2], "RESUME GAME");
+            Assert.DoesNotContain("RESUME GAME", screens[3]);
+            Shows(screens[3], "END TURN");
+            Shows(screens[4], "Are you sure?", "YES", "NO");
+            Assert.DoesNotContain("Are you sure?", screens[5]);
+            Assert.Equal(6, screens.Length);
+            Assert.Empty(Screens(run.Run(ToMenu, "click EXIT", "frames 2", "screen")));
+        }
+    }
+}
