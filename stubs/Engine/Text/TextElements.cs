@@ -10,6 +10,11 @@ namespace Telmetra.StarDynasties.Engine.Text
         RGBColor Color { get; }
     }
 
+    /// <summary>What a LazyText appends by its name and link (the views).</summary>
+    public partial interface ITextAppendable
+    {
+    }
+
     /// <summary>A short text or icon with a longer text shown on hover, about an object (a view) that a click goes to.</summary>
     public partial interface ITextElement
     {
@@ -38,9 +43,6 @@ namespace Telmetra.StarDynasties.Engine.Text
         public LazyText SubText { get; }
         public object ContextObject => null;
     }
-
-    /// <summary>Whether a shown text's links can be clicked, only show tooltips, or do nothing.</summary>
-    public enum TextLinkMode { Active, TooltipOnly, Inactive }
 
     /// <summary>Where a text is shown, which decides how much it says about its context.</summary>
     public enum TextContext { Default }
