@@ -65,7 +65,7 @@ namespace StarDynasties.Tests.Start
             new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
             new GameObject("UserReportForm", typeof(Canvas)).GetComponent<Canvas>().enabled = false;
             new GameObject("UserReporting", typeof(UserReportingScript));
-            new GameObject("Main Manager", typeof(MainManager));
+            new GameObject("Main Manager", Type.GetType("MainManager, Assembly-CSharp"));
             Player.Run(commands, output);
         }
 

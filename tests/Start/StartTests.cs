@@ -14,12 +14,14 @@ namespace StarDynasties.Tests.Start
         static readonly string[] ToMenu = { "frames 3", "key Space", "frames 3" };
         static readonly string[] MenuButtons = { "GUIDED SCENARIO", "NEW GAME", "OPTIONS", "LOAD GAME", "CHANGE LOG", "FEEDBACK", "CREDITS", "EXIT" };
 
-        /// <summary>NEW GAME, the character named Tomas Vale (house and faction follow the surname), START.</summary>
+        /// <summary>NEW GAME, the character named Tomas Vale (the house follows the surname), the faction named the Vale
+        /// Concord (the first input field), START.</summary>
         static readonly object[] NewGame =
         {
             "click NEW GAME", "frames 2", "screen",
             (Func<string, string>)(o => "click " + Regex.Matches(o, @"Text: Name\n\[Input Field\]\n  Text: (.*)").Last().Groups[1].Value),
-            Enumerable.Repeat("key Backspace", 30).ToArray(), "type Tomas Vale", "key Return", "screen", "click START", "frames 30",
+            Enumerable.Repeat("key Backspace", 30).ToArray(), "type Tomas Vale", "key Return",
+            "click Input Field", Enumerable.Repeat("key Backspace", 30).ToArray(), "type the Vale Concord", "key Return", "screen", "click START", "frames 30",
         };
 
         static void Shows(string screen, params string[] texts)
@@ -45,11 +47,11 @@ namespace StarDynasties.Tests.Start
             using var run = new StartRun();
             var screens = Screens(run.Run(ToMenu, NewGame, "screen", "click Event Handler", "frames 2", "screen", "click Flag", "frames 2", "screen"));
             Shows(screens[0], "NEW GAME", "STARTING CHARACTER", "PLAYER HOUSE", "GAME SETTINGS", "TRAITS", "START");
-            Shows(screens[1], "Tomas Vale", "House Vale", "the Vale Realm");
+            Shows(screens[1], "Tomas Vale", "House Vale", "the Vale Concord");
             Shows(screens[2], "END TURN", "Date: Early 2500", " Label: ");
             Assert.DoesNotContain("GUIDED SCENARIO", screens[2]);
             Shows(screens[3], "Tomas Vale", "You, Age:");
-            Shows(screens[4], "HOUSE VALE", "Faction: the Vale Realm");
+            Shows(screens[4], "HOUSE VALE", "Faction: the Vale Concord");
         }
 
         [Fact]
@@ -99,7 +101,7 @@ namespace StarDynasties.Tests.Start
             Assert.DoesNotContain("SAVE GAME", screens[3]);
             Shows(screens[3], "END TURN");
             Shows(screens[4], "CHOOSE DYNASTY", "Last save:");
-            Assert.Single(Directory.GetFiles(Path.Combine(run.Folder, "Saves", "1.0"), "theValeRealm.sav"));
+            Assert.Single(Directory.GetFiles(Path.Combine(run.Folder, "Saves", "1.0"), "theValeConcord.sav"));
         }
 
         [Fact]
