@@ -93,7 +93,7 @@ namespace StarDynasties.Tests.Start
         }
 
         [Fact]
-        public void Job6_SaveGameDuringAGameThenTheSaveIsInTheLoadList()
+        public void Job6_SaveGameDuringAGameThenTheSaveIsInTheLoadListAndAutosaveByTheOptions()
         {
             using var run = new StartRun();
             var screens = Screens(run.Run(ToMenu, NewGame, "key Escape", "screen", "click SAVE GAME", "frames 2", "screen", "key Escape", "click LOAD GAME", "frames 2", "screen"));
@@ -102,6 +102,14 @@ namespace StarDynasties.Tests.Start
             Shows(screens[3], "END TURN");
             Shows(screens[4], "CHOOSE DYNASTY", "Last save:");
             Assert.Single(Directory.GetFiles(Path.Combine(run.Folder, "Saves", "1.0"), "theValeConcord.sav"));
+
+            // Autosave by the options: every turn by default, never once "Never" is chosen.
+            var autosave = Path.Combine(run.Folder, "Saves", "1.0", "theValeConcord_autosave.sav");
+            Shows(Screens(run.Run(ToMenu, NewGame, "click END TURN", "frames 60", "screen")).Last(), "Date: Late 2500");
+            Assert.True(File.Exists(autosave));
+            File.Delete(autosave);
+            Shows(Screens(run.Run(ToMenu, "click OPTIONS", "click Never", NewGame, "click END TURN", "frames 60", "screen")).Last(), "Date: Late 2500");
+            Assert.False(File.Exists(autosave));
         }
 
         [Fact]
