@@ -122,6 +122,11 @@ namespace StarDynasties.Tests.Start
             Assert.DoesNotContain("First public test", screens[1]);
             Shows(screens[2], "RELEASE NOTES (1.0.0.0)", "The main menu: new game, guided scenario");
             Assert.DoesNotContain("Earlier Versions", screens[2]);
+
+            // A returning player sees this version's notes once, at the first start with it.
+            File.WriteAllText(run.PrefsFile, "FirstTimeLoad=int:0\n");
+            Shows(Screens(run.Run(ToMenu, "screen"))[0], "RELEASE NOTES (1.0.0.0)");
+            Assert.DoesNotContain("RELEASE NOTES", Screens(run.Run(ToMenu, "screen"))[0]);
         }
 
         [Fact]
