@@ -28,7 +28,7 @@ namespace StarDynasties.Tests.Start
 
         public string PrefsFile => Path.Combine(Folder, "playerprefs.txt");
 
-        static System.Collections.Generic.IEnumerable<string> Upward(string dir)
+        static IEnumerable<string> Upward(string dir)
         {
             for (var d = new DirectoryInfo(dir); d != null; d = d.Parent) yield return d.FullName;
         }
@@ -37,9 +37,10 @@ namespace StarDynasties.Tests.Start
         /// was printed so far (Func); returns all it printed.</summary>
         public string Run(params object[] commands)
         {
+            var (cwd, stdout, stderr) = (Directory.GetCurrentDirectory(), Console.Out, Console.Error);
+            var (prefs, data) = (Environment.GetEnvironmentVariable("STARDYNASTIES_PLAYERPREFS"), Environment.GetEnvironmentVariable("XDG_DATA_HOME"));
             Environment.SetEnvironmentVariable("STARDYNASTIES_PLAYERPREFS", PrefsFile);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Folder);
-            var (cwd, stdout, stderr) = (Directory.GetCurrentDirectory(), Console.Out, Console.Error);
             var output = new StringWriter();
             Console.SetOut(output);
             Console.SetError(output);
@@ -54,6 +55,8 @@ namespace StarDynasties.Tests.Start
                 Console.SetOut(stdout);
                 Console.SetError(stderr);
                 Directory.SetCurrentDirectory(cwd);
+                Environment.SetEnvironmentVariable("STARDYNASTIES_PLAYERPREFS", prefs);
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
             }
             return output.ToString();
         }
