@@ -14,11 +14,13 @@ namespace Telmetra.StarDynasties.Engine.UI
     {
         internal UIManager()
         {
-            OrderedSubPanelFactoryList = new List<EntitySubPanelFactory>
+            var tabs = new List<EntitySubPanelFactory>
             {
-                new EntitySubPanelFactory(typeof(OverviewSubPanel), "Overview", "icon_investigator", null, entity => entity is EntityView,
+                new EntitySubPanelFactory(typeof(OverviewSubPanel), "Overview", "icon_overview", null, entity => entity is EntityView,
                     controller => new OverviewSubPanel(this, controller)),
             };
+            tabs.AddRange(EntitySubPanels());
+            OrderedSubPanelFactoryList = tabs;
         }
 
         /// <summary>The sub-panels in the order their tabs show.</summary>

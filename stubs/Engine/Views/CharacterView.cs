@@ -27,8 +27,12 @@ namespace Telmetra.StarDynasties.Engine.Views
             internal set => HouseHistory.Set(State.Tick, value);
         }
 
-        /// <summary>The given name, and the house's name after it as the surname.</summary>
-        public override string GetName(bool showSurname = false) => showSurname && House != null ? Name + " " + House.Name : Name;
+        /// <summary>The given name, and the house's name (without "House") after it as the surname unless the name has it.</summary>
+        public override string GetName(bool showSurname = false)
+        {
+            var surname = House?.Name.StartsWith("House ") == true ? House.Name.Substring(6) : House?.Name;
+            return showSurname && surname != null && !Name.EndsWith(" " + surname) ? Name + " " + surname : Name;
+        }
 
         public StarSystemView Location
         {

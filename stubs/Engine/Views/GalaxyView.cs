@@ -33,8 +33,8 @@ namespace Telmetra.StarDynasties.Engine.Views
 
         public IReadOnlyList<FactionView> Factions => State.Factions;
 
-        /// <summary>The living characters the player knows of (every one: the stand-in has no fog).</summary>
-        public IEnumerable<CharacterView> VisibleCharacters => State.Characters.Where(c => c.IsAlive);
+        /// <summary>The characters, living and dead, the player's character knows of (every other one: the stand-in has no fog).</summary>
+        public IEnumerable<CharacterView> VisibleCharacters => State.Characters.Where(c => c != State.PlayerCharacter);
 
         public int OverallImportanceModifier
         {

@@ -36,7 +36,8 @@ namespace Telmetra.StarDynasties.Engine.Views
 
         internal StarSystemView FirstHome { get; private set; }
 
-        public IReadOnlyList<CharacterView> Members => MemberList;
+        /// <summary>The living members (those who ever belonged, dead too, are in MemberList).</summary>
+        public IReadOnlyList<CharacterView> Members => MemberList.Where(c => c.IsAlive).ToList();
 
         /// <summary>The head the state records; a dead head is followed by the heir at the next turn.</summary>
         internal CharacterView HeadCharacter

@@ -2,7 +2,8 @@
 // they send, as Unity's EventSystem and StandaloneInputModule would:
 //   frames N | key NAME | click TEXT | rclick TEXT | hover TEXT | drag TEXT TO-TEXT | type TEXT | screen | quit
 // TEXT is the shown text (IShownText) or the name of an active object, the first found depth-first over the
-// root objects (or an OnGUI button); "drag" takes "quoted" texts, or finds where to split unquoted ones.
+// root objects (or an OnGUI button), else "A/B" (a B within an A), else an icon (an image's sprite name);
+// "drag" takes "quoted" texts, or finds where to split unquoted ones.
 // A click takes two frames (press, release); two clicks on one object within 0.3 s of game time (18 frames)
 // are a double click (clickCount 2), as in Unity.
 using System;
@@ -89,15 +90,20 @@ namespace UnityEngine
         static IEnumerable<GameObject> VisibleObjects => GameObject.roots.ToArray().SelectMany(r => Visible(r, 0)).Select(v => v.go);
 
         /// <summary>The first visible object showing the text or named so (exactly, then ignoring case).</summary>
-        static GameObject Find(string text)
+        static GameObject Find(string text) => Find(text, VisibleObjects);
+
+        /// <summary>Then "A/B": the first B within the first A; then an icon: the object whose image shows the sprite so named.</summary>
+        static GameObject Find(string text, IEnumerable<GameObject> objects)
         {
             text = Plain(text);
             foreach (var comparison in new[] { StringComparison.Ordinal, StringComparison.OrdinalIgnoreCase })
             {
-                var found = VisibleObjects.FirstOrDefault(g => string.Equals(ShownText(g), text, comparison) || string.Equals(g.name, text, comparison));
+                var found = objects.FirstOrDefault(g => string.Equals(ShownText(g), text, comparison) || string.Equals(g.name, text, comparison));
                 if (found != null) return found;
             }
-            return null;
+            for (var slash = text.IndexOf('/'); slash > 0; slash = text.IndexOf('/', slash + 1))
+                if (Find(text[..slash], objects) is GameObject within && Find(text[(slash + 1)..], Visible(within, 0).Skip(1).Select(v => v.go)) is GameObject inner) return inner;
+            return objects.FirstOrDefault(g => g.components.OfType<UI.Image>().Any(i => i.sprite != null && i.sprite.name == text));
         }
 
         static bool TakesClicks(GameObject go) => go.components.Any(c => c is IPointerClickHandler or IPointerDownHandler or ITextInput && c is not Behaviour { enabled: false });

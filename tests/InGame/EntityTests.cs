@@ -1,0 +1,43 @@
+// Jobs 13, 14, 16 and 17 of JOBS.md (character, family tree, house and its realm, contacts and secrets), each started as a
+// player starts the program, into a new game as Tomas Vale of the Vale Concord, and read on the printed screen.
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using StarDynasties.Tests.Start;
+using Xunit;
+using static StarDynasties.Tests.Start.StartRun;
+
+namespace StarDynasties.Tests.InGame
+{
+    [Collection("Unity player")]
+    public class EntityTests
+    {
+        /// <summary>A new game, then the player's character panel from the card at the bottom left.</summary>
+        static readonly object[] OwnPanel = { StartTests.ToMenu, StartTests.NewGame, "click Event Handler", "frames 2", "screen" };
+
+        /// <summary>The screens printed after the new game's own.</summary>
+        static string[] InGame(StartRun run, params object[] commands) => Screens(run.Run(OwnPanel, commands)).Skip(2).ToArray();
+
+        static void Shows(string screen, params string[] texts)
+        {
+            foreach (var text in texts) Assert.Contains(text, screen);
+        }
+
+        [Fact]
+        public void Job13_CharacterPanelWithItsTabsFeelingsOpinionsTraitsHistoryAndTooltip()
+        {
+            using var run = new StartRun();
+            var screens = InGame(run, "click CONTACTS", "frames 2", "screen",
+                "hover Contacts Panel/Event Handler", "frames 40", "screen", "click OK", "frames 2",
+                "click icon_trait", "frames 2", "screen", "click icon_history", "frames 2", "screen", "click icon_opinion", "frames 2", "screen");
+            Shows(screens[0], "Tomas Vale", "You, Age:", "FEELINGS", "HAPPINESS", "REPUTATION", "ACTIONS");
+            // The first contact's tooltip (its name alone on a line), and the feelings tab shows Tomas's opinion of that contact.
+            var name = Regex.Match(screens[1], @"Date: [^\n]*\n(?:\[.*\n)*Text: ([^,\n]+), Age:").Groups[1].Value;
+            Shows(screens[2], $"Text: {name}\n", "OPINION OF " + name);
+            Assert.DoesNotContain("OPINION OF", screens[0]);
+            Shows(screens[3], "TRAITS", "Tomas Vale's traits:");
+            Assert.Matches(@"HISTORY\nTextRenderer: The life of Tomas Vale: (Early|Late) 24\d\d: Born into House Vale .*Early 2500: Became head of House Vale", screens[4]);
+            Assert.Matches(@"OPINIONS\nTextRenderer: Opinion of Tomas Vale: \w+.*: [+-]\d+", screens[5]);
+        }
+    }
+}
