@@ -137,11 +137,17 @@ namespace StarDynasties.Tests.Start
         }
 
         [Fact]
-        public void Job9_FeedbackMakesAUserReport()
+        public void Job9_FeedbackShowsTheUserReportFormAndSubmitsTheReport()
         {
             using var run = new StartRun();
-            Shows(run.Run(ToMenu, "click FEEDBACK", "frames 2"), "User report saved to " + Path.Combine(run.Folder, "StarDynasties", "UserReports"));
-            Assert.Single(Directory.GetFiles(Path.Combine(run.Folder, "StarDynasties", "UserReports")));
+            var output = run.Run(ToMenu, "click FEEDBACK", "frames 2", "screen", "click Summary", "type The map froze", "click Description",
+                "type After END TURN", "click SUBMIT", "frames 2", "screen", "click FEEDBACK", "click CANCEL", "frames 2", "screen");
+            var screens = Screens(output);
+            Shows(screens[0], "Tell us what happened", "[Summary]", "[Description]", "SUBMIT", "CANCEL");
+            Assert.DoesNotContain("Tell us what happened", screens[1]);
+            Assert.DoesNotContain("Tell us what happened", screens[2]);
+            Shows(output, "User report saved to " + Path.Combine(run.Folder, "StarDynasties", "UserReports"));
+            Shows(File.ReadAllText(Assert.Single(Directory.GetFiles(Path.Combine(run.Folder, "StarDynasties", "UserReports")))), "Summary: The map froze", "Description: After END TURN");
         }
 
         [Fact]

@@ -76,7 +76,7 @@ namespace UnityEngine
         internal static string ShownText(GameObject go) =>
             go.components.OfType<IShownText>().Where(t => t is not Behaviour b || b.enabled).Select(t => Plain(t.ShownText)).FirstOrDefault(t => t.Length > 0);
 
-        static bool Hidden(GameObject go) => go.components.OfType<CanvasGroup>().Any(g => g.enabled && g.alpha <= 0f);
+        static bool Hidden(GameObject go) => go.components.OfType<CanvasGroup>().Any(g => g.enabled && g.alpha <= 0f) || go.components.OfType<Canvas>().Any(c => !c.enabled);
 
         static IEnumerable<(GameObject go, int depth)> Visible(GameObject go, int depth)
         {
