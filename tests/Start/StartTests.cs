@@ -96,11 +96,12 @@ namespace StarDynasties.Tests.Start
         public void Job6_SaveGameDuringAGameThenTheSaveIsInTheLoadListAndAutosaveByTheOptions()
         {
             using var run = new StartRun();
-            var screens = Screens(run.Run(ToMenu, NewGame, "key Escape", "screen", "click SAVE GAME", "frames 2", "screen", "key Escape", "click LOAD GAME", "frames 2", "screen"));
+            var screens = Screens(run.Run(ToMenu, NewGame, "key Escape", "screen", "click SAVE GAME", "screen", "frames 2", "screen", "key Escape", "click LOAD GAME", "frames 2", "screen"));
             Shows(screens[2], "RESUME GAME", "SAVE GAME");
-            Assert.DoesNotContain("SAVE GAME", screens[3]);
-            Shows(screens[3], "END TURN");
-            Shows(screens[4], "CHOOSE DYNASTY", "Last save:");
+            Shows(screens[3], "Saving Game...");
+            Assert.DoesNotContain("SAVE GAME", screens[4]);
+            Shows(screens[4], "END TURN");
+            Shows(screens[5], "CHOOSE DYNASTY", "Last save:");
             Assert.Single(Directory.GetFiles(Path.Combine(run.Folder, "Saves", "1.0"), "theValeConcord.sav"));
 
             // Autosave by the options: every turn by default, never once "Never" is chosen.
