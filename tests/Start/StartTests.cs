@@ -68,11 +68,11 @@ namespace StarDynasties.Tests.Start
         public void Job4_OptionsAreKeptAcrossStarts()
         {
             using var run = new StartRun();
-            var first = run.Run(ToMenu, "click OPTIONS", "frames 2", "screen", "click x1.25", "click Never", "frames 2");
+            var first = run.Run(ToMenu, "click OPTIONS", "frames 2", "screen", "click Slider(Clone)", "click Show Help Messages", "click x1.25", "click Never", "frames 2");
             Shows(Screens(first)[0], "OPTIONS", "MUSIC", "SOUND EFFECTS", "Show Help Messages", "UI SCALING", "AUTOSAVE FREQUENCY", "Never", "1 / 10", "RESET");
             Shows(first, "UI Scale Multiplier = 1\n", "UI Scale Multiplier Changed to 1.25");
-            Shows(run.Run(ToMenu), "UI Scale Multiplier = 1.25");
-            Shows(File.ReadAllText(run.PrefsFile), "ScaleMultiplier=float:1.25", "AutosaveFrequency=int:0");
+            Shows(run.Run(ToMenu, "click OPTIONS", "frames 2"), "UI Scale Multiplier = 1.25");
+            Shows(File.ReadAllText(run.PrefsFile), "ScaleMultiplier=float:1.25", "AudioManager.MusicVolume=float:0.5", "ShowHelpTooltips=int:0", "AutosaveFrequency=int:0");
         }
 
         [Fact]
