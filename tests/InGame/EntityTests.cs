@@ -33,11 +33,32 @@ namespace StarDynasties.Tests.InGame
             Shows(screens[0], "Tomas Vale", "You, Age:", "FEELINGS", "HAPPINESS", "REPUTATION", "ACTIONS");
             // The first contact's tooltip (its name alone on a line), and the feelings tab shows Tomas's opinion of that contact.
             var name = Regex.Match(screens[1], @"Date: [^\n]*\n(?:\[.*\n)*Text: ([^,\n]+), Age:").Groups[1].Value;
-            Shows(screens[2], $"Text: {name}\n", "OPINION OF " + name);
+            Shows(screens[2], "OPINION OF " + name);
+            Assert.Matches($@"Text: {name}(\n|$)", screens[2]);
             Assert.DoesNotContain("OPINION OF", screens[0]);
             Shows(screens[3], "TRAITS", "Tomas Vale's traits:");
             Assert.Matches(@"HISTORY\nTextRenderer: The life of Tomas Vale: (Early|Late) 24\d\d: Born into House Vale .*Early 2500: Became head of House Vale", screens[4]);
             Assert.Matches(@"OPINIONS\nTextRenderer: Opinion of Tomas Vale: \w+.*: [+-]\d+", screens[5]);
+        }
+
+        /// <summary>A command on the spouse of the family tab last shown.</summary>
+        static Func<string, string> OnSpouse(string format) => o => string.Format(format, Regex.Matches(o, @"Spouse: (\w+), age").Last().Groups[1].Value);
+
+        [Fact]
+        public void Job14_FamilyTabThenTheFamilyTreeWhoseCardsShowTheirCharacters()
+        {
+            using var run = new StartRun();
+            var screens = InGame(run, "click icon_family", "frames 2", "screen", "click FAMILY TREE", "frames 30", "screen",
+                OnSpouse("hover Character Card ({0})/Event Handler"), "frames 40", "screen", OnSpouse("click Character Card ({0})/Event Handler"), "frames 2", "screen");
+            Assert.Matches(@"FAMILY\nTextRenderer: Tomas Vale of House Vale Father: \w+ \(dead\) Mother: \w+.* Spouse: \w+, age \d+", screens[1]);
+            var spouse = Regex.Match(screens[1], @"Spouse: (\w+), age").Groups[1].Value;
+            Shows(screens[2], "Tomas Vale's Family Tree", "BACK");
+            // Each card is a portrait: its tooltip names the character, and a click opens the character's panel beside the tree.
+            Assert.Matches($@"Text: {spouse}(\n|$)", screens[3]);
+            Assert.Matches(@"(Wife|Husband), Age: \d+", screens[3]);
+            Shows(screens[4], "Tomas Vale's Family Tree", "FEELINGS");
+            Assert.Matches($@"Text: {spouse}(\n|$)", screens[4]);
+            Assert.Matches(@"(Wife|Husband), Age: \d+", screens[4]);
         }
     }
 }
