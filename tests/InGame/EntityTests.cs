@@ -60,5 +60,25 @@ namespace StarDynasties.Tests.InGame
             Assert.Matches($@"Text: {spouse}(\n|$)", screens[4]);
             Assert.Matches(@"(Wife|Husband), Age: \d+", screens[4]);
         }
+
+        [Fact]
+        public void Job16_TheHousesDomainPanelItsTabsAndAnotherHousesFlagTooltipAndPanel()
+        {
+            using var run = new StartRun();
+            var screens = Screens(run.Run(StartTests.ToMenu, StartTests.NewGame, "click Flag", "frames 2", "screen", "click icon_house", "frames 2", "screen",
+                "click icon_money", "frames 2", "screen", "click CONTACTS", "frames 2", "click Contacts Panel/Event Handler", "frames 2", "click OK", "frames 2",
+                "hover Left Panels Container/Flag", "frames 40", "screen", "click Left Panels Container/Flag", "frames 2", "screen")).Skip(2).ToArray();
+            // The player's house leads the faction and its league: the domain is the league, its summary the house.
+            Assert.Matches(@"Text: Your League\nText: House Vale Members: \d+ / \d+ Systems: \d+ Vassals: \d+ / \d+", screens[0]);
+            Assert.Matches(@"HOUSE VALE\nTextRenderer: House Vale Faction: the Vale Concord League: League of \w+ System: \w+", screens[0]);
+            Assert.Matches(@"Text: League of \w+\n", screens[0]);
+            Assert.Matches(@"MEMBERS\nTextRenderer: House Vale: \d+ living members Tomas Vale \(head\), age \d+", screens[1]);
+            Assert.Matches(@"ACCOUNTS\nTextRenderer: House Vale's accounts this turn: (\w+: \+10 )+Income: \+\d+ Wealth of Tomas Vale: 100", screens[2]);
+            // A contact's house flag: its tooltip is the domain's summary, a click opens that domain's panel.
+            Assert.Matches(@"Text: (League|Faction|Vassal), [^\n]*\nText: \w+ Members: \d+ / \d+ Systems: \d+", screens[3]);
+            var summary = Regex.Match(screens[3], @"Text: \w+ Members: [^\n]*").Value;
+            Shows(screens[4], summary, "ACTIONS", "FOCUS", "HIERARCHY");
+            Assert.DoesNotContain("Text: Your League", screens[4]);
+        }
     }
 }
