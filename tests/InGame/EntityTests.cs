@@ -80,5 +80,39 @@ namespace StarDynasties.Tests.InGame
             Shows(screens[4], summary, "ACTIONS", "FOCUS", "HIERARCHY");
             Assert.DoesNotContain("Text: Your League", screens[4]);
         }
+
+        /// <summary>The contacts' rows shown (name and age; no age for the dead).</summary>
+        static (string Name, int? Age)[] Rows(string screen) =>
+            Regex.Matches(screen[screen.IndexOf("Text: Date:")..screen.IndexOf("Text: ORDER BY")], @"\nText: ([^,\n]+)(?:, Age: (\d+))?(?=\n)")
+                .Select(m => (m.Groups[1].Value, m.Groups[2].Success ? int.Parse(m.Groups[2].Value) : (int?)null)).ToArray();
+
+        [Fact]
+        public void Job17_ContactsOrderedAndFilteredThenTheKnownSecretOfASavedGame()
+        {
+            using var run = new StartRun();
+            var screens = Screens(run.Run(StartTests.ToMenu, StartTests.NewGame, "click CONTACTS", "frames 2", "screen", "click Age", "frames 2", "screen",
+                "click Dead", "frames 2", "screen", "click Living", "click Female", "frames 2", "screen", "click OK", "key Escape", "click SAVE GAME", "frames 2")).Skip(2).ToArray();
+            Shows(screens[0], "All Known Characters", "ORDER BY", "FILTER BY", "BIOLOGICAL SEX", "MARRIAGE STATUS", "RANK OF HOUSE", "ROLE IN HOUSE");
+            var (byRank, byAge, dead, women) = (Rows(screens[0]), Rows(screens[1]), Rows(screens[2]), Rows(screens[3]));
+            Assert.Equal(8, byRank.Length);
+            Assert.DoesNotContain(byRank.Concat(byAge), r => r.Name == "Tomas Vale");
+            // By age, the youngest: any contact shown by rank who is younger than the oldest shown by age is shown too.
+            Assert.All(byRank.Where(r => r.Age < byAge.Max(a => a.Age)), r => Assert.Contains(r, byAge));
+            Assert.True(dead.Length > 0 && dead.All(r => r.Age == null));
+            Assert.True(women.Length > 0 && women.All(r => r.Age != null));
+
+            // A crime of the player's (an attack) leaves a secret the player knows; here it is written into the save.
+            var file = System.IO.Path.Combine(run.Folder, "Saves", "1.0", "theValeConcord.sav");
+            var save = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(file));
+            var victim = save["characters"].AsArray().First(c => (int)c["id"] != (int)save["player"] && c["death"] == null && (int)c["houses"][0][1] != (int)save["characters"].AsArray().First(p => (int)p["id"] == (int)save["player"])["houses"][0][1]);
+            save["actions"]["secrets"].AsArray().Add(new System.Text.Json.Nodes.JsonArray((int)save["player"], (int)victim["id"], 0, "Tomas Vale ordered the attack on Fenhal."));
+            System.IO.File.WriteAllText(file, save.ToJsonString());
+            var secrets = Screens(run.Run(StartTests.ToMenu, "click LOAD GAME", "frames 2", "click Saved Game Container", "frames 2", "screen",
+                (Func<string, string>)(o => "click " + Regex.Matches(o, @"CHOOSE SAVE\n\[Saved Game Container\]\n  \[Event Handler\]\n  Text: (.*)").Last().Groups[1].Value),
+                "frames 30", "click SECRETS", "frames 2", "screen")).Last();
+            // The secret with its discovery difficulty, then the cards of the perpetrator and the victim.
+            Assert.Matches(@"Text: Easy\nText: Chance of discovery each turn: 30%\nText: Tomas Vale ordered the attack on Fenhal.\n\[Event Handler\](\n\[(Entity State|Flag)\])*\n\[Event Handler\]", secrets);
+            Shows(secrets, "All Known Secrets");
+        }
     }
 }
