@@ -73,10 +73,10 @@ namespace StarDynasties.Tests.Game
             return screen.ToString().Split('\n').Select(line => line.Trim()).ToArray();
         }
 
-        /// <summary>In the fresh copy: a left click on an object that shows no text (a star), then a frame.</summary>
-        public static void Click(GameObject target)
+        /// <summary>In the fresh copy: a click on an object that shows no text (a star), then a frame.</summary>
+        public static void Click(GameObject target, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
         {
-            ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, clickCount = 1 }, ExecuteEvents.pointerClickHandler);
+            ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current) { button = button, clickCount = 1 }, ExecuteEvents.pointerClickHandler);
             Player.RunFrame();
         }
 
