@@ -61,7 +61,7 @@ namespace StarDynasties.Tests.Game
             Start();
             new GameLoader().CreateGame(new GameConfig { Seed = seed, FactionName = "the Test Union", HouseName = "House Test", CharacterName = "Ana Test" }).Save("fixed.sav");
             UnityEngine.Object.FindObjectOfType<MainMenuController>().LoadGame("fixed.sav");
-            Type("frames 30");
+            Type("frames 5");
             return UnityEngine.Object.FindObjectOfType<GameManager>();
         }
 

@@ -24,7 +24,7 @@ namespace StarDynasties.Tests.Game
         private static void TurnSummary()
         {
             var gameManager = FreshProgram.LoadedGame(3);
-            FreshProgram.Type("click END TURN", "frames 60");
+            FreshProgram.Type("click END TURN", "frames 5");
             var updates = gameManager.Game.GetTurnSummary().ToList();
             var important = updates.Where(u => u.Importance > 2).Select(Shown).OrderBy(s => s).ToList();
             var trivial = updates.Where(u => u.Importance <= 2).Select(Shown).ToList();

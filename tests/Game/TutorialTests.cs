@@ -11,7 +11,7 @@ namespace StarDynasties.Tests.Game
     {
         private static (GameManager, TutorialStateManager) GuidedScenario()
         {
-            FreshProgram.Start("click GUIDED SCENARIO", "frames 30");
+            FreshProgram.Start("click GUIDED SCENARIO", "frames 5");
             var gameManager = UnityEngine.Object.FindObjectOfType<GameManager>();
             return (gameManager, gameManager.Game.TutorialStateManager);
         }
