@@ -13,6 +13,10 @@ using UnityEngine.EventSystems;
 
 namespace StarDynasties.Tests.Game
 {
+    /// <summary>Tests that change the current directory or the environment run alone, one at a time.</summary>
+    [Xunit.CollectionDefinition("Game session", DisableParallelization = true)]
+    public class GameSessionCollection { }
+
     internal static class FreshProgram
     {
         /// <summary>Calls the static method of the test class in the fresh copy; its failures are the test's.</summary>

@@ -6,10 +6,6 @@ using Xunit;
 
 namespace StarDynasties.Tests.Game
 {
-    /// <summary>Tests that change the current directory or the program's global state run alone, one at a time.</summary>
-    [CollectionDefinition("Game session", DisableParallelization = true)]
-    public class GameSessionCollection { }
-
     [Collection("Game session")]
     public class SaveFileManagerTests
     {
