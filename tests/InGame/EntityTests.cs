@@ -91,14 +91,16 @@ namespace StarDynasties.Tests.InGame
         {
             using var run = new StartRun();
             var screens = Screens(run.Run(StartTests.ToMenu, StartTests.NewGame, "click CONTACTS", "frames 2", "screen", "click Age", "frames 2", "screen",
-                "click Dead", "frames 2", "screen", "click Living", "click Female", "frames 2", "screen", "click OK", "key Escape", "click SAVE GAME", "frames 2")).Skip(2).ToArray();
+                "click Dead", "frames 2", "screen", "click Female", "frames 2", "screen", "click Living", "frames 2", "screen", "click OK", "key Escape", "click SAVE GAME", "frames 2")).Skip(2).ToArray();
             Shows(screens[0], "All Known Characters", "ORDER BY", "FILTER BY", "BIOLOGICAL SEX", "MARRIAGE STATUS", "RANK OF HOUSE", "ROLE IN HOUSE");
-            var (byRank, byAge, dead, women) = (Rows(screens[0]), Rows(screens[1]), Rows(screens[2]), Rows(screens[3]));
+            var (byRank, byAge, dead, deadWomen, women) = (Rows(screens[0]), Rows(screens[1]), Rows(screens[2]), Rows(screens[3]), Rows(screens[4]));
             Assert.Equal(8, byRank.Length);
             Assert.DoesNotContain(byRank.Concat(byAge), r => r.Name == "Tomas Vale");
             // By age, the youngest: any contact shown by rank who is younger than the oldest shown by age is shown too.
             Assert.All(byRank.Where(r => r.Age < byAge.Max(a => a.Age)), r => Assert.Contains(r, byAge));
             Assert.True(dead.Length > 0 && dead.All(r => r.Age == null));
+            // The dead at the start are the heads' fathers: no dead woman, and the rows the list no longer uses are not shown.
+            Assert.Empty(deadWomen);
             Assert.True(women.Length > 0 && women.All(r => r.Age != null));
 
             // A crime of the player's (an attack) leaves a secret the player knows; here it is written into the save.

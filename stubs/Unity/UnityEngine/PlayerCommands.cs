@@ -79,12 +79,28 @@ namespace UnityEngine
 
         static bool Hidden(GameObject go) => go.components.OfType<CanvasGroup>().Any(g => g.enabled && g.alpha <= 0f) || go.components.OfType<Canvas>().Any(c => !c.enabled);
 
-        static IEnumerable<(GameObject go, int depth)> Visible(GameObject go, int depth)
+        /// <summary>The active objects shown, depth-first; what lies wholly outside the rectangle of a mask (a scroll
+        /// view's viewport) is clipped away with its children, as Unity clips it.</summary>
+        static IEnumerable<(GameObject go, int depth)> Visible(GameObject go, int depth, Rect? clip = null)
         {
             if (!go.activeInHierarchy || Hidden(go)) yield break;
+            var area = WorldRect(go);
+            if (clip is Rect c && area is Rect a && !a.Overlaps(c)) yield break;
             yield return (go, depth);
+            if (area is Rect m && go.components.Any(x => x is UI.Mask or UI.RectMask2D && x is Behaviour { enabled: true }))
+                clip = clip is Rect outer ? Rect.MinMaxRect(Math.Max(outer.xMin, m.xMin), Math.Max(outer.yMin, m.yMin), Math.Min(outer.xMax, m.xMax), Math.Min(outer.yMax, m.yMax)) : m;
             foreach (var child in go.transform.children.ToArray())
-                foreach (var item in Visible(child.gameObject, depth + 1)) yield return item;
+                foreach (var item in Visible(child.gameObject, depth + 1, clip)) yield return item;
+        }
+
+        /// <summary>A UI object's rectangle on the screen, when it has an area.</summary>
+        static Rect? WorldRect(GameObject go)
+        {
+            if (go.transform is not RectTransform rt) return null;
+            var corners = new Vector3[4];
+            rt.GetWorldCorners(corners);
+            var r = Rect.MinMaxRect(corners[0].x, corners[0].y, corners[2].x, corners[2].y);
+            return r.width > 0f && r.height > 0f ? r : null;
         }
 
         static IEnumerable<GameObject> VisibleObjects => GameObject.roots.ToArray().SelectMany(r => Visible(r, 0)).Select(v => v.go);
