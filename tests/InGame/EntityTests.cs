@@ -29,7 +29,7 @@ namespace StarDynasties.Tests.InGame
             using var run = new StartRun();
             var screens = InGame(run, "click CONTACTS", "frames 2", "screen",
                 "hover Contacts Panel/Event Handler", "frames 40", "screen", "click OK", "frames 2",
-                "click icon_trait", "frames 2", "screen", "click icon_history", "frames 2", "screen", "click icon_opinion", "frames 2", "screen");
+                "click icon_trait", "frames 2", "screen", "click icon_history", "frames 2", "screen", "click icon_opinion", "frames 2", "screen", "click icon_overview", "frames 2", "screen");
             Shows(screens[0], "Tomas Vale", "You, Age:", "FEELINGS", "HAPPINESS", "REPUTATION", "ACTIONS");
             // The first contact's tooltip (its name alone on a line), and the feelings tab shows Tomas's opinion of that contact.
             var name = Regex.Match(screens[1], @"Date: [^\n]*\n(?:\[.*\n)*Text: ([^,\n]+), Age:").Groups[1].Value;
@@ -39,6 +39,7 @@ namespace StarDynasties.Tests.InGame
             Shows(screens[3], "TRAITS", "Tomas Vale's traits:");
             Assert.Matches(@"HISTORY\nTextRenderer: The life of Tomas Vale: (Early|Late) 24\d\d: Born into House Vale .*Early 2500: Became head of House Vale", screens[4]);
             Assert.Matches(@"OPINIONS\nTextRenderer: Opinion of Tomas Vale: \w+.*: [+-]\d+", screens[5]);
+            Assert.Matches(@"Text: TOMAS VALE\nTextRenderer: Tomas Vale House: House Vale Faction: the Vale Concord", screens[6]);
         }
 
         /// <summary>A command on the spouse of the family tab last shown.</summary>
