@@ -68,7 +68,8 @@ namespace StarDynasties.Tests.InGame
             using var run = new StartRun();
             var screens = Screens(run.Run(StartTests.ToMenu, StartTests.NewGame, "click Flag", "frames 2", "screen", "click icon_house", "frames 2", "screen",
                 "click icon_money", "frames 2", "screen", "click CONTACTS", "frames 2", "click Contacts Panel/Event Handler", "frames 2", "click OK", "frames 2",
-                "hover Left Panels Container/Flag", "frames 40", "screen", "click Left Panels Container/Flag", "frames 2", "screen")).Skip(2).ToArray();
+                "hover Left Panels Container/Flag", "frames 40", "screen", "click Left Panels Container/Flag", "frames 2", "screen",
+                "hover Region Fill", "frames 40", "screen", "click Region Fill", "frames 2", "screen")).Skip(2).ToArray();
             // The player's house leads the faction and its league: the domain is the league, its summary the house.
             Assert.Matches(@"Text: Your League\nText: House Vale Members: \d+ / \d+ Systems: \d+ Vassals: \d+ / \d+", screens[0]);
             Assert.Matches(@"HOUSE VALE\nTextRenderer: House Vale Faction: the Vale Concord League: League of \w+ System: \w+", screens[0]);
@@ -80,6 +81,10 @@ namespace StarDynasties.Tests.InGame
             var summary = Regex.Match(screens[3], @"Text: \w+ Members: [^\n]*").Value;
             Shows(screens[4], summary, "ACTIONS", "FOCUS", "HIERARCHY");
             Assert.DoesNotContain("Text: Your League", screens[4]);
+            // A region of the map: its tooltip (last on the screen) names the system and its faction, if it has one; a click opens
+            // the panel of the domain of the leading house of the system's faction (or of the faction whose territory it is).
+            var faction = Regex.Match(screens[5][screens[5].LastIndexOf("TextRenderer: ")..], @"Faction: (the \w+ \w+)").Groups[1].Value;
+            Assert.Matches($@"Text: (Your|Faction|League)[^\n]*\nText: [\w ]+ Members: [^\n]*\n(.*\n)*TextRenderer: [\w ]+ Faction: {faction}", screens[6]);
         }
 
         /// <summary>The contacts' rows shown (name and age; no age for the dead).</summary>
