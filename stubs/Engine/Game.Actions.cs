@@ -5,6 +5,7 @@ using System;
 using System.Linq;
 using Telmetra.StarDynasties.Engine.Actions;
 using Telmetra.StarDynasties.Engine.Evaluator;
+using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.GameplayComponents.GalacticCouncilGroups;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
@@ -45,6 +46,7 @@ namespace Telmetra.StarDynasties.Engine
             if (isHeadShown || State.PlayerQueue.Count == 0 || !IsInPlayerTurn) return;
             isHeadShown = true;
             var (update, decision) = State.PlayerQueue[0];
+            State.Tutorial.Trigger(TutorialEvent.Trigger_EventTriggered);
             if (decision != null) playerDecisionSet?.Invoke(this, new PlayerDecisionSetEventArgs(update, decision));
             else playerUpdateSet?.Invoke(this, new PlayerUpdateSetEventArgs(update));
         }

@@ -96,7 +96,7 @@ internal class BorderGlow : DisposablePooledObject
 
             if (starA == null && starB != null || (starA != null && starB == null || starA.FactionEvenIfEmpty != starB.FactionEvenIfEmpty))
             {
-                if (Faction != null || starA.FactionEvenIfEmpty == null && starB.FactionEvenIfEmpty != null || (starA.FactionEvenIfEmpty != null && starB.FactionEvenIfEmpty == null || starA.FactionEvenIfEmpty.League != starB.FactionEvenIfEmpty.League))
+                if (Faction != null || starA == null || starB == null || starA.FactionEvenIfEmpty == null && starB.FactionEvenIfEmpty != null || (starA.FactionEvenIfEmpty != null && starB.FactionEvenIfEmpty == null || starA.FactionEvenIfEmpty.League != starB.FactionEvenIfEmpty.League))
                 {
                     edgeList.Add(edge);
                 }

@@ -35,7 +35,10 @@ namespace Telmetra.StarDynasties.Engine.RevisedTutorial
 
         public void Unlock(TutorialLock tutorialLock)
         {
-            if (Locked.Remove(tutorialLock)) LockUnlocked?.Invoke(tutorialLock);
+            if (!Locked.Remove(tutorialLock)) return;
+            LockUnlocked?.Invoke(tutorialLock);
+            if (Opens.TryGetValue(tutorialLock, out var opens))
+                foreach (var open in opens) Unlock(open);
         }
 
         public void UnlockAll()
@@ -43,11 +46,29 @@ namespace Telmetra.StarDynasties.Engine.RevisedTutorial
             foreach (var tutorialLock in Locked.ToList()) Unlock(tutorialLock);
         }
 
-        /// <summary>In a tutorial game, the game's start cues the scenario's first message.</summary>
+        /// <summary>What the scenario makes of what the front-end tells it: the game's start cues the first message,
+        /// a panel shown is a focus and a new panel, a panel closed is an unfocus, and so on.</summary>
+        private static readonly Dictionary<TutorialEvent, TutorialEvent[]> Follows = new Dictionary<TutorialEvent, TutorialEvent[]>
+        {
+            [TutorialEvent.GameBegun] = new[] { TutorialEvent.Trigger_GameManagerInitialized },
+            [TutorialEvent.EntityViewShown] = new[] { TutorialEvent.Focus, TutorialEvent.NewPanel, TutorialEvent.SelectPanel, TutorialEvent.Trigger_PanelOpened, TutorialEvent.Trigger_EntitySwitched },
+            [TutorialEvent.PanelClosed] = new[] { TutorialEvent.Unfocus },
+            [TutorialEvent.TabbedSubPanelsTabChanged] = new[] { TutorialEvent.SubPanel },
+            [TutorialEvent.EndTurnClicked] = new[] { TutorialEvent.Trigger_UpdateStateChanged },
+            [TutorialEvent.UpdateOrDeciscionOkToFirst] = new[] { TutorialEvent.Trigger_UpdateStateChanged },
+        };
+
+        /// <summary>Locks that open others with them: ending the turn needs the bottom-right toolbar and its phases.</summary>
+        private static readonly Dictionary<TutorialLock, TutorialLock[]> Opens = new Dictionary<TutorialLock, TutorialLock[]>
+        {
+            [TutorialLock.EndTurn] = new[] { TutorialLock.IntelView, TutorialLock.Phases },
+        };
+
         public void Trigger(TutorialEvent tutorialEvent)
         {
             EventTriggered?.Invoke(tutorialEvent);
-            if (tutorialEvent == TutorialEvent.GameBegun && IsTutorialGame) EventTriggered?.Invoke(TutorialEvent.Trigger_GameManagerInitialized);
+            if (IsTutorialGame && Follows.TryGetValue(tutorialEvent, out var follows))
+                foreach (var follow in follows) EventTriggered?.Invoke(follow);
         }
 
         public void Increment(TutorialCounter counter) => Counters[counter] = GetValue(counter) + 1;
