@@ -1,6 +1,8 @@
 // Jobs 23 to 28 of JOBS.md (combat, tutorial, codex, victory, developer tools, tooltips), each started as a player
 // starts the program and read on the printed screen.
+using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using StarDynasties.Tests.Start;
 using Xunit;
 using static StarDynasties.Tests.Start.StartRun;
@@ -12,6 +14,15 @@ namespace StarDynasties.Tests.InGame
     public class MiscTests
     {
         static string[] Next(int times) => Enumerable.Repeat(new[] { "click NEXT", "frames 3" }, times).SelectMany(c => c).ToArray();
+
+        /// <summary>While the choose-a-system panel asks, clicks the map's systems in turn until one is taken.</summary>
+        static readonly object[] ChooseSystem = Enumerable.Range(0, 60).SelectMany(i => new object[]
+        {
+            (Func<string, string>)(o => Choosing(o) ? "click " + Regex.Matches(Screens(o)[0], @"^(\w+) Label: \1$", RegexOptions.Multiline).ElementAtOrDefault(i)?.Groups[1].Value : "frames 1"),
+            (Func<string, string>)(o => Choosing(o) ? "screen" : "frames 1"),
+        }).ToArray();
+
+        static bool Choosing(string output) => Screens(output).Last().Contains("Choose the star system");
 
         static void Shows(string screen, params string[] texts)
         {
@@ -36,6 +47,27 @@ namespace StarDynasties.Tests.InGame
             // The end-turn message opens the end turn; ending it raises the events message.
             Shows(screens[5], "Ending the turn", "END TURN");
             Shows(screens[6], "Events", "Date: Late 2500");
+        }
+        [Fact]
+        public void Job25_TheCodexListsItsTopicsAndOpensOne()
+        {
+            using var run = new StartRun();
+            var screens = Screens(run.Run(ToMenu, NewGame, "click ?", "frames 3", "screen", "click Military", "frames 3", "screen"))[^2..];
+            Shows(screens[0], "Text: Codex\n", "Action Points", "Military", "Vassal Limit");
+            Shows(screens[1], "Text: Codex: Military", "The skill of leading fleets");
+        }
+
+        [Fact]
+        public void Job27_DeveloperToolsOpenFromTheOptionsWithTheAIViewsAndTheirCalculations()
+        {
+            using var run = new StartRun();
+            var screens = Screens(run.Run(ToMenu, "click OPTIONS", "click On/Off", "key Escape", NewGame, "key BackQuote", "frames 2", "screen",
+                "click Event Handler", "frames 2", "click AI", "frames 2", "screen", "click Show AI Visualization", "frames 2",
+                "click + Court", "frames 2", "click Analyze", "frames 2", "screen"))[^3..];
+            Shows(screens[0], "GUI: Development Console", "[GUI button]: Run the AI's turn", "GUI: No entity focused");
+            Shows(screens[1], "GUI: Tomas Vale House Vale", "[GUI button]: Act", "[GUI button]: Show AI Logs", "[GUI button]: Show AI Visualization");
+            Shows(screens[2], "Visualization for AI currently used by Tomas Vale", "- Hold Feast", "Text: Utility ",
+                "Visualization for Utility Calculation for (Hold Feast)", "Gain weight", "Risk weight");
         }
     }
 }

@@ -376,6 +376,7 @@ internal class DevelopmentHelper : ExtendedBehaviour
 		if (entity is CharacterView)
 		{
 			tabs.Add("Act");
+			tabs.Add("AI");
 		}
 
 		if (!this.SelectedTabByEntity.TryGetValue(entity, out string selectedTab))

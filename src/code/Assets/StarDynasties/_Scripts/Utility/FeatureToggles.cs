@@ -1,5 +1,5 @@
 using UnityEngine;
 
 internal static class FeatureToggles {
-    public static readonly bool DevTools = false;
+    public static readonly bool DevTools = true;
 }
