@@ -1,6 +1,7 @@
 // Jobs 23 to 28 of JOBS.md (combat, tutorial, codex, victory, developer tools, tooltips), each started as a player
 // starts the program and read on the printed screen.
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using StarDynasties.Tests.Start;
@@ -68,6 +69,29 @@ namespace StarDynasties.Tests.InGame
             Shows(screens[1], "GUI: Tomas Vale House Vale", "[GUI button]: Act", "[GUI button]: Show AI Logs", "[GUI button]: Show AI Visualization");
             Shows(screens[2], "Visualization for AI currently used by Tomas Vale", "- Hold Feast", "Text: Utility ",
                 "Visualization for Utility Calculation for (Hold Feast)", "Gain weight", "Risk weight");
+
+            // A developer's own switch (in the player's settings) opens the menu's console and its profiling.
+            File.AppendAllLines(run.PrefsFile, new[] { "IsDevToolsShowingInternal=int:1" });
+            var profiling = Screens(run.Run(ToMenu, "key BackQuote", "frames 2", "screen", "click Profiling Block", "frames 2", "click Start", "click Tick", "frames 2", "screen"));
+            Shows(profiling[0], "GUI: Development Console", "[GUI button]: Profiling Async", "[GUI button]: Dump Global Stats");
+            Shows(profiling[1], "Created new game", "Ticked Game", "Memory Usage Snapshot > MonoHeapSize=");
+        }
+
+        [Fact]
+        public void Job28_TooltipsOnHoverAndTheSteamStatsTheTutorialSets()
+        {
+            using var run = new StartRun();
+            var screens = Screens(run.Run(ToMenu, NewGame, "hover Date: Early 2500", "frames 40", "screen", "hover Reputation Indicator", "frames 40", "screen",
+                "hover Flag", "frames 40", "screen"))[^3..];
+            Shows(screens[0], "TextRenderer: The current date. Each turn is six months.");
+            Shows(screens[1], "What characters think of you before anything personal.");
+            Shows(screens[2], "Members: ", "Systems: ");
+
+            // Steam stats: the guided scenario's first steps set them; the menu's console dumps them.
+            File.AppendAllLines(run.PrefsFile, new[] { "IsDevToolsEnabled=int:1", "IsDevToolsShowingInternal=int:1" });
+            var output = run.Run(ToMenu, "click GUIDED SCENARIO", "frames 30", Next(3), "click Event Handler", "frames 3", "key Escape", "frames 2",
+                "key BackQuote", "frames 2", "click Dump Global Stats", "frames 2");
+            Shows(output, "Steam stat TUTORIAL_MAIN_MENU_REACHED=True", "Steam stat FindYourself=True");
         }
     }
 }

@@ -112,7 +112,7 @@ static class Settings
 
     public static bool IsDevToolsShowingInternal
     {
-        get { return false; }
+        get { return PlayerPrefs.GetInt("IsDevToolsShowingInternal", 0) == 1; }
         set { PlayerPrefs.SetInt("IsDevToolsShowingInternal", value ? 1 : 0); }
     }
 
