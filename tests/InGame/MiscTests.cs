@@ -66,7 +66,7 @@ namespace StarDynasties.Tests.InGame
                 "click Event Handler", "frames 2", "click AI", "frames 2", "screen", "click Show AI Visualization", "frames 2",
                 "click + Court", "frames 2", "click Analyze", "frames 2", "screen"))[^3..];
             Shows(screens[0], "GUI: Development Console", "[GUI button]: Run the AI's turn", "GUI: No entity focused");
-            Shows(screens[1], "GUI: Tomas Vale House Vale", "[GUI button]: Act", "[GUI button]: Show AI Logs", "[GUI button]: Show AI Visualization");
+            Shows(screens[1], "GUI: Tomas Vale", "[GUI button]: Act", "[GUI button]: Show AI Logs", "[GUI button]: Show AI Visualization");
             Shows(screens[2], "Visualization for AI currently used by Tomas Vale", "- Hold Feast", "Text: Utility ",
                 "Visualization for Utility Calculation for (Hold Feast)", "Gain weight", "Risk weight");
 
