@@ -87,6 +87,37 @@ namespace StarDynasties.Tests.InGame
             Assert.Matches($@"Text: (Your|Faction|League)[^\n]*\nText: [\w ]+ Members: [^\n]*\n(.*\n)*TextRenderer: [\w ]+ Faction: {faction}", screens[6]);
         }
 
+        [Fact]
+        public void Job16_AFallenFactionsRegionOpensItsPanelAndItsCardHasATooltip()
+        {
+            using var run = new StartRun();
+            run.Run(StartTests.ToMenu, StartTests.NewGame, "key Escape", "click SAVE GAME", "frames 2");
+            // The player has taken every system of a faction that leads no league; the first system of the map, once its, lies empty.
+            var file = System.IO.Path.Combine(run.Folder, "Saves", "1.0", "theValeConcord.sav");
+            var save = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(file));
+            static int Last(System.Text.Json.Nodes.JsonNode history) => (int)history.AsArray().Last()[1];
+            var houses = save["houses"].AsArray();
+            int playerHouse = Last(save["characters"].AsArray().First(c => (int)c["id"] == (int)save["player"])["houses"]);
+            int playerFaction = Last(houses.First(h => (int)h["id"] == playerHouse)["factions"]);
+            var masters = save["leagues"].AsArray().Select(l => Last(l["masters"])).ToList();
+            var fallen = save["factions"].AsArray().First(f => (int)f["id"] != playerFaction && !masters.Contains((int)f["id"]));
+            var fallenHouses = houses.Where(h => Last(h["factions"]) == (int)fallen["id"]).Select(h => (int)h["id"]).ToList();
+            foreach (var system in save["systems"].AsArray().Where(s => s["rulers"].AsArray().Count > 0 && s["rulers"].AsArray().Last()[1] is var r && r != null && fallenHouses.Contains((int)r)))
+                system["rulers"].AsArray().Add(new System.Text.Json.Nodes.JsonArray(0, playerHouse));
+            var first = save["systems"][0];
+            first["territory"] = (int)fallen["id"];
+            first["rulers"].AsArray().Add(new System.Text.Json.Nodes.JsonArray(0, null));
+            System.IO.File.WriteAllText(file, save.ToJsonString());
+            var screens = Screens(run.Run(StartTests.ToMenu, "click LOAD GAME", "frames 2", "click Saved Game Container", "frames 2", "screen",
+                (Func<string, string>)(o => "click " + Regex.Matches(o, @"CHOOSE SAVE\n\[Saved Game Container\]\n  \[Event Handler\]\n  Text: (.*)").Last().Groups[1].Value),
+                "frames 30", "click Region Fill", "frames 2", "screen", "hover Left Panels Container/Dead Faction Card Base", "frames 40", "screen")).Skip(1).ToArray();
+            // The first region of the map is the fallen faction's territory: a click opens its dead faction panel; its card's tooltip says so too.
+            var name = (string)fallen["name"];
+            Assert.Matches($@"Text: Dead Faction\nText: Last Led By\n\[Domain Card Base\]\n(.*\n)*  Text: {name.ToUpperInvariant()}\nTextRenderer: {name} House: \w+ League: League of \w+", screens[0]);
+            Shows(screens[0], "Text: " + char.ToUpper(name[0]) + name[1..] + "\n");
+            Assert.Equal(2, Regex.Matches(screens[1], "Text: Dead Faction\nText: Last Led By").Count);
+        }
+
         /// <summary>The contacts' rows shown (name and age; no age for the dead).</summary>
         static (string Name, int? Age)[] Rows(string screen) =>
             Regex.Matches(screen[screen.IndexOf("Text: Date:")..screen.IndexOf("Text: ORDER BY")], @"\nText: ([^,\n]+)(?:, Age: (\d+))?(?=\n)")
