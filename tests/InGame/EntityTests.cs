@@ -1,7 +1,9 @@
 // Jobs 13, 14, 16 and 17 of JOBS.md (character, family tree, house and its realm, contacts and secrets), each started as a
 // player starts the program, into a new game as Tomas Vale of the Vale Concord, and read on the printed screen.
 using System;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using StarDynasties.Tests.Start;
 using Xunit;
@@ -17,6 +19,23 @@ namespace StarDynasties.Tests.InGame
 
         /// <summary>The screens printed after the new game's own.</summary>
         static string[] InGame(StartRun run, params object[] commands) => Screens(run.Run(OwnPanel, commands)).Skip(2).ToArray();
+
+        /// <summary>A new game and the commands, saved; the save changed as the player's past would have left it, loaded and the
+        /// commands after the load: the screens of both runs after the new game's own.</summary>
+        static (string[] Played, string[] Loaded) SavedChangedLoaded(StartRun run, object[] played, Action<JsonNode> change, params object[] loaded)
+        {
+            var first = Screens(run.Run(StartTests.ToMenu, StartTests.NewGame, played, "key Escape", "click SAVE GAME", "frames 2")).Skip(2).ToArray();
+            var file = Path.Combine(run.Folder, "Saves", "1.0", "theValeConcord.sav");
+            var save = JsonNode.Parse(File.ReadAllText(file));
+            change(save);
+            File.WriteAllText(file, save.ToJsonString());
+            return (first, Screens(run.Run(StartTests.ToMenu, "click LOAD GAME", "frames 2", "click Saved Game Container", "frames 2", "screen",
+                (Func<string, string>)(o => "click " + Regex.Matches(o, @"CHOOSE SAVE\n\[Saved Game Container\]\n  \[Event Handler\]\n  Text: (.*)").Last().Groups[1].Value),
+                "frames 30", loaded)).Skip(1).ToArray());
+        }
+
+        /// <summary>The last value of a history kept in a save ([tick, id] pairs).</summary>
+        static int Last(JsonNode history) => (int)history.AsArray().Last()[1];
 
         static void Shows(string screen, params string[] texts)
         {
@@ -91,28 +110,23 @@ namespace StarDynasties.Tests.InGame
         public void Job16_AFallenFactionsRegionOpensItsPanelAndItsCardHasATooltip()
         {
             using var run = new StartRun();
-            run.Run(StartTests.ToMenu, StartTests.NewGame, "key Escape", "click SAVE GAME", "frames 2");
+            string name = null;
             // The player has taken every system of a faction that leads no league; the first system of the map, once its, lies empty.
-            var file = System.IO.Path.Combine(run.Folder, "Saves", "1.0", "theValeConcord.sav");
-            var save = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(file));
-            static int Last(System.Text.Json.Nodes.JsonNode history) => (int)history.AsArray().Last()[1];
-            var houses = save["houses"].AsArray();
-            int playerHouse = Last(save["characters"].AsArray().First(c => (int)c["id"] == (int)save["player"])["houses"]);
-            int playerFaction = Last(houses.First(h => (int)h["id"] == playerHouse)["factions"]);
-            var masters = save["leagues"].AsArray().Select(l => Last(l["masters"])).ToList();
-            var fallen = save["factions"].AsArray().First(f => (int)f["id"] != playerFaction && !masters.Contains((int)f["id"]));
-            var fallenHouses = houses.Where(h => Last(h["factions"]) == (int)fallen["id"]).Select(h => (int)h["id"]).ToList();
-            foreach (var system in save["systems"].AsArray().Where(s => s["rulers"].AsArray().Count > 0 && s["rulers"].AsArray().Last()[1] is var r && r != null && fallenHouses.Contains((int)r)))
-                system["rulers"].AsArray().Add(new System.Text.Json.Nodes.JsonArray(0, playerHouse));
-            var first = save["systems"][0];
-            first["territory"] = (int)fallen["id"];
-            first["rulers"].AsArray().Add(new System.Text.Json.Nodes.JsonArray(0, null));
-            System.IO.File.WriteAllText(file, save.ToJsonString());
-            var screens = Screens(run.Run(StartTests.ToMenu, "click LOAD GAME", "frames 2", "click Saved Game Container", "frames 2", "screen",
-                (Func<string, string>)(o => "click " + Regex.Matches(o, @"CHOOSE SAVE\n\[Saved Game Container\]\n  \[Event Handler\]\n  Text: (.*)").Last().Groups[1].Value),
-                "frames 30", "click Region Fill", "frames 2", "screen", "hover Left Panels Container/Dead Faction Card Base", "frames 40", "screen")).Skip(1).ToArray();
+            var screens = SavedChangedLoaded(run, new object[0], save =>
+            {
+                var houses = save["houses"].AsArray();
+                int playerHouse = Last(save["characters"].AsArray().First(c => (int)c["id"] == (int)save["player"])["houses"]);
+                int playerFaction = Last(houses.First(h => (int)h["id"] == playerHouse)["factions"]);
+                var masters = save["leagues"].AsArray().Select(l => Last(l["masters"])).ToList();
+                var fallen = save["factions"].AsArray().First(f => (int)f["id"] != playerFaction && !masters.Contains((int)f["id"]));
+                var fallenHouses = houses.Where(h => Last(h["factions"]) == (int)fallen["id"]).Select(h => (int)h["id"]).ToList();
+                foreach (var system in save["systems"].AsArray().Where(s => s["rulers"].AsArray().LastOrDefault()?[1] is JsonNode r && fallenHouses.Contains((int)r)))
+                    system["rulers"].AsArray().Add(new JsonArray(0, playerHouse));
+                save["systems"][0]["territory"] = (int)fallen["id"];
+                save["systems"][0]["rulers"].AsArray().Add(new JsonArray(0, null));
+                name = (string)fallen["name"];
+            }, "click Region Fill", "frames 2", "screen", "hover Left Panels Container/Dead Faction Card Base", "frames 40", "screen").Loaded;
             // The first region of the map is the fallen faction's territory: a click opens its dead faction panel; its card's tooltip says so too.
-            var name = (string)fallen["name"];
             Assert.Matches($@"Text: Dead Faction\nText: Last Led By\n\[Domain Card Base\]\n(.*\n)*  Text: {name.ToUpperInvariant()}\nTextRenderer: {name} House: \w+ League: League of \w+", screens[0]);
             Shows(screens[0], "Text: " + char.ToUpper(name[0]) + name[1..] + "\n");
             Assert.Equal(2, Regex.Matches(screens[1], "Text: Dead Faction\nText: Last Led By").Count);
@@ -127,8 +141,14 @@ namespace StarDynasties.Tests.InGame
         public void Job17_ContactsOrderedAndFilteredThenTheKnownSecretOfASavedGame()
         {
             using var run = new StartRun();
-            var screens = Screens(run.Run(StartTests.ToMenu, StartTests.NewGame, "click CONTACTS", "frames 2", "screen", "click Age", "frames 2", "screen",
-                "click Dead", "frames 2", "screen", "click Female", "frames 2", "screen", "click Living", "frames 2", "screen", "click OK", "key Escape", "click SAVE GAME", "frames 2")).Skip(2).ToArray();
+            // A crime of the player's (an attack) leaves a secret the player knows; here it is written into the save.
+            var (screens, loaded) = SavedChangedLoaded(run, new object[] { "click CONTACTS", "frames 2", "screen", "click Age", "frames 2", "screen",
+                "click Dead", "frames 2", "screen", "click Female", "frames 2", "screen", "click Living", "frames 2", "screen", "click OK" }, save =>
+            {
+                int player = (int)save["player"], playerHouse = Last(save["characters"].AsArray().First(c => (int)c["id"] == player)["houses"]);
+                var victim = save["characters"].AsArray().First(c => c["death"] == null && Last(c["houses"]) != playerHouse);
+                save["actions"]["secrets"].AsArray().Add(new JsonArray(player, (int)victim["id"], 0, "Tomas Vale ordered the attack on Fenhal."));
+            }, "click SECRETS", "frames 2", "screen");
             Shows(screens[0], "All Known Characters", "ORDER BY", "FILTER BY", "BIOLOGICAL SEX", "MARRIAGE STATUS", "RANK OF HOUSE", "ROLE IN HOUSE");
             var (byRank, byAge, dead, deadWomen, women) = (Rows(screens[0]), Rows(screens[1]), Rows(screens[2]), Rows(screens[3]), Rows(screens[4]));
             Assert.Equal(8, byRank.Length);
@@ -140,15 +160,7 @@ namespace StarDynasties.Tests.InGame
             Assert.Empty(deadWomen);
             Assert.True(women.Length > 0 && women.All(r => r.Age != null));
 
-            // A crime of the player's (an attack) leaves a secret the player knows; here it is written into the save.
-            var file = System.IO.Path.Combine(run.Folder, "Saves", "1.0", "theValeConcord.sav");
-            var save = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(file));
-            var victim = save["characters"].AsArray().First(c => (int)c["id"] != (int)save["player"] && c["death"] == null && (int)c["houses"][0][1] != (int)save["characters"].AsArray().First(p => (int)p["id"] == (int)save["player"])["houses"][0][1]);
-            save["actions"]["secrets"].AsArray().Add(new System.Text.Json.Nodes.JsonArray((int)save["player"], (int)victim["id"], 0, "Tomas Vale ordered the attack on Fenhal."));
-            System.IO.File.WriteAllText(file, save.ToJsonString());
-            var secrets = Screens(run.Run(StartTests.ToMenu, "click LOAD GAME", "frames 2", "click Saved Game Container", "frames 2", "screen",
-                (Func<string, string>)(o => "click " + Regex.Matches(o, @"CHOOSE SAVE\n\[Saved Game Container\]\n  \[Event Handler\]\n  Text: (.*)").Last().Groups[1].Value),
-                "frames 30", "click SECRETS", "frames 2", "screen")).Last();
+            var secrets = loaded.Last();
             // The secret with its discovery difficulty, then the cards of the perpetrator and the victim.
             Assert.Matches(@"Text: Easy\nText: Chance of discovery each turn: 30%\nText: Tomas Vale ordered the attack on Fenhal.\n\[Event Handler\](\n\[(Entity State|Flag)\])*\n\[Event Handler\]", secrets);
             Shows(secrets, "All Known Secrets");
