@@ -10,7 +10,7 @@ namespace StarDynasties.Tests.FrontEnd
     public class ActionQueueTests
     {
         [Fact]
-        public async Task ActionsQueuedFromAnotherThreadRunInOrderOnTheNextUpdate()
+        public async Task ActionsQueuedFromAnotherThreadRunInOrderOneEachUpdate()
         {
             ActionQueue queue = new GameObject("Action Queue").AddComponent<ActionQueue>();
             var ran = new List<string>();
@@ -26,9 +26,11 @@ namespace StarDynasties.Tests.FrontEnd
             // The thread that runs the frames is the front-end's.
             int frontEndThread = Thread.CurrentThread.ManagedThreadId;
             Player.RunFrame();
-
-            Assert.Equal(new[] { "first", "second" }, ran);
+            Assert.Equal(new[] { "first" }, ran);
             Assert.Equal(frontEndThread, ranOnThread);
+
+            Player.RunFrame();
+            Assert.Equal(new[] { "first", "second" }, ran);
         }
 
         [Fact]

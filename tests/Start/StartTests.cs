@@ -11,12 +11,12 @@ namespace StarDynasties.Tests.Start
     [Collection("Unity player")]
     public class StartTests
     {
-        static readonly string[] ToMenu = { "frames 3", "key Space", "frames 3" };
+        internal static readonly string[] ToMenu = { "frames 3", "key Space", "frames 3" };
         static readonly string[] MenuButtons = { "GUIDED SCENARIO", "NEW GAME", "OPTIONS", "LOAD GAME", "CHANGE LOG", "FEEDBACK", "CREDITS", "EXIT" };
 
         /// <summary>NEW GAME, the character named Tomas Vale (the house follows the surname), the faction named the Vale
         /// Concord (the first input field), START.</summary>
-        static readonly object[] NewGame =
+        internal static readonly object[] NewGame =
         {
             "click NEW GAME", "frames 2", "screen",
             (Func<string, string>)(o => "click " + Regex.Matches(o, @"Text: Name\n\[Input Field\]\n  Text: (.*)").Last().Groups[1].Value),

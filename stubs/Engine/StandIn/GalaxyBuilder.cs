@@ -57,7 +57,12 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                     float x = 150f + (float)Random.NextDouble() * (MapSize - 300f), y = 150f + (float)Random.NextDouble() * (MapSize - 300f);
                     if (points.All(p => Distance(p.X, p.Y, x, y) > 160f)) points.Add((x, y));
                 }
-                foreach (var p in points) State.AddStarSystem(NewName(2), p.X, p.Y);
+                foreach (var p in points)
+                {
+                    var name = NewName(2);
+                    while (State.StarSystems.Any(s => s.Name == name)) name = NewName(2);
+                    State.AddStarSystem(name, p.X, p.Y);
+                }
                 if (Config.ValidateMap == null || attempt >= 20 || Config.ValidateMap(State.StarSystems)) break;
             }
             // Lanes to the three nearest neighbours, then joined into one connected map.

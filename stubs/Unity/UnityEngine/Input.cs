@@ -25,8 +25,9 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);
-        /// <summary>No typed command moves the wheel or a joystick, so every axis rests at 0.</summary>
-        public static float GetAxis(string axisName) => 0f;
+        internal static float scrollWheel;
+        /// <summary>The mouse wheel ("Mouse ScrollWheel", 0.1 a notch) turns by the scroll command for a frame; no joystick, so other axes rest at 0.</summary>
+        public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? scrollWheel : 0f;
 
         internal static void Press(KeyCode key) { if (held.Add(key)) down.Add(key); }
         internal static void Release(KeyCode key) { if (held.Remove(key)) up.Add(key); }
@@ -36,6 +37,7 @@ namespace UnityEngine
         {
             down.Clear();
             up.Clear();
+            scrollWheel = 0f;
         }
     }
 }

@@ -1,8 +1,10 @@
 // Stand-in for Unity's player: the typed commands (one a line) that drive a run, and the pointer events
 // they send, as Unity's EventSystem and StandaloneInputModule would:
-//   frames N | key NAME | click TEXT | rclick TEXT | hover TEXT | drag TEXT TO-TEXT | type TEXT | screen | quit
+//   frames N | key NAME | click TEXT | rclick TEXT | hover TEXT | drag TEXT TO-TEXT | type TEXT | scroll N | screen | quit
+// (scroll N: the mouse wheel turns N notches, forward when positive, where the pointer is)
 // TEXT is the shown text (IShownText) or the name of an active object, the first found depth-first over the
-// root objects (or an OnGUI button); "drag" takes "quoted" texts, or finds where to split unquoted ones.
+// root objects (or an OnGUI button), the name of the sprite an Image shows, or NAME/PATH: the active object
+// at PATH below the first one named NAME; "drag" takes "quoted" texts, or finds where to split unquoted ones.
 // A click takes two frames (press, release); two clicks on one object within 0.3 s of game time (18 frames)
 // are a double click (clickCount 2), as in Unity.
 using System;
@@ -66,6 +68,10 @@ namespace UnityEngine
                     catch (Exception e) { Debug.LogException(e); }
                     RunFrame();
                     break;
+                case "scroll":
+                    Input.scrollWheel = 0.1f * int.Parse(arg);
+                    RunFrame();
+                    break;
                 case "screen": PrintScreen(); break;
                 default: throw new ArgumentException($"unknown command '{command}'");
             }
@@ -97,7 +103,11 @@ namespace UnityEngine
                 var found = VisibleObjects.FirstOrDefault(g => string.Equals(ShownText(g), text, comparison) || string.Equals(g.name, text, comparison));
                 if (found != null) return found;
             }
-            return null;
+            var shown = VisibleObjects.FirstOrDefault(g => g.components.OfType<UI.Image>().Any(i => i.enabled && i.sprite != null && i.sprite.name == text));
+            if (shown != null) return shown;
+            var slash = text.IndexOf('/');
+            var below = slash > 0 ? VisibleObjects.FirstOrDefault(g => g.name == text[..slash])?.transform.Find(text[(slash + 1)..]) : null;
+            return below != null && below.gameObject.activeInHierarchy ? below.gameObject : null;
         }
 
         static bool TakesClicks(GameObject go) => go.components.Any(c => c is IPointerClickHandler or IPointerDownHandler or ITextInput && c is not Behaviour { enabled: false });
