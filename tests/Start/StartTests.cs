@@ -68,11 +68,11 @@ namespace StarDynasties.Tests.Start
         public void Job4_OptionsAreKeptAcrossStarts()
         {
             using var run = new StartRun();
-            var first = run.Run(ToMenu, "click OPTIONS", "frames 2", "screen", "click x1.25", "click Never", "frames 2");
+            var first = run.Run(ToMenu, "click OPTIONS", "frames 2", "screen", "click Slider(Clone)", "click Show Help Messages", "click x1.25", "click Never", "frames 2");
             Shows(Screens(first)[0], "OPTIONS", "MUSIC", "SOUND EFFECTS", "Show Help Messages", "UI SCALING", "AUTOSAVE FREQUENCY", "Never", "1 / 10", "RESET");
             Shows(first, "UI Scale Multiplier = 1\n", "UI Scale Multiplier Changed to 1.25");
-            Shows(run.Run(ToMenu), "UI Scale Multiplier = 1.25");
-            Shows(File.ReadAllText(run.PrefsFile), "ScaleMultiplier=float:1.25", "AutosaveFrequency=int:0");
+            Shows(run.Run(ToMenu, "click OPTIONS", "frames 2"), "UI Scale Multiplier = 1.25");
+            Shows(File.ReadAllText(run.PrefsFile), "ScaleMultiplier=float:1.25", "AudioManager.MusicVolume=float:0.5", "ShowHelpTooltips=int:0", "AutosaveFrequency=int:0");
         }
 
         [Fact]
@@ -96,11 +96,12 @@ namespace StarDynasties.Tests.Start
         public void Job6_SaveGameDuringAGameThenTheSaveIsInTheLoadListAndAutosaveByTheOptions()
         {
             using var run = new StartRun();
-            var screens = Screens(run.Run(ToMenu, NewGame, "key Escape", "screen", "click SAVE GAME", "frames 2", "screen", "key Escape", "click LOAD GAME", "frames 2", "screen"));
+            var screens = Screens(run.Run(ToMenu, NewGame, "key Escape", "screen", "click SAVE GAME", "screen", "frames 2", "screen", "key Escape", "click LOAD GAME", "frames 2", "screen"));
             Shows(screens[2], "RESUME GAME", "SAVE GAME");
-            Assert.DoesNotContain("SAVE GAME", screens[3]);
-            Shows(screens[3], "END TURN");
-            Shows(screens[4], "CHOOSE DYNASTY", "Last save:");
+            Shows(screens[3], "Saving Game...");
+            Assert.DoesNotContain("SAVE GAME", screens[4]);
+            Shows(screens[4], "END TURN");
+            Shows(screens[5], "CHOOSE DYNASTY", "Last save:");
             Assert.Single(Directory.GetFiles(Path.Combine(run.Folder, "Saves", "1.0"), "theValeConcord.sav"));
 
             // Autosave by the options: every turn by default, never once "Never" is chosen.
@@ -137,11 +138,17 @@ namespace StarDynasties.Tests.Start
         }
 
         [Fact]
-        public void Job9_FeedbackMakesAUserReport()
+        public void Job9_FeedbackShowsTheUserReportFormAndSubmitsTheReport()
         {
             using var run = new StartRun();
-            Shows(run.Run(ToMenu, "click FEEDBACK", "frames 2"), "User report saved to " + Path.Combine(run.Folder, "StarDynasties", "UserReports"));
-            Assert.Single(Directory.GetFiles(Path.Combine(run.Folder, "StarDynasties", "UserReports")));
+            var output = run.Run(ToMenu, "click FEEDBACK", "frames 2", "screen", "click Summary", "type The map froze", "click Description",
+                "type After END TURN", "click SUBMIT", "frames 2", "screen", "click FEEDBACK", "click CANCEL", "frames 2", "screen");
+            var screens = Screens(output);
+            Shows(screens[0], "Tell us what happened", "[Summary]", "[Description]", "SUBMIT", "CANCEL");
+            Assert.DoesNotContain("Tell us what happened", screens[1]);
+            Assert.DoesNotContain("Tell us what happened", screens[2]);
+            Shows(output, "User report saved to " + Path.Combine(run.Folder, "StarDynasties", "UserReports"));
+            Shows(File.ReadAllText(Assert.Single(Directory.GetFiles(Path.Combine(run.Folder, "StarDynasties", "UserReports")))), "Summary: The map froze", "Description: After END TURN");
         }
 
         [Fact]
