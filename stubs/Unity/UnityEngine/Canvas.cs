@@ -26,7 +26,15 @@ namespace UnityEngine
             }
         }
 
-        internal override void OnAttached() => Fit();
+        bool attached;
+
+        /// <summary>Fits when added, not again on each activation: a pooled panel re-activated at the root is nested
+        /// again before Unity would drive its rectangle.</summary>
+        internal override void OnAttached()
+        {
+            if (!attached) Fit();
+            attached = true;
+        }
 
         internal void Fit()
         {

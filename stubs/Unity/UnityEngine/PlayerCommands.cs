@@ -3,8 +3,8 @@
 //   frames N | key NAME | click TEXT | rclick TEXT | hover TEXT | drag TEXT TO-TEXT | type TEXT | scroll N | screen | quit
 // (scroll N: the mouse wheel turns N notches, forward when positive, where the pointer is)
 // TEXT is the shown text (IShownText) or the name of an active object, the first found depth-first over the
-// root objects (or an OnGUI button), the name of the sprite an Image shows, or NAME/PATH: the active object
-// at PATH below the first one named NAME; "drag" takes "quoted" texts, or finds where to split unquoted ones.
+// root objects (or an OnGUI button), the name of the sprite an Image shows, NAME/PATH: the active object at
+// PATH below the first one named NAME, or TEXT#N: the N-th object showing TEXT, in the screen's order; "drag" takes "quoted" texts, or finds where to split unquoted ones.
 // A click takes two frames (press, release); two clicks on one object within 0.3 s of game time (18 frames)
 // are a double click (clickCount 2), as in Unity.
 using System;
@@ -94,7 +94,8 @@ namespace UnityEngine
 
         static IEnumerable<GameObject> VisibleObjects => GameObject.roots.ToArray().SelectMany(r => Visible(r, 0)).Select(v => v.go);
 
-        /// <summary>The first visible object showing the text or named so (exactly, then ignoring case).</summary>
+        /// <summary>The first visible object showing the text or named so (exactly, then ignoring case); else by its
+        /// sprite, TEXT#N or NAME/PATH.</summary>
         static GameObject Find(string text)
         {
             text = Plain(text);
@@ -105,6 +106,9 @@ namespace UnityEngine
             }
             var shown = VisibleObjects.FirstOrDefault(g => g.components.OfType<UI.Image>().Any(i => i.enabled && i.sprite != null && i.sprite.name == text));
             if (shown != null) return shown;
+            var nth = Regex.Match(text, @"^(.+)#(\d+)$");
+            if (nth.Success)
+                return VisibleObjects.Where(g => ShownText(g) == nth.Groups[1].Value || g.name == nth.Groups[1].Value).ElementAtOrDefault(int.Parse(nth.Groups[2].Value) - 1);
             var slash = text.IndexOf('/');
             var below = slash > 0 ? VisibleObjects.FirstOrDefault(g => g.name == text[..slash])?.transform.Find(text[(slash + 1)..]) : null;
             return below != null && below.gameObject.activeInHierarchy ? below.gameObject : null;
