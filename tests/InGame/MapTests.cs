@@ -36,7 +36,7 @@ namespace StarDynasties.Tests.InGame
             using var run = new StartRun();
             var output = run.Run(ToMenu, NewGame, "screen", OpenHouse, "click Map Background", "frames 3", "screen",
                 AtHome("hover", "Region Fill"), "frames 35", "screen", AtHome("click", "Region Fill"), "frames 5", "screen",
-                "click mapmode_military", "frames 3", "screen",
+                "hover mapmode_military", "frames 35", "click mapmode_military", "frames 3", "screen",
                 AtHome("hover", "Star"), "scroll 3", "frames 30", "screen", "scroll -8", "frames 30", "screen");
             var (home, screens) = (Home(output), Screens(output)[^8..]);
             var labels = Labels(screens[0]);
@@ -51,7 +51,8 @@ namespace StarDynasties.Tests.InGame
             Shows(screens[3], $"TextRenderer: {home} Faction: the Vale Concord Ruler: Tomas Vale");
             Shows(screens[4], "HOUSE VALE", "Your League");
 
-            // The military map mode writes each colonized system's strength under its name.
+            // The military map mode (its button tells what it shows) writes each colonized system's strength under its name.
+            Shows(screens[5], "Military: the strength of each system's fleet");
             Assert.Matches($@"{home} Label: {home}\n(\[Capital\]\n)?TextRenderer: [\d.]+\n", screens[5]);
 
             // Zooming in on the home star shows the names of the empty systems too; zooming out hides them again.

@@ -26,7 +26,7 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);
         internal static float scrollWheel;
-        /// <summary>The mouse wheel ("Mouse ScrollWheel", 0.1 a notch) turns by the scroll command for a frame; no joystick, so other axes rest at 0.</summary>
+        /// <summary>"Mouse ScrollWheel": 0.1 a notch in the frame of a scroll command; no joystick, other axes rest at 0.</summary>
         public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? scrollWheel : 0f;
 
         internal static void Press(KeyCode key) { if (held.Add(key)) down.Add(key); }

@@ -1,10 +1,11 @@
 // Stand-in for Unity's player: the typed commands (one a line) that drive a run, and the pointer events
 // they send, as Unity's EventSystem and StandaloneInputModule would:
 //   frames N | key NAME | click TEXT | rclick TEXT | hover TEXT | drag TEXT TO-TEXT | type TEXT | scroll N | screen | quit
-// (scroll N: the mouse wheel turns N notches, forward when positive, where the pointer is)
+// (scroll N: the mouse wheel turns N notches where the pointer is, forward when N is positive).
 // TEXT is the shown text (IShownText) or the name of an active object, the first found depth-first over the
-// root objects (or an OnGUI button), the name of the sprite an Image shows, NAME/PATH: the active object at
-// PATH below the first one named NAME, or TEXT#N: the N-th object showing TEXT, in the screen's order; "drag" takes "quoted" texts, or finds where to split unquoted ones.
+// root objects (or an OnGUI button); else the name of the sprite an Image shows, TEXT#N (the N-th object
+// showing TEXT, in the screen's order) or NAME/PATH (the object at PATH below the first one named NAME).
+// "drag" takes "quoted" texts, or finds where to split unquoted ones.
 // A click takes two frames (press, release); two clicks on one object within 0.3 s of game time (18 frames)
 // are a double click (clickCount 2), as in Unity.
 using System;
