@@ -17,7 +17,7 @@ public static class Program
     /// <summary>The main scene: camera, event system, the user-report form and reporter, and MainManager.</summary>
     public static void BuildMainScene()
     {
-        new GameObject("Camera", typeof(Camera)).transform.position = new Vector3(0f, 0f, -800f);
+        GameObject.Instantiate(Resources.Load<GameObject>("Camera")).name = "Camera";
         new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
         new GameObject("UserReportForm", typeof(Canvas)).GetComponent<Canvas>().enabled = false;
         new GameObject("UserReporting", typeof(UserReportingScript));

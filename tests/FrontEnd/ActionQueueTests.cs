@@ -10,7 +10,7 @@ namespace StarDynasties.Tests.FrontEnd
     public class ActionQueueTests
     {
         [Fact]
-        public async Task ActionsQueuedFromAnotherThreadRunInOrderOneEachUpdate()
+        public async Task ActionsQueuedFromAnotherThreadRunInOrderOnTheNextUpdate()
         {
             ActionQueue queue = new GameObject("Action Queue").AddComponent<ActionQueue>();
             var ran = new List<string>();
@@ -26,11 +26,9 @@ namespace StarDynasties.Tests.FrontEnd
             // The thread that runs the frames is the front-end's.
             int frontEndThread = Thread.CurrentThread.ManagedThreadId;
             Player.RunFrame();
-            Assert.Equal(new[] { "first" }, ran);
-            Assert.Equal(frontEndThread, ranOnThread);
 
-            Player.RunFrame();
             Assert.Equal(new[] { "first", "second" }, ran);
+            Assert.Equal(frontEndThread, ranOnThread);
         }
 
         [Fact]

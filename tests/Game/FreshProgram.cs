@@ -50,7 +50,7 @@ namespace StarDynasties.Tests.Game
         /// <summary>In the fresh copy: the main scene, past the intro to the main menu, then the typed commands.</summary>
         public static void Start(params string[] commands)
         {
-            new GameObject("Camera", typeof(Camera)).transform.position = new Vector3(0f, 0f, -800f);
+            GameObject.Instantiate(Resources.Load<GameObject>("Camera")).name = "Camera";
             new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
             new GameObject("UserReportForm", typeof(Canvas)).GetComponent<Canvas>().enabled = false;
             new GameObject("UserReporting", typeof(UserReportingScript));

@@ -17,13 +17,13 @@ namespace StarDynasties.Tests.InGame
         /// <summary>The player's house panel (the flag at the top left; a screen) names the home system, where the map starts.</summary>
         static readonly object[] OpenHouse = { "click Flag", "frames 3", "screen" };
 
-        static string Home(string output) => Regex.Match(output, @"System: (\w+)").Groups[1].Value;
+        static string Home(string output) => Regex.Match(output, @"System: (.+)$", RegexOptions.Multiline).Groups[1].Value;
 
         /// <summary>The command on a part of the home system's region.</summary>
         static Func<string, string> AtHome(string command, string part) => o => $"{command} {Home(o)} Region/{part}";
 
         /// <summary>The names of the stars labelled on the map.</summary>
-        static string[] Labels(string screen) => Regex.Matches(screen, @"^(\w+) Label: \1$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
+        static string[] Labels(string screen) => Regex.Matches(screen, @"^(.+) Label: \1$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
 
         static void Shows(string screen, params string[] texts)
         {
@@ -44,7 +44,7 @@ namespace StarDynasties.Tests.InGame
             Assert.Equal(labels.Length, labels.Distinct().Count());
             Assert.Contains(home, labels);
             Shows(screens[0], "[Capital]", "Label: League of ");
-            Assert.DoesNotMatch(@"Label: \w+\nTextRenderer: [\d.]+\n", screens[0]);
+            Assert.DoesNotMatch(@"Label: .+\nTextRenderer: [\d.]+\n", screens[0]);
 
             // A click on the map's background closes the house panel; on a region, the map mode's tooltip on hover, the owner's panel on click.
             Assert.DoesNotContain("HOUSE VALE", screens[2]);
@@ -53,7 +53,7 @@ namespace StarDynasties.Tests.InGame
 
             // The military map mode (its button tells what it shows) writes each colonized system's strength under its name.
             Shows(screens[5], "Military: the strength of each system's fleet");
-            Assert.Matches($@"{home} Label: {home}\n(\[Capital\]\n)?TextRenderer: [\d.]+\n", screens[5]);
+            Assert.Matches($@"{Regex.Escape(home)} Label: {Regex.Escape(home)}\n(\[Capital\]\n)?TextRenderer: [\d.]+\n", screens[5]);
 
             // Zooming in on the home star shows the names of the empty systems too; zooming out hides them again.
             Assert.True(Labels(screens[6]).Length > labels.Length);
@@ -101,15 +101,15 @@ namespace StarDynasties.Tests.InGame
             var output = run.Run(ToMenu, NewGame, "screen", "click ACTIONS", "frames 5", "screen", Act("Levy Tax on..."), "frames 5", "screen",
                 "click CANCEL", "frames 3", "screen", "click ACTIONS", "frames 5", "screen", Act("Levy Tax on..."), "frames 5",
                 Enumerable.Range(0, 40).Select(n => new object[] { HoverStar(n), "screen" }).ToArray(),
-                (Func<string, string>)(o => "click " + Regex.Match(o, @"Text: Levy Tax on (\w+) Ruler").Groups[1].Value + " Region/Star"), "frames 10", "screen");
+                (Func<string, string>)(o => "click " + Regex.Match(o, @"Text: Levy Tax on (.+?) Ruler").Groups[1].Value + " Region/Star"), "frames 10", "screen");
             var screens = Screens(output);
-            var (system, ruler) = Regex.Match(output, @"Text: Levy Tax on (\w+) Ruler: (\w+)") is var m ? (m.Groups[1].Value, m.Groups[2].Value) : default;
+            var system = Regex.Match(output, @"Text: Levy Tax on (.+?) Ruler").Groups[1].Value;
             Shows(screens[^44], "Choose the star system: Levy Tax on...", "[Button]\n  Text: CANCEL");
             Assert.DoesNotContain("Choose the star system", screens[^43]);
             Shows(screens[^43], "Text: 100\n", "Text: 3 (+1)");
 
             // Hovering a star tells what choosing it would mean, or why it cannot be chosen; a click on one that can be chosen does it.
-            Assert.Matches(@"Text: Levy Tax on \w+ Ruler: \w+ Strength: [\d.]+", output);
+            Assert.Matches(@"Text: Levy Tax on .+ Ruler: \w+ Strength: [\d.]+", output);
             Assert.Matches(@"Text: Tax can only be levied on a house ruling a system of your faction\.", output);
             Assert.DoesNotContain("Choose the star system", screens[^1]);
             Shows(screens[^1], $"Text: {system}", "Text: 2 (+1)");

@@ -64,7 +64,7 @@ namespace StarDynasties.Tests.Start
         /// <summary>What the example does, run inside the fresh load context.</summary>
         static void Start(TextReader commands, TextWriter output)
         {
-            new GameObject("Camera", typeof(Camera)).transform.position = new Vector3(0f, 0f, -800f);
+            GameObject.Instantiate(Resources.Load<GameObject>("Camera")).name = "Camera";
             new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
             new GameObject("UserReportForm", typeof(Canvas)).GetComponent<Canvas>().enabled = false;
             new GameObject("UserReporting", typeof(UserReportingScript));

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Runs work on the front-end's thread: actions added from any thread (the engine raises its events on its own)
-/// are run in order, one each Update (so that what one creates has started before the next runs).
+/// are run in order in the next Update.
 /// </summary>
 internal class ActionQueue : MonoBehaviour
 {
@@ -17,7 +17,8 @@ internal class ActionQueue : MonoBehaviour
 
     private void Update()
     {
-        if (Actions.TryDequeue(out Action action))
+        // Only what was queued before this frame; actions queued meanwhile wait for the next one.
+        for (int count = Actions.Count; count > 0 && Actions.TryDequeue(out Action action); count--)
         {
             action();
         }

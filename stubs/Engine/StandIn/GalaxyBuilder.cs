@@ -59,9 +59,10 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 }
                 foreach (var p in points)
                 {
+                    // A name drawn again is told apart by a numeral ("Quintor II").
                     var name = NewName(2);
-                    while (State.StarSystems.Any(s => s.Name == name)) name = NewName(2);
-                    State.AddStarSystem(name, p.X, p.Y);
+                    int same = State.StarSystems.Count(s => s.Name == name || s.Name.StartsWith(name + " "));
+                    State.AddStarSystem(same == 0 ? name : name + " " + new[] { "II", "III", "IV", "V" }[Math.Min(same, 4) - 1], p.X, p.Y);
                 }
                 if (Config.ValidateMap == null || attempt >= 20 || Config.ValidateMap(State.StarSystems)) break;
             }

@@ -119,7 +119,10 @@ namespace UnityEngine
         internal static Type FindType(string name)
         {
             if (types.TryGetValue(name, out var t)) return t;
-            var all = AssemblyLoadContext.GetLoadContext(typeof(Prefab).Assembly).Assemblies.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null); } });
+            var context = AssemblyLoadContext.GetLoadContext(typeof(Prefab).Assembly);
+            // The game's scripts (Assembly-CSharp, as Unity names it) even when nothing has loaded them yet.
+            try { context.LoadFromAssemblyName(new AssemblyName("Assembly-CSharp")); } catch (IOException) { }
+            var all = context.Assemblies.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null); } });
             t = all.FirstOrDefault(x => x.FullName == name) ?? all.FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x))
                 ?? all.FirstOrDefault(x => x.Name == name) ?? throw new TypeLoadException($"Prefab type '{name}' not found");
             return types[name] = t;
