@@ -143,7 +143,7 @@ namespace UnityEngine
         static PointerEventData Pointer => EventSystem.current?.pointer ?? noSystem;
         static readonly PointerEventData noSystem = new(null);
 
-        /// <summary>The screen point of an object: the middle of its rectangle, or its place seen by the camera.</summary>
+        /// <summary>The screen point of an object: the middle of its rectangle, or its place (its mesh's middle) seen by the camera.</summary>
         static Vector2 ScreenPoint(GameObject go)
         {
             if (go.transform is RectTransform rt)
@@ -155,7 +155,10 @@ namespace UnityEngine
                 if (canvas != null && canvas.rootCanvas.renderMode == RenderMode.ScreenSpaceOverlay) return mid;
             }
             var cam = Object.FindObjectOfType<Camera>();
-            var world = go.transform is RectTransform r ? r.TransformPoint(r.rect.center) : go.transform.position;
+            var vertices = new List<Vector3>();
+            go.GetComponent<MeshFilter>()?.mesh?.GetVertices(vertices);
+            var world = go.transform is RectTransform r ? r.TransformPoint(r.rect.center)
+                : vertices.Count > 0 ? go.transform.TransformPoint(vertices.Aggregate((a, b) => a + b) / vertices.Count) : go.transform.position;
             return cam != null ? cam.WorldToScreenPoint(world) : world;
         }
 
