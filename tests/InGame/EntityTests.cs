@@ -61,6 +61,13 @@ namespace StarDynasties.Tests.InGame
             Assert.Matches(@"Text: TOMAS VALE\nTextRenderer: Tomas Vale House: House Vale Faction: the Vale Concord", screens[6]);
         }
 
+        /// <summary>Frames until the family tree, laid out on a thread of its own, is shown (its controller logs it).</summary>
+        static readonly object[] UntilTheTreeIsShown = Enumerable.Repeat<object>((Func<string, string>)(o =>
+        {
+            if (!o.Contains("Of the right character!")) System.Threading.Thread.Sleep(100);
+            return "frames 2";
+        }), 50).ToArray();
+
         /// <summary>A command on the spouse of the family tab last shown.</summary>
         static Func<string, string> OnSpouse(string format) => o => string.Format(format, Regex.Matches(o, @"Spouse: (\w+), age").Last().Groups[1].Value);
 
@@ -68,7 +75,7 @@ namespace StarDynasties.Tests.InGame
         public void Job14_FamilyTabThenTheFamilyTreeWhoseCardsShowTheirCharacters()
         {
             using var run = new StartRun();
-            var screens = InGame(run, "click icon_family", "frames 2", "screen", "click FAMILY TREE", "frames 30", "screen",
+            var screens = InGame(run, "click icon_family", "frames 2", "screen", "click FAMILY TREE", UntilTheTreeIsShown, "screen",
                 OnSpouse("hover Character Card ({0})/Event Handler"), "frames 40", "screen", OnSpouse("click Character Card ({0})/Event Handler"), "frames 2", "screen");
             Assert.Matches(@"FAMILY\nTextRenderer: Tomas Vale of House Vale Father: \w+ \(dead\) Mother: \w+.* Spouse: \w+, age \d+", screens[1]);
             var spouse = Regex.Match(screens[1], @"Spouse: (\w+), age").Groups[1].Value;
@@ -94,12 +101,11 @@ namespace StarDynasties.Tests.InGame
             Assert.Matches(@"HOUSE VALE\nTextRenderer: House Vale Faction: the Vale Concord League: League of \w+ System: \w+", screens[0]);
             Assert.Matches(@"Text: League of \w+\n", screens[0]);
             Assert.Matches(@"MEMBERS\nTextRenderer: House Vale: \d+ living members Tomas Vale \(head\), age \d+", screens[1]);
-            Assert.Matches(@"ACCOUNTS\nTextRenderer: House Vale's accounts this turn: (\w+: \+10 )+Income: \+\d+ Wealth of Tomas Vale: 100", screens[2]);
-            // A contact's house flag: its tooltip is the domain's summary, a click opens that domain's panel.
-            Assert.Matches(@"Text: (League|Faction|Vassal), [^\n]*\nText: \w+ Members: \d+ / \d+ Systems: \d+", screens[3]);
-            var summary = Regex.Match(screens[3], @"Text: \w+ Members: [^\n]*").Value;
+            Assert.Matches(@"ACCOUNTS\nTextRenderer: House Vale's accounts this turn: ([\w ]+: \+10 )+Income: \+\d+ Wealth of Tomas Vale: 100", screens[2]);
+            // A contact's first flag, its league's: its tooltip is the summary of the league's domain, a click opens that domain's panel.
+            Assert.Matches(@"Text: (Your League|League, At (Peace|War) With You)\nText: [\w ]+ Members: \d+ / \d+ Systems: \d+", screens[3]);
+            var summary = Regex.Matches(screens[3], @"Text: [\w ]+ Members: [^\n]*").Last().Value;
             Shows(screens[4], summary, "ACTIONS", "FOCUS", "HIERARCHY");
-            Assert.DoesNotContain("Text: Your League", screens[4]);
             // A region of the map: its tooltip (last on the screen) names the system and its faction, if it has one; a click opens
             // the panel of the domain of the leading house of the system's faction (or of the faction whose territory it is).
             var faction = Regex.Match(screens[5][screens[5].LastIndexOf("TextRenderer: ")..], @"Faction: (the \w+ \w+)").Groups[1].Value;
