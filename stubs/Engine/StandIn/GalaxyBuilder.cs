@@ -116,13 +116,13 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                     house.Faction = faction;
                     if (h == 0) faction.LeadingHouse = house;
                     var owned = territory.Take(colonized).Where((s, i) => i % HousesPerFaction == h).ToList();
-                    if (owned.Count == 0) owned.Add(territory[0]);
+                    // A house with no system of the colonized part rules none and lives at the capital.
                     foreach (var system in owned)
                     {
                         system.RulingHouse = house;
                         system.InfrastructureLevel = 1 + Random.Next(4);
                     }
-                    house.HomeSystem = owned[0];
+                    house.HomeSystem = owned.FirstOrDefault() ?? territory[0];
                 }
                 // Factions join the league whose first capital is nearest; each league's first faction is its master.
                 var league = leagues[f < LeagueCount ? f : Enumerable.Range(0, LeagueCount).OrderBy(l => Distance(capitals[l], capitals[f])).First()];
