@@ -84,12 +84,23 @@ namespace UnityEngine
 
         static bool Hidden(GameObject go) => go.components.OfType<CanvasGroup>().Any(g => g.enabled && g.alpha <= 0f) || go.components.OfType<Canvas>().Any(c => !c.enabled);
 
-        static IEnumerable<(GameObject go, int depth)> Visible(GameObject go, int depth)
+        /// <summary>The active objects, less what a Mask clips away (wholly outside the masking object's rectangle).</summary>
+        static IEnumerable<(GameObject go, int depth)> Visible(GameObject go, int depth, Rect? clip = null)
         {
             if (!go.activeInHierarchy || Hidden(go)) yield break;
+            var rect = go.transform is RectTransform rt ? WorldRect(rt) : (Rect?)null;
+            if (clip is Rect c && rect is Rect r && (r.xMax < c.xMin || r.xMin > c.xMax || r.yMax < c.yMin || r.yMin > c.yMax)) yield break;
+            if (rect != null && go.components.Any(m => m is UI.Mask or UI.RectMask2D && ((Behaviour)m).enabled)) clip = rect;
             yield return (go, depth);
             foreach (var child in go.transform.children.ToArray())
-                foreach (var item in Visible(child.gameObject, depth + 1)) yield return item;
+                foreach (var item in Visible(child.gameObject, depth + 1, clip)) yield return item;
+        }
+
+        static Rect WorldRect(RectTransform rt)
+        {
+            var corners = new Vector3[4];
+            rt.GetWorldCorners(corners);
+            return Rect.MinMaxRect(corners[0].x, corners[0].y, corners[2].x, corners[2].y);
         }
 
         static IEnumerable<GameObject> VisibleObjects => GameObject.roots.ToArray().SelectMany(r => Visible(r, 0)).Select(v => v.go);
