@@ -20,13 +20,13 @@ namespace Telmetra.StarDynasties.Engine
 
         public event EventHandler<PlayerUpdateSetEventArgs> PlayerUpdateSet
         {
-            add { State.PlayerQueueChanged = ShowQueueHead; playerUpdateSet += value; }
+            add { (State.PlayerQueueChanged, State.PlayerActionOver) = (ShowQueueHead, ActionOver); playerUpdateSet += value; }
             remove => playerUpdateSet -= value;
         }
 
         public event EventHandler<PlayerDecisionSetEventArgs> PlayerDecisionSet
         {
-            add { State.PlayerQueueChanged = ShowQueueHead; playerDecisionSet += value; }
+            add { (State.PlayerQueueChanged, State.PlayerActionOver) = (ShowQueueHead, ActionOver); playerDecisionSet += value; }
             remove => playerDecisionSet -= value;
         }
 
@@ -58,6 +58,13 @@ namespace Telmetra.StarDynasties.Engine
             isHeadShown = false;
             if (decision != null && decision.Chosen == null) decision.ChooseDefault();
             ShowQueueHead();
+            ActionOver();
+        }
+
+        /// <summary>Once nothing is left to see nor any battle of the player's going on, the player may act again.</summary>
+        private void ActionOver()
+        {
+            if (IsInPlayerTurn && !IsInStoryMode && CanSave()) PlayerActionCompleted?.Invoke(this, new PlayerActionCompletedEventArgs());
         }
 
         /// <summary>This turn's updates, most recent last.</summary>

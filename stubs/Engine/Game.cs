@@ -36,7 +36,9 @@ namespace Telmetra.StarDynasties.Engine
         /// <summary>True while the world is not moving, so the front-end may read and act.</summary>
         public bool IsStatic => !IsRunning || IsInPlayerTurn;
 
-        public bool CanSave() => IsStatic;
+        /// <summary>The player may save, or act, while the world waits, no action of the player waits for its star
+        /// system and no battle is being prepared or fought.</summary>
+        public bool CanSave() => IsStatic && actionAwaitingSystem == null && State.CombatBuildup.Current == null && State.CombatResolution.Current == null;
 
         public event EventHandler<PlayerTurnStartedEventArgs> PlayerTurnStarted;
 

@@ -15,7 +15,7 @@ namespace StarDynasties.Tests.InGame
     public class TurnTests
     {
         /// <summary>The right-click on the player's own card (bottom left): the contextual actions window.</summary>
-        static readonly string[] OwnActions = { "rclick Event Handler", "frames 2" };
+        static readonly string[] OwnActions = { "rclick Bottom Left Toolbar/Character Card (Tomas Vale)/PortraitController/Event Handler", "frames 2" };
 
         /// <summary>The bottom-left toolbar's money and action points.</summary>
         static (int Money, int ActionPoints) Purse(string screen)
@@ -61,15 +61,19 @@ namespace StarDynasties.Tests.InGame
             }
         }
 
-        static string Target(string output) => Regex.Matches(output, @"(\w+) is within reach of your house").Last().Groups[1].Value;
+        static string Target(string output) => Regex.Matches(output, @"(\w+) is within reach of your house").LastOrDefault()?.Groups[1].Value;
+
+        /// <summary>"click" the last match's group in what was printed so far (no click when nothing matched).</summary>
+        static Func<string, string> ClickLast(string pattern, string suffix = "") =>
+            o => Regex.Matches(o, pattern).LastOrDefault() is Match m ? $"click {m.Groups[1].Value}{suffix}" : "frames 1";
 
         [Fact]
         public void Job19_UpdatesAndDecisionsTheirBoxesChoicesLogAndPopupSettings()
         {
             using var run = new StartRun();
             // A decision: the attack's commander, chosen in the update box.
-            var screens = AttackingGame(run, "click ACTIONS", "frames 2", "click ACT", "frames 3", (Func<string, string>)(o => $"click {Target(o)} Region/Star"),
-                "frames 5", "screen", (Func<string, string>)(o => "click " + Regex.Matches(o, @"Who will command the fleet\?\n\[Button\]\n  Text: (.*)").Last().Groups[1].Value),
+            var screens = AttackingGame(run, "click ACTIONS", "frames 2", "click ACT", "frames 3", ClickLast(@"(\w+) is within reach of your house", " Region/Star"),
+                "frames 5", "screen", ClickLast(@"Who will command the fleet\?\n\[Button\]\n  Text: (.*)"),
                 "frames 10", "screen");
             var target = Target(screens[0]);
             Shows(screens[1], $"Tomas Vale prepares to attack {target}. Who will command the fleet?", "Text: Tomas Vale\n");
@@ -95,18 +99,36 @@ namespace StarDynasties.Tests.InGame
         }
 
         [Fact]
+        public void AfterADecisionAndARetreatThePlayerActsAgainAndOnlyWhatPoppedUpCountsAsShown()
+        {
+            using var run = new StartRun();
+            var screens = AttackingGame(run, "click ACTIONS", "frames 2", "click ACT", "frames 3", ClickLast(@"(\w+) is within reach of your house", " Region/Star"),
+                "frames 5", "screen", OwnActions, "screen", ClickLast(@"Who will command the fleet\?\n\[Button\]\n  Text: (.*)"), "frames 10", "click RETREAT", "frames 10",
+                OwnActions, "screen", "click ACT", "frames 3", "click EVENTS", "frames 3", "click Hide Yours", "click Hide Trivial", "frames 2", "screen",
+                "click Hide Already Shown", "frames 2", "screen");
+            // No acting while the decision waits; once the battle is called off, the player acts again.
+            Shows(screens[2], "You cannot trigger actions during events, decisions, or when other characters are taking their turn");
+            Shows(screens[3], "Actions: Tomas Vale", "Hold Feast");
+            // The decision popped up, the feast did not: only the decision counts as already shown.
+            Assert.Matches("holds a feast at the court of House Vale", screens[4]);
+            Assert.DoesNotContain("Who will command the fleet?", screens[4]);
+            Shows(screens[5], "Who will command the fleet?", "holds a feast at the court of House Vale");
+        }
+
+        [Fact]
         public void Job20_EndTurnAdvancesTheTurnShowsTheSummaryAndAutosaves()
         {
             using var run = new StartRun();
-            var screens = InGame(run.Run(ToMenu, NewGame, OwnActions, "click ACT", "frames 3", "screen", "click END TURN", "frames 60", "screen", "click OK", "frames 3", "screen"));
+            var screens = InGame(run.Run(ToMenu, NewGame, OwnActions, "click ACT", "frames 3", "screen", "click END TURN", "frames 60", "screen", "key Return", "frames 3", "screen"));
             Shows(screens[0], "Date: Early 2500");
             Shows(screens[1], "Date: Late 2500", "Recent Events", "Hide Yours", "OK");
+            // Return (or Space) closes the summary, as its OK does.
             Assert.DoesNotContain("Recent Events", screens[2]);
             Shows(screens[2], "Date: Late 2500", "END TURN");
 
-            // The head of a house has an action point more each turn, the first included; the house's income is paid.
+            // The action points come back (a head of house has one more); the house's income is paid.
             var (spent, next) = (Purse(screens[0]), Purse(screens[2]));
-            Assert.Equal(next.ActionPoints, spent.ActionPoints + 1);
+            Assert.Equal(4, next.ActionPoints);
             Assert.True(next.Money > spent.Money, $"{spent} then {next}");
             Assert.True(File.Exists(Path.Combine(run.Folder, "Saves", "1.0", "theValeConcord_autosave.sav")));
         }
@@ -118,11 +140,11 @@ namespace StarDynasties.Tests.InGame
             var screens = InGame(run.Run(ToMenu, NewGame, "screen", "hover suggestion_actions", "frames 40", "screen", "click suggestion_actions", "frames 5", "screen",
                 OwnActions, "click LOCK AS CONTRAST (Shortcut: Ctrl+Click)", "frames 3", "screen", "click ?", "frames 3", "screen"));
             // The bottom-left toolbar: the player's card, happiness, reputation, money, vassals, action points; the bottom-right one.
-            Assert.Matches(@"\[Happiness Indicator\]\n  Text: Happiness: \w+\n\[Reputation Indicator\]\n  Text: Reputation: \w+\n\[Text Container\]\n  Text: 100\n\[Text Container\]\n  Text: \d+ / \d+\n\[Text Container\]\n  Text: 4 \(\+1\)", screens[0]);
+            Assert.Matches(@"\[Happiness Indicator\]\n  Text: Happiness: \w+\n\[Reputation Indicator\]\n  Text: Reputation: \w+\n\[Text Container\]\n  Text: 100\n\[Text Container\]\n  Text: \d+ / \d+\n\[Text Container\]\n  Text: 3 \(\+1\)", screens[0]);
             Shows(screens[0], "SECRETS", "ACTIONS", "VICTORY", "CONTACTS", "EVENTS", "END TURN", "Date: Early 2500");
 
             // A suggestion: its hint on hover; a click shows what it suggests (the player's character).
-            Shows(screens[1], "You have 4 action points left this turn. Click for additional related information");
+            Shows(screens[1], "You have 3 action points left this turn. Click for additional related information");
             Assert.DoesNotContain("You, Age:", screens[1]);
             Shows(screens[2], "You, Age:");
 

@@ -41,8 +41,6 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             foreach (var house in State.Houses) BuildFamily(house);
             State.ReseedRandom();
             while (State.Tick < 0) State.AdvanceTick();
-            // The first turn's action points, as each turn gives them (a head has one more).
-            foreach (var character in State.Characters) character.ActionPoints = character.ActionPointsPerTurn;
             Progress(90);
         }
 

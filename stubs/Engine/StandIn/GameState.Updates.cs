@@ -28,6 +28,8 @@ namespace Telmetra.StarDynasties.Engine.StandIn
         internal readonly List<QueuedItem> PlayerQueue = new List<QueuedItem>();
         /// <summary>Set by the game: shows the head of the queue when it is not being shown yet.</summary>
         internal PlayerQueueChangedHandler PlayerQueueChanged;
+        /// <summary>Set by the game: what the player's action set going is over (a buildup ended without a battle).</summary>
+        internal Action PlayerActionOver;
         /// <summary>The update that led to the battle being fought, if any.</summary>
         internal VisibleUpdate CombatCause;
         /// <summary>When each house was last taxed.</summary>
@@ -36,7 +38,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
         internal VisibleUpdate AddUpdate(string name, StarSystemView location, int importance, object[] summary,
             object[] description = null, VisibleUpdate cause = null, params string[] parameters)
         {
-            var update = new VisibleUpdate(name, CurrentTime, location, importance, summary, summary, description ?? summary, cause, parameters);
+            var update = new VisibleUpdate(name, new WorldTime(Tick, UpdateLog.Count + 1), location, importance, summary, summary, description ?? summary, cause, parameters);
             UpdateLog.Add(update);
             return update;
         }

@@ -53,7 +53,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             foreach (JsonObject u in saved["updates"].AsArray())
             {
                 var summary = new object[] { (string)u["summary"] };
-                var update = new VisibleUpdate((string)u["name"], new WorldTime((int)u["tick"]), Find<StarSystemView>(u["location"]), (int)u["importance"],
+                var update = new VisibleUpdate((string)u["name"], new WorldTime((int)u["tick"], state.UpdateLog.Count + 1), Find<StarSystemView>(u["location"]), (int)u["importance"],
                     summary, summary, summary, null);
                 foreach (var id in u["related"].AsArray()) update.Involve(Find<CharacterView>(id), 0f);
                 state.UpdateLog.Add(update);

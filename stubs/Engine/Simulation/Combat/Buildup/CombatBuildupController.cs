@@ -190,6 +190,7 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.Buildup
             owner.Ended(this);
             BuildupEnded?.Invoke();
             if (fight) owner.State.CombatResolution.Start(AttackingFleetView, DefendingFleetView, target);
+            else owner.State.PlayerActionOver?.Invoke();
         }
     }
 }
