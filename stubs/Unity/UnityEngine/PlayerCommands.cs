@@ -1,10 +1,11 @@
 // Stand-in for Unity's player: the typed commands (one a line) that drive a run, and the pointer events
 // they send, as Unity's EventSystem and StandaloneInputModule would:
 //   frames N | key NAME | click TEXT | rclick TEXT | hover TEXT | drag TEXT TO-TEXT | type TEXT | scroll N | screen | quit
-// (scroll N: the mouse wheel turns N notches, forward when positive, where the pointer is)
+// (scroll N: the mouse wheel turns N notches where the pointer is, forward when N is positive).
 // TEXT is the shown text (IShownText) or the name of an active object, the first found depth-first over the
-// root objects (or an OnGUI button), the name of the sprite an Image shows, or NAME/PATH: the active object
-// at PATH below the first one named NAME; "drag" takes "quoted" texts, or finds where to split unquoted ones.
+// root objects (or an OnGUI button); else the name of the sprite an Image shows, TEXT#N (the N-th object
+// showing TEXT, in the screen's order) or NAME/PATH (the object at PATH below the first one named NAME).
+// "drag" takes "quoted" texts, or finds where to split unquoted ones.
 // A click takes two frames (press, release); two clicks on one object within 0.3 s of game time (18 frames)
 // are a double click (clickCount 2), as in Unity.
 using System;
@@ -105,7 +106,8 @@ namespace UnityEngine
 
         static IEnumerable<GameObject> VisibleObjects => GameObject.roots.ToArray().SelectMany(r => Visible(r, 0)).Select(v => v.go);
 
-        /// <summary>The first visible object showing the text or named so (exactly, then ignoring case).</summary>
+        /// <summary>The first visible object showing the text or named so (exactly, then ignoring case); else by its
+        /// sprite, TEXT#N or NAME/PATH.</summary>
         static GameObject Find(string text)
         {
             text = Plain(text);
@@ -116,6 +118,9 @@ namespace UnityEngine
             }
             var shown = VisibleObjects.FirstOrDefault(g => g.components.OfType<UI.Image>().Any(i => i.enabled && i.sprite != null && i.sprite.name == text));
             if (shown != null) return shown;
+            var nth = Regex.Match(text, @"^(.+)#(\d+)$");
+            if (nth.Success)
+                return VisibleObjects.Where(g => ShownText(g) == nth.Groups[1].Value || g.name == nth.Groups[1].Value).ElementAtOrDefault(int.Parse(nth.Groups[2].Value) - 1);
             var slash = text.IndexOf('/');
             var below = slash > 0 ? VisibleObjects.FirstOrDefault(g => g.name == text[..slash])?.transform.Find(text[(slash + 1)..]) : null;
             return below != null && below.gameObject.activeInHierarchy ? below.gameObject : null;
@@ -149,7 +154,7 @@ namespace UnityEngine
         static PointerEventData Pointer => EventSystem.current?.pointer ?? noSystem;
         static readonly PointerEventData noSystem = new(null);
 
-        /// <summary>The screen point of an object: the middle of its rectangle, or its place seen by the camera.</summary>
+        /// <summary>The screen point of an object: the middle of its rectangle, or its place (its mesh's middle) seen by the camera.</summary>
         static Vector2 ScreenPoint(GameObject go)
         {
             if (go.transform is RectTransform rt)
@@ -161,7 +166,10 @@ namespace UnityEngine
                 if (canvas != null && canvas.rootCanvas.renderMode == RenderMode.ScreenSpaceOverlay) return mid;
             }
             var cam = Object.FindObjectOfType<Camera>();
-            var world = go.transform is RectTransform r ? r.TransformPoint(r.rect.center) : go.transform.position;
+            var vertices = new List<Vector3>();
+            go.GetComponent<MeshFilter>()?.mesh?.GetVertices(vertices);
+            var world = go.transform is RectTransform r ? r.TransformPoint(r.rect.center)
+                : vertices.Count > 0 ? go.transform.TransformPoint(vertices.Aggregate((a, b) => a + b) / vertices.Count) : go.transform.position;
             return cam != null ? cam.WorldToScreenPoint(world) : world;
         }
 
