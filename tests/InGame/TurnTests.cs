@@ -137,8 +137,10 @@ namespace StarDynasties.Tests.InGame
         public void Job21_SuggestionsQuickbarAndTheToolbars()
         {
             using var run = new StartRun();
-            var screens = InGame(run.Run(ToMenu, NewGame, "screen", "hover suggestion_actions", "frames 40", "screen", "click suggestion_actions", "frames 5", "screen",
-                OwnActions, "click LOCK AS CONTRAST (Shortcut: Ctrl+Click)", "frames 3", "screen", "click ?", "frames 3", "screen"));
+            var output = run.Run(ToMenu, NewGame, "screen", "hover suggestion_actions", "frames 40", "screen", "click suggestion_actions", "frames 5", "screen",
+                OwnActions, "click LOCK AS CONTRAST (Shortcut: Ctrl+Click)", "frames 3", "screen", "click ?", "frames 3", "screen",
+                $"drag \"{OwnActions[0][7..]}\" \"Quickbar/Slot (3)/Background Test\"", "frames 3", "hover Quickbar/Slot (3)/Entity Card (Tomas Vale)");
+            var screens = InGame(output);
             // The bottom-left toolbar: the player's card, happiness, reputation, money, vassals, action points; the bottom-right one.
             Assert.Matches(@"\[Happiness Indicator\]\n  Text: Happiness: \w+\n\[Reputation Indicator\]\n  Text: Reputation: \w+\n\[Text Container\]\n  Text: 100\n\[Text Container\]\n  Text: \d+ / \d+\n\[Text Container\]\n  Text: 3 \(\+1\)", screens[0]);
             Shows(screens[0], "SECRETS", "ACTIONS", "VICTORY", "CONTACTS", "EVENTS", "END TURN", "Date: Early 2500");
@@ -153,6 +155,8 @@ namespace StarDynasties.Tests.InGame
             Assert.DoesNotContain("Text: Tomas Vale You\n", screens[2]);
             Assert.DoesNotContain("Codex", screens[3]);
             Shows(screens[4], "Codex");
+            // A card dragged onto a quickbar slot stays there.
+            Assert.DoesNotContain("! nothing shows", output);
         }
     }
 }
