@@ -28,7 +28,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
         internal readonly List<QueuedItem> PlayerQueue = new List<QueuedItem>();
         /// <summary>Set by the game: shows the head of the queue when it is not being shown yet.</summary>
         internal PlayerQueueChangedHandler PlayerQueueChanged;
-        /// <summary>Set by the game: what the player's action set going is over (a buildup ended without a battle).</summary>
+        /// <summary>Set by the game: the battle an action of the player's prepared is called off (the buildup ended without a fight).</summary>
         internal Action PlayerActionOver;
         /// <summary>The update that led to the battle being fought, if any.</summary>
         internal VisibleUpdate CombatCause;

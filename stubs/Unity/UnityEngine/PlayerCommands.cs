@@ -91,7 +91,8 @@ namespace UnityEngine
             if (!go.activeInHierarchy || Hidden(go)) yield break;
             var rect = go.transform is RectTransform rt ? WorldRect(rt) : (Rect?)null;
             if (clip is Rect c && rect is Rect r && (r.xMax < c.xMin || r.xMin > c.xMax || r.yMax < c.yMin || r.yMin > c.yMax)) yield break;
-            if (rect != null && go.components.Any(m => m is UI.Mask or UI.RectMask2D && ((Behaviour)m).enabled)) clip = rect;
+            if (rect is Rect own && go.components.Any(m => m is UI.Mask or UI.RectMask2D && ((Behaviour)m).enabled))
+                clip = clip is Rect o ? Rect.MinMaxRect(Mathf.Max(o.xMin, own.xMin), Mathf.Max(o.yMin, own.yMin), Mathf.Min(o.xMax, own.xMax), Mathf.Min(o.yMax, own.yMax)) : own;
             yield return (go, depth);
             foreach (var child in go.transform.children.ToArray())
                 foreach (var item in Visible(child.gameObject, depth + 1, clip)) yield return item;
