@@ -4,7 +4,8 @@
 // (scroll N: the mouse wheel turns N notches where the pointer is, forward when N is positive).
 // TEXT is the shown text (IShownText) or the name of an active object, the first found depth-first over the
 // root objects (or an OnGUI button); else the name of the sprite an Image shows, TEXT#N (the N-th object
-// showing TEXT, in the screen's order) or NAME/PATH (the object at PATH below the first one named NAME).
+// showing TEXT, in the screen's order) or NAME/PATH (the object at PATH below the first one named NAME,
+// else the first one named PATH anywhere within the first object named or showing NAME).
 // "drag" takes "quoted" texts, or finds where to split unquoted ones.
 // A click takes two frames (press, release); two clicks on one object within 0.3 s of game time (18 frames)
 // are a double click (clickCount 2), as in Unity.
@@ -85,46 +86,55 @@ namespace UnityEngine
 
         static bool Hidden(GameObject go) => go.components.OfType<CanvasGroup>().Any(g => g.enabled && g.alpha <= 0f) || go.components.OfType<Canvas>().Any(c => !c.enabled);
 
-        /// <summary>The active objects, less what a Mask clips away (wholly outside the masking object's rectangle).</summary>
+        /// <summary>The active objects shown, depth-first; what lies wholly outside the rectangle of a mask (a scroll
+        /// view's viewport) is clipped away with its children, as Unity clips it.</summary>
         static IEnumerable<(GameObject go, int depth)> Visible(GameObject go, int depth, Rect? clip = null)
         {
             if (!go.activeInHierarchy || Hidden(go)) yield break;
-            var rect = go.transform is RectTransform rt ? WorldRect(rt) : (Rect?)null;
-            if (clip is Rect c && rect is Rect r && (r.xMax < c.xMin || r.xMin > c.xMax || r.yMax < c.yMin || r.yMin > c.yMax)) yield break;
-            if (rect is Rect own && go.components.Any(m => m is UI.Mask or UI.RectMask2D && ((Behaviour)m).enabled))
-                clip = clip is Rect o ? Rect.MinMaxRect(Mathf.Max(o.xMin, own.xMin), Mathf.Max(o.yMin, own.yMin), Mathf.Min(o.xMax, own.xMax), Mathf.Min(o.yMax, own.yMax)) : own;
+            var area = WorldRect(go);
+            if (clip is Rect c && area is Rect a && !a.Overlaps(c)) yield break;
             yield return (go, depth);
+            if (area is Rect m && go.components.Any(x => x is UI.Mask or UI.RectMask2D && x is Behaviour { enabled: true }))
+                clip = clip is Rect outer ? Rect.MinMaxRect(Math.Max(outer.xMin, m.xMin), Math.Max(outer.yMin, m.yMin), Math.Min(outer.xMax, m.xMax), Math.Min(outer.yMax, m.yMax)) : m;
             foreach (var child in go.transform.children.ToArray())
                 foreach (var item in Visible(child.gameObject, depth + 1, clip)) yield return item;
         }
 
-        static Rect WorldRect(RectTransform rt)
+        /// <summary>A UI object's rectangle on the screen, when it has an area.</summary>
+        static Rect? WorldRect(GameObject go)
         {
+            if (go.transform is not RectTransform rt) return null;
             var corners = new Vector3[4];
             rt.GetWorldCorners(corners);
-            return Rect.MinMaxRect(corners[0].x, corners[0].y, corners[2].x, corners[2].y);
+            var r = Rect.MinMaxRect(corners[0].x, corners[0].y, corners[2].x, corners[2].y);
+            return r.width > 0f && r.height > 0f ? r : null;
         }
 
         static IEnumerable<GameObject> VisibleObjects => GameObject.roots.ToArray().SelectMany(r => Visible(r, 0)).Select(v => v.go);
 
         /// <summary>The first visible object showing the text or named so (exactly, then ignoring case); else by its
         /// sprite, TEXT#N or NAME/PATH.</summary>
-        static GameObject Find(string text)
+        static GameObject Find(string text) => Find(text, VisibleObjects);
+
+        static GameObject Find(string text, IEnumerable<GameObject> objects)
         {
             text = Plain(text);
             foreach (var comparison in new[] { StringComparison.Ordinal, StringComparison.OrdinalIgnoreCase })
             {
-                var found = VisibleObjects.FirstOrDefault(g => string.Equals(ShownText(g), text, comparison) || string.Equals(g.name, text, comparison));
+                var found = objects.FirstOrDefault(g => string.Equals(ShownText(g), text, comparison) || string.Equals(g.name, text, comparison));
                 if (found != null) return found;
             }
-            var shown = VisibleObjects.FirstOrDefault(g => g.components.OfType<UI.Image>().Any(i => i.enabled && i.sprite != null && i.sprite.name == text));
+            var shown = objects.FirstOrDefault(g => g.components.OfType<UI.Image>().Any(i => i.enabled && i.sprite != null && i.sprite.name == text));
             if (shown != null) return shown;
             var nth = Regex.Match(text, @"^(.+)#(\d+)$");
             if (nth.Success)
-                return VisibleObjects.Where(g => ShownText(g) == nth.Groups[1].Value || g.name == nth.Groups[1].Value).ElementAtOrDefault(int.Parse(nth.Groups[2].Value) - 1);
+                return objects.Where(g => ShownText(g) == nth.Groups[1].Value || g.name == nth.Groups[1].Value).ElementAtOrDefault(int.Parse(nth.Groups[2].Value) - 1);
             var slash = text.IndexOf('/');
-            var below = slash > 0 ? VisibleObjects.FirstOrDefault(g => g.name == text[..slash])?.transform.Find(text[(slash + 1)..]) : null;
-            return below != null && below.gameObject.activeInHierarchy ? below.gameObject : null;
+            var below = slash > 0 ? objects.FirstOrDefault(g => g.name == text[..slash])?.transform.Find(text[(slash + 1)..]) : null;
+            if (below != null && below.gameObject.activeInHierarchy) return below.gameObject;
+            for (; slash > 0; slash = text.IndexOf('/', slash + 1))
+                if (Find(text[..slash], objects) is GameObject within && Find(text[(slash + 1)..], Visible(within, 0).Skip(1).Select(v => v.go)) is GameObject inner) return inner;
+            return null;
         }
 
         static bool TakesClicks(GameObject go) => go.components.Any(c => c is IPointerClickHandler or IPointerDownHandler or ITextInput && c is not Behaviour { enabled: false });
