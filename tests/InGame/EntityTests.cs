@@ -75,8 +75,10 @@ namespace StarDynasties.Tests.InGame
         public void Job14_FamilyTabThenTheFamilyTreeWhoseCardsShowTheirCharacters()
         {
             using var run = new StartRun();
-            var screens = InGame(run, "click icon_family", "frames 2", "screen", "click FAMILY TREE", UntilTheTreeIsShown, "screen",
+            var screens = InGame(run, "hover icon_family", "frames 40", "click icon_family", "frames 2", "screen", "click FAMILY TREE", UntilTheTreeIsShown, "screen",
                 OnSpouse("hover Character Card ({0})/Event Handler"), "frames 40", "screen", OnSpouse("click Character Card ({0})/Event Handler"), "frames 2", "screen");
+            // The tab's icon tells what it shows (its tooltip, still shown after the click).
+            Shows(screens[1], "TextRenderer: Family: the parents, spouses, children and siblings of Tomas Vale, and the family tree.");
             Assert.Matches(@"FAMILY\nTextRenderer: Tomas Vale of House Vale Father: \w+ \(dead\) Mother: \w+.* Spouse: \w+, age \d+", screens[1]);
             var spouse = Regex.Match(screens[1], @"Spouse: (\w+), age").Groups[1].Value;
             Shows(screens[2], "Tomas Vale's Family Tree", "BACK");

@@ -17,7 +17,7 @@ namespace Telmetra.StarDynasties.Engine.UI
         private IEnumerable<EntitySubPanelFactory> EntitySubPanels()
         {
             static EntitySubPanelFactory Tab<T>(string name, string icon, Func<ViewBase, bool> isValid, Func<IEntitySubPanelController, T> create) where T : TextSubPanel =>
-                new EntitySubPanelFactory(typeof(T), name, icon, null, isValid, c => create(c));
+                new EntitySubPanelFactory(typeof(T), name, icon, "Panel." + name + ".Button.Tooltip", isValid, c => create(c));
             yield return Tab("Family", "icon_family", e => e is CharacterView, c => new FamilySubPanel(this, c));
             yield return Tab("Traits", "icon_trait", e => e is CharacterView, c => new TraitsSubPanel(c));
             yield return Tab("Opinions", "icon_opinion", e => e is CharacterView, c => new OpinionsSubPanel(c));
