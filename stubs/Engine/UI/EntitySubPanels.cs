@@ -57,7 +57,7 @@ namespace Telmetra.StarDynasties.Engine.UI
             return Lines(LazyText.Get("Opinion of ", c, ":"), shown.Select(o => new object[] { o.Other, ": ", o.Approval >= 0 ? "+" : "", (int)Math.Round(o.Approval * 100) }));
         }
 
-        /// <summary>The character's life: birth, houses, headship, marriages, the updates about it, death; oldest first.</summary>
+        /// <summary>The character's life: birth, houses joined, headships, the updates about it, death; oldest first.</summary>
         internal static LazyText HistoryText(CharacterView c)
         {
             var events = new List<(int Tick, object[] Line)> { (c.BirthTick, new object[] { "Born into ", (object)c.HouseHistory.Entries.FirstOrDefault().Value ?? "no house" }) };
