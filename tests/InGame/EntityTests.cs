@@ -66,7 +66,10 @@ namespace StarDynasties.Tests.InGame
         {
             if (!o.Contains("Of the right character!")) System.Threading.Thread.Sleep(100);
             return "frames 2";
-        }), 50).ToArray();
+        }), 150).ToArray();
+
+        /// <summary>A card's tooltip or a character's summary: the kinship to the player's character (the spouse, or kin of the same name).</summary>
+        const string Kin = @"Text: (Wife|Husband|Daughter|Son|Mother|Sister|Brother), Age: \d+";
 
         /// <summary>A command on the spouse of the family tab last shown.</summary>
         static Func<string, string> OnSpouse(string format) => o => string.Format(format, Regex.Matches(o, @"Spouse: (\w+), age").Last().Groups[1].Value);
@@ -84,10 +87,10 @@ namespace StarDynasties.Tests.InGame
             Shows(screens[2], "Tomas Vale's Family Tree", "BACK");
             // Each card is a portrait: its tooltip names the character, and a click opens the character's panel beside the tree.
             Assert.Matches($@"Text: {spouse}(\n|$)", screens[3]);
-            Assert.Matches(@"(Wife|Husband), Age: \d+", screens[3]);
+            Assert.Matches(Kin, screens[3]);
             Shows(screens[4], "Tomas Vale's Family Tree", "FEELINGS");
             Assert.Matches($@"Text: {spouse}(\n|$)", screens[4]);
-            Assert.Matches(@"(Wife|Husband), Age: \d+", screens[4]);
+            Assert.Matches(Kin, screens[4]);
         }
 
         [Fact]

@@ -96,8 +96,16 @@ namespace UnityEngine
             yield return (go, depth);
             if (area is Rect m && go.components.Any(x => x is UI.Mask or UI.RectMask2D && x is Behaviour { enabled: true }))
                 clip = clip is Rect outer ? Rect.MinMaxRect(Math.Max(outer.xMin, m.xMin), Math.Max(outer.yMin, m.yMin), Math.Min(outer.xMax, m.xMax), Math.Min(outer.yMax, m.yMax)) : m;
-            foreach (var child in go.transform.children.ToArray())
+            foreach (var child in InShownOrder(go))
                 foreach (var item in Visible(child.gameObject, depth + 1, clip)) yield return item;
+        }
+
+        /// <summary>The children in the order of the hierarchy; a scroll view's rows (its content's children) top to bottom.</summary>
+        static IEnumerable<Transform> InShownOrder(GameObject go)
+        {
+            var children = go.transform.children.ToArray();
+            var scrolled = go.GetComponentInParent<UI.ScrollRect>() is UI.ScrollRect view && view.content == go.transform;
+            return scrolled ? children.OrderByDescending(c => WorldRect(c.gameObject)?.yMax ?? float.MaxValue) : children;
         }
 
         /// <summary>A UI object's rectangle on the screen, when it has an area.</summary>
