@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using StarDynasties.Tests.Start;
 using Xunit;
@@ -15,15 +16,6 @@ namespace StarDynasties.Tests.InGame
     public class MiscTests
     {
         static string[] Next(int times) => Enumerable.Repeat(new[] { "click NEXT", "frames 3" }, times).SelectMany(c => c).ToArray();
-
-        /// <summary>While the choose-a-system panel asks, clicks the map's systems in turn until one is taken.</summary>
-        static readonly object[] ChooseSystem = Enumerable.Range(0, 60).SelectMany(i => new object[]
-        {
-            (Func<string, string>)(o => Choosing(o) ? "click " + Regex.Matches(Screens(o)[0], @"^(\w+) Label: \1$", RegexOptions.Multiline).ElementAtOrDefault(i)?.Groups[1].Value : "frames 1"),
-            (Func<string, string>)(o => Choosing(o) ? "screen" : "frames 1"),
-        }).ToArray();
-
-        static bool Choosing(string output) => Screens(output).Last().Contains("Choose the star system");
 
         static void Shows(string screen, params string[] texts)
         {
@@ -50,12 +42,15 @@ namespace StarDynasties.Tests.InGame
             Shows(screens[6], "Events", "Date: Late 2500");
         }
         [Fact]
-        public void Job25_TheCodexListsItsTopicsAndOpensOne()
+        public void Job25_TheCodexListsItsTopicsOpensOneAndATooltipsTopic()
         {
             using var run = new StartRun();
-            var screens = Screens(run.Run(ToMenu, NewGame, "click ?", "frames 3", "screen", "click Military", "frames 3", "screen"))[^2..];
+            var screens = Screens(run.Run(ToMenu, NewGame, "click ?", "frames 3", "screen", "click Military", "frames 3", "screen", "click OK",
+                "hover Reputation Indicator", "frames 40", "click Reputation Indicator", "frames 3", "screen"))[^3..];
             Shows(screens[0], "Text: Codex\n", "Action Points", "Military", "Vassal Limit");
             Shows(screens[1], "Text: Codex: Military", "The skill of leading fleets");
+            // A tooltip's topic opens in the codex when clicked.
+            Shows(screens[2], "See Topic: Opinion (Click to Read)", "Text: Codex: Opinion", "What one character thinks of another", "See Also: Happiness");
         }
 
         [Fact]
