@@ -28,7 +28,7 @@ namespace StarDynasties.Tests.InGame
             using var run = new StartRun();
             var screens = Screens(run.Run(ToMenu, "click GUIDED SCENARIO", "frames 30", "screen", Next(3), "screen",
                 "click Event Handler", "frames 3", "screen", Next(11), "screen", "click Flag", "frames 3", "screen", Next(2), "screen",
-                "click END TURN", "frames 60", "screen"));
+                "click END TURN", "frames 60", "screen", "click OK", "frames 5", "screen", Next(2), "screen"));
             Shows(screens[0], "Welcome");
             Assert.DoesNotContain("END TURN", screens[0]);
             // Your character waits for the player to open the card; the panel's message names the player's character.
@@ -39,7 +39,10 @@ namespace StarDynasties.Tests.InGame
             Shows(screens[4], "Inheritance");
             // The end-turn message opens the end turn; ending it raises the events message.
             Shows(screens[5], "Ending the turn", "END TURN");
-            Shows(screens[6], "Events", "Date: Late 2500");
+            Shows(screens[6], "Events", "Date: Late 2500", "Recent Events");
+            // The turn's events seen (the recent events closed): reactions, then happiness and opinions follow.
+            Shows(screens[7], "Reactions", "What you do is felt by your house");
+            Shows(screens[8], "Opinions", "Characters think well or ill of each other");
         }
         [Fact]
         public void Job25_TheCodexListsItsTopicsOpensOneAndATooltipsTopic()

@@ -56,6 +56,7 @@ namespace Telmetra.StarDynasties.Engine.RevisedTutorial
             [TutorialEvent.TabbedSubPanelsTabChanged] = new[] { TutorialEvent.SubPanel },
             [TutorialEvent.EndTurnClicked] = new[] { TutorialEvent.Trigger_UpdateStateChanged },
             [TutorialEvent.UpdateOrDeciscionOkToFirst] = new[] { TutorialEvent.Trigger_UpdateStateChanged },
+            [TutorialEvent.RecentEventsOpened] = new[] { TutorialEvent.Trigger_EventTriggered, TutorialEvent.Trigger_UpdateStateChanged },
         };
 
         /// <summary>Locks that open others with them: ending the turn needs the bottom-right toolbar and its phases.</summary>
