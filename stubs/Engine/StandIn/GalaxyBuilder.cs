@@ -57,7 +57,13 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                     float x = 150f + (float)Random.NextDouble() * (MapSize - 300f), y = 150f + (float)Random.NextDouble() * (MapSize - 300f);
                     if (points.All(p => Distance(p.X, p.Y, x, y) > 160f)) points.Add((x, y));
                 }
-                foreach (var p in points) State.AddStarSystem(NewName(2), p.X, p.Y);
+                foreach (var p in points)
+                {
+                    // A name drawn again is told apart by a numeral ("Quintor II").
+                    var name = NewName(2);
+                    int same = State.StarSystems.Count(s => s.Name == name || s.Name.StartsWith(name + " "));
+                    State.AddStarSystem(same == 0 ? name : name + " " + new[] { "II", "III", "IV", "V" }[Math.Min(same, 4) - 1], p.X, p.Y);
+                }
                 if (Config.ValidateMap == null || attempt >= 20 || Config.ValidateMap(State.StarSystems)) break;
             }
             // Lanes to the three nearest neighbours, then joined into one connected map.
