@@ -17,9 +17,60 @@ namespace StarDynasties.Tests.InGame
     {
         static string[] Next(int times) => Enumerable.Repeat(new[] { "click NEXT", "frames 3" }, times).SelectMany(c => c).ToArray();
 
+        /// <summary>While the choose-a-system panel asks, clicks the map's systems in turn until one is taken.</summary>
+        static readonly object[] ChooseSystem = Enumerable.Range(0, 60).SelectMany(i => new object[]
+        {
+            (Func<string, string>)(o => Choosing(o) ? "click " + SystemNames(o).ElementAtOrDefault(i) + " Region/Star" : ""),
+            (Func<string, string>)(o => Choosing(o) ? "screen" : ""),
+        }).ToArray();
+
+        /// <summary>The systems named on the galaxy map (each shown as "NAME Label: NAME").</summary>
+        static string[] SystemNames(string output) =>
+            Regex.Matches(output, @"^(\w[\w ]*) Label: \1$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).Distinct().ToArray();
+
+        static bool Choosing(string output) => output[output.LastIndexOf("--- screen")..].Contains("Choose the star system");
+
         static void Shows(string screen, params string[] texts)
         {
             foreach (var text in texts) Assert.Contains(text, screen);
+        }
+
+        /// <summary>The last of the commanders the decision offers (not the default first).</summary>
+        static readonly Func<string, string> ChooseCommander = o =>
+        {
+            if (!o.Contains("Who will command the fleet?")) return "";
+            var offered = o[o.LastIndexOf("Who will command the fleet?")..];
+            return "click " + Regex.Matches(offered[..offered.IndexOf("[Scrollbar")], @"\[Button\]\n  Text: (.*)").Last().Groups[1].Value;
+        };
+
+        /// <summary>The guided scenario's galaxy as a saved game of its own (no tutorial): the same galaxy every run.</summary>
+        static object[] LoadScenarioGame(StartRun run)
+        {
+            var save = JsonNode.Parse(File.ReadAllText(Path.Combine(run.Folder, "tutorial.sav")));
+            save["tutorial"]["isTutorialGame"] = false;
+            save["tutorial"]["locked"] = new JsonArray();
+            Directory.CreateDirectory(Path.Combine(run.Folder, "Saves", "1.0"));
+            File.WriteAllText(Path.Combine(run.Folder, "Saves", "1.0", "scenario.sav"), save.ToJsonString());
+            return new object[] { "click LOAD GAME", "frames 2", "click Saved Game Container", "frames 2", "screen",
+                (Func<string, string>)(o => "click " + Regex.Matches(o, @"CHOOSE SAVE\n\[Saved Game Container\]\n  \[Event Handler\]\n  Text: (.*)").Last().Groups[1].Value), "frames 30" };
+        }
+
+        const string Assault = "click Assault +25% damage dealt Counters the enemy's roll bonuses";
+
+        [Fact]
+        public void Job23_AnAttackGathersItsFleetUnderTheChosenCommanderThenTheBattleIsFoughtInRoundsOfTactics()
+        {
+            using var run = new StartRun();
+            var screens = Screens(run.Run(ToMenu, LoadScenarioGame(run), "click ACTIONS", "frames 3", "click ACT", "frames 5", "screen", ChooseSystem, "frames 5", "screen",
+                ChooseCommander, "frames 5", "screen", "click Ask to join", "frames 130", "screen", "click LAUNCH", "frames 200", "screen",
+                Assault, "frames 260", "screen"))[^5..];
+            Shows(screens[0], "prepares to attack", "Who will command the fleet?");
+            Shows(screens[1], "Fleet Buildup", "Attacker - HAS SURPRISE", "Ask to join", "LAUNCH", "RETREAT", "Hire Mercenaries");
+            // A vassal asked: the surprise is gone, the log tells who joined.
+            Shows(screens[2], "Fleet Buildup", "to join: they agree.");
+            Assert.DoesNotContain("HAS SURPRISE", screens[2]);
+            Shows(screens[3], "Battle at ", "Attacker Tactics", "Defender Tactics", "Round 1 starting. Pick tactic as Attacker.");
+            Shows(screens[4], "Attacker is using: Assault", "Defender is using: ", "+25% damage dealt");
         }
 
         [Fact]
@@ -54,6 +105,29 @@ namespace StarDynasties.Tests.InGame
             Shows(screens[1], "Text: Codex: Military", "The skill of leading fleets");
             // A tooltip's topic opens in the codex when clicked.
             Shows(screens[2], "See Topic: Opinion (Click to Read)", "Text: Codex: Opinion", "What one character thinks of another", "See Also: Happiness");
+        }
+
+        [Fact]
+        public void Job26_VictoryProgressWithItsGraphsThenVictoryEndsTheGameBackToTheMenu()
+        {
+            using var run = new StartRun();
+            // The developer tools give every colonized system to the player's house; the turn's end is victory.
+            var giveAll = Enumerable.Range(0, 40).SelectMany(i => new object[]
+            {
+                (Func<string, string>)(o => SystemNames(o).Length > i ? "click " + SystemNames(o)[i] + " Region/Star" : ""),
+                (Func<string, string>)(o => SystemNames(o).Length > i ? "click Give to player's house" : ""),
+            }).ToArray();
+            var output = run.Run(ToMenu, "click OPTIONS", "click On/Off", "key Escape", NewGame, "click END TURN", "frames 40", "key Return", "frames 3",
+                "click VICTORY", "frames 3", "screen", "click OK", "key BackQuote", "frames 2", giveAll, "key BackQuote", "frames 2", "click VICTORY", "frames 3", "screen",
+                "click OK", "click END TURN", "frames 40", "screen");
+            var screens = Screens(output)[^3..];
+            Shows(screens[0], "Victory Progress", "Controlling ", "Score", "Power", "Territory");
+            Assert.DoesNotContain("Play more turns to see charts", screens[0]);
+            var colonized = Regex.Match(screens[1], @"there are (\d+) colonized systems").Groups[1].Value;
+            Shows(screens[1], "Controlling " + colonized + " systems");
+            Shows(screens[2], "NEW GAME", "LOAD GAME");
+            Assert.DoesNotContain("RESUME GAME", screens[2]);
+            Assert.DoesNotContain("END TURN", screens[2]);
         }
 
         [Fact]
