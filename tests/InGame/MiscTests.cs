@@ -154,10 +154,11 @@ namespace StarDynasties.Tests.InGame
         {
             using var run = new StartRun();
             var screens = Screens(run.Run(ToMenu, NewGame, "hover Date: Early 2500", "frames 40", "screen", "hover Reputation Indicator", "frames 40", "screen",
-                "hover Flag", "frames 40", "screen"))[^3..];
+                "hover Flag", "frames 40", "screen", (Func<string, string>)(o => "hover " + SystemNames(o)[0] + " Region/Star"), "frames 40", "screen"))[^4..];
             Shows(screens[0], "TextRenderer: The current date. Each turn is six months.");
             Shows(screens[1], "What characters think of you before anything personal.");
             Shows(screens[2], "Members: ", "Systems: ");
+            Shows(screens[3], "[Star System Card]", "Infrastructure: ", "Interceptors");
 
             // Steam stats: the guided scenario's first steps set them; the menu's console dumps them.
             File.AppendAllLines(run.PrefsFile, new[] { "IsDevToolsEnabled=int:1", "IsDevToolsShowingInternal=int:1" });
