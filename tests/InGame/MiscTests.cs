@@ -131,15 +131,18 @@ namespace StarDynasties.Tests.InGame
         }
 
         [Fact]
-        public void Job27_DeveloperToolsOpenFromTheOptionsWithTheAIViewsAndTheirCalculations()
+        public void Job27_DeveloperToolsOpenFromTheOptionsWithTheAIViewsLogsAndTheirCalculations()
         {
             using var run = new StartRun();
-            var screens = Screens(run.Run(ToMenu, "click OPTIONS", "click On/Off", "key Escape", NewGame, "key BackQuote", "frames 2", "screen",
-                "click Event Handler", "frames 2", "click AI", "frames 2", "screen", "click Show AI Visualization", "frames 2",
-                "click + Court", "frames 2", "click Analyze", "frames 2", "screen"))[^3..];
+            // The ruler of Anxa (an AI head) after a turn: its logs and its current choice, each with its calculation.
+            var screens = Screens(run.Run(ToMenu, "click OPTIONS", "click On/Off", "key Escape", LoadScenarioGame(run), "key BackQuote", "frames 2", "screen",
+                "click END TURN", "frames 60", "click OK", "frames 3", "click Anxa Region/Star", "frames 3", "click Event Handler", "frames 3",
+                "click AI", "frames 2", "screen", "click Show AI Logs", "frames 3", "click + Late 2500: waits", "frames 3", "click Utility Calc Log", "frames 3", "screen",
+                "key BackQuote", "frames 2", "click Show AI Visualization", "frames 2", "click + Court", "frames 2", "click Analyze", "frames 2", "screen"))[^4..];
             Shows(screens[0], "GUI: Development Console", "[GUI button]: Run the AI's turn", "GUI: No entity focused");
-            Shows(screens[1], "GUI: Tomas Vale House Vale", "[GUI button]: Act", "[GUI button]: Show AI Logs", "[GUI button]: Show AI Visualization");
-            Shows(screens[2], "Visualization for AI currently used by Tomas Vale", "- Hold Feast", "Text: Utility ",
+            Shows(screens[1], "GUI: Ada Norlun", "[GUI button]: Act", "[GUI button]: Show AI Logs", "[GUI button]: Show AI Visualization");
+            Shows(screens[2], "AI Logs for Ada", "- Late 2500: waits", "- Hold Feast (0.50)", "Calculation Log for (Hold Feast (0.50))", "- Gain: 3.00", "- Cost: 50.00");
+            Shows(screens[3], "Visualization for AI currently used by Ada", "Would wait", "- Hold Feast", "Text: Utility ",
                 "Visualization for Utility Calculation for (Hold Feast)", "Gain weight", "Risk weight");
 
             // A developer's own switch (in the player's settings) opens the menu's console and its profiling.
