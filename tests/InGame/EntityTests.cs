@@ -94,7 +94,7 @@ namespace StarDynasties.Tests.InGame
             Assert.Matches(@"HOUSE VALE\nTextRenderer: House Vale Faction: the Vale Concord League: League of \w+ System: \w+", screens[0]);
             Assert.Matches(@"Text: League of \w+\n", screens[0]);
             Assert.Matches(@"MEMBERS\nTextRenderer: House Vale: \d+ living members Tomas Vale \(head\), age \d+", screens[1]);
-            Assert.Matches(@"ACCOUNTS\nTextRenderer: House Vale's accounts this turn: (\w+: \+10 )+Income: \+\d+ Wealth of Tomas Vale: 100", screens[2]);
+            Assert.Matches(@"ACCOUNTS\nTextRenderer: House Vale's accounts this turn: ([\w ]+: \+10 )+Income: \+\d+ Wealth of Tomas Vale: 100", screens[2]);
             // A contact's house flag: its tooltip is the domain's summary, a click opens that domain's panel.
             Assert.Matches(@"Text: (League|Faction|Vassal), [^\n]*\nText: \w+ Members: \d+ / \d+ Systems: \d+", screens[3]);
             var summary = Regex.Match(screens[3], @"Text: \w+ Members: [^\n]*").Value;

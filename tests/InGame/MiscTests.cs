@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using StarDynasties.Tests.Start;
 using Xunit;
@@ -19,15 +20,57 @@ namespace StarDynasties.Tests.InGame
         /// <summary>While the choose-a-system panel asks, clicks the map's systems in turn until one is taken.</summary>
         static readonly object[] ChooseSystem = Enumerable.Range(0, 60).SelectMany(i => new object[]
         {
-            (Func<string, string>)(o => Choosing(o) ? "click " + Regex.Matches(Screens(o)[0], @"^(\w+) Label: \1$", RegexOptions.Multiline).ElementAtOrDefault(i)?.Groups[1].Value : "frames 1"),
-            (Func<string, string>)(o => Choosing(o) ? "screen" : "frames 1"),
+            (Func<string, string>)(o => Choosing(o) ? "click " + SystemNames(o).ElementAtOrDefault(i) + " Region/Star" : ""),
+            (Func<string, string>)(o => Choosing(o) ? "screen" : ""),
         }).ToArray();
 
-        static bool Choosing(string output) => Screens(output).Last().Contains("Choose the star system");
+        /// <summary>The systems named on the galaxy map (each shown as "NAME Label: NAME").</summary>
+        static string[] SystemNames(string output) =>
+            Regex.Matches(output, @"^(\w[\w ]*) Label: \1$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).Distinct().ToArray();
+
+        static bool Choosing(string output) => output[output.LastIndexOf("--- screen")..].Contains("Choose the star system");
 
         static void Shows(string screen, params string[] texts)
         {
             foreach (var text in texts) Assert.Contains(text, screen);
+        }
+
+        /// <summary>The last of the commanders the decision offers (not the default first).</summary>
+        static readonly Func<string, string> ChooseCommander = o =>
+        {
+            if (!o.Contains("Who will command the fleet?")) return "";
+            var offered = o[o.LastIndexOf("Who will command the fleet?")..];
+            return "click " + Regex.Matches(offered[..offered.IndexOf("[Scrollbar")], @"\[Button\]\n  Text: (.*)").Last().Groups[1].Value;
+        };
+
+        /// <summary>The guided scenario's galaxy as a saved game of its own (no tutorial): the same galaxy every run.</summary>
+        static object[] LoadScenarioGame(StartRun run)
+        {
+            var save = JsonNode.Parse(File.ReadAllText(Path.Combine(run.Folder, "tutorial.sav")));
+            save["tutorial"]["isTutorialGame"] = false;
+            save["tutorial"]["locked"] = new JsonArray();
+            Directory.CreateDirectory(Path.Combine(run.Folder, "Saves", "1.0"));
+            File.WriteAllText(Path.Combine(run.Folder, "Saves", "1.0", "scenario.sav"), save.ToJsonString());
+            return new object[] { "click LOAD GAME", "frames 2", "click Saved Game Container", "frames 2", "screen",
+                (Func<string, string>)(o => "click " + Regex.Matches(o, @"CHOOSE SAVE\n\[Saved Game Container\]\n  \[Event Handler\]\n  Text: (.*)").Last().Groups[1].Value), "frames 30" };
+        }
+
+        const string Assault = "click Assault +25% damage dealt Counters the enemy's roll bonuses";
+
+        [Fact]
+        public void Job23_AnAttackGathersItsFleetUnderTheChosenCommanderThenTheBattleIsFoughtInRoundsOfTactics()
+        {
+            using var run = new StartRun();
+            var screens = Screens(run.Run(ToMenu, LoadScenarioGame(run), "click ACTIONS", "frames 3", "click ACT", "frames 5", "screen", ChooseSystem, "frames 5", "screen",
+                ChooseCommander, "frames 5", "screen", "click Ask to join", "frames 130", "screen", "click LAUNCH", "frames 200", "screen",
+                Assault, "frames 260", "screen"))[^5..];
+            Shows(screens[0], "prepares to attack", "Who will command the fleet?");
+            Shows(screens[1], "Fleet Buildup", "Attacker - HAS SURPRISE", "Ask to join", "LAUNCH", "RETREAT", "Hire Mercenaries");
+            // A vassal asked: the surprise is gone, the log tells who joined.
+            Shows(screens[2], "Fleet Buildup", "to join: they agree.");
+            Assert.DoesNotContain("HAS SURPRISE", screens[2]);
+            Shows(screens[3], "Battle at ", "Attacker Tactics", "Defender Tactics", "Round 1 starting. Pick tactic as Attacker.");
+            Shows(screens[4], "Attacker is using: Assault", "Defender is using: ", "+25% damage dealt");
         }
 
         [Fact]
@@ -36,7 +79,7 @@ namespace StarDynasties.Tests.InGame
             using var run = new StartRun();
             var screens = Screens(run.Run(ToMenu, "click GUIDED SCENARIO", "frames 30", "screen", Next(3), "screen",
                 "click Event Handler", "frames 3", "screen", Next(11), "screen", "click Flag", "frames 3", "screen", Next(2), "screen",
-                "click END TURN", "frames 60", "screen"));
+                "click END TURN", "frames 60", "screen", "click OK", "frames 5", "screen", Next(2), "screen"));
             Shows(screens[0], "Welcome");
             Assert.DoesNotContain("END TURN", screens[0]);
             // Your character waits for the player to open the card; the panel's message names the player's character.
@@ -47,27 +90,59 @@ namespace StarDynasties.Tests.InGame
             Shows(screens[4], "Inheritance");
             // The end-turn message opens the end turn; ending it raises the events message.
             Shows(screens[5], "Ending the turn", "END TURN");
-            Shows(screens[6], "Events", "Date: Late 2500");
+            Shows(screens[6], "Events", "Date: Late 2500", "Recent Events");
+            // The turn's events seen (the recent events closed): reactions, then happiness and opinions follow.
+            Shows(screens[7], "Reactions", "What you do is felt by your house");
+            Shows(screens[8], "Opinions", "Characters think well or ill of each other");
         }
         [Fact]
-        public void Job25_TheCodexListsItsTopicsAndOpensOne()
+        public void Job25_TheCodexListsItsTopicsOpensOneAndATooltipsTopic()
         {
             using var run = new StartRun();
-            var screens = Screens(run.Run(ToMenu, NewGame, "click ?", "frames 3", "screen", "click Military", "frames 3", "screen"))[^2..];
+            var screens = Screens(run.Run(ToMenu, NewGame, "click ?", "frames 3", "screen", "click Military", "frames 3", "screen", "click OK",
+                "hover Reputation Indicator", "frames 40", "click Reputation Indicator", "frames 3", "screen"))[^3..];
             Shows(screens[0], "Text: Codex\n", "Action Points", "Military", "Vassal Limit");
             Shows(screens[1], "Text: Codex: Military", "The skill of leading fleets");
+            // A tooltip's topic opens in the codex when clicked.
+            Shows(screens[2], "See Topic: Opinion (Click to Read)", "Text: Codex: Opinion", "What one character thinks of another", "See Also: Happiness");
         }
 
         [Fact]
-        public void Job27_DeveloperToolsOpenFromTheOptionsWithTheAIViewsAndTheirCalculations()
+        public void Job26_VictoryProgressWithItsGraphsThenVictoryEndsTheGameBackToTheMenu()
         {
             using var run = new StartRun();
-            var screens = Screens(run.Run(ToMenu, "click OPTIONS", "click On/Off", "key Escape", NewGame, "key BackQuote", "frames 2", "screen",
-                "click Event Handler", "frames 2", "click AI", "frames 2", "screen", "click Show AI Visualization", "frames 2",
-                "click + Court", "frames 2", "click Analyze", "frames 2", "screen"))[^3..];
+            // The developer tools give every colonized system to the player's house; the turn's end is victory.
+            var giveAll = Enumerable.Range(0, 40).SelectMany(i => new object[]
+            {
+                (Func<string, string>)(o => SystemNames(o).Length > i ? "click " + SystemNames(o)[i] + " Region/Star" : ""),
+                (Func<string, string>)(o => SystemNames(o).Length > i ? "click Give to player's house" : ""),
+            }).ToArray();
+            var output = run.Run(ToMenu, "click OPTIONS", "click On/Off", "key Escape", NewGame, "click END TURN", "frames 40", "key Return", "frames 3",
+                "click VICTORY", "frames 3", "screen", "click OK", "key BackQuote", "frames 2", giveAll, "key BackQuote", "frames 2", "click VICTORY", "frames 3", "screen",
+                "click OK", "click END TURN", "frames 40", "screen");
+            var screens = Screens(output)[^3..];
+            Shows(screens[0], "Victory Progress", "Controlling ", "Score", "Power", "Territory");
+            Assert.DoesNotContain("Play more turns to see charts", screens[0]);
+            var colonized = Regex.Match(screens[1], @"there are (\d+) colonized systems").Groups[1].Value;
+            Shows(screens[1], "Controlling " + colonized + " systems");
+            Shows(screens[2], "NEW GAME", "LOAD GAME");
+            Assert.DoesNotContain("RESUME GAME", screens[2]);
+            Assert.DoesNotContain("END TURN", screens[2]);
+        }
+
+        [Fact]
+        public void Job27_DeveloperToolsOpenFromTheOptionsWithTheAIViewsLogsAndTheirCalculations()
+        {
+            using var run = new StartRun();
+            // The ruler of Anxa (an AI head) after a turn: its logs and its current choice, each with its calculation.
+            var screens = Screens(run.Run(ToMenu, "click OPTIONS", "click On/Off", "key Escape", LoadScenarioGame(run), "key BackQuote", "frames 2", "screen",
+                "click END TURN", "frames 60", "click OK", "frames 3", "click Anxa Region/Star", "frames 3", "click Event Handler", "frames 3",
+                "click AI", "frames 2", "screen", "click Show AI Logs", "frames 3", "click + Late 2500: waits", "frames 3", "click Utility Calc Log", "frames 3", "screen",
+                "key BackQuote", "frames 2", "click Show AI Visualization", "frames 2", "click + Court", "frames 2", "click Analyze", "frames 2", "screen"))[^4..];
             Shows(screens[0], "GUI: Development Console", "[GUI button]: Run the AI's turn", "GUI: No entity focused");
-            Shows(screens[1], "GUI: Tomas Vale", "[GUI button]: Act", "[GUI button]: Show AI Logs", "[GUI button]: Show AI Visualization");
-            Shows(screens[2], "Visualization for AI currently used by Tomas Vale", "- Hold Feast", "Text: Utility ",
+            Shows(screens[1], "GUI: Ada Norlun", "[GUI button]: Act", "[GUI button]: Show AI Logs", "[GUI button]: Show AI Visualization");
+            Shows(screens[2], "AI Logs for Ada", "- Late 2500: waits", "- Hold Feast (0.50)", "Calculation Log for (Hold Feast (0.50))", "- Gain: 3.00", "- Cost: 50.00");
+            Shows(screens[3], "Visualization for AI currently used by Ada", "Would wait", "- Hold Feast", "Text: Utility ",
                 "Visualization for Utility Calculation for (Hold Feast)", "Gain weight", "Risk weight");
 
             // A developer's own switch (in the player's settings) opens the menu's console and its profiling.
@@ -82,10 +157,11 @@ namespace StarDynasties.Tests.InGame
         {
             using var run = new StartRun();
             var screens = Screens(run.Run(ToMenu, NewGame, "hover Date: Early 2500", "frames 40", "screen", "hover Reputation Indicator", "frames 40", "screen",
-                "hover Flag", "frames 40", "screen"))[^3..];
+                "hover Flag", "frames 40", "screen", (Func<string, string>)(o => "hover " + SystemNames(o)[0] + " Region/Star"), "frames 40", "screen"))[^4..];
             Shows(screens[0], "TextRenderer: The current date. Each turn is six months.");
             Shows(screens[1], "What characters think of you before anything personal.");
             Shows(screens[2], "Members: ", "Systems: ");
+            Shows(screens[3], "[Star System Card]", "Infrastructure: ", "Interceptors");
 
             // Steam stats: the guided scenario's first steps set them; the menu's console dumps them.
             File.AppendAllLines(run.PrefsFile, new[] { "IsDevToolsEnabled=int:1", "IsDevToolsShowingInternal=int:1" });
