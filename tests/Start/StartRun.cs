@@ -9,6 +9,9 @@ using System.Runtime.Loader;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
+// A run of the program takes over the process's console, current directory and environment: no two tests run at once.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace StarDynasties.Tests.Start
 {
     public sealed class StartRun : IDisposable
