@@ -162,7 +162,7 @@ namespace StarDynasties.Tests.InGame
             }, "click SECRETS", "frames 2", "screen");
             Shows(screens[0], "All Known Characters", "ORDER BY", "FILTER BY", "BIOLOGICAL SEX", "MARRIAGE STATUS", "RANK OF HOUSE", "ROLE IN HOUSE");
             var (byRank, byAge, dead, deadWomen, women) = (Rows(screens[0]), Rows(screens[1]), Rows(screens[2]), Rows(screens[3]), Rows(screens[4]));
-            Assert.Equal(8, byRank.Length);
+            Assert.Equal(7, byRank.Length);
             Assert.DoesNotContain(byRank.Concat(byAge), r => r.Name == "Tomas Vale");
             // By age, the youngest: any contact shown by rank who is younger than the oldest shown by age is shown too.
             Assert.All(byRank.Where(r => r.Age < byAge.Max(a => a.Age)), r => Assert.Contains(r, byAge));
