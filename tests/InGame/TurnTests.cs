@@ -38,7 +38,7 @@ namespace StarDynasties.Tests.InGame
         {
             using var run = new StartRun();
             var screens = InGame(run.Run(ToMenu, NewGame, "screen", "click ACTIONS", "frames 2", "screen", "click BACK", "frames 2",
-                OwnActions, "screen", "click ACT", "frames 3", "screen"));
+                OwnActions, "screen", "click ACT", "frames 3", "screen", OwnActions, "click Map Background", "frames 2", "screen"));
             Shows(screens[1], "All Actions", "Every action your character can take now.", "Attack...", "Hold Feast", "Levy Tax on...", "Send Gift to...", "$40, 1 AP", "ACT", "BACK");
             Assert.DoesNotContain("All Actions", screens[2]);
             Shows(screens[2], "Actions: Tomas Vale", "COURT", "Hold Feast", "CENTRE LOCATION IN MAP", "LOCK AS CONTRAST");
@@ -48,6 +48,8 @@ namespace StarDynasties.Tests.InGame
             var (before, after) = (Purse(screens[0]), Purse(screens[3]));
             Assert.Equal((before.Money - 40, before.ActionPoints - 1), after);
             Assert.DoesNotContain("Actions: Tomas Vale", screens[3]);
+            // Opened under the pointer, the window closes when the player clicks elsewhere.
+            Assert.DoesNotContain("Actions: Tomas Vale", screens[4]);
         }
 
         /// <summary>A new game in which the player's house can attack (the suggestion names the system): the galaxy is

@@ -46,6 +46,7 @@ namespace UnityEngine
             Time.BeginFrame();
             RunStarts();
             input?.Invoke();
+            RecheckHover();
             SendAll("FixedUpdate");
             SendAll("Update");
             RunStarts();

@@ -200,6 +200,14 @@ namespace UnityEngine
             data.delta = position - data.position;
             data.position = position;
             Input.mousePosition = position;
+            Hover(target);
+            underPointer = RaycastUI(data);
+        }
+
+        /// <summary>Exit for what the pointer no longer hovers, enter for what it now hovers: the target and its parents.</summary>
+        static void Hover(GameObject target)
+        {
+            var data = Pointer;
             var now = new List<GameObject>();
             for (var t = target.transform; t != null; t = t.parent) now.Add(t.gameObject);
             foreach (var go in data.hovered.Where(g => g != null && !now.Contains(g)).ToArray())
@@ -210,6 +218,28 @@ namespace UnityEngine
             data.pointerEnter = target;
             foreach (var go in now.Where(g => !before.Contains(g)))
                 ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
+        }
+
+        static List<GameObject> underPointer = new();
+
+        /// <summary>The UI graphics under the pointer, topmost first (canvases of higher sorting order first).</summary>
+        static List<GameObject> RaycastUI(PointerEventData data)
+        {
+            var hits = new List<RaycastResult>();
+            foreach (var r in Object.FindObjectsOfType<UI.GraphicRaycaster>().Where(r => r.isActiveAndEnabled).OrderByDescending(r => r.GetComponent<Canvas>().sortingOrder))
+                r.Raycast(data, hits);
+            return hits.Select(h => h.gameObject).ToList();
+        }
+
+        /// <summary>As Unity's input module each frame: a UI object that comes up on top under a pointer that has not
+        /// moved (a window opened there) is entered, and what the pointer hovered is exited.</summary>
+        static void RecheckHover()
+        {
+            if (EventSystem.current == null || Pointer.hovered.Count == 0) return;
+            var under = RaycastUI(Pointer);
+            var top = under.FirstOrDefault();
+            if (top != null && !underPointer.Contains(top) && !Pointer.hovered.Contains(top)) Hover(top);
+            underPointer = under;
         }
 
         static KeyCode MouseKey(PointerEventData.InputButton button) => KeyCode.Mouse0 + (int)button;
