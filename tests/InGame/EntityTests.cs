@@ -154,7 +154,8 @@ namespace StarDynasties.Tests.InGame
             using var run = new StartRun();
             // A crime of the player's (an attack) leaves a secret the player knows; here it is written into the save.
             var (screens, loaded) = SavedChangedLoaded(run, new object[] { "click CONTACTS", "frames 2", "screen", "click Age", "frames 2", "screen",
-                "click Dead", "frames 2", "screen", "click Female", "frames 2", "screen", "click Living", "frames 2", "screen", "click OK" }, save =>
+                "click Dead", "frames 2", "screen", "click Female", "frames 2", "screen", "click Living", "frames 2", "screen",
+                "click Female", "frames 2", "click Head", "frames 2", "screen", "click Member", "frames 2", "screen", "click Contacts Panel/Event Handler", "frames 2", "screen", "click OK" }, save =>
             {
                 int player = (int)save["player"], playerHouse = Last(save["characters"].AsArray().First(c => (int)c["id"] == player)["houses"]);
                 var victim = save["characters"].AsArray().First(c => c["death"] == null && Last(c["houses"]) != playerHouse);
@@ -170,6 +171,10 @@ namespace StarDynasties.Tests.InGame
             // The dead at the start are the heads' fathers: no dead woman, and the rows the list no longer uses are not shown.
             Assert.Empty(deadWomen);
             Assert.True(women.Length > 0 && women.All(r => r.Age != null));
+            // Role in house: the heads and the other members are different people; a click on a contact's card opens its panel.
+            var (heads, members) = (Rows(screens[5]), Rows(screens[6]));
+            Assert.True(heads.Length > 0 && members.Length > 0 && !heads.Intersect(members).Any());
+            Assert.Matches($@"Text: [\w ]+, Age: {members[0].Age}\n(.*\n)*Text: {members[0].Name}\n", screens[7][..screens[7].IndexOf("Text: Date:")]);
 
             var secrets = loaded.Last();
             // The secret with its discovery difficulty, then the cards of the perpetrator and the victim.
