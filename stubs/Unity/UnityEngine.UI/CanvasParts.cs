@@ -25,7 +25,7 @@ namespace UnityEngine.UI
         public void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             var hits = GetComponentsInChildren<Graphic>()
-                .Where(g => g.enabled && g.raycastTarget && !Selectable.AnyGroup(g, c => !c.blocksRaycasts) && RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, eventData.position))
+                .Where(g => g.enabled && g.raycastTarget && RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, eventData.position) && !Selectable.AnyGroup(g, c => !c.blocksRaycasts))
                 .Reverse().ToList();
             for (var i = 0; i < hits.Count; i++)
                 resultAppendList.Add(new RaycastResult { gameObject = hits[i].gameObject, depth = i, screenPosition = eventData.position });
