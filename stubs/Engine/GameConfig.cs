@@ -9,7 +9,8 @@ namespace Telmetra.StarDynasties.Engine
 {
     public partial class GameConfig
     {
-        private static readonly Random SeedSource = new Random();
+        /// <summary>Each new game another galaxy; a first seed in STARDYNASTIES_SEED makes a run's new games repeatable (the tests).</summary>
+        private static readonly Random SeedSource = int.TryParse(Environment.GetEnvironmentVariable("STARDYNASTIES_SEED"), out var first) ? new Random(first) : new Random();
 
         public int Seed { get; set; } = SeedSource.Next();
 

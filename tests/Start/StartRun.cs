@@ -41,8 +41,9 @@ namespace StarDynasties.Tests.Start
         public string Run(params object[] commands)
         {
             var (cwd, stdout, stderr) = (Directory.GetCurrentDirectory(), Console.Out, Console.Error);
-            var (prefs, data) = (Environment.GetEnvironmentVariable("STARDYNASTIES_PLAYERPREFS"), Environment.GetEnvironmentVariable("XDG_DATA_HOME"));
+            var (prefs, data, seed) = (Environment.GetEnvironmentVariable("STARDYNASTIES_PLAYERPREFS"), Environment.GetEnvironmentVariable("XDG_DATA_HOME"), Environment.GetEnvironmentVariable("STARDYNASTIES_SEED"));
             Environment.SetEnvironmentVariable("STARDYNASTIES_PLAYERPREFS", PrefsFile);
+            Environment.SetEnvironmentVariable("STARDYNASTIES_SEED", "1"); // the same galaxies every run
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Folder);
             var output = new StringWriter();
             Console.SetOut(output);
@@ -60,6 +61,7 @@ namespace StarDynasties.Tests.Start
                 Directory.SetCurrentDirectory(cwd);
                 Environment.SetEnvironmentVariable("STARDYNASTIES_PLAYERPREFS", prefs);
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+                Environment.SetEnvironmentVariable("STARDYNASTIES_SEED", seed);
             }
             return output.ToString();
         }
