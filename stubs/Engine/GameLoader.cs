@@ -1,7 +1,9 @@
 // Stand-in for the Star Dynasties engine: creates a game from a new game's settings, loads one from a save
-// file, and reads the summary of a save. Runs on the caller's thread and raises its events as it goes.
+// file, and reads the summary of a save. A game is made or loaded off the caller's thread (the front-end shows its
+// loading screen meanwhile), which raises the events as it goes.
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using Telmetra.StarDynasties.Engine.Appearance;
 using Telmetra.StarDynasties.Engine.StandIn;
 using Telmetra.StarDynasties.Engine.Views;
@@ -20,7 +22,7 @@ namespace Telmetra.StarDynasties.Engine
 
         public event EventHandler<GameLoadFailedEventArgs> GameLoadFailed;
 
-        public Game CreateGame(GameConfig config)
+        public Task<Game> CreateGame(GameConfig config) => Task.Run(() => Reported(() =>
         {
             var state = new GameState();
             new GalaxyBuilder(state, config, percent => GameCreationProgressed?.Invoke(this, new GameCreationProgressedEventArgs(percent))).Build();
@@ -30,9 +32,9 @@ namespace Telmetra.StarDynasties.Engine
             GameCreationProgressed?.Invoke(this, new GameCreationProgressedEventArgs(100));
             GameCreated?.Invoke(this, new GameCreatedEventArgs(game));
             return game;
-        }
+        }));
 
-        public Game LoadGame(string filename)
+        public Task<Game> LoadGame(string filename) => Task.Run(() => Reported(() =>
         {
             GameState state;
             try
@@ -49,6 +51,20 @@ namespace Telmetra.StarDynasties.Engine
             GameLoadingProgressed?.Invoke(this, new GameLoadingProgressedEventArgs(100));
             GameLoaded?.Invoke(this, new GameLoadedEventArgs(game));
             return game;
+        }));
+
+        /// <summary>An error on the loader's thread is reported as the engine's fatal error, as a tick's is.</summary>
+        private static Game Reported(Func<Game> work)
+        {
+            try
+            {
+                return work();
+            }
+            catch (Exception exception)
+            {
+                Error.Fatal(exception);
+                throw;
+            }
         }
 
         /// <summary>The summary of a save, or null when the file is not a readable save.</summary>

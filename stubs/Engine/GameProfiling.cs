@@ -24,7 +24,7 @@ namespace Telmetra.StarDynasties.Engine
 
         public ProfilingGame()
         {
-            game = new GameLoader().CreateGame(new GameConfig());
+            game = new GameLoader().CreateGame(new GameConfig()).Result;
             game.Start();
         }
 

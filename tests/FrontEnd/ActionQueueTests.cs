@@ -10,7 +10,7 @@ namespace StarDynasties.Tests.FrontEnd
     public class ActionQueueTests
     {
         [Fact]
-        public async Task ActionsQueuedFromAnotherThreadRunInOrderOnTheNextUpdate()
+        public async Task ActionsQueuedFromAnotherThreadRunInOrderInTheFrameAfterTheyAreTakenIn()
         {
             ActionQueue queue = new GameObject("Action Queue").AddComponent<ActionQueue>();
             var ran = new List<string>();
@@ -23,8 +23,10 @@ namespace StarDynasties.Tests.FrontEnd
             });
             Assert.Empty(ran);
 
-            // The thread that runs the frames is the front-end's.
+            // The thread that runs the frames is the front-end's; it takes them in at the end of a frame.
             int frontEndThread = Thread.CurrentThread.ManagedThreadId;
+            Player.RunFrame();
+            Assert.Empty(ran);
             Player.RunFrame();
 
             Assert.Equal(new[] { "first", "second" }, ran);

@@ -1,11 +1,13 @@
 // Runs a test's body in a fresh copy of the program started as the example starts it: Unity's stand-in, the
 // engine's and the front-end loaded anew (their static state starts afresh), in a player's folder of StartRun.
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Runtime.Loader;
+using System.Threading;
 using StarDynasties.Tests.Start;
 using Telmetra.StarDynasties.Engine;
 using UnityEngine;
@@ -47,6 +49,14 @@ namespace StarDynasties.Tests.Game
         /// <summary>In the fresh copy: the typed commands (see Player.Run).</summary>
         public static void Type(params string[] commands) => Player.Run(new StringReader(string.Join("\n", commands)), TextWriter.Null);
 
+        /// <summary>In the fresh copy: frames while the loading screen shows (the engine makes or loads the game on its
+        /// own thread), a minute at most.</summary>
+        public static void WhileLoading()
+        {
+            for (var waited = Stopwatch.StartNew(); UnityEngine.Object.FindObjectOfType<GameLoadingControl>() != null && waited.Elapsed.TotalMinutes < 1; Thread.Sleep(1))
+                Player.RunFrame();
+        }
+
         /// <summary>In the fresh copy: the main scene, past the intro to the main menu, then the typed commands.</summary>
         public static void Start(params string[] commands)
         {
@@ -63,8 +73,9 @@ namespace StarDynasties.Tests.Game
         public static GameManager LoadedGame(int seed)
         {
             Start();
-            new GameLoader().CreateGame(new GameConfig { Seed = seed, FactionName = "the Test Union", HouseName = "House Test", CharacterName = "Ana Test" }).Save("fixed.sav");
+            new GameLoader().CreateGame(new GameConfig { Seed = seed, FactionName = "the Test Union", HouseName = "House Test", CharacterName = "Ana Test" }).Result.Save("fixed.sav");
             UnityEngine.Object.FindObjectOfType<MainMenuController>().LoadGame("fixed.sav");
+            WhileLoading();
             Type("frames 5");
             return UnityEngine.Object.FindObjectOfType<GameManager>();
         }

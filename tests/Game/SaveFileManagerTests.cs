@@ -9,7 +9,7 @@ namespace StarDynasties.Tests.Game
     public class SaveFileManagerTests
     {
         private static Telmetra.StarDynasties.Engine.Game NewGame(int seed) =>
-            new GameLoader().CreateGame(new GameConfig { Seed = seed, FactionName = "the Halis Union", HouseName = "House Halis", CharacterName = "Cira Halis" });
+            new GameLoader().CreateGame(new GameConfig { Seed = seed, FactionName = "the Halis Union", HouseName = "House Halis", CharacterName = "Cira Halis" }).Result;
 
         [Fact]
         public void SavesAreListedByTheirDynastyAndDeletedWithIt()
@@ -23,7 +23,7 @@ namespace StarDynasties.Tests.Game
                 var manager = new SaveFileManager();
                 manager.Save(a);
                 manager.Save(b); // the same faction name: a file of its own
-                var continued = new GameLoader().LoadGame(manager.GetFilename(manager.GetDynasties().Single(d => d.ID == a.ID)));
+                var continued = new GameLoader().LoadGame(manager.GetFilename(manager.GetDynasties().Single(d => d.ID == a.ID))).Result;
                 manager.Save(continued);
                 manager.Autosave(b);
 

@@ -11,7 +11,9 @@ namespace StarDynasties.Tests.Game
     {
         private static (GameManager, TutorialStateManager) GuidedScenario()
         {
-            FreshProgram.Start("click GUIDED SCENARIO", "frames 5");
+            FreshProgram.Start("click GUIDED SCENARIO");
+            FreshProgram.WhileLoading();
+            FreshProgram.Type("frames 5");
             var gameManager = UnityEngine.Object.FindObjectOfType<GameManager>();
             return (gameManager, gameManager.Game.TutorialStateManager);
         }

@@ -31,7 +31,7 @@ namespace StarDynasties.Tests.InGame
             File.WriteAllText(file, save.ToJsonString());
             return (first, Screens(run.Run(StartTests.ToMenu, "click LOAD GAME", "frames 2", "click Saved Game Container", "frames 2", "screen",
                 (Func<string, string>)(o => "click " + Regex.Matches(o, @"CHOOSE SAVE\n\[Saved Game Container\]\n  \[Event Handler\]\n  Text: (.*)").Last().Groups[1].Value),
-                "frames 30", loaded)).Skip(1).ToArray());
+                WhileLoading, "frames 30", loaded)).Skip(1).ToArray());
         }
 
         /// <summary>The last value of a history kept in a save ([tick, id] pairs).</summary>

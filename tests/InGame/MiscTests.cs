@@ -52,7 +52,7 @@ namespace StarDynasties.Tests.InGame
             Directory.CreateDirectory(Path.Combine(run.Folder, "Saves", "1.0"));
             File.WriteAllText(Path.Combine(run.Folder, "Saves", "1.0", "scenario.sav"), save.ToJsonString());
             return new object[] { "click LOAD GAME", "frames 2", "click Saved Game Container", "frames 2", "screen",
-                (Func<string, string>)(o => "click " + Regex.Matches(o, @"CHOOSE SAVE\n\[Saved Game Container\]\n  \[Event Handler\]\n  Text: (.*)").Last().Groups[1].Value), "frames 30" };
+                (Func<string, string>)(o => "click " + Regex.Matches(o, @"CHOOSE SAVE\n\[Saved Game Container\]\n  \[Event Handler\]\n  Text: (.*)").Last().Groups[1].Value), WhileLoading, "frames 30" };
         }
 
         const string Assault = "click Assault +25% damage dealt Counters the enemy's roll bonuses";
@@ -77,7 +77,7 @@ namespace StarDynasties.Tests.InGame
         public void Job24_TutorialMessagesFollowTheirTriggersAndOpenTheInterfaceStepByStep()
         {
             using var run = new StartRun();
-            var screens = Screens(run.Run(ToMenu, "click GUIDED SCENARIO", "frames 30", "screen", Next(3), "screen",
+            var screens = Screens(run.Run(ToMenu, "click GUIDED SCENARIO", WhileLoading, "frames 30", "screen", Next(3), "screen",
                 "click Event Handler", "frames 3", "screen", Next(11), "screen", "click Flag", "frames 3", "screen", Next(2), "screen",
                 "click END TURN", "frames 60", "screen", "click OK", "frames 5", "screen", Next(2), "screen"));
             Shows(screens[0], "Welcome");
@@ -165,7 +165,7 @@ namespace StarDynasties.Tests.InGame
 
             // Steam stats: the guided scenario's first steps set them; the menu's console dumps them.
             File.AppendAllLines(run.PrefsFile, new[] { "IsDevToolsEnabled=int:1", "IsDevToolsShowingInternal=int:1" });
-            var output = run.Run(ToMenu, "click GUIDED SCENARIO", "frames 30", Next(3), "click Event Handler", "frames 3", "key Escape", "frames 2",
+            var output = run.Run(ToMenu, "click GUIDED SCENARIO", WhileLoading, "frames 30", Next(3), "click Event Handler", "frames 3", "key Escape", "frames 2",
                 "key BackQuote", "frames 2", "click Dump Global Stats", "frames 2");
             Shows(output, "Steam stat TUTORIAL_MAIN_MENU_REACHED=True", "Steam stat FindYourself=True");
         }

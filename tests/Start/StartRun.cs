@@ -2,10 +2,12 @@
 // load context of its own so that it starts afresh; the player's folder, settings and reports are a temp folder.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -77,6 +79,12 @@ namespace StarDynasties.Tests.Start
             Player.Run(commands, output);
         }
 
+        /// <summary>A command: frames while the loading screen shows (the engine makes or loads the game on its own
+        /// thread), a minute at most; the screens it looks at are left out of what was printed.</summary>
+        public static readonly object WhileLoading = new Loading();
+
+        sealed class Loading { }
+
         /// <summary>The screens printed, in order.</summary>
         public static string[] Screens(string output) => output.Split("--- screen").Skip(1).Select(s => s[..s.IndexOf("\n---\n")]).ToArray();
 
@@ -93,7 +101,35 @@ namespace StarDynasties.Tests.Start
 
             static IEnumerable<object> Lines(object[] commands) => commands.SelectMany(c => c is object[] more ? Lines(more) : new[] { c });
 
-            public override string ReadLine() => commands.Count == 0 ? null : commands.Dequeue() switch { Func<string, string> f => f(output.ToString()), var c => (string)c };
+            int looked = -1;
+            Stopwatch loading;
+
+            public override string ReadLine()
+            {
+                while (commands.Count > 0 && commands.Peek() is Loading)
+                {
+                    var printed = output.GetStringBuilder();
+                    if (looked < 0)
+                    {
+                        loading ??= Stopwatch.StartNew();
+                        looked = printed.Length;
+                        return "screen";
+                    }
+                    var screen = printed.ToString(looked, printed.Length - looked);
+                    int start = looked + screen.IndexOf("--- screen"), end = looked + screen.IndexOf("\n---\n") + 5;
+                    var showsLoading = printed.ToString(start, end - start).Contains("LOADING...");
+                    printed.Remove(start, end - start);
+                    looked = -1;
+                    if (showsLoading && loading.Elapsed.TotalMinutes < 1)
+                    {
+                        Thread.Sleep(1);
+                        return "frames 1";
+                    }
+                    commands.Dequeue();
+                    loading = null;
+                }
+                return commands.Count == 0 ? null : commands.Dequeue() switch { Func<string, string> f => f(output.ToString()), var c => (string)c };
+            }
         }
 
         /// <summary>Loads the player's assemblies (and this one) anew; the rest is shared.</summary>

@@ -21,7 +21,7 @@ namespace StarDynasties.Tests.Start
             "click NEW GAME", "frames 2", "screen",
             (Func<string, string>)(o => "click " + Regex.Matches(o, @"Text: Name\n\[Input Field\]\n  Text: (.*)").Last().Groups[1].Value),
             Enumerable.Repeat("key Backspace", 30).ToArray(), "type Tomas Vale", "key Return",
-            "click Input Field", Enumerable.Repeat("key Backspace", 30).ToArray(), "type the Vale Concord", "key Return", "screen", "click START", "frames 30",
+            "click Input Field", Enumerable.Repeat("key Backspace", 30).ToArray(), "type the Vale Concord", "key Return", "screen", "click START", WhileLoading, "frames 30",
         };
 
         static void Shows(string screen, params string[] texts)
@@ -29,11 +29,15 @@ namespace StarDynasties.Tests.Start
             foreach (var text in texts) Assert.Contains(text, screen);
         }
 
+        /// <summary>On the load menu's CHOOSE SAVE list just printed, a click on the last save.</summary>
+        static readonly Func<string, string> ClickTheSave =
+            o => "click " + Regex.Matches(o, @"CHOOSE SAVE\n\[Saved Game Container\]\n  \[Event Handler\]\n  Text: (.*)").Last().Groups[1].Value;
+
         [Fact]
         public void Job1_IntroTextThenAnyKeyThenMenuAndTheFirstStartLoadsTheGuidedScenario()
         {
             using var run = new StartRun(returningPlayer: false);
-            var screens = Screens(run.Run("frames 3", "screen", "key Space", "frames 30", "screen", "key Escape", "screen"));
+            var screens = Screens(run.Run("frames 3", "screen", "key Space", WhileLoading, "frames 30", "screen", "key Escape", "screen"));
             Shows(screens[0], "In the 22nd century humanity had a foothold in the stars");
             Assert.DoesNotContain("NEW GAME", screens[0]);
             Shows(screens[1], "Welcome", "NEXT");
@@ -45,20 +49,30 @@ namespace StarDynasties.Tests.Start
         public void Job2_NewGameWithThePlayersNamesRunsOnTheGalaxyMap()
         {
             using var run = new StartRun();
-            var screens = Screens(run.Run(ToMenu, NewGame, "screen", "click Event Handler", "frames 2", "screen", "click Flag", "frames 2", "screen"));
+            var output = run.Run(ToMenu, NewGame, "screen", "click Event Handler", "frames 2", "screen", "click Flag", "frames 2", "screen",
+                "key Escape", "frames 2", "click NEW GAME", "frames 2", "click START", "frames 2", "click YES", "screen", WhileLoading, "frames 30",
+                "click Event Handler", "frames 2", "screen", "click Map Background", "frames 2", "screen");
+            var screens = Screens(output);
             Shows(screens[0], "NEW GAME", "STARTING CHARACTER", "PLAYER HOUSE", "GAME SETTINGS", "TRAITS", "START");
             Shows(screens[1], "Tomas Vale", "House Vale", "the Vale Concord");
             Shows(screens[2], "END TURN", "Date: Early 2500", " Label: ");
             Assert.DoesNotContain("GUIDED SCENARIO", screens[2]);
             Shows(screens[3], "Tomas Vale", "You, Age:");
             Shows(screens[4], "HOUSE VALE", "Faction: the Vale Concord");
+
+            // A second game in the session: the loading screen shows while the engine makes it; on its map, a click on
+            // the background closes the open panel.
+            Shows(screens[5], "LOADING...");
+            Shows(screens[6], "END TURN", "You, Age:");
+            Assert.DoesNotContain("You, Age:", screens[7]);
+            Assert.DoesNotContain("Exception", output);
         }
 
         [Fact]
         public void Job3_GuidedScenarioLoadsTheTutorialAndRunsIt()
         {
             using var run = new StartRun();
-            var screens = Screens(run.Run(ToMenu, "click GUIDED SCENARIO", "frames 30", "screen", "click NEXT", "frames 2", "screen"));
+            var screens = Screens(run.Run(ToMenu, "click GUIDED SCENARIO", WhileLoading, "frames 30", "screen", "click NEXT", "frames 2", "screen"));
             Shows(screens[0], "Welcome", "You lead a noble house among the stars", "Fenhal Label: Fenhal");
             Assert.DoesNotContain("NEW GAME", screens[0]);
             Shows(screens[1], "Press Escape at any time to go back to the menu");
@@ -79,10 +93,18 @@ namespace StarDynasties.Tests.Start
         public void Job5_LoadGameListsSavesByDynastyLoadsOneAndDeletesOne()
         {
             using var run = new StartRun();
-            run.Run(ToMenu, NewGame, "key Escape", "click SAVE GAME", "frames 2");
-            var screens = Screens(run.Run(ToMenu, "click LOAD GAME", "frames 2", "screen", "click Saved Game Container", "frames 2", "screen",
-                (Func<string, string>)(o => "click " + Regex.Matches(o, @"CHOOSE SAVE\n\[Saved Game Container\]\n  \[Event Handler\]\n  Text: (.*)").Last().Groups[1].Value),
-                "frames 30", "click Flag", "frames 2", "screen"));
+            // Saved, then loaded over the running game: the loading screen shows; on the loaded map, a click on the
+            // background closes the open panel.
+            var output = run.Run(ToMenu, NewGame, "key Escape", "click SAVE GAME", "frames 2", "key Escape", "frames 2", "click LOAD GAME", "frames 2",
+                "click Saved Game Container", "frames 2", "screen", ClickTheSave, "frames 2", "click YES", "screen", WhileLoading, "frames 30",
+                "click Event Handler", "frames 2", "screen", "click Map Background", "frames 2", "screen");
+            var screens = Screens(output)[^3..];
+            Shows(screens[0], "LOADING...");
+            Shows(screens[1], "END TURN", "You, Age:");
+            Assert.DoesNotContain("You, Age:", screens[2]);
+            Assert.DoesNotContain("Exception", output);
+            screens = Screens(run.Run(ToMenu, "click LOAD GAME", "frames 2", "screen", "click Saved Game Container", "frames 2", "screen", ClickTheSave,
+                WhileLoading, "frames 30", "click Flag", "frames 2", "screen"));
             Shows(screens[0], "CHOOSE DYNASTY", "Last save:");
             Shows(screens[1], "CHOOSE SAVE", "Turn: 1 (Early 2500)");
             Shows(screens[2], "END TURN", "HOUSE VALE");
