@@ -22,7 +22,7 @@ namespace StarDynasties.Tests.InGame
 
         /// <summary>A new game and the commands, saved; the save changed as the player's past would have left it, loaded and the
         /// commands after the load: the screens of both runs after the new game's own.</summary>
-        static (string[] Played, string[] Loaded) SavedChangedLoaded(StartRun run, object[] played, Action<JsonNode> change, params object[] loaded)
+        internal static (string[] Played, string[] Loaded) SavedChangedLoaded(StartRun run, object[] played, Action<JsonNode> change, params object[] loaded)
         {
             var first = Screens(run.Run(StartTests.ToMenu, StartTests.NewGame, played, "key Escape", "click SAVE GAME", "frames 2")).Skip(2).ToArray();
             var file = Path.Combine(run.Folder, "Saves", "1.0", "theValeConcord.sav");

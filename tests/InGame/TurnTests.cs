@@ -159,6 +159,18 @@ namespace StarDynasties.Tests.InGame
             Shows(screens[4], "Codex");
             // A card dragged onto a quickbar slot stays there.
             Assert.DoesNotContain("! nothing shows", output);
+
+            // With no suggestion left (every action point spent, the children still young) the hints panel hides; the next
+            // turn's action points bring it back.
+            screens = EntityTests.SavedChangedLoaded(run, new object[0], save =>
+            {
+                var player = save["characters"].AsArray().First(c => (int)c["id"] == (int)save["player"]);
+                foreach (var child in save["characters"].AsArray().Where(c => player["children"].AsArray().Any(id => (int)id == (int)c["id"]))) child["birth"] = -10;
+                save["actions"]["characters"].AsArray().First(c => (int)c[0] == (int)save["player"])[2] = 0;
+            }, "hover suggestion_actions", "frames 40", "screen", "click END TURN", "frames 60", "key Return", "frames 3", "hover suggestion_actions", "frames 40", "screen").Loaded;
+            Shows(screens[^2], "Text: 0 (+1)");
+            Assert.DoesNotContain("action points left this turn", screens[^2]);
+            Shows(screens[^1], "Date: Late 2500", "You have 4 action points left this turn.");
         }
     }
 }

@@ -28,7 +28,7 @@ internal class RevisedSuggestionPanelController : GalaxyUpdateLinkedBehaviour {
     }
 
     public void InitializeRevisedSuggestionPanelController(GameManager gameManager) {
-        InitializeGalaxyUpdateLinkedBehaviour(gameManager);
+        InitializeGalaxyUpdateLinkedBehaviour(gameManager, true);
 
         Window.InitializeWindowController(GameManager);
         TooltipController.InitializeTooltipController(GameManager);
