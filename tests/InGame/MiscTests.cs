@@ -163,11 +163,14 @@ namespace StarDynasties.Tests.InGame
             Shows(screens[2], "Members: ", "Systems: ");
             Shows(screens[3], "[Star System Card]", "Infrastructure: ", "Interceptors");
 
-            // Steam stats: the guided scenario's first steps set them; the menu's console dumps them.
+            // Steam stats: the guided scenario's first steps set them, stored to Steam; the menu's console dumps Steam's
+            // global history of each (one day here: this player's values).
             File.AppendAllLines(run.PrefsFile, new[] { "IsDevToolsEnabled=int:1", "IsDevToolsShowingInternal=int:1" });
             var output = run.Run(ToMenu, "click GUIDED SCENARIO", WhileLoading, "frames 30", Next(3), "click Event Handler", "frames 3", "key Escape", "frames 2",
                 "key BackQuote", "frames 2", "click Dump Global Stats", "frames 2");
-            Shows(output, "Steam stat TUTORIAL_MAIN_MENU_REACHED=True", "Steam stat FindYourself=True");
+            Assert.Matches(@"\nTUTORIAL_MAIN_MENU_REACHED,\d{4}-\d\d-\d\d,1\n", output);
+            Assert.Matches(@"\nFindYourself,\d{4}-\d\d-\d\d,1\n", output);
+            Assert.Matches(@"\nVictory,\d{4}-\d\d-\d\d,0\n", output);
         }
     }
 }

@@ -1,59 +1,43 @@
-// Stand-in for the Star Dynasties engine: its link to Steam's stats. The engine does not reference Unity or
-// Steamworks, so the stats are kept here in memory; StatChanged tells a listener (such as the front-end's
-// Steamworks stand-in) of each change.
+// Stand-in for the Star Dynasties engine: its link to Steam's stats. It holds the front-end's SteamStat for each
+// key and reaches Steam through Steamworks, so it is built with the front-end (src/Assembly-CSharp.csproj), which
+// sees both; the engine project leaves it out.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
+using UnityEngine;
 
 namespace Telmetra.StarDynasties.Engine.Steam
 {
-    public enum SteamStatBoolKey
-    {
-        EngagePastWar, FindYourself, Made4Turns, Made8Turns, Made16Turns, Made32Turns, Made64Turns, ScrutinizeWarActions,
-        TENTURNTUTORIALFINISHED, TUTORIAL_MAIN_MENU_REACHED, TestMainIsGameInProgress, TutorialEnd, Victory,
-    }
-
-    /// <summary>The integer stats (the front-end names the type; the stand-in keeps none).</summary>
-    public enum SteamStatIntKey
-    {
-    }
-
-    /// <summary>Told when a stat changes.</summary>
-    public interface IStatChangeListener
-    {
-        void OnStatChanged();
-    }
-
     public static partial class SteamManager
     {
         public static StatsWrapper Wrapper { get; } = new StatsWrapper();
 
-        public partial class StatsWrapper
+        /// <summary>The stats, each read from Steam at the start; a change is stored to Steam at once.</summary>
+        public partial class StatsWrapper : IStatChangeListener
         {
-            private readonly Dictionary<SteamStatBoolKey, bool> BoolStats = new Dictionary<SteamStatBoolKey, bool>();
+            private readonly Dictionary<SteamStatBoolKey, SteamStatBool> BoolStats;
 
-            /// <summary>Raised with the stat's name and new value.</summary>
-            public event Action<string, int> StatChanged;
-
-            public bool GetStat(SteamStatBoolKey key) => BoolStats.TryGetValue(key, out bool value) && value;
-
-            public void SetStat(SteamStatBoolKey key, bool value)
+            internal StatsWrapper()
             {
-                if (GetStat(key) == value && BoolStats.ContainsKey(key)) return;
-                BoolStats[key] = value;
-                Changed(key.ToString(), value ? 1 : 0);
+                // Every stat counts towards Steam's global totals (how far players get).
+                BoolStats = Enum.GetValues<SteamStatBoolKey>().ToDictionary(key => key, key => new SteamStatBool(key, key.ToString(), this, isGlobalStat: true));
+                foreach (var stat in BoolStats.Values) stat.GetStat(true);
             }
 
-            private void Changed(string name, int value)
+            public void SetStat(SteamStatBoolKey key, bool value) => BoolStats[key].Value = value;
+
+            public void OnStatChanged()
             {
-                StatChanged?.Invoke(name, value);
+                foreach (var stat in BoolStats.Values) stat.SetStat();
             }
 
-            /// <summary>Writes every stat to the engine's log.</summary>
+            /// <summary>Logs the global stats' history, a line a stat and day.</summary>
             public void DumpGlobalStats()
             {
-                foreach (var stat in BoolStats.Select(s => s.Key + "=" + s.Value))
-                    Error.Log("Steam stat " + stat);
+                var text = new StringBuilder("Global stats (stat,day,total):");
+                foreach (var stat in BoolStats.Values) stat.AppendGlobalStat(text, DateTime.Now);
+                Debug.Log(text.ToString());
             }
         }
     }
