@@ -20,14 +20,16 @@ namespace StarDynasties.Tests.Start
     {
         public string Folder { get; } = Directory.CreateTempSubdirectory("stardynasties-").FullName;
 
-        /// <summary>A player's folder with the shipped text data and guided scenario; a returning player has
-        /// started before (no guided scenario at the start) and has read this version's release notes.</summary>
+        /// <summary>A player's folder with the shipped text data, the guided scenario and the tmp/ folder (for the
+        /// development tools' files); a returning player has started before (no guided scenario at the start) and has
+        /// read this version's release notes.</summary>
         public StartRun(bool returningPlayer = true)
         {
             var resources = Path.Combine(Upward(AppContext.BaseDirectory).First(d => Directory.Exists(Path.Combine(d, "src", "Assets", "Resources"))), "src", "Assets", "Resources");
             Directory.CreateDirectory(Path.Combine(Folder, "Config"));
             foreach (var file in Directory.GetFiles(Path.Combine(resources, "Config"))) File.Copy(file, Path.Combine(Folder, "Config", Path.GetFileName(file)));
             File.Copy(Path.Combine(resources, "tutorial.sav"), Path.Combine(Folder, "tutorial.sav"));
+            Directory.CreateDirectory(Path.Combine(Folder, "tmp"));
             if (returningPlayer) File.WriteAllLines(PrefsFile, new[] { "FirstTimeLoad=int:0", "ReleaseNotes_1.0.0.0_Seen=int:1" });
         }
 
