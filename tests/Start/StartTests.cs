@@ -156,13 +156,17 @@ namespace StarDynasties.Tests.Start
         {
             using var run = new StartRun();
             var screens = Screens(run.Run(ToMenu, NewGame, "key Escape", "screen", "click RESUME GAME", "frames 2", "screen",
+                "key Escape", "key Escape", "frames 2", "screen",
                 "key Escape", "click EXIT", "frames 2", "screen", "click NO", "frames 2", "screen", "click EXIT", "click YES", "frames 2", "screen"));
             Shows(screens[2], "RESUME GAME");
-            Assert.DoesNotContain("RESUME GAME", screens[3]);
-            Shows(screens[3], "END TURN");
-            Shows(screens[4], "Are you sure?", "YES", "NO");
-            Assert.DoesNotContain("Are you sure?", screens[5]);
-            Assert.Equal(6, screens.Length);
+            foreach (var game in new[] { screens[3], screens[4] })
+            {
+                Assert.DoesNotContain("RESUME GAME", game);
+                Shows(game, "END TURN");
+            }
+            Shows(screens[5], "Are you sure?", "YES", "NO");
+            Assert.DoesNotContain("Are you sure?", screens[6]);
+            Assert.Equal(7, screens.Length);
             Assert.Empty(Screens(run.Run(ToMenu, "click EXIT", "frames 2", "screen")));
         }
     }

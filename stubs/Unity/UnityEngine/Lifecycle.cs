@@ -36,6 +36,7 @@ namespace UnityEngine
         {
             if (mb.liveEnabled || mb.destroyed) return;
             mb.liveEnabled = true;
+            Player.Enabled(mb);
             Send(mb, "OnEnable");
             if (!mb.started) Player.pendingStart.Add(mb);
         }
@@ -51,7 +52,6 @@ namespace UnityEngine
         {
             if (mb.awoken) return;
             mb.awoken = true;
-            Player.live.Add(mb);
             Send(mb, "Awake");
         }
 

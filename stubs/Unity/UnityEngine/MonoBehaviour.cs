@@ -7,6 +7,7 @@ namespace UnityEngine
     public partial class MonoBehaviour : Behaviour
     {
         internal bool awoken, liveEnabled, started;
+        internal long enabledAt;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {

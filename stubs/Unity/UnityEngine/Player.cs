@@ -1,5 +1,6 @@
 // Stand-in for Unity's player loop: runs frames with a fixed Time.deltaTime (Start, Update, coroutines,
-// Invoke timers, LateUpdate, end-of-frame Destroy) and reads typed commands (see Run).
+// Invoke timers, LateUpdate, end-of-frame Destroy) and reads typed commands (see Run). As in Unity, the
+// behaviours of a pass run in the order they were (last) enabled; one enabled during a pass joins the next one.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,7 +12,11 @@ namespace UnityEngine
     {
         public const float FrameTime = 1f / 60f;
 
-        internal static readonly List<MonoBehaviour> live = new();
+        /// <summary>The behaviours in the order they were enabled, each with the count of that enabling (an entry
+        /// whose behaviour was enabled again since is left behind).</summary>
+        static readonly List<(MonoBehaviour mb, long at)> live = new();
+        /// <summary>Counts enablings; a behaviour keeps the count of its last one.</summary>
+        static long enablings;
         internal static readonly List<MonoBehaviour> pendingStart = new();
         internal static readonly List<Coroutine> coroutines = new();
         static readonly List<(float at, Action action)> timers = new();
@@ -31,11 +36,18 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A behaviour was enabled: it goes last in the order of the passes.</summary>
+        internal static void Enabled(MonoBehaviour mb)
+        {
+            mb.enabledAt = ++enablings;
+            live.Add((mb, mb.enabledAt));
+        }
+
         static void SendAll(string message)
         {
-            live.RemoveAll(mb => mb.destroyed);
-            foreach (var mb in live.ToArray())
-                if (mb.started && mb.isActiveAndEnabled) Lifecycle.Send(mb, message);
+            live.RemoveAll(e => e.mb.destroyed || e.at != e.mb.enabledAt);
+            foreach (var (mb, at) in live.ToArray())
+                if (mb.started && mb.isActiveAndEnabled && mb.enabledAt == at) Lifecycle.Send(mb, message);
         }
 
         /// <summary>Runs one frame; input (pointer events) is handled after Start, before Update.</summary>
