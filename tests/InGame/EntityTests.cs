@@ -153,7 +153,8 @@ namespace StarDynasties.Tests.InGame
         {
             using var run = new StartRun();
             // A crime of the player's (an attack) leaves a secret the player knows; here it is written into the save.
-            var (screens, loaded) = SavedChangedLoaded(run, new object[] { "click CONTACTS", "frames 2", "screen", "click Age", "frames 2", "screen",
+            var (screens, loaded) = SavedChangedLoaded(run, new object[] { "click CONTACTS", "frames 2", "screen",
+                "hover Contacts Panel/Event Handler", "scroll -5", "frames 2", "screen", "click Age", "frames 2", "screen",
                 "click Dead", "frames 2", "screen", "click Female", "frames 2", "screen", "click Living", "frames 2", "screen",
                 "click Female", "frames 2", "click Head", "frames 2", "screen", "click Member", "frames 2", "screen", "click Contacts Panel/Event Handler", "frames 2", "screen", "click OK" }, save =>
             {
@@ -162,8 +163,11 @@ namespace StarDynasties.Tests.InGame
                 save["actions"]["secrets"].AsArray().Add(new JsonArray(player, (int)victim["id"], 0, "Tomas Vale ordered the attack on Fenhal."));
             }, "click SECRETS", "frames 2", "screen");
             Shows(screens[0], "All Known Characters", "ORDER BY", "FILTER BY", "BIOLOGICAL SEX", "MARRIAGE STATUS", "RANK OF HOUSE", "ROLE IN HOUSE");
-            var (byRank, byAge, dead, deadWomen, women) = (Rows(screens[0]), Rows(screens[1]), Rows(screens[2]), Rows(screens[3]), Rows(screens[4]));
+            var (byRank, scrolled, byAge, dead, deadWomen, women) = (Rows(screens[0]), Rows(screens[1]), Rows(screens[2]), Rows(screens[3]), Rows(screens[4]), Rows(screens[5]));
             Assert.Equal(7, byRank.Length);
+            // The mouse wheel turned back over the list scrolls it down: five notches of 32 pixels, two rows.
+            Assert.Equal(byRank[2..], scrolled[..5]);
+            Assert.Equal(7, scrolled.Length);
             Assert.DoesNotContain(byRank.Concat(byAge), r => r.Name == "Tomas Vale");
             // By age, the youngest: any contact shown by rank who is younger than the oldest shown by age is shown too.
             Assert.All(byRank.Where(r => r.Age < byAge.Max(a => a.Age)), r => Assert.Contains(r, byAge));
@@ -172,9 +176,9 @@ namespace StarDynasties.Tests.InGame
             Assert.Empty(deadWomen);
             Assert.True(women.Length > 0 && women.All(r => r.Age != null));
             // Role in house: the heads and the other members are different people; a click on a contact's card opens its panel.
-            var (heads, members) = (Rows(screens[5]), Rows(screens[6]));
+            var (heads, members) = (Rows(screens[6]), Rows(screens[7]));
             Assert.True(heads.Length > 0 && members.Length > 0 && !heads.Intersect(members).Any());
-            Assert.Matches($@"Text: [\w ]+, Age: {members[0].Age}\n(.*\n)*Text: {members[0].Name}\n", screens[7][..screens[7].IndexOf("Text: Date:")]);
+            Assert.Matches($@"Text: [\w ]+, Age: {members[0].Age}\n(.*\n)*Text: {members[0].Name}\n", screens[8][..screens[8].IndexOf("Text: Date:")]);
 
             var secrets = loaded.Last();
             // The secret with its discovery difficulty, then the cards of the perpetrator and the victim.

@@ -38,7 +38,8 @@ namespace StarDynasties.Tests.InGame
         {
             using var run = new StartRun();
             var screens = InGame(run.Run(ToMenu, NewGame, "screen", "click ACTIONS", "frames 2", "screen", "click BACK", "frames 2",
-                OwnActions, "screen", "click ACT", "frames 3", "screen", OwnActions, "click Map Background", "frames 2", "screen"));
+                OwnActions, "screen", "click ACT", "frames 3", "screen", OwnActions, "click Map Background", "frames 2", "screen",
+                (Func<string, string>)(o => $"rclick {Capital(o[o.LastIndexOf("--- screen")..])} Region/Star"), "frames 2", "screen"));
             Shows(screens[1], "All Actions", "Every action your character can take now.", "Attack...", "Hold Feast", "Levy Tax on...", "Send Gift to...", "$40, 1 AP", "ACT", "BACK");
             Assert.DoesNotContain("All Actions", screens[2]);
             Shows(screens[2], "Actions: Tomas Vale", "COURT", "Hold Feast", "CENTRE LOCATION IN MAP", "LOCK AS CONTRAST");
@@ -50,7 +51,12 @@ namespace StarDynasties.Tests.InGame
             Assert.DoesNotContain("Actions: Tomas Vale", screens[3]);
             // Opened under the pointer, the window closes when the player clicks elsewhere.
             Assert.DoesNotContain("Actions: Tomas Vale", screens[4]);
+            // A system's window, opened after the smaller one of the card, makes every row its grown list now shows.
+            Shows(screens[5], $"Actions: {Capital(screens[4])}", "DIPLOMACY", "Send Gift to ", "ECONOMY", "Levy Tax on", "WAR", "Attack");
         }
+
+        /// <summary>The first capital labelled on the map.</summary>
+        static string Capital(string output) => Regex.Match(output, @"^(\w[\w ]*) Label: \1\n\[Capital\]", RegexOptions.Multiline).Groups[1].Value;
 
         /// <summary>A new game in which the player's house can attack (the suggestion names the system): the galaxy is
         /// new each game, and now and then no foreign system has a lane to the player's realm.</summary>

@@ -19,6 +19,8 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
+        /// <summary>The mouse wheel's turn this frame: notches, positive y forward (Input.mouseScrollDelta).</summary>
+        public Vector2 scrollDelta { get; set; }
         public InputButton button { get; set; }
         public int clickCount { get; set; }
         internal bool dragging;

@@ -1,17 +1,20 @@
 // Stand-in for Unity (UnityEngine.UI.ScrollRect): moves its content within the viewport; the normalized
-// positions (0 bottom/left, 1 top/right) are read from and written to the content's place, dragging moves
-// the content (kept within the view), and position changes are reported once a frame (LateUpdate) and mirrored on the scrollbars.
+// positions (0 bottom/left, 1 top/right) are read from and written to the content's place, dragging with the
+// left button and the mouse wheel (scroll events, scrollSensitivity pixels a notch) move the content (kept within
+// the view: the end of Unity's elastic return), and, as in Unity's LateUpdate, a change of the view's or the
+// content's bounds or of the content's place is reported once a frame and mirrored on the scrollbars.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public partial class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public partial class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
     {
         public enum MovementType { Elastic, Clamped }
         public partial class ScrollRectEvent : UnityEvent<Vector2> { }
 
-        Vector2 reported = new(-1f, -1f), dragStart, contentStart;
+        Vector2 dragStart, contentStart, prevPosition;
+        Rect prevViewBounds, prevContentBounds;
 
         public RectTransform content { get; set; }
         public RectTransform viewport { get; set; }
@@ -71,27 +74,34 @@ namespace UnityEngine.UI
         void SetHorizontal(float value) => horizontalNormalizedPosition = value;
         void SetVertical(float value) => verticalNormalizedPosition = value;
 
-        void LateUpdate()
+        /// <summary>The content's rectangle in the view's space (Unity's content bounds).</summary>
+        Rect ContentBounds
         {
+            get
+            {
+                var corners = new Vector3[4];
+                content.GetWorldCorners(corners);
+                var (min, max) = (View.InverseTransformPoint(corners[0]), View.InverseTransformPoint(corners[2]));
+                return Rect.MinMaxRect(min.x, min.y, max.x, max.y);
+            }
+        }
+
+        protected virtual void LateUpdate()
+        {
+            if (content == null) return;
+            var (viewBounds, contentBounds) = (View.rect, ContentBounds);
+            if (viewBounds == prevViewBounds && contentBounds == prevContentBounds && content.anchoredPosition == prevPosition) return;
+            (prevViewBounds, prevContentBounds, prevPosition) = (viewBounds, contentBounds, content.anchoredPosition);
             var now = new Vector2(Get(0), Get(1));
-            if (now == reported) return;
-            reported = now;
             horizontalScrollbar?.Set(now.x, false);
             verticalScrollbar?.Set(now.y, false);
             onValueChanged?.Invoke(now);
         }
 
-        public virtual void OnBeginDrag(PointerEventData eventData)
+        /// <summary>Moves the content by the offset on the axes that scroll, kept within the view.</summary>
+        void MoveContent(Vector2 from, Vector2 offset)
         {
-            dragStart = eventData.position;
-            contentStart = content != null ? content.anchoredPosition : default;
-        }
-
-        public virtual void OnDrag(PointerEventData eventData)
-        {
-            if (content == null) return;
-            var delta = eventData.position - dragStart;
-            content.anchoredPosition = contentStart + new Vector2(horizontal ? delta.x : 0f, vertical ? delta.y : 0f);
+            content.anchoredPosition = from + new Vector2(horizontal ? offset.x : 0f, vertical ? offset.y : 0f);
             for (var axis = 0; axis < 2; axis++)
             {
                 var p = Get(axis);
@@ -99,6 +109,39 @@ namespace UnityEngine.UI
             }
         }
 
+        public virtual void OnBeginDrag(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left) return;
+            dragStart = eventData.position;
+            contentStart = content != null ? content.anchoredPosition : default;
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left || content == null) return;
+            MoveContent(contentStart, eventData.position - dragStart);
+        }
+
         public virtual void OnEndDrag(PointerEventData eventData) { }
+
+        /// <summary>As Unity's: the wheel turned forward (positive y) brings the content's top into view; a
+        /// view that scrolls one way only takes either axis for it.</summary>
+        public virtual void OnScroll(PointerEventData data)
+        {
+            if (!IsActive() || content == null) return;
+            var delta = data.scrollDelta;
+            delta.y *= -1f;
+            if (vertical && !horizontal)
+            {
+                if (Mathf.Abs(delta.x) > Mathf.Abs(delta.y)) delta.y = delta.x;
+                delta.x = 0f;
+            }
+            if (horizontal && !vertical)
+            {
+                if (Mathf.Abs(delta.y) > Mathf.Abs(delta.x)) delta.x = delta.y;
+                delta.y = 0f;
+            }
+            MoveContent(content.anchoredPosition, delta * scrollSensitivity);
+        }
     }
 }

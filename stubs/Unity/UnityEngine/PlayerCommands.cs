@@ -1,7 +1,8 @@
 // Stand-in for Unity's player: the typed commands (one a line) that drive a run, and the pointer events
 // they send, as Unity's EventSystem and StandaloneInputModule would:
 //   frames N | key NAME | click TEXT | rclick TEXT | hover TEXT | drag TEXT TO-TEXT | type TEXT | scroll N | screen | quit
-// (scroll N: the mouse wheel turns N notches where the pointer is, forward when N is positive).
+// (scroll N: the mouse wheel turns N notches where the pointer is, forward when N is positive: Unity's scroll
+// event goes to the nearest handler above what the pointer is over, and the wheel's axis is read as ever).
 // TEXT is the shown text (IShownText) or the name of an active object, the first found depth-first over the
 // root objects (or an OnGUI button); else the name of the sprite an Image shows, TEXT#N (the N-th object
 // showing TEXT, in the screen's order) or NAME/PATH (the object at PATH below the first one named NAME,
@@ -71,8 +72,9 @@ namespace UnityEngine
                     RunFrame();
                     break;
                 case "scroll":
-                    Input.scrollWheel = 0.1f * int.Parse(arg);
-                    RunFrame();
+                    var notches = int.Parse(arg);
+                    Input.scrollWheel = 0.1f * notches;
+                    RunFrame(() => Scroll(notches));
                     break;
                 case "screen": PrintScreen(); break;
                 default: throw new ArgumentException($"unknown command '{command}'");
@@ -278,6 +280,15 @@ namespace UnityEngine
             if (data.dragging) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
             data.pointerPress = data.pointerDrag = null;
             data.dragging = false;
+        }
+
+        /// <summary>As Unity's input module: the scroll event to the nearest handler above what the pointer is over.</summary>
+        static void Scroll(int notches)
+        {
+            var data = Pointer;
+            data.scrollDelta = new Vector2(0f, notches);
+            ExecuteEvents.ExecuteHierarchy(data.pointerEnter, data, ExecuteEvents.scrollHandler);
+            data.scrollDelta = Vector2.zero;
         }
 
         static void Click(string text, PointerEventData.InputButton button)
