@@ -13,7 +13,8 @@ namespace StarDynasties.Tests.Game
     [Collection("Game session")]
     public class AttackTests
     {
-        /// <summary>A fixed game; ACTIONS, ACT on "Attack..." (the first action) and a click on the first star system offered.</summary>
+        /// <summary>A fixed game; ACTIONS, ACT on "Attack..." (the first action) and a click on the first star system offered;
+        /// then the map moves (1.5 s) to show the decision that follows.</summary>
         private static (GameManager, StarSystemView) AttackFromTheActionsPanel()
         {
             var gameManager = FreshProgram.LoadedGame(3);
@@ -21,7 +22,7 @@ namespace StarDynasties.Tests.Game
             Assert.Contains("Text: Choose the star system: Attack...", FreshProgram.Screen());
             var target = gameManager.ChooseSystemController.ChooseSystemList.First();
             FreshProgram.Click(gameManager.MapManager.GetComponentsInChildren<StarController>().Single(s => s.StarSystem == target).gameObject);
-            FreshProgram.Type("frames 5");
+            FreshProgram.Type("frames 95");
             return (gameManager, target);
         }
 

@@ -6,7 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// Places an update on the map: the update box is anchored at the update's system, a card holder stands at each
-/// system where the characters it concerns are (in the order they are first met), and the camera moves to show them all.
+/// system where the characters it concerns are (in the order they are first met), and the camera moves to show them all,
+/// with the update box standing on its anchor.
 /// </summary>
 internal static class RevisedUpdateFragmentPositioner
 {
@@ -47,8 +48,27 @@ internal static class RevisedUpdateFragmentPositioner
             shownPoints.Add(anchor);
         }
 
-        position.CameraPosition = shownPoints.Count == 0 ? camera.transform.position : FramingPosition(shownPoints);
+        Vector2 boxSize = anchorUpdateBox && update.Location != null ? updateBox.CalculateDimensions(update, decision, showOnlySummary) : Vector2.zero;
+        position.CameraPosition = shownPoints.Count == 0 ? camera.transform.position : FramingPosition(shownPoints, boxSize);
         return position;
+    }
+
+    /// <summary>The framing of the points and of the update box (its size in UI units, standing on the first point, centred),
+    /// whose size on the map depends on the distance the framing gives: found again at that distance until it settles.</summary>
+    private static Vector3 FramingPosition(List<Vector3> points, Vector2 boxSize)
+    {
+        Vector3 cameraPosition = FramingPosition(points);
+        for (int i = 0; i < 8 && boxSize != Vector2.zero; i++)
+        {
+            float unit = -cameraPosition.z * (float)Math.Tan(MapFieldOfView * Mathf.Deg2Rad / 2f) / (Screen.height / 2f) * MainManager.UIScaleManager.ScaleMultiplier;
+            var framed = new List<Vector3>(points)
+            {
+                points[0] + new Vector3(-boxSize.x / 2f * unit, boxSize.y * unit, 0f),
+                points[0] + new Vector3(boxSize.x / 2f * unit, boxSize.y * unit, 0f)
+            };
+            cameraPosition = FramingPosition(framed);
+        }
+        return cameraPosition;
     }
 
     /// <summary>The camera position above the middle of the points, far enough to show them all within the map's zoom range.</summary>
