@@ -9,21 +9,21 @@ namespace StarDynasties.Tests.Game
     public class MapModeTests
     {
         [Fact]
-        public void AMapModeButtonPutsItsModesTextOnEveryStar() => FreshProgram.Run(typeof(MapModeTests), nameof(MapModes));
+        public void AMapModeButtonPutsItsModesTextOnEveryStarShown() => FreshProgram.Run(typeof(MapModeTests), nameof(MapModes));
 
-        /// <summary>The stars whose label shows a map mode text, with the text, as the screen shows them.</summary>
-        private static List<string> StarTexts()
+        /// <summary>The stars labelled on the screen (those it shows), each with the map mode text under its label ("" for none).</summary>
+        private static Dictionary<string, string> StarTexts()
         {
-            var shown = new List<string>();
-            bool afterStar = false;
+            var shown = new Dictionary<string, string>();
+            string afterStar = null;
             foreach (var line in FreshProgram.Screen())
             {
                 var star = Regex.Match(line, @"^(.+) Label: \1$");
-                if (star.Success) shown.Add(star.Groups[1].Value + ":");
-                else if (afterStar && line.StartsWith("TextRenderer: ")) shown[^1] += " " + line.Substring("TextRenderer: ".Length);
-                afterStar = star.Success || afterStar && !line.StartsWith("TextRenderer: ") && !line.StartsWith("Label: ");
+                if (star.Success) shown[afterStar = star.Groups[1].Value] = "";
+                else if (afterStar != null && line.StartsWith("TextRenderer: ")) shown[afterStar] = line.Substring("TextRenderer: ".Length);
+                if (!star.Success && (line.StartsWith("TextRenderer: ") || line.StartsWith("Label: "))) afterStar = null;
             }
-            return shown.Where(s => !s.EndsWith(":")).OrderBy(s => s).ToList();
+            return shown;
         }
 
         private static void MapModes()
@@ -39,8 +39,10 @@ namespace StarDynasties.Tests.Game
                 FreshProgram.Click(buttons[mode].gameObject);
                 FreshProgram.Type("frames 2");
                 Assert.Same(modes[mode], gameManager.MapManager.MapMode);
-                var expected = systems.Select(s => s.GetName() + ": " + modes[mode].GetText(s, null)).Where(s => !s.EndsWith(": ")).OrderBy(s => s);
-                Assert.Equal(expected, StarTexts());
+                var shown = StarTexts();
+                Assert.True(shown.Count >= 10, string.Join(", ", shown.Keys));
+                var expected = shown.Keys.Select(name => name + ": " + modes[mode].GetText(systems.Single(s => s.GetName() == name), null));
+                Assert.Equal(expected, shown.Select(star => star.Key + ": " + star.Value));
             }
         }
     }

@@ -37,10 +37,11 @@ namespace StarDynasties.Tests.InGame
             var output = run.Run(ToMenu, NewGame, "screen", OpenHouse, "click Map Background", "frames 3", "screen",
                 AtHome("hover", "Region Fill"), "frames 35", "screen", AtHome("click", "Region Fill"), "frames 5", "screen",
                 "hover mapmode_military", "frames 35", "click mapmode_military", "frames 3", "screen",
-                AtHome("hover", "Star"), "scroll 3", "frames 30", "screen", "scroll -8", "frames 30", "screen");
-            var (home, screens) = (Home(output), Screens(output)[^8..]);
+                AtHome("hover", "Star"), "scroll 2", "frames 30", "screen", "scroll -8", "frames 30", "screen",
+                (Func<string, string>)(o => $"rdrag \"{Labels(Screens(o)[^1]).Last(l => l != Home(o))} Region/Star\" \"{Home(o)} Region/Star\""), "frames 30", "screen");
+            var (home, screens) = (Home(output), Screens(output)[^9..]);
             var labels = Labels(screens[0]);
-            Assert.True(labels.Length >= 20, string.Join(", ", labels));
+            Assert.True(labels.Length >= 10, string.Join(", ", labels));
             Assert.Equal(labels.Length, labels.Distinct().Count());
             Assert.Contains(home, labels);
             Shows(screens[0], "[Capital]", "Label: League of ");
@@ -55,9 +56,17 @@ namespace StarDynasties.Tests.InGame
             Shows(screens[5], "Military: the strength of each system's fleet");
             Assert.Matches($@"{Regex.Escape(home)} Label: {Regex.Escape(home)}\n(\[Capital\]\n)?TextRenderer: [\d.]+\n", screens[5]);
 
-            // Zooming in on the home star shows the names of the empty systems too; zooming out hides them again.
-            Assert.True(Labels(screens[6]).Length > labels.Length);
-            Assert.Equal(labels.Length, Labels(screens[7]).Length);
+            // Zooming in on the home star shows fewer systems, and the names of empty ones near it too; zooming out hides those again.
+            var (near, far) = (Labels(screens[6]), Labels(screens[7]));
+            Assert.True(near.Length < labels.Length && far.Length >= labels.Length, $"{string.Join(", ", near)} / {string.Join(", ", far)}");
+            var empty = near.Except(labels).ToArray();
+            Assert.NotEmpty(empty);
+            Assert.Empty(empty.Intersect(far));
+
+            // The right button dragged from another system onto the home star pans the map: systems off the screen come onto it.
+            var panned = Labels(screens[8]);
+            Assert.Contains(home, panned);
+            Assert.NotEmpty(panned.Except(far));
         }
 
         [Fact]

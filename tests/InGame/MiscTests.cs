@@ -111,14 +111,19 @@ namespace StarDynasties.Tests.InGame
         public void Job26_VictoryProgressWithItsGraphsThenVictoryEndsTheGameBackToTheMenu()
         {
             using var run = new StartRun();
-            // The developer tools give every colonized system to the player's house; the turn's end is victory.
+            // The developer tools give every colonized system to the player's house; the turn's end is victory. The map shows
+            // the systems on the screen only: their names are read from a save of the game.
+            string[] names = null;
+            string[] Names() => names ??= JsonNode.Parse(File.ReadAllText(Path.Combine(run.Folder, "Saves", "1.0", "theValeConcord.sav")))["systems"].AsArray()
+                .Where(s => s["rulers"].AsArray().Count > 0).Select(s => (string)s["name"]).ToArray();
             var giveAll = Enumerable.Range(0, 40).SelectMany(i => new object[]
             {
-                (Func<string, string>)(o => SystemNames(o).Length > i ? "click " + SystemNames(o)[i] + " Region/Star" : ""),
-                (Func<string, string>)(o => SystemNames(o).Length > i ? "click Give to player's house" : ""),
+                (Func<string, string>)(o => Names().Length > i ? "click " + Names()[i] + " Region/Star" : ""),
+                (Func<string, string>)(o => Names().Length > i ? "click Give to player's house" : ""),
             }).ToArray();
             var output = run.Run(ToMenu, "click OPTIONS", "click On/Off", "key Escape", NewGame, "click END TURN", "frames 40", "key Return", "frames 3",
-                "click VICTORY", "frames 3", "screen", "click OK", "key BackQuote", "frames 2", giveAll, "key BackQuote", "frames 2", "click VICTORY", "frames 3", "screen",
+                "click VICTORY", "frames 3", "screen", "click OK", "key Escape", "click SAVE GAME", "frames 2",
+                "key BackQuote", "frames 2", giveAll, "key BackQuote", "frames 2", "click VICTORY", "frames 3", "screen",
                 "click OK", "click END TURN", "frames 40", "screen");
             var screens = Screens(output)[^3..];
             Shows(screens[0], "Victory Progress", "Controlling ", "Score", "Power", "Territory");

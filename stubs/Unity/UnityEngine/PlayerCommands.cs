@@ -1,15 +1,16 @@
 // Stand-in for Unity's player: the typed commands (one a line) that drive a run, and the pointer events
 // they send, as Unity's EventSystem and StandaloneInputModule would:
-//   frames N | key NAME | click TEXT | rclick TEXT | hover TEXT | drag TEXT TO-TEXT | type TEXT | scroll N | screen | quit
+//   frames N | key NAME | click TEXT | rclick TEXT | hover TEXT | drag TEXT TO-TEXT | rdrag TEXT TO-TEXT | type TEXT | scroll N | screen | quit
+// (rdrag: a drag with the right button held).
 // (scroll N: the mouse wheel turns N notches where the pointer is, forward when N is positive: Unity's scroll
 // event goes to the nearest handler above what the pointer is over, and the wheel's axis is read as ever).
 // TEXT is the shown text (IShownText) or the name of an active object, the first found depth-first over the
 // root objects (or an OnGUI button); else the name of the sprite an Image shows, TEXT#N (the N-th object
 // showing TEXT, in the screen's order) or NAME/PATH (the object at PATH below the first one named NAME,
 // else the first one named PATH anywhere within the first object named or showing NAME).
-// "drag" takes "quoted" texts, or finds where to split unquoted ones.
-// A click takes two frames (press, release); two clicks on one object within 0.3 s of game time (18 frames)
-// are a double click (clickCount 2), as in Unity.
+// "drag" and "rdrag" take "quoted" texts, or find where to split unquoted ones.
+// A click takes two frames (press, release), after a frame that moves the pointer onto the object when it is
+// elsewhere; two clicks on one object within 0.3 s of game time (18 frames) are a double click (clickCount 2), as in Unity.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -62,7 +63,8 @@ namespace UnityEngine
                     var target = Find(arg) ?? throw new ArgumentException($"nothing shows '{arg}'");
                     RunFrame(() => MoveTo(target));
                     break;
-                case "drag": Drag(arg); break;
+                case "drag": Drag(arg, PointerEventData.InputButton.Left); break;
+                case "rdrag": Drag(arg, PointerEventData.InputButton.Right); break;
                 case "type":
                     var field = (EventSystem.current?.currentSelectedGameObject?.GetComponent<ITextInput>())
                         ?? GameObject.AllInScene().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<ITextInput>()).FirstOrDefault(t => t.isFocused)
@@ -89,17 +91,20 @@ namespace UnityEngine
         static bool Hidden(GameObject go) => go.components.OfType<CanvasGroup>().Any(g => g.enabled && g.alpha <= 0f) || go.components.OfType<Canvas>().Any(c => !c.enabled);
 
         /// <summary>The active objects shown, depth-first; what lies wholly outside the rectangle of a mask (a scroll
-        /// view's viewport) is clipped away with its children, as Unity clips it.</summary>
-        static IEnumerable<(GameObject go, int depth)> Visible(GameObject go, int depth, Rect? clip = null)
+        /// view's viewport) is clipped away with its children, as Unity clips it, and what lies wholly off the screen
+        /// is not shown (its children may be).</summary>
+        static IEnumerable<(GameObject go, int depth)> Visible(GameObject go, int depth) => Visible(go, depth, null, Object.FindObjectOfType<Camera>());
+
+        static IEnumerable<(GameObject go, int depth)> Visible(GameObject go, int depth, Rect? clip, Camera cam)
         {
             if (!go.activeInHierarchy || Hidden(go)) yield break;
             var area = WorldRect(go);
             if (clip is Rect c && area is Rect a && !a.Overlaps(c)) yield break;
-            yield return (go, depth);
+            if (ScreenRect(go, cam) is not Rect shown || shown.Overlaps(new Rect(0f, 0f, Screen.width, Screen.height))) yield return (go, depth);
             if (area is Rect m && go.components.Any(x => x is UI.Mask or UI.RectMask2D && x is Behaviour { enabled: true }))
                 clip = clip is Rect outer ? Rect.MinMaxRect(Math.Max(outer.xMin, m.xMin), Math.Max(outer.yMin, m.yMin), Math.Min(outer.xMax, m.xMax), Math.Min(outer.yMax, m.yMax)) : m;
             foreach (var child in InShownOrder(go))
-                foreach (var item in Visible(child.gameObject, depth + 1, clip)) yield return item;
+                foreach (var item in Visible(child.gameObject, depth + 1, clip, cam)) yield return item;
         }
 
         /// <summary>The children in the order of the hierarchy; a scroll view's rows (its content's children) top to bottom.</summary>
@@ -120,7 +125,27 @@ namespace UnityEngine
             return r.width > 0f && r.height > 0f ? r : null;
         }
 
-        static IEnumerable<GameObject> VisibleObjects => GameObject.roots.ToArray().SelectMany(r => Visible(r, 0)).Select(v => v.go);
+        /// <summary>Where an object lies on the screen: a UI object's rectangle when it has an area (the client's canvases
+        /// are overlays, whose world is the screen); what a mesh renderer draws as the camera sees it: its mesh, or its
+        /// place when its mesh is missing art here (a star's sphere); null for anything else.</summary>
+        static Rect? ScreenRect(GameObject go, Camera cam)
+        {
+            if (go.transform is RectTransform) return WorldRect(go);
+            if (cam == null || go.GetComponent<MeshRenderer>() == null) return null;
+            var points = new List<Vector3>();
+            go.GetComponent<MeshFilter>()?.mesh?.GetVertices(points);
+            if (points.Count == 0) points.Add(Vector3.zero);
+            var seen = points.Select(p => cam.WorldToScreenPoint(go.transform.TransformPoint(p))).ToArray();
+            return Rect.MinMaxRect(seen.Min(p => p.x), seen.Min(p => p.y), seen.Max(p => p.x), seen.Max(p => p.y));
+        }
+
+        static IEnumerable<(GameObject go, int depth)> VisibleFromRoots()
+        {
+            var cam = Object.FindObjectOfType<Camera>();
+            return GameObject.roots.ToArray().SelectMany(r => Visible(r, 0, null, cam));
+        }
+
+        static IEnumerable<GameObject> VisibleObjects => VisibleFromRoots().Select(v => v.go);
 
         /// <summary>The first visible object showing the text or named so (exactly, then ignoring case); else by its
         /// sprite, TEXT#N or NAME/PATH.</summary>
@@ -153,20 +178,19 @@ namespace UnityEngine
         {
             output.WriteLine($"--- screen (frame {Time.frameCount}) ---");
             var printed = new Dictionary<GameObject, int>();
-            foreach (var root in GameObject.roots.ToArray())
-                foreach (var (go, _) in Visible(root, 0))
-                {
-                    var text = ShownText(go);
-                    var clicks = TakesClicks(go);
-                    if (text == null && !clicks) continue;
-                    var depth = 0;
-                    for (var t = go.transform.parent; t != null; t = t.parent)
-                        if (printed.TryGetValue(t.gameObject, out var d)) { depth = d + 1; break; }
-                    printed[go] = depth;
-                    if (text?.Length > 200) text = text[..200] + "...";
-                    var focused = go.components.OfType<ITextInput>().Any(i => i.isFocused) ? " (focused)" : "";
-                    output.WriteLine($"{new string(' ', 2 * depth)}{(clicks ? $"[{go.name}]" : go.name)}{(text != null ? ": " + text : "")}{focused}");
-                }
+            foreach (var (go, _) in VisibleFromRoots())
+            {
+                var text = ShownText(go);
+                var clicks = TakesClicks(go);
+                if (text == null && !clicks) continue;
+                var depth = 0;
+                for (var t = go.transform.parent; t != null; t = t.parent)
+                    if (printed.TryGetValue(t.gameObject, out var d)) { depth = d + 1; break; }
+                printed[go] = depth;
+                if (text?.Length > 200) text = text[..200] + "...";
+                var focused = go.components.OfType<ITextInput>().Any(i => i.isFocused) ? " (focused)" : "";
+                output.WriteLine($"{new string(' ', 2 * depth)}{(clicks ? $"[{go.name}]" : go.name)}{(text != null ? ": " + text : "")}{focused}");
+            }
             foreach (var (text, button, depth) in GUI.shown)
                 output.WriteLine($"{new string(' ', 2 * depth)}{(button ? "[GUI button]" : "GUI")}: {Plain(text)}");
             output.WriteLine("---");
@@ -244,6 +268,13 @@ namespace UnityEngine
             underPointer = under;
         }
 
+        /// <summary>As a hand does, the mouse goes onto the target before a button is pressed there: a frame of its own
+        /// unless the pointer is there already (a button held while the mouse moves drags, and the map pans on a right drag).</summary>
+        static void Reach(GameObject target)
+        {
+            if (Pointer.position != ScreenPoint(target)) RunFrame(() => MoveTo(target));
+        }
+
         static KeyCode MouseKey(PointerEventData.InputButton button) => KeyCode.Mouse0 + (int)button;
 
         static void Press(GameObject target, PointerEventData.InputButton button)
@@ -301,11 +332,12 @@ namespace UnityEngine
                 return;
             }
             if (target == null) throw new ArgumentException($"nothing shows '{text}'");
+            Reach(target);
             RunFrame(() => Press(target, button));
             RunFrame(() => { if (target) Release(target, button); else Input.Release(MouseKey(button)); });
         }
 
-        static void Drag(string arg)
+        static void Drag(string arg, PointerEventData.InputButton button)
         {
             var quoted = Regex.Matches(arg, "\"([^\"]*)\"").Select(m => m.Groups[1].Value).ToArray();
             GameObject from = null, to = null;
@@ -317,7 +349,8 @@ namespace UnityEngine
                     (from, to) = (Find(string.Join(' ', words[..i])), Find(string.Join(' ', words[i..])));
             }
             if (from == null || to == null) throw new ArgumentException($"cannot drag '{arg}'");
-            RunFrame(() => Press(from, PointerEventData.InputButton.Left));
+            Reach(from);
+            RunFrame(() => Press(from, button));
             RunFrame(() =>
             {
                 MoveTo(to);
@@ -328,7 +361,7 @@ namespace UnityEngine
                 ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
                 ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
             });
-            RunFrame(() => Release(to, PointerEventData.InputButton.Left));
+            RunFrame(() => Release(to, button));
         }
     }
 }
