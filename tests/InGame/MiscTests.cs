@@ -96,15 +96,20 @@ namespace StarDynasties.Tests.InGame
             Shows(screens[8], "Opinions", "Characters think well or ill of each other");
         }
         [Fact]
-        public void Job25_TheCodexListsItsTopicsOpensOneAndATooltipsTopic()
+        public void Job25_TheCodexListsItsTopicsOpensOneALinksAndATooltipsTopic()
         {
             using var run = new StartRun();
-            var screens = Screens(run.Run(ToMenu, NewGame, "click ?", "frames 3", "screen", "click Military", "frames 3", "screen", "click OK",
-                "hover Reputation Indicator", "frames 40", "click Reputation Indicator", "frames 3", "screen"))[^3..];
+            var screens = Screens(run.Run(ToMenu, NewGame, "click ?", "frames 3", "screen", "click Military", "frames 3", "screen",
+                "click Tax", "frames 3", "hover See Also/Infrastructure", "frames 40", "screen", "click See Also/Infrastructure", "frames 3", "screen", "click OK",
+                "hover Reputation Indicator", "frames 40", "click Reputation Indicator", "frames 3", "screen"))[^5..];
             Shows(screens[0], "Text: Codex\n", "Action Points", "Military", "Vassal Limit");
             Shows(screens[1], "Text: Codex: Military", "The skill of leading fleets");
+            // Of the links in "See Also: House Income, Infrastructure", the one under the pointer shows its tooltip and opens its topic.
+            Shows(screens[2], "Text: Codex: Tax", "TextRenderer: Infrastructure How developed a colony is.");
+            Assert.DoesNotContain("The money a house earns", screens[2]);
+            Shows(screens[3], "Text: Codex: Infrastructure");
             // A tooltip's topic opens in the codex when clicked.
-            Shows(screens[2], "See Topic: Opinion (Click to Read)", "Text: Codex: Opinion", "What one character thinks of another", "See Also: Happiness");
+            Shows(screens[4], "See Topic: Opinion (Click to Read)", "Text: Codex: Opinion", "What one character thinks of another", "See Also: Happiness");
         }
 
         [Fact]

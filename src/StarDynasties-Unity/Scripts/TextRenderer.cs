@@ -202,7 +202,7 @@ internal class TextRenderer : TextMeshProUGUI
             ContainerLayoutElement.preferredHeight = Math.Max(GetPreferredValues(rectTransform.rect.width, 0f).y, FontConfigMap[TextType].MinimumPixelHeight);
         }
         // Only a text with a link takes clicks; any other leaves them to what it lies on.
-        if (LinkMode == TextLinkMode.Active && GameManager != null && LinkClickHandler == null && FirstLink() != null)
+        if (LinkMode == TextLinkMode.Active && GameManager != null && LinkClickHandler == null && textInfo.linkCount > 0)
         {
             LinkClickHandler = gameObject.AddComponent<PointerClickHandler>();
             LinkClickHandler.PointerClicked += OnPointerClicked;
@@ -210,23 +210,16 @@ internal class TextRenderer : TextMeshProUGUI
         UpdateTooltip();
     }
 
-    /// <summary>The target of the first link in the shown text, or null.</summary>
-    private string FirstLink()
+    /// <summary>The target of the link drawn under the screen point (TextMeshPro's link lookup), or null.</summary>
+    private string LinkAt(Vector3 screenPoint)
     {
-        string shown = text ?? string.Empty;
-        int start = shown.IndexOf("<link=\"", StringComparison.Ordinal);
-        if (start < 0)
-        {
-            return null;
-        }
-        start += "<link=\"".Length;
-        int end = shown.IndexOf('"', start);
-        return end < 0 ? null : shown.Substring(start, end - start);
+        int index = TMP_TextUtilities.FindIntersectingLink(this, screenPoint, null);
+        return index < 0 ? null : textInfo.linkInfo[index].GetLinkID();
     }
 
     private LazyText GetTooltipText()
     {
-        string link = LinkMode == TextLinkMode.Inactive ? null : FirstLink();
+        string link = LinkMode == TextLinkMode.Inactive ? null : LinkAt(Input.mousePosition);
         string topicText = link == null ? null : CodexWindowController.GetTopicTooltipText(link, LinkMode == TextLinkMode.Active);
         return topicText != null ? LazyText.Get(topicText) : BackingTooltip;
     }
@@ -237,7 +230,7 @@ internal class TextRenderer : TextMeshProUGUI
         {
             return;
         }
-        if (BackingTooltip == null && (LinkMode == TextLinkMode.Inactive || FirstLink() == null))
+        if (BackingTooltip == null && (LinkMode == TextLinkMode.Inactive || textInfo.linkCount == 0))
         {
             if (TooltipController != null)
             {
@@ -255,7 +248,7 @@ internal class TextRenderer : TextMeshProUGUI
 
     private void OnPointerClicked(object sender, PointerEventData eventData)
     {
-        string link = FirstLink();
+        string link = LinkAt(eventData.position);
         if (link != null && CodexWindowController.GetTopicTooltipText(link) != null)
         {
             HideTooltip();

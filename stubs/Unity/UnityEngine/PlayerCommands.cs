@@ -7,7 +7,10 @@
 // TEXT is the shown text (IShownText) or the name of an active object, the first found depth-first over the
 // root objects (or an OnGUI button); else the name of the sprite an Image shows, TEXT#N (the N-th object
 // showing TEXT, in the screen's order) or NAME/PATH (the object at PATH below the first one named NAME,
-// else the first one named PATH anywhere within the first object named or showing NAME).
+// else the first one named PATH anywhere within the first object named or showing NAME, else the words PATH
+// after the words NAME in a text); else words inside a text (whole words). The pointer goes onto a text's
+// words where it draws them (IShownWords): those named, else the first line of its text; so a click or hover
+// on words of a link is on that link.
 // "drag" and "rdrag" take "quoted" texts, or find where to split unquoted ones.
 // A click takes two frames (press, release), after a frame that moves the pointer onto the object when it is
 // elsewhere; two clicks on one object within 0.3 s of game time (18 frames) are a double click (clickCount 2), as in Unity.
@@ -46,6 +49,7 @@ namespace UnityEngine
 
         static void Execute(string command, string arg)
         {
+            pointedWords.Clear();
             switch (command)
             {
                 case "frames":
@@ -168,8 +172,23 @@ namespace UnityEngine
             var below = slash > 0 ? objects.FirstOrDefault(g => g.name == text[..slash])?.transform.Find(text[(slash + 1)..]) : null;
             if (below != null && below.gameObject.activeInHierarchy) return below.gameObject;
             for (; slash > 0; slash = text.IndexOf('/', slash + 1))
+            {
                 if (Find(text[..slash], objects) is GameObject within && Find(text[(slash + 1)..], Visible(within, 0).Skip(1).Select(v => v.go)) is GameObject inner) return inner;
-            return null;
+                if (objects.FirstOrDefault(g => PointAtWords(g, text[(slash + 1)..], text[..slash])) is GameObject words) return words;
+            }
+            return objects.FirstOrDefault(g => PointAtWords(g, text, null));
+        }
+
+        /// <summary>Where the command points at words inside a text (the object, the words, what they follow); else at a text's
+        /// words, the whole of it.</summary>
+        static readonly Dictionary<GameObject, (string words, string after)> pointedWords = new();
+
+        /// <summary>Whether the object is a text showing the words (whole words; after the words after, if given): the command then points at them.</summary>
+        static bool PointAtWords(GameObject go, string words, string after)
+        {
+            if (go.GetComponent<IShownWords>()?.PointOf(words, after) == null) return false;
+            pointedWords[go] = (words, after);
+            return true;
         }
 
         static bool TakesClicks(GameObject go) => go.components.Any(c => c is IPointerClickHandler or IPointerDownHandler or ITextInput && c is not Behaviour { enabled: false });
@@ -199,7 +218,8 @@ namespace UnityEngine
         static PointerEventData Pointer => EventSystem.current?.pointer ?? noSystem;
         static readonly PointerEventData noSystem = new(null);
 
-        /// <summary>The screen point of an object: the middle of its rectangle, or its place (its mesh's middle) seen by the camera.</summary>
+        /// <summary>The screen point of an object: a text's words (those the command points at, else the first line of all
+        /// its text) where it draws them, the middle of its rectangle, or its place (its mesh's middle) seen by the camera.</summary>
         static Vector2 ScreenPoint(GameObject go)
         {
             if (go.transform is RectTransform rt)
@@ -208,7 +228,8 @@ namespace UnityEngine
                 rt.GetWorldCorners(corners);
                 var canvas = go.GetComponentInParent<Canvas>();
                 var mid = (corners[0] + corners[2]) / 2f;
-                if (canvas != null && canvas.rootCanvas.renderMode == RenderMode.ScreenSpaceOverlay) return mid;
+                var (words, after) = pointedWords.TryGetValue(go, out var pointed) ? pointed : (null, null);
+                if (canvas != null && canvas.rootCanvas.renderMode == RenderMode.ScreenSpaceOverlay) return go.GetComponent<IShownWords>()?.PointOf(words, after) ?? mid;
             }
             var cam = Object.FindObjectOfType<Camera>();
             var vertices = new List<Vector3>();
