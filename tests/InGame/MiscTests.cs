@@ -96,29 +96,39 @@ namespace StarDynasties.Tests.InGame
             Shows(screens[8], "Opinions", "Characters think well or ill of each other");
         }
         [Fact]
-        public void Job25_TheCodexListsItsTopicsOpensOneAndATooltipsTopic()
+        public void Job25_TheCodexListsItsTopicsOpensOneALinksAndATooltipsTopic()
         {
             using var run = new StartRun();
-            var screens = Screens(run.Run(ToMenu, NewGame, "click ?", "frames 3", "screen", "click Military", "frames 3", "screen", "click OK",
-                "hover Reputation Indicator", "frames 40", "click Reputation Indicator", "frames 3", "screen"))[^3..];
+            var screens = Screens(run.Run(ToMenu, NewGame, "click ?", "frames 3", "screen", "click Military", "frames 3", "screen",
+                "click Tax", "frames 3", "hover See Also/Infrastructure", "frames 40", "screen", "click See Also/Infrastructure", "frames 3", "screen", "click OK",
+                "hover Reputation Indicator", "frames 40", "click Reputation Indicator", "frames 3", "screen"))[^5..];
             Shows(screens[0], "Text: Codex\n", "Action Points", "Military", "Vassal Limit");
             Shows(screens[1], "Text: Codex: Military", "The skill of leading fleets");
+            // Of the links in "See Also: House Income, Infrastructure", the one under the pointer shows its tooltip and opens its topic.
+            Shows(screens[2], "Text: Codex: Tax", "TextRenderer: Infrastructure How developed a colony is.");
+            Assert.DoesNotContain("The money a house earns", screens[2]);
+            Shows(screens[3], "Text: Codex: Infrastructure");
             // A tooltip's topic opens in the codex when clicked.
-            Shows(screens[2], "See Topic: Opinion (Click to Read)", "Text: Codex: Opinion", "What one character thinks of another", "See Also: Happiness");
+            Shows(screens[4], "See Topic: Opinion (Click to Read)", "Text: Codex: Opinion", "What one character thinks of another", "See Also: Happiness");
         }
 
         [Fact]
         public void Job26_VictoryProgressWithItsGraphsThenVictoryEndsTheGameBackToTheMenu()
         {
             using var run = new StartRun();
-            // The developer tools give every colonized system to the player's house; the turn's end is victory.
+            // The developer tools give every colonized system to the player's house; the turn's end is victory. The map shows
+            // the systems on the screen only: their names are read from a save of the game.
+            string[] names = null;
+            string[] Names() => names ??= JsonNode.Parse(File.ReadAllText(Path.Combine(run.Folder, "Saves", "1.0", "theValeConcord.sav")))["systems"].AsArray()
+                .Where(s => s["rulers"].AsArray().Count > 0).Select(s => (string)s["name"]).ToArray();
             var giveAll = Enumerable.Range(0, 40).SelectMany(i => new object[]
             {
-                (Func<string, string>)(o => SystemNames(o).Length > i ? "click " + SystemNames(o)[i] + " Region/Star" : ""),
-                (Func<string, string>)(o => SystemNames(o).Length > i ? "click Give to player's house" : ""),
+                (Func<string, string>)(o => Names().Length > i ? "click " + Names()[i] + " Region/Star" : ""),
+                (Func<string, string>)(o => Names().Length > i ? "click Give to player's house" : ""),
             }).ToArray();
             var output = run.Run(ToMenu, "click OPTIONS", "click On/Off", "key Escape", NewGame, "click END TURN", "frames 40", "key Return", "frames 3",
-                "click VICTORY", "frames 3", "screen", "click OK", "key BackQuote", "frames 2", giveAll, "key BackQuote", "frames 2", "click VICTORY", "frames 3", "screen",
+                "click VICTORY", "frames 3", "screen", "click OK", "key Escape", "click SAVE GAME", "frames 2",
+                "key BackQuote", "frames 2", giveAll, "key BackQuote", "frames 2", "click VICTORY", "frames 3", "screen",
                 "click OK", "click END TURN", "frames 40", "screen");
             var screens = Screens(output)[^3..];
             Shows(screens[0], "Victory Progress", "Controlling ", "Score", "Power", "Territory");
