@@ -13,8 +13,10 @@ namespace Telmetra.StarDynasties.Engine.StandIn
 {
     internal sealed class GalaxyBuilder
     {
-        public const float MapSize = 2000f;
-        private const int SystemCount = 40, LeagueCount = 3, FactionCount = 8, HousesPerFaction = 3;
+        /// <summary>The front-end's galaxy is 2200 across (its camera's bounds); about 160 systems make some 116 colonized,
+        /// twice the 58 that victory asks for.</summary>
+        public const float MapSize = 2200f;
+        private const int SystemCount = 160, LeagueCount = 3, FactionCount = 8, HousesPerFaction = 3;
         private readonly GameState State;
         private readonly GameConfig Config;
         private readonly Random Random;
@@ -55,7 +57,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 while (points.Count < SystemCount)
                 {
                     float x = 150f + (float)Random.NextDouble() * (MapSize - 300f), y = 150f + (float)Random.NextDouble() * (MapSize - 300f);
-                    if (points.All(p => Distance(p.X, p.Y, x, y) > 160f)) points.Add((x, y));
+                    if (points.All(p => Distance(p.X, p.Y, x, y) > 110f)) points.Add((x, y));
                 }
                 foreach (var p in points)
                 {
@@ -124,8 +126,9 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                     }
                     house.HomeSystem = owned.FirstOrDefault() ?? territory[0];
                 }
-                // Factions join the league whose first capital is nearest; each league's first faction is its master.
-                var league = leagues[f < LeagueCount ? f : Enumerable.Range(0, LeagueCount).OrderBy(l => Distance(capitals[l], capitals[f])).First()];
+                // Factions join the league whose first capital is nearest; each league's first faction is its master. The
+                // player's league is its faction alone, whose realm so starts well short of victory.
+                var league = leagues[f < LeagueCount ? f : Enumerable.Range(1, LeagueCount - 1).OrderBy(l => Distance(capitals[l], capitals[f])).First()];
                 faction.League = league;
                 league.MasterFaction ??= faction;
             }

@@ -1,6 +1,5 @@
 // Stand-in for the Star Dynasties engine: victory: the player's realm (the league, when the player's house
-// is its archon, else the faction) holds 58 star systems, or every colonized one if there are fewer.
-using System;
+// is its archon, else the faction) holds 58 star systems, about half of a new galaxy's colonized ones.
 using System.Linq;
 using Telmetra.StarDynasties.Engine.StandIn;
 
@@ -14,6 +13,6 @@ namespace Telmetra.StarDynasties.Engine.GameplayComponents.GalacticCouncilGroups
             s.PlayerLeague != null && s.PlayerLeague.ArchonHouse == s.PlayerHouse ? s.StarSystems.Count(x => x.League == s.PlayerLeague)
             : s.PlayerFaction != null ? s.StarSystems.Count(x => x.Faction == s.PlayerFaction) : s.StarSystems.Count(x => x.RulingHouse == s.PlayerHouse);
 
-        public static bool HasPlayerWon(GameState s) => s.PlayerCharacter != null && Controlled(s) >= Math.Min(Systems, s.StarSystems.Count(x => x.IsColonized));
+        public static bool HasPlayerWon(GameState s) => s.PlayerCharacter != null && Controlled(s) >= Systems;
     }
 }
