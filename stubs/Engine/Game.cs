@@ -46,10 +46,12 @@ namespace Telmetra.StarDynasties.Engine
 
         public event EventHandler<GameEndingEventArgs> GameEnding;
 
+        /// <summary>Runs the game from its current tick, which starts (GameTickStarting) and goes on to the player's turn.</summary>
         public void Start()
         {
             if (IsRunning) return;
             IsRunning = true;
+            GameTickStarting?.Invoke(this, new GameTickStartingEventArgs(State.Tick));
             StartPlayerTurn();
         }
 
