@@ -62,12 +62,20 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.Buildup
 
         public Cost GetMercCost(int units) => Mercenaries.Price(units);
 
+        /// <summary>The player hires mercenaries on its move: it is logged, and the move is the player's again once shown.</summary>
         public void HireMercs(int units)
         {
             var fleet = PlayerFleet;
-            if (fleet == null || !GetMercCost(units).CanPay(fleet.Leader)) return;
+            if (fleet == null || !IsWaitingForPlayerAction || !GetMercCost(units).CanPay(fleet.Leader)) return;
             GetMercCost(units).Pay(fleet.Leader);
             fleet.MercenaryStrength += MercUnitStrength * units;
+            IsWaitingForPlayerAction = false;
+            waitingForConsume = true;
+            BuildupEventLogged?.Invoke(new BuildupEventLoggedEventArgs
+            {
+                LogText = LazyText.Get(fleet.Leader, " hires mercenaries of ", MercUnitStrength * units, " strength for ", GetMercCost(units), "."),
+                IsPlayerEvent = true, IsPlayerNext = true,
+            });
         }
 
         public void GetJoinText(StarSystemView location, LazyText text, LazyText tooltip)

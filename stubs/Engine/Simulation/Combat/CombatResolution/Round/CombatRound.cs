@@ -80,8 +80,8 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution.Round
                 (Array.IndexOf(AttackerTactic.Counters, e.Kind) >= 0 ? CounterStep.DefenderRemovedEffectList : combat.DefenderEffectList).Add(e);
 
             DamageStep = new DamageStepResult(combat, combat.AttackerEffectList, combat.DefenderEffectList);
-            combat.AttackerFleet.TakeLosses(DamageStep.DefenderDamageDealt);
-            combat.DefenderFleet.TakeLosses(DamageStep.AttackerDamageDealt);
+            combat.AttackerFleet.TakeLosses(DamageStep.DefenderDamageDealt.Total);
+            combat.DefenderFleet.TakeLosses(DamageStep.AttackerDamageDealt.Total);
 
             foreach (TacticEffect e in combat.AttackerEffectList.Where(e => ((TacticEffect)e).Kind == TacticEffectKind.Withdraw)) PostDamageStep.AttackerEffectList.Add(e);
             foreach (TacticEffect e in combat.DefenderEffectList.Where(e => ((TacticEffect)e).Kind == TacticEffectKind.Withdraw)) PostDamageStep.DefenderEffectList.Add(e);
@@ -135,7 +135,7 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution.Round
             }
 
             /// <summary>What each kind of vessel destroys, spread over the enemy's kinds of vessel as they stand.</summary>
-            private static float Deal(FleetStrength start, FleetStrength enemy, float roll, IList<ITacticEffect> own, IList<ITacticEffect> enemyEffects,
+            private static FleetStrength Deal(FleetStrength start, FleetStrength enemy, float roll, IList<ITacticEffect> own, IList<ITacticEffect> enemyEffects,
                 FleetStrength[] baseByType, FleetStrength[] byType, IList<ITacticEffect>[] effectsByType, IList<ITacticEffect> directEffects, out float direct)
             {
                 float total = 0f;
@@ -156,7 +156,7 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution.Round
                 }
                 foreach (TacticEffect e in own)
                     if (e.Kind == TacticEffectKind.DirectDamage) { direct += e.Amount; directEffects.Add(e); }
-                return total + direct;
+                return spread * (total + direct);
             }
 
             public FleetStrength AttackerStartFleetStrength { get; }
@@ -167,8 +167,8 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution.Round
             public float DefenderDamageRoll { get; }
             public IList<ITacticEffect> AttackerDamageRollEffectList { get; } = new List<ITacticEffect>();
             public IList<ITacticEffect> DefenderDamageRollEffectList { get; } = new List<ITacticEffect>();
-            public float AttackerDamageDealt { get; }
-            public float DefenderDamageDealt { get; }
+            public FleetStrength AttackerDamageDealt { get; }
+            public FleetStrength DefenderDamageDealt { get; }
             public float AttackerDirectDamageDealt { get; }
             public float DefenderDirectDamageDealt { get; }
             public IList<ITacticEffect> AttackerDirectDamageDealtEffectList { get; } = new List<ITacticEffect>();
