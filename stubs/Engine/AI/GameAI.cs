@@ -103,8 +103,9 @@ namespace Telmetra.StarDynasties.Engine.AI
             foreach (var head in state.Houses.Select(h => h.CurrentHead).Where(c => c != null && c.IsAlive && c != state.PlayerCharacter).ToList())
             {
                 var options = PossibleActions(head)
-                    // The AI's wars are fought outside the player's realm: its houses neither attack nor are attacked.
-                    .Where(o => !(o.Action.Kind == ActionKind.Attack && (state.ConcernsPlayer(head) || o.Target is StarSystemView s && s.Faction != null && s.Faction == state.PlayerFaction)))
+                    // The houses of the player's realm start no war of their own (their fleet would be the player's side to lead);
+                    // the others attack the player's systems as any other.
+                    .Where(o => !(o.Action.Kind == ActionKind.Attack && state.ConcernsPlayer(head)))
                     .Select(o => (o.Action, o.Target, Utility: Utility(o.Action, o.Target))).ToList();
                 var best = Best(options);
                 var log = new AILogNodeView(LazyText.Get(state.CurrentTime, ": ", best.Action == null ? (object)"waits" : Title(best.Action, best.Target)),

@@ -120,7 +120,7 @@ namespace Telmetra.StarDynasties.Engine.Actions
                     if (system == null || !system.IsColonized) return "Only a colonized star system can be attacked.";
                     if (Realm.Contains(Actor, system)) return system.GetName() + " belongs to your own realm.";
                     if (!system.LaneList.Any(n => Realm.Contains(Actor, n))) return "No system of your realm has a lane to " + system.GetName() + ".";
-                    if (State.CombatBuildup.Current != null || State.CombatResolution.Current != null) return "A battle is already being fought.";
+                    if (State.IsBattleUnderway) return "A battle is already being fought.";
                     return null;
                 case ActionKind.LevyTax:
                     if (Actor.Faction == null || Actor.Faction.LeadingHouse != Actor.House || !Actor.IsHead) return "Only the head of a faction's leading house levies tax.";

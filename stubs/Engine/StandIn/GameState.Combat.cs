@@ -43,6 +43,10 @@ namespace Telmetra.StarDynasties.Engine.StandIn
         /// <summary>Steps along lanes between the two systems; int.MaxValue when not connected.</summary>
         internal int LaneDistance(StarSystemView from, StarSystemView to) => Geometry.LaneGeometry.Distance(from, to);
 
+        /// <summary>A battle is prepared (its commander still to be chosen by the player, or its buildup) or fought.</summary>
+        internal bool IsBattleUnderway => CombatBuildup.Current != null || CombatResolution.Current != null ||
+            PlayerQueue.Any(q => q.Update.Name == Updates.UpdateNames.CommanderDecision && q.Decision?.Chosen == null);
+
         internal bool IsInAnyFleet(StarSystemView system)
         {
             var buildup = CombatBuildup.Current;

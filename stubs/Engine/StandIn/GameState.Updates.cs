@@ -70,24 +70,27 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             VisibleUpdate update;
             switch (action.Kind)
             {
-                case ActionKind.Attack when actor != PlayerCharacter:
+                case ActionKind.Attack when actor != PlayerCharacter && !ConcernsPlayer(character):
                     update = AddUpdate(UpdateNames.AttackLaunched, system, 3, new object[] { actor, " attacks ", system, "." });
                     update.Involve(actor, 0f).Involve(character, -0.2f);
-                    if (ConcernsPlayer(character)) ShowPlayer(update);
                     AttackOrder.Start(this, actor, actor, system, update);
                     break;
                 case ActionKind.Attack:
-                    update = AddUpdate(UpdateNames.CommanderDecision, system, 4,
-                        new object[] { actor, " prepares to attack ", system, ". Who will command the fleet?" });
+                    // The player decides for the player's side, attacking or defending (the realm attacked): first who
+                    // commands its fleet; the buildup starts with the choice.
+                    bool defending = actor != PlayerCharacter;
+                    update = AddUpdate(UpdateNames.CommanderDecision, system, 4, defending
+                        ? new object[] { actor, " attacks ", system, ". Who will command the defence?" }
+                        : new object[] { actor, " prepares to attack ", system, ". Who will command the fleet?" });
                     var decision = new DecisionView(update);
-                    foreach (var member in actor.House.Members.Where(m => m.IsAlive && m.IsAdult).Take(4))
+                    foreach (var member in (defending ? character : actor).House.Members.Where(m => m.IsAlive && m.IsAdult).Take(4))
                     {
                         var commander = member;
                         Choice(decision, new object[] { commander }, new object[] { commander, " commands the fleet." }, new Cost(0f, 0),
-                            () => AttackOrder.Start(this, actor, commander, system, update), commander);
+                            () => AttackOrder.Start(this, actor, defending ? actor : commander, system, update, defending ? commander : null), commander);
                     }
                     update.Involve(actor, 0f).Involve(character, -0.2f);
-                    ShowPlayer(update, decision, ShownReasons.Order);
+                    ShowPlayer(update, decision, defending ? ShownReasons.Realm : ShownReasons.Order);
                     break;
                 case ActionKind.LevyTax:
                     float tax = Math.Min(CharacterActionView.TaxAmount, character.Wealth);
