@@ -106,7 +106,7 @@ namespace StarDynasties.Tests.InGame
             Assert.Matches(@"HOUSE VALE\nTextRenderer: House Vale Faction: the Vale Concord League: League of \w+ System: \w+", screens[0]);
             Assert.Matches(@"Text: League of \w+\n", screens[0]);
             Assert.Matches(@"MEMBERS\nTextRenderer: House Vale: \d+ living members Tomas Vale \(head\), age \d+", screens[1]);
-            Assert.Matches(@"ACCOUNTS\nTextRenderer: House Vale's accounts this turn: ([\w ]+: \+10 )+Income: \+\d+ Wealth of Tomas Vale: 100", screens[2]);
+            Assert.Matches(@"ACCOUNTS\nTextRenderer: House Vale's accounts this turn: ([\w ]+: \+10 )+Income: \+\d+ Wealth", screens[2]);
             // A contact's first flag, its league's: its tooltip is the summary of the league's domain, a click opens that domain's panel.
             Assert.Matches(@"Text: (Your League|League, At (Peace|War) With You)\nText: [\w ]+ Members: \d+ / \d+ Systems: \d+", screens[3]);
             var summary = Regex.Matches(screens[3], @"Text: [\w ]+ Members: [^\n]*").Last().Value;

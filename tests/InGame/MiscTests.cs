@@ -62,15 +62,25 @@ namespace StarDynasties.Tests.InGame
         {
             using var run = new StartRun();
             var screens = Screens(run.Run(ToMenu, LoadScenarioGame(run), "click ACTIONS", "frames 3", "click ACT", "frames 5", "screen", ChooseSystem, "frames 5", "screen",
-                ChooseCommander, "frames 5", "screen", "click Ask to join", "frames 130", "screen", "click LAUNCH", "frames 200", "screen",
-                Assault, "frames 260", "screen"))[^5..];
+                ChooseCommander, "frames 5", "screen", "click Ask to join", "frames 130", "screen", "click $25: 3.5", "frames 3", "screen", "click LAUNCH", "frames 200", "screen",
+                Assault, "frames 260", "screen", "frames 120", "screen"))[^7..];
             Shows(screens[0], "prepares to attack", "Who will command the fleet?");
             Shows(screens[1], "Fleet Buildup", "Attacker - HAS SURPRISE", "Ask to join", "LAUNCH", "RETREAT", "Hire Mercenaries");
             // A vassal asked: the surprise is gone, the log tells who joined.
             Shows(screens[2], "Fleet Buildup", "to join: they agree.");
             Assert.DoesNotContain("HAS SURPRISE", screens[2]);
-            Shows(screens[3], "Battle at ", "Attacker Tactics", "Defender Tactics", "Round 1 starting. Pick tactic as Attacker.");
-            Shows(screens[4], "Attacker is using: Assault", "Defender is using: ", "+25% damage dealt");
+            // Mercenaries hired: the log says so, the money and the attacker's strength change at once.
+            Shows(screens[3], "hires mercenaries of 3.5 strength for $25.");
+            static float Read(string screen, string pattern) => float.Parse(Regex.Match(screen, pattern).Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+            const string money = @"Reputation: \w+\n\[Text Container\]\n  Text: (\d+)\n", attacker = @"Text: ([\d.]+)\n(\[.*\]\n)*Text: Attacker";
+            Assert.Equal(Read(screens[2], money) - 25, Read(screens[3], money));
+            Assert.Equal(Read(screens[2], attacker) + 3.5f, Read(screens[3], attacker), 0.11f);
+            Shows(screens[4], "Battle at ", "Attacker Tactics", "Defender Tactics", "Round 1 starting. Pick tactic as Attacker.");
+            Shows(screens[5], "Attacker is using: Assault", "Defender is using: ", "+25% damage dealt");
+            // The damage dealt to the defender rises from its side panel beside the two strengths, and reads as they do.
+            var shown = Regex.Matches(screens[6][screens[6].LastIndexOf("Defender Tactics")..], @"^Text: ([\d.]+)$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
+            Assert.Equal(3, shown.Length);
+            Assert.All(shown, n => Assert.Matches(@"^\d+\.\d$", n));
         }
 
         [Fact]
@@ -111,23 +121,35 @@ namespace StarDynasties.Tests.InGame
         public void Job26_VictoryProgressWithItsGraphsThenVictoryEndsTheGameBackToTheMenu()
         {
             using var run = new StartRun();
-            // The developer tools give every colonized system to the player's house; the turn's end is victory.
-            var giveAll = Enumerable.Range(0, 40).SelectMany(i => new object[]
+            // The developer tools give systems of other factions (a clicked system's card names its faction) to the player's
+            // house until its realm holds the 58 systems victory asks for; the turn's end is victory.
+            var given = 0;
+            int Lacking(string o) => 58 - int.Parse(Regex.Match(o, @"Controlling (\d+) systems").Groups[1].Value) - given;
+            string Give(string o)
             {
-                (Func<string, string>)(o => SystemNames(o).Length > i ? "click " + SystemNames(o)[i] + " Region/Star" : ""),
-                (Func<string, string>)(o => SystemNames(o).Length > i ? "click Give to player's house" : ""),
+                if (Lacking(o) <= 0 || Regex.IsMatch(o[o.LastIndexOf("--- screen")..], "(Member|Capital) of the Vale Concord")) return "";
+                given++;
+                return "click Give to player's house";
+            }
+            var giveTo58 = Enumerable.Range(0, 116).SelectMany(i => new object[]
+            {
+                (Func<string, string>)(o => Lacking(o) > 0 && i < SystemNames(o).Length ? "click " + SystemNames(o)[i] + " Region/Star" : ""),
+                (Func<string, string>)(o => Lacking(o) > 0 ? "screen" : ""),
+                (Func<string, string>)Give,
             }).ToArray();
-            var output = run.Run(ToMenu, "click OPTIONS", "click On/Off", "key Escape", NewGame, "click END TURN", "frames 40", "key Return", "frames 3",
-                "click VICTORY", "frames 3", "screen", "click OK", "key BackQuote", "frames 2", giveAll, "key BackQuote", "frames 2", "click VICTORY", "frames 3", "screen",
-                "click OK", "click END TURN", "frames 40", "screen");
-            var screens = Screens(output)[^3..];
-            Shows(screens[0], "Victory Progress", "Controlling ", "Score", "Power", "Territory");
-            Assert.DoesNotContain("Play more turns to see charts", screens[0]);
-            var colonized = Regex.Match(screens[1], @"there are (\d+) colonized systems").Groups[1].Value;
-            Shows(screens[1], "Controlling " + colonized + " systems");
-            Shows(screens[2], "NEW GAME", "LOAD GAME");
-            Assert.DoesNotContain("RESUME GAME", screens[2]);
-            Assert.DoesNotContain("END TURN", screens[2]);
+            var screens = Screens(run.Run(ToMenu, "click OPTIONS", "click On/Off", "key Escape", NewGame, "click END TURN", "frames 40", "key Return", "frames 3",
+                "click VICTORY", "frames 3", "screen", "click OK", "key BackQuote", "frames 2", giveTo58, "key BackQuote", "frames 2", "click VICTORY", "frames 3", "screen",
+                "click OK", "click END TURN", "frames 40", "screen"));
+            Shows(screens[2], "Victory Progress", "Controlling ", "Score", "Power", "Territory");
+            Assert.DoesNotContain("Play more turns to see charts", screens[2]);
+            // The goal, 58 systems, is about half the colonized galaxy; the realm the game starts with is short of it: the game went on.
+            var start = Regex.Match(screens[2], @"Controlling (\d+) systems out of 58 required \(there are (\d+) colonized systems in total\)");
+            Assert.True(start.Success && int.Parse(start.Groups[1].Value) < 58, screens[2]);
+            Assert.InRange(int.Parse(start.Groups[2].Value), 2 * 58 - 6, 2 * 58 + 6);
+            Shows(screens[^2], "Controlling 58 systems out of 58 required");
+            Shows(screens[^1], "NEW GAME", "LOAD GAME");
+            Assert.DoesNotContain("RESUME GAME", screens[^1]);
+            Assert.DoesNotContain("END TURN", screens[^1]);
         }
 
         [Fact]
@@ -147,9 +169,12 @@ namespace StarDynasties.Tests.InGame
 
             // A developer's own switch (in the player's settings) opens the menu's console and its profiling.
             File.AppendAllLines(run.PrefsFile, new[] { "IsDevToolsShowingInternal=int:1" });
-            var profiling = Screens(run.Run(ToMenu, "key BackQuote", "frames 2", "screen", "click Profiling Block", "frames 2", "click Start", "click Tick", "frames 2", "screen"));
+            var profiling = Screens(run.Run(ToMenu, "key BackQuote", "frames 2", "screen", "click Profiling Block", "frames 2", "click Start", "click Tick", "frames 2", "screen",
+                "click Back to Menu", "frames 2", "key BackQuote", "frames 2", "click Profiling Async", "frames 2", "click Start", "frames 3", "screen"));
             Shows(profiling[0], "GUI: Development Console", "[GUI button]: Profiling Async", "[GUI button]: Dump Global Stats");
             Shows(profiling[1], "Created new game", "Ticked Game", "Memory Usage Snapshot > MonoHeapSize=");
+            // The started game's first tick is logged as it starts.
+            Shows(profiling[2], "Game created, starting", "Game Tick Starting (0)");
         }
 
         [Fact]
