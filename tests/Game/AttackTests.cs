@@ -73,5 +73,43 @@ namespace StarDynasties.Tests.Game
             Assert.Equal("Combat.Tactic.Hold", round.AttackerTactic.Name);
             Assert.Contains("Attacker is using: Hold", string.Join("\n", FreshProgram.Screen()));
         }
+
+        [Fact]
+        public void AnAIHouseAttacksThePlayersSystemAndThePlayerChoosesTheDefencesCommanderMovesAndTactic() => FreshProgram.Run(typeof(AttackTests), nameof(Defence));
+
+        /// <summary>Galaxy 575: at the end of the first turn a neighbour attacks a system of the player's house, by the rule it attacks any other.</summary>
+        private static void Defence()
+        {
+            var gameManager = FreshProgram.LoadedGame(575);
+            CombatBuildupController buildup = null;
+            Combat combat = null;
+            CombatRound round = null;
+            gameManager.Game.GalaxyView.CombatBuildup.CombatBuildupStarted += b => buildup = b;
+            gameManager.Game.GalaxyView.CombatResolution.CombatStarted += c => { combat = c; c.RoundStarting += r => round = r; };
+
+            // The engine asks who commands the defence, as it asks an attack's commander.
+            FreshProgram.Type("click END TURN", "frames 60", "key Return", "frames 5");
+            Assert.Contains(FreshProgram.Screen(), line => line.EndsWith("Who will command the defence?"));
+            var commander = gameManager.UpdatePanelsManager.CurrentDecision.GetChoices().Last().RelatedCharacters.Single();
+            FreshProgram.Type("click " + commander.GetName(), "frames 5");
+            Assert.Same(commander, buildup.DefendingFleetView.Commander);
+            Assert.Same(gameManager.Game.GalaxyView.PlayerHouse, buildup.DefendingFleetView.Leader.House);
+
+            // The defender's moves are the player's: PASS each, until the battle; then the player picks the defender's tactic.
+            for (int frame = 0; frame < 2000 && combat == null; frame++)
+            {
+                Player.RunFrame();
+                if (buildup.IsWaitingForPlayerAction) FreshProgram.Type("frames 2", "click PASS");
+            }
+            for (int frame = 0; frame < 300 && !gameManager.CombatWindow.gameObject.activeInHierarchy; frame++) Player.RunFrame();
+            FreshProgram.Type("frames 2");
+            Assert.False(combat.IsPlayerAttacker);
+            Assert.Contains("TextRenderer: Round 1 starting. Pick tactic as Defender.", FreshProgram.Screen());
+            var tactic = new[] { "Hold -25% damage taken Counters the enemy's damage bonuses", "Assault +25% damage dealt Counters the enemy's roll bonuses" }
+                .First(t => !t.StartsWith(round.AttackerTactic.GetTitle()));
+            FreshProgram.Type("click " + tactic, "frames 100");
+            Assert.StartsWith(round.DefenderTactic.GetTitle(), tactic);
+            Assert.Contains("Defender is using: " + round.DefenderTactic.GetTitle(), string.Join("\n", FreshProgram.Screen()));
+        }
     }
 }
