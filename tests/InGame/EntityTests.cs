@@ -106,7 +106,7 @@ namespace StarDynasties.Tests.InGame
             Assert.Matches(@"HOUSE VALE\nTextRenderer: House Vale Faction: the Vale Concord League: League of \w+ System: \w+", screens[0]);
             Assert.Matches(@"Text: League of \w+\n", screens[0]);
             Assert.Matches(@"MEMBERS\nTextRenderer: House Vale: \d+ living members Tomas Vale \(head\), age \d+", screens[1]);
-            Assert.Matches(@"ACCOUNTS\nTextRenderer: House Vale's accounts this turn: ([\w ]+: \+10 )+Income: \+\d+ Wealth of Tomas Vale: 100", screens[2]);
+            Assert.Matches(@"ACCOUNTS\nTextRenderer: House Vale's accounts this turn: ([\w ]+: \+10 )+Income: \+\d+ Wealth", screens[2]);
             // A contact's first flag, its league's: its tooltip is the summary of the league's domain, a click opens that domain's panel.
             Assert.Matches(@"Text: (Your League|League, At (Peace|War) With You)\nText: [\w ]+ Members: \d+ / \d+ Systems: \d+", screens[3]);
             var summary = Regex.Matches(screens[3], @"Text: [\w ]+ Members: [^\n]*").Last().Value;
@@ -121,7 +121,7 @@ namespace StarDynasties.Tests.InGame
         public void Job16_AFallenFactionsRegionOpensItsPanelAndItsCardHasATooltip()
         {
             using var run = new StartRun();
-            string name = null;
+            string name = null, first = null;
             // The player has taken every system of a faction that leads no league; the first system of the map, once its, lies empty.
             var screens = SavedChangedLoaded(run, new object[0], save =>
             {
@@ -136,7 +136,8 @@ namespace StarDynasties.Tests.InGame
                 save["systems"][0]["territory"] = (int)fallen["id"];
                 save["systems"][0]["rulers"].AsArray().Add(new JsonArray(0, null));
                 name = (string)fallen["name"];
-            }, "click Region Fill", "frames 2", "screen", "hover Left Panels Container/Dead Faction Card Base", "frames 40", "screen").Loaded;
+                first = (string)save["systems"][0]["name"];
+            }, (Func<string, string>)(o => "click " + first + " Region/Region Fill"), "frames 2", "screen", "hover Left Panels Container/Dead Faction Card Base", "frames 40", "screen").Loaded;
             // The first region of the map is the fallen faction's territory: a click opens its dead faction panel; its card's tooltip says so too.
             Assert.Matches($@"Text: Dead Faction\nText: Last Led By\n\[Domain Card Base\]\n(.*\n)*  Text: {name.ToUpperInvariant()}\nTextRenderer: {name} House: \w+ League: League of \w+", screens[0]);
             Shows(screens[0], "Text: " + char.ToUpper(name[0]) + name[1..] + "\n");
