@@ -1,6 +1,7 @@
 // Stand-in for Unity (UnityEngine.UI.ScrollRect): moves its content within the viewport; the normalized
 // positions (0 bottom/left, 1 top/right) are read from and written to the content's place, dragging moves
-// the content (kept within the view), and position changes are reported once a frame (LateUpdate) and mirrored on the scrollbars.
+// the content (kept within the view), and position (or view and content size) changes are reported once a frame (LateUpdate)
+// and mirrored on the scrollbars.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -12,6 +13,7 @@ namespace UnityEngine.UI
         public partial class ScrollRectEvent : UnityEvent<Vector2> { }
 
         Vector2 reported = new(-1f, -1f), dragStart, contentStart;
+        Vector4 reportedSizes;
 
         public RectTransform content { get; set; }
         public RectTransform viewport { get; set; }
@@ -50,7 +52,8 @@ namespace UnityEngine.UI
             var (cMin, cSize) = Extent(content, axis);
             var (vMin, vSize) = Extent(View, axis);
             var moved = content.anchoredPosition;
-            moved[axis] += vMin - value * (cSize - vSize) - cMin;
+            // As Unity's, a content no larger than the view does not scroll: it sits where its pivot puts it.
+            moved[axis] += (cSize <= vSize ? vMin + (vSize - cSize) * content.pivot[axis] : vMin - value * (cSize - vSize)) - cMin;
             content.anchoredPosition = moved;
         }
 
@@ -74,8 +77,10 @@ namespace UnityEngine.UI
         void LateUpdate()
         {
             var now = new Vector2(Get(0), Get(1));
-            if (now == reported) return;
-            reported = now;
+            // As Unity's, a change of the view's or the content's size is reported too.
+            var sizes = content == null ? default : new Vector4(Extent(View, 0).size, Extent(View, 1).size, Extent(content, 0).size, Extent(content, 1).size);
+            if (now == reported && sizes == reportedSizes) return;
+            (reported, reportedSizes) = (now, sizes);
             horizontalScrollbar?.Set(now.x, false);
             verticalScrollbar?.Set(now.y, false);
             onValueChanged?.Invoke(now);
