@@ -47,6 +47,7 @@ namespace Telmetra.StarDynasties.Engine
             isHeadShown = true;
             var (update, decision) = State.PlayerQueue[0];
             State.Tutorial.Trigger(TutorialEvent.Trigger_EventTriggered);
+            State.Tutorial.Trigger(TutorialEvent.UpdateShown);
             if (decision != null) playerDecisionSet?.Invoke(this, new PlayerDecisionSetEventArgs(update, decision));
             else playerUpdateSet?.Invoke(this, new PlayerUpdateSetEventArgs(update));
         }
@@ -76,6 +77,7 @@ namespace Telmetra.StarDynasties.Engine
         public void SetNextPlayerAction(CharacterActionView action)
         {
             if (!IsStatic || action == null || action.Actor != State.PlayerCharacter) return;
+            if (action.Kind == ActionKind.Attack) State.Tutorial.Trigger(TutorialEvent.Trigger_StartAttackButtonPressed);
             if (action.NeedsSystemChoice)
             {
                 var candidates = State.StarSystems.Where(s => action.WhyNot(s) == null).ToList();
@@ -109,12 +111,14 @@ namespace Telmetra.StarDynasties.Engine
 
         partial void OnTickAdvanced()
         {
+            State.Tutorial.Hold();
             Profiling.Run("Turn rules", State.RunTurnRules);
             if (Victory.HasPlayerWon(State)) End();
         }
 
         partial void OnPlayerTurnStarting()
         {
+            State.Tutorial.Release();
             isHeadShown = false;
             ShowQueueHead();
         }

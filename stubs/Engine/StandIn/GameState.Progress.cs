@@ -21,6 +21,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 if (!StatHistory.TryGetValue(type, out var history)) StatHistory[type] = history = new List<float>();
                 history.Add(ProgressCalculator.Stat(this, type));
             }
+            Tutorial.Trigger(RevisedTutorial.TutorialEvent.HistoryEvent);
         }
 
         /// <summary>A crime leaves a secret.</summary>

@@ -1,7 +1,8 @@
 // Stand-in for the Star Dynasties engine: the plain rules of a turn: world time moves one tick, the old
-// may die, the unmarried marry, couples have children, a dead head's heir takes over the house (and the
-// player's part), what a house or faction that died out held passes on.
+// may die, illnesses pass, the unmarried and the betrothed of age marry, couples have children, a dead
+// head's heir takes over the house (and the player's part), what a house or faction that died out held passes on.
 using System.Linq;
+using Telmetra.StarDynasties.Engine.GameplayComponents.TimeGroups;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Views.Views;
@@ -13,7 +14,9 @@ namespace Telmetra.StarDynasties.Engine.StandIn
         /// <summary>The ID of the dynasty (the game and all its saves).</summary>
         public string GameID { get; internal set; } = System.Guid.NewGuid().ToString("N");
 
-        public TutorialStateManager Tutorial { get; internal set; } = new TutorialStateManager();
+        private TutorialStateManager tutorial;
+
+        public TutorialStateManager Tutorial => tutorial ??= new TutorialStateManager(this);
 
         /// <summary>The random source of a turn comes from the seed and the tick, so a loaded game goes on as the saved one would.</summary>
         internal void ReseedRandom() => Random = new System.Random(unchecked(Seed * 31 + Tick));
@@ -29,20 +32,29 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 // From sixty, one chance in (120 - age) each half year.
                 if (age >= 60 && Random.Next(System.Math.Max(2, 120 - age)) == 0) character.DeathTick = Tick;
             }
-            // Unmarried adults marry, now and then, someone of another house (of their faction when they can);
-            // the wife joins the husband's house.
-            bool Single(CharacterView c) => c.IsAlive && c.AgeInYears is >= 18 and <= 40 && !c.SpouseList.Any(s => s.IsAlive);
+            // An illness passes after a while.
+            foreach (var character in Characters.Where(c => c.IllSince is int since && Tick - since >= Periods.Illness)) character.IllSince = null;
+            // Unmarried adults marry, now and then, someone of another house (of their faction when they can), the
+            // betrothed each other once both are of age; the wife joins the husband's house.
+            bool Single(CharacterView c) => c.IsAlive && c.AgeInYears is >= 18 and <= 40 && !c.SpouseList.Any(s => s.IsAlive) && (c.Betrothed == null || !c.Betrothed.IsAlive);
+            void Wed(CharacterView man, CharacterView wife)
+            {
+                Marry(man, wife);
+                man.Betrothed = wife.Betrothed = null;
+                wife.House?.MemberList.Remove(wife);
+                wife.House = man.House;
+                man.House?.MemberList.Add(wife);
+                wife.Location = man.Location;
+            }
+            foreach (var man in Characters.Where(c => c.Sex == BiologicalSex.Male && c.Betrothed != null && c.IsAdult && c.Betrothed.IsAdult && c.IsAlive && c.Betrothed.IsAlive).ToList())
+                Wed(man, man.Betrothed);
             foreach (var man in Characters.Where(c => c.Sex == BiologicalSex.Male && Single(c)).ToList())
             {
                 if (Random.Next(6) != 0) continue;
                 var wife = Characters.Where(c => c.Sex == BiologicalSex.Female && Single(c) && c.House != man.House)
                     .OrderBy(c => c.Faction == man.Faction ? 0 : 1).ThenBy(c => c.ID).FirstOrDefault();
                 if (wife == null) continue;
-                Marry(man, wife);
-                wife.House?.MemberList.Remove(wife);
-                wife.House = man.House;
-                man.House?.MemberList.Add(wife);
-                wife.Location = man.Location;
+                Wed(man, wife);
             }
             foreach (var mother in Characters.Where(c => c.IsAlive && c.Sex == BiologicalSex.Female && c.AgeInYears is >= 18 and <= 42).ToList())
             {
@@ -81,7 +93,9 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             Tutorial.LockAll();
             var home = PlayerHomeSystem;
             var near = StarSystems.Where(s => s.RulingHouse != PlayerHouse).OrderBy(s => GalaxyBuilder.Distance(s, home)).ToList();
-            var target = near.FirstOrDefault(s => s.IsColonized && s.Faction != PlayerFaction) ?? near.FirstOrDefault();
+            // The war's target: the nearest system of another faction that the player's realm can attack (a lane from it).
+            var target = near.FirstOrDefault(s => s.IsColonized && s.Faction != PlayerFaction && s.LaneList.Any(n => Relations.Realm.Contains(PlayerCharacter, n)))
+                ?? near.FirstOrDefault(s => s.IsColonized && s.Faction != PlayerFaction) ?? near.FirstOrDefault();
             Tutorial.Data[TutorialDataKey.StarSystem] = target;
             Tutorial.Data[TutorialDataKey.CaptureSpySystem] = near.FirstOrDefault(s => s != target && s.IsColonized && s.Faction != PlayerFaction) ?? target;
             // The scenario's war: the player's faction against the faction of the target system.

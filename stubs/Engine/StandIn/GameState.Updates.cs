@@ -40,6 +40,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
         {
             var update = new VisibleUpdate(name, new WorldTime(Tick, UpdateLog.Count + 1), location, importance, summary, summary, description ?? summary, cause, parameters);
             UpdateLog.Add(update);
+            Tutorial.Trigger(RevisedTutorial.TutorialEvent.HistoryEvent);
             return update;
         }
 
@@ -84,10 +85,15 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                     {
                         var commander = member;
                         Choice(decision, new object[] { commander }, new object[] { commander, " commands the fleet." }, new Cost(0f, 0),
-                            () => AttackOrder.Start(this, actor, commander, system, update), commander);
+                            () =>
+                            {
+                                AttackOrder.Start(this, actor, commander, system, update);
+                                Tutorial.Trigger(RevisedTutorial.TutorialEvent.Trigger_CommanderDecisionChanged);
+                            }, commander);
                     }
                     update.Involve(actor, 0f).Involve(character, -0.2f);
                     ShowPlayer(update, decision, ShownReasons.Order);
+                    Tutorial.Trigger(RevisedTutorial.TutorialEvent.WarAttackSystemSelected);
                     break;
                 case ActionKind.LevyTax:
                     float tax = Math.Min(CharacterActionView.TaxAmount, character.Wealth);

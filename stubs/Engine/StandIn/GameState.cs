@@ -89,6 +89,13 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             if (!b.SpouseList.Contains(a)) b.SpouseList.Add(a);
         }
 
+        /// <summary>The two are to marry when both are of age.</summary>
+        internal void Betroth(CharacterView a, CharacterView b)
+        {
+            a.Betrothed = b;
+            b.Betrothed = a;
+        }
+
         public CharacterView AddChild(CharacterView father, CharacterView mother, string name)
         {
             var child = AddCharacter(name);

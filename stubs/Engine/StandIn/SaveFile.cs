@@ -6,6 +6,7 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using Telmetra.StarDynasties.Engine.Utility;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
+using Telmetra.StarDynasties.Engine.Simulation.Roles;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Views.Views;
 
@@ -42,6 +43,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 {
                     ["id"] = h.ID, ["name"] = h.Name, ["flag"] = WriteFlag(h.Flag), ["factions"] = WriteHistory(h.FactionHistory),
                     ["home"] = h.FirstHome?.ID, ["heads"] = WriteHistory(h.HeadHistory), ["members"] = Ids(h.MemberList),
+                    ["council"] = new JsonObject(h.Councillors.Select(c => new System.Collections.Generic.KeyValuePair<string, JsonNode>(c.Key.ToString(), c.Value.ID))),
                 }),
                 ["characters"] = Array(state.Characters, c => new JsonObject
                 {
@@ -51,6 +53,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                     ["skills"] = new JsonArray(c.SkillLevels.Select(v => (JsonNode)v).ToArray()),
                     ["traits"] = new JsonArray(c.TraitList.Select(t => (JsonNode)t).ToArray()),
                     ["lastHappiness"] = c.LastTickHappiness, ["importanceModifier"] = c.ImportanceModifier,
+                    ["betrothed"] = c.Betrothed?.ID, ["ill"] = c.IllSince,
                     ["look"] = WriteLook(c.Appearance),
                 }),
                 ["wars"] = new JsonArray(state.Wars.Select(w => (JsonNode)new JsonArray(w.Item1, w.Item2)).ToArray()),
@@ -124,6 +127,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             ["seen"] = new JsonArray(t.Seen.Select(s => (JsonNode)s).ToArray()),
             ["shown"] = t.CurrentlyShownMessageType?.AssemblyQualifiedName,
             ["data"] = new JsonObject(t.Data.Where(d => d.Value != null).Select(d => new System.Collections.Generic.KeyValuePair<string, JsonNode>(d.Key.ToString(), d.Value.ID))),
+            ["happenings"] = new JsonObject(t.Happenings.Select(h => new System.Collections.Generic.KeyValuePair<string, JsonNode>(h.Key, h.Value))),
         };
 
         private static JsonObject ReadRoot(string filename)
@@ -199,6 +203,8 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 h.HomeSystem = Get<StarSystemView>(n["home"]);
                 ReadHistory(h.HeadHistory, n["heads"], Get<CharacterView>);
                 h.MemberList.AddRange(n["members"].AsArray().Select(Get<CharacterView>));
+                if (n["council"] is JsonObject council)
+                    foreach (var seat in council) h.Councillors[Enum.Parse<HouseRole>(seat.Key)] = Get<CharacterView>(seat.Value);
             }
             foreach (var n in root["characters"].AsArray())
             {
@@ -218,6 +224,8 @@ namespace Telmetra.StarDynasties.Engine.StandIn
                 c.Appearance = ReadLook(n["look"]);
                 c.LastTickHappiness = (float)n["lastHappiness"];
                 c.ImportanceModifier = (int)n["importanceModifier"];
+                c.Betrothed = Get<CharacterView>(n["betrothed"]);
+                c.IllSince = (int?)n["ill"];
             }
             state.PlayerCharacter = Get<CharacterView>(root["player"]);
             foreach (var w in root["wars"].AsArray()) state.Wars.Add(((int)w[0], (int)w[1]));
@@ -234,6 +242,8 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             foreach (var s in t["seen"].AsArray()) tutorial.Seen.Add((string)s);
             tutorial.CurrentlyShownMessageType = t["shown"] == null ? null : Type.GetType((string)t["shown"]);
             foreach (var d in t["data"].AsObject()) tutorial.Data[Enum.Parse<TutorialDataKey>(d.Key)] = Get<EntityView>(d.Value);
+            if (t["happenings"] is JsonObject happenings)
+                foreach (var h in happenings) tutorial.Happenings[h.Key] = (bool)h.Value;
             ReadExtra(state, root);
             state.ReseedRandom();
             return state;

@@ -1,5 +1,5 @@
 // Stand-in for the Star Dynasties engine: a character's feelings: happiness, approval of others, reputation,
-// computed when asked from plain rules over the state (kin, house, liege, wars, traits, age).
+// computed when asked from plain rules over the state (kin, house, liege, wars, traits, age, illness).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,6 +27,9 @@ namespace Telmetra.StarDynasties.Engine.Views
         private static float Clamp(float value) => Math.Max(-1f, Math.Min(1f, value));
 
         private static Feeling Sum(string description, List<Feeling> parts) => new Feeling(LazyText.Get(description), parts.Sum(f => f.Intensity), parts);
+
+        /// <summary>The tick the character fell ill, while ill.</summary>
+        internal int? IllSince { get; set; }
 
         /// <summary>The happiness this character had when the last turn ended.</summary>
         public float LastTickHappiness { get; internal set; }
@@ -73,6 +76,7 @@ namespace Telmetra.StarDynasties.Engine.Views
                 if (wars.Count > 0) yield return Sum("Wars", wars);
             }
             if (AgeInYears > 60) yield return new Feeling(LazyText.Get("Old age"), -0.01f * (AgeInYears - 60), null, new[] { HealthIcon });
+            if (IllSince != null) yield return new Feeling(LazyText.Get("Ill"), -0.2f, null, new[] { HealthIcon });
             if (TraitList.Contains("Content")) yield return new Feeling(LazyText.Get("Content"), 0.1f, null, new[] { TraitIcon });
             if (TraitList.Contains("Ambitious") && !IsLeader) yield return new Feeling(LazyText.Get("Ambitious, but leads no faction"), -0.05f, null, new[] { TraitIcon });
         }

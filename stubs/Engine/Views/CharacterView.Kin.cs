@@ -23,6 +23,9 @@ namespace Telmetra.StarDynasties.Engine.Views
 
         public IReadOnlyList<CharacterView> Children => ChildList;
 
+        /// <summary>Whom the character is to marry when both are of age.</summary>
+        internal CharacterView Betrothed { get; set; }
+
         /// <summary>The characters joined to this one by a parent, child or spouse link.</summary>
         private IEnumerable<CharacterView> Links()
         {

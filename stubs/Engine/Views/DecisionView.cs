@@ -67,6 +67,7 @@ namespace Telmetra.StarDynasties.Engine.Views
             foreach (var outcome in choice.Outcomes) Update.MoralActOutcomeList.Add(outcome);
             foreach (var status in choice.StatusEvents) Update.StatusEventList.Add(status);
             choice.Apply();
+            choice.Chooser.State.Tutorial.Trigger(RevisedTutorial.TutorialEvent.Resolved);
         }
 
         /// <summary>Used when the player moves on without choosing: the first choice that can be taken.</summary>

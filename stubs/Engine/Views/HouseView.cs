@@ -2,6 +2,7 @@
 // its members, head, home system, flag and the faction it belongs to.
 using System.Collections.Generic;
 using System.Linq;
+using Telmetra.StarDynasties.Engine.Simulation.Roles;
 using Telmetra.StarDynasties.Engine.SocialRank;
 using Telmetra.StarDynasties.Engine.StandIn;
 using Telmetra.StarDynasties.Engine.Views.Views;
@@ -13,6 +14,8 @@ namespace Telmetra.StarDynasties.Engine.Views
         internal readonly List<CharacterView> MemberList = new List<CharacterView>();
         internal readonly History<FactionView> FactionHistory = new History<FactionView>();
         internal readonly History<CharacterView> HeadHistory = new History<CharacterView>();
+        /// <summary>Who holds the council's seat of each area the house has filled.</summary>
+        internal readonly Dictionary<HouseRole, CharacterView> Councillors = new Dictionary<HouseRole, CharacterView>();
 
         internal HouseView(GameState state, int id, string name, HouseFlag flag) : base(state, id, name)
         {

@@ -11,5 +11,7 @@ namespace Telmetra.StarDynasties.Engine.GameplayComponents.TimeGroups
         public const int TaxRest = 4;
         /// <summary>A system wins back its losses over this many turns.</summary>
         public const int LossRecovery = 5;
+        /// <summary>An illness lasts this many turns.</summary>
+        public const int Illness = 4;
     }
 }

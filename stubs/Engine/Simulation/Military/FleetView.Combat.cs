@@ -27,7 +27,9 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Military
 
         internal void Join(StarSystemView system)
         {
-            if (!Members.Contains(system)) Members.Add(system);
+            if (Members.Contains(system)) return;
+            Members.Add(system);
+            State.Tutorial.Trigger(RevisedTutorial.TutorialEvent.Trigger_JoinedEvent);
         }
 
         internal void TakeLosses(float damage)

@@ -72,7 +72,8 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution
             finished = true;
             AttackerWon = !attackerGone && (defenderGone || AttackerFleet.Strength > DefenderFleet.Strength);
             CombatFinished?.Invoke(AttackerWon.Value);
-            if (!IsPlayerInvolved) FinishCombat();
+            if (IsPlayerInvolved) Resolution.State.Tutorial.Trigger(RevisedTutorial.TutorialEvent.Trigger_ResolutionScreenOpened);
+            else FinishCombat();
         }
 
         /// <summary>Applies the outcome to the game state.</summary>

@@ -86,7 +86,8 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution.Round
             foreach (TacticEffect e in combat.AttackerEffectList.Where(e => ((TacticEffect)e).Kind == TacticEffectKind.Withdraw)) PostDamageStep.AttackerEffectList.Add(e);
             foreach (TacticEffect e in combat.DefenderEffectList.Where(e => ((TacticEffect)e).Kind == TacticEffectKind.Withdraw)) PostDamageStep.DefenderEffectList.Add(e);
             RoundCompleted?.Invoke();
-            if (!combat.IsPlayerInvolved) FinishRound();
+            if (combat.IsPlayerInvolved) combat.Resolution.State.Tutorial.Trigger(RevisedTutorial.TutorialEvent.Trigger_ResolutionScreenOpened);
+            else FinishRound();
         }
 
         public void FinishRound() => combat.RoundFinished(this);
