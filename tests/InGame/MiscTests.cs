@@ -1,6 +1,7 @@
 // Jobs 23 to 28 of JOBS.md (combat, tutorial, codex, victory, developer tools, tooltips), each started as a player
 // starts the program and read on the printed screen.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -73,28 +74,119 @@ namespace StarDynasties.Tests.InGame
             Shows(screens[4], "Attacker is using: Assault", "Defender is using: ", "+25% damage dealt");
         }
 
+        /// <summary>The guided scenario's messages from Welcome to "Have fun", in order.</summary>
+        static readonly string[] Scenario =
+        {
+            "Welcome", "The menu", "The galaxy", "Your character", "Your panel", "Traits", "Skills", "Tabs", "Colonies", "Factions", "Independence",
+            "Leagues", "Vassals", "Uncolonized systems", "Your house", "Members", "Inheritance", "Victory and defeat", "Ending the turn", "Events",
+            "Reactions", "Happiness", "Opinions", "Opinion of others", "Decisions", "Reputation", "Honor", "A crime", "Recent events", "Actions",
+            "Right click", "The actions tab", "Money", "Areas", "The council", "Council actions", "Family", "Marriage", "Finding a partner", "House size",
+            "Proposing", "Justice", "Executions", "Your position", "Power projection", "War", "Attack", "Commander", "Gathering the fleets",
+            "A vassal joins", "Launch", "The battle", "Counter tactics", "A new ruler", "Claims", "War actions", "Assignments", "Choosing a councillor",
+            "Travel", "Councillors abroad", "Active assignments", "Arrests", "More actions", "Accounts", "Rebuilding", "Politics", "Other tools of war",
+            "Diplomacy", "Claims", "Rebellion", "Secrets", "Security", "Health", "Vassal limit", "Suggestions", "Have fun",
+        };
+
+        /// <summary>The last screen printed so far.</summary>
+        static string Last(string output) => output[output.LastIndexOf("--- screen")..];
+
+        /// <summary>Whether the last screen shows the tutorial message of that title (the message is the screen's last line).</summary>
+        static bool Message(string output, string title) => Last(output).EndsWith("\nText: " + title + "\n---\n");
+
+        /// <summary>Up to that many times, while the last screen is so: the commands (texts, or made from the output), then a screen.</summary>
+        static object[] While(Func<string, bool> so, int times, params object[] commands) => Enumerable.Range(0, times).SelectMany(_ =>
+            commands.Append("screen").Select(c => (object)(Func<string, string>)(o => !so(o) ? "" : c is Func<string, string> f ? f(o) : (string)c))).ToArray();
+
+        static object[] Read(int times) => Enumerable.Repeat(new[] { "click NEXT", "frames 3", "screen" }, times).SelectMany(c => c).ToArray();
+
+        /// <summary>The first choice the last screen offers after the question.</summary>
+        static Func<string, string> First(string question) => o =>
+        {
+            var last = Last(o);
+            return "click " + Regex.Match(last[last.IndexOf(question)..], @"\[Button\]\n  Text: (.*)").Groups[1].Value;
+        };
+
+        /// <summary>The ACT button of the action of that title on the last screen.</summary>
+        static Func<string, string> Act(string title) => o =>
+        {
+            var last = Last(o);
+            return "click ACT#" + (Regex.Matches(last[..last.IndexOf("Text: " + title + "\n")], @"Text: ACT\n").Count + 1);
+        };
+
+        /// <summary>In a round of battle, the player's tactic that counters the enemy's shown one.</summary>
+        static readonly Dictionary<string, string> Counter = new Dictionary<string, string>
+        {
+            ["Barrage"] = Assault, ["Retreat"] = Assault, ["Assault"] = "click Hold -25% damage taken Counters the enemy's damage bonuses",
+            ["Hold"] = "click Flank 2.0 additional damage Counters the enemy's damage reductions", ["Flank"] = "click Barrage +10 effectiveness roll Counters the enemy's additional damage",
+        };
+
+        static string Tactic(string output) => Regex.Match(Last(output), @"Text: Attacker Tactics\n(\[Button\]\n  Text: .*\n){4}(.*\n)*Text: Defender Tactics\n\[Button\]\n  Text: (\w+)") is var m && m.Success
+            ? Counter[m.Groups[3].Value] : "";
+
+        /// <summary>What a player does next once the tutorial only asks to read on: close the events shown, read the message, or end the turn.</summary>
+        static string PlayOn(string output) => Last(output) is var last && (last.Contains("Text: OK\n") || last.Contains("Text: Recent Events\n")) ? "key Return"
+            : last.Contains("[Button]\n  Text: NEXT\nText: ") ? "click NEXT" : "click END TURN";
+
         [Fact]
-        public void Job24_TutorialMessagesFollowTheirTriggersAndOpenTheInterfaceStepByStep()
+        public void Job24_TheGuidedScenarioFromWelcomeToHaveFunThenTheTenTurnsStat()
         {
             using var run = new StartRun();
-            var screens = Screens(run.Run(ToMenu, "click GUIDED SCENARIO", "frames 30", "screen", Next(3), "screen",
-                "click Event Handler", "frames 3", "screen", Next(11), "screen", "click Flag", "frames 3", "screen", Next(2), "screen",
-                "click END TURN", "frames 60", "screen", "click OK", "frames 5", "screen", Next(2), "screen"));
-            Shows(screens[0], "Welcome");
-            Assert.DoesNotContain("END TURN", screens[0]);
+            File.AppendAllLines(run.PrefsFile, new[] { "IsDevToolsEnabled=int:1", "IsDevToolsShowingInternal=int:1" });
+            string target = null;
+            var output = run.Run(ToMenu, "click GUIDED SCENARIO", "frames 30", "screen", Read(3), "click Event Handler", "frames 3", "screen",
+                While(o => !Message(o, "Members"), 12, "click NEXT", "frames 3"), "click Flag", "frames 3", "screen", Read(2),
+                "click END TURN", "frames 60", "screen", "click OK", "frames 5", "screen", Read(2),
+                // The spouse dragged from the family tree onto the quickbar's contrast slot, then the player's panel: her opinion.
+                "click icon_family", "frames 3", "click FAMILY TREE", "frames 40", "drag \"Character Card (Ada)/Event Handler\" \"Quickbar/Slot (1)/Background Test\"",
+                "frames 3", "click BACK", "frames 3", "click Event Handler", "frames 3", "screen",
+                // A complaint at the turn's end, the judgment at the next.
+                "click END TURN", "frames 60", "screen", Read(2), "key Return", "frames 5", "click END TURN", "frames 60", "screen",
+                While(o => !Message(o, "A crime"), 5, "key Return", "frames 5"), First("justice for"), "frames 5", "screen",
+                While(o => !Message(o, "The council"), 8, "click NEXT", "frames 3"), While(o => !Last(o).Contains("Who will take the seat?"), 5, "key Return", "frames 5"),
+                First("Who will take the seat?"), "frames 5", "screen", Read(2),
+                // The heir's match at the turn's end; the crime charged once the marriage lessons end.
+                "click END TURN", "frames 60", "screen", While(o => !Message(o, "Finding a partner"), 5, "key Return", "frames 5"),
+                First("A match is sought for"), "frames 5", "screen", Read(3), "key Return", "frames 5", "screen",
+                // The war: the target's panel, the attack from the actions, a vassal and others asked, mercenaries, the battle.
+                (Func<string, string>)(o => "click " + (target = Regex.Match(Last(o), @"Compare your power near (\w+)").Groups[1].Value) + " Region/Star"), "frames 5", "screen",
+                Read(1), "click ACTIONS#2", "frames 3", "screen", Act("Attack..."), "frames 5", "screen",
+                (Func<string, string>)(o => "click " + target + " Region/Star"), "frames 5", "screen", First("Who will command the fleet?"), "frames 10", "screen",
+                While(o => Last(o).Contains("Text: Ask to join\n"), 8, "click Ask to join", "frames 130"),
+                "click $50: 7.0", "frames 5", "click LAUNCH", "frames 200", "screen",
+                While(o => Last(o).Contains("Text: Attacker Tactics\n"), 10, (Func<string, string>)Tactic, (Func<string, string>)(o => Tactic(o) == "" ? "" : "frames 700"), "click OK", "frames 200"),
+                While(o => !Message(o, "A new ruler"), 5, "key Return", "frames 5"), First("Who will rule it?"), "frames 10", "screen",
+                // Claims: at the next turn the war goes on; its attack opens the war actions, the visitor comes once they are read.
+                While(o => Last(o).Contains("Text: OK\n") || Last(o).Contains("Text: Recent Events\n"), 4, "key Return", "frames 5"),
+                "click END TURN", "frames 60", "key Return", "frames 5", "key Return", "frames 5", "click ACTIONS#2", "frames 3", "screen", Act("Attack..."), "frames 5", "screen",
+                ChooseSystem, While(o => !Message(o, "Active assignments"), 8, "click NEXT", "frames 3"), Read(1), ChooseCommander, "frames 10", "click RETREAT", "frames 30", "screen",
+                While(o => !Message(o, "Have fun"), 40, (Func<string, string>)PlayOn, (Func<string, string>)(o => PlayOn(o) == "click END TURN" ? "frames 60" : "frames 5")),
+                Read(1),
+                // Ten turns: the messages that follow the tutorial read and closed, then the turns ended; the stats from the menu's console.
+                While(o => !Last(o).Contains("Date: Late 2504"), 40, (Func<string, string>)(o => PlayOn(o) == "key Return" && Last(o).Contains("Text: OK\n") ? "click OK" : PlayOn(o)),
+                    (Func<string, string>)(o => PlayOn(o) == "click END TURN" ? "frames 60" : "frames 5")),
+                "key Escape", "frames 2", "key BackQuote", "frames 2", "click Dump Global Stats", "frames 2");
+            var screens = Screens(output);
+            var shown = screens.Select(s => s.Split('\n').Last()).Where(l => l.StartsWith("Text: ")).Select(l => l[6..]).Where(Scenario.Contains).ToList();
+            var messages = shown.Where((t, i) => i == 0 || shown[i - 1] != t).ToList();
+            Assert.Equal(Scenario, messages.Take(messages.IndexOf("Have fun") + 1));
+            string Screen(string title) => screens.First(s => s.EndsWith("\nText: " + title));
+            Assert.DoesNotContain("END TURN", Screen("Welcome"));
             // Your character waits for the player to open the card; the panel's message names the player's character.
-            Shows(screens[1], "Your character", "This is you");
-            Assert.DoesNotContain("NEXT", screens[1]);
-            Shows(screens[2], "Your panel", "The panel of Tomas shows who you are");
-            Shows(screens[3], "Members");
-            Shows(screens[4], "Inheritance");
-            // The end-turn message opens the end turn; ending it raises the events message.
-            Shows(screens[5], "Ending the turn", "END TURN");
-            Shows(screens[6], "Events", "Date: Late 2500", "Recent Events");
-            // The turn's events seen (the recent events closed): reactions, then happiness and opinions follow.
-            Shows(screens[7], "Reactions", "What you do is felt by your house");
-            Shows(screens[8], "Opinions", "Characters think well or ill of each other");
+            Shows(Screen("Your character"), "This is you");
+            Assert.DoesNotContain("NEXT", Screen("Your character"));
+            Shows(Screen("Your panel"), "The panel of Tomas shows who you are");
+            // The end-turn message opens the end turn; ending it raises the events message. The spouse contrasted on the quickbar.
+            Shows(Screen("Ending the turn"), "END TURN");
+            Shows(Screen("Events"), "Date: Late 2500", "Recent Events");
+            Shows(Screen("Opinion of others"), "See what Ada thinks of you", "Text: Ada Member of Arden");
+            Shows(Screen("A crime"), "Judge the raid of Doran on " + target);
+            Shows(Screen("Finding a partner"), "A match is sought for Evan");
+            Shows(Screen("The battle"), "Battle at " + target);
+            Shows(Screen("A new ruler"), target + " is yours. Who will rule it?");
+            // The tutorial's end, and the ten-turn stat at turn 10.
+            Shows(output, "Steam stat TutorialEnd=True", "Steam stat TENTURNTUTORIALFINISHED=True");
         }
+
         [Fact]
         public void Job25_TheCodexListsItsTopicsOpensOneAndATooltipsTopic()
         {
