@@ -53,7 +53,8 @@ namespace UnityEngine.UI
             var (cMin, cSize) = Extent(content, axis);
             var (vMin, vSize) = Extent(View, axis);
             var moved = content.anchoredPosition;
-            moved[axis] += vMin - value * (cSize - vSize) - cMin;
+            // As Unity's, a content no larger than the view does not scroll: it sits where its pivot puts it.
+            moved[axis] += (cSize <= vSize ? vMin + (vSize - cSize) * content.pivot[axis] : vMin - value * (cSize - vSize)) - cMin;
             content.anchoredPosition = moved;
         }
 
