@@ -36,9 +36,9 @@ namespace Telmetra.StarDynasties.Engine
         /// <summary>True while the world is not moving, so the front-end may read and act.</summary>
         public bool IsStatic => !IsRunning || IsInPlayerTurn;
 
-        /// <summary>The player may save, or act, while the world waits, no action of the player waits for its star
-        /// system and no battle is being prepared or fought.</summary>
-        public bool CanSave() => IsStatic && actionAwaitingSystem == null && State.CombatBuildup.Current == null && State.CombatResolution.Current == null;
+        /// <summary>The player may save, or act, while the world waits, nothing waits in the player's queue (a save
+        /// does not keep it), no action of the player waits for its star system and no battle is being prepared or fought.</summary>
+        public bool CanSave() => IsStatic && !IsInStoryMode && actionAwaitingSystem == null && State.CombatBuildup.Current == null && State.CombatResolution.Current == null;
 
         public event EventHandler<PlayerTurnStartedEventArgs> PlayerTurnStarted;
 

@@ -124,7 +124,21 @@ namespace StarDynasties.Tests.Start
             Assert.DoesNotContain("SAVE GAME", screens[4]);
             Shows(screens[4], "END TURN");
             Shows(screens[5], "CHOOSE DYNASTY", "Last save:");
-            Assert.Single(Directory.GetFiles(Path.Combine(run.Folder, "Saves", "1.0"), "theValeConcord.sav"));
+            var saved = Path.Combine(run.Folder, "Saves", "1.0", "theValeConcord.sav");
+            Assert.True(File.Exists(saved));
+
+            // While a decision waits (the heir's match, sought every fourth turn) the game is not saved: the menu says so.
+            // Once it is answered, the game saves.
+            File.Delete(saved);
+            var refusedSaveWritten = true;
+            var turns = Enumerable.Repeat(new[] { "click END TURN", "frames 60", "key Return", "frames 3" }, 8).ToArray();
+            screens = Screens(run.Run(ToMenu, NewGame, turns, "screen", "key Escape", "frames 2", "click SAVE GAME", "frames 3", "screen",
+                (Func<string, string>)(_ => { refusedSaveWritten = File.Exists(saved); return "frames 1"; }),
+                "click OK", "frames 2", "click Not now", "frames 5", "key Escape", "frames 2", "click SAVE GAME", "frames 3"))[2..];
+            Shows(screens[0], "A match is sought for ", "Not now");
+            Shows(screens[1], "You can only save the game while being presented with the \"You consider your next action\" decision");
+            Assert.False(refusedSaveWritten);
+            Assert.True(File.Exists(saved));
 
             // Autosave by the options: every turn by default, never once "Never" is chosen.
             var autosave = Path.Combine(run.Folder, "Saves", "1.0", "theValeConcord_autosave.sav");
