@@ -206,7 +206,6 @@ namespace UnityEngine
                 for (var t = go.transform.parent; t != null; t = t.parent)
                     if (printed.TryGetValue(t.gameObject, out var d)) { depth = d + 1; break; }
                 printed[go] = depth;
-                if (text?.Length > 200) text = text[..200] + "...";
                 var focused = go.components.OfType<ITextInput>().Any(i => i.isFocused) ? " (focused)" : "";
                 output.WriteLine($"{new string(' ', 2 * depth)}{(clicks ? $"[{go.name}]" : go.name)}{(text != null ? ": " + text : "")}{focused}");
             }
