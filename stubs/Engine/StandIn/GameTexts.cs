@@ -204,7 +204,7 @@ namespace Telmetra.StarDynasties.Engine.StandIn
             ["DynamicTutorial.MapModes.Title"] = "Map modes",
             ["DynamicTutorial.MapModes.Body"] = "Map modes colour the galaxy by factions, leagues, houses and more.",
             ["DynamicTutorial.MiddleClicking.Title"] = "Middle click",
-            ["DynamicTutorial.MiddleClicking.Body"] = "Middle-click {Character} to compare them with others.",
+            ["DynamicTutorial.MiddleClicking.Body"] = "Middle-click {Character} to centre the map on where they are.",
             ["DynamicTutorial.Quickbar.Title"] = "Quickbar",
             ["DynamicTutorial.Quickbar.Body"] = "Keep {StarSystem} and others at hand on the quickbar.",
             ["HaveFunTutorial.Suggestions.Title"] = "Suggestions",

@@ -1,7 +1,7 @@
 // Stand-in for Unity's player: the typed commands (one a line) that drive a run, and the pointer events
 // they send, as Unity's EventSystem and StandaloneInputModule would:
-//   frames N | key NAME | click TEXT | rclick TEXT | hover TEXT | drag TEXT TO-TEXT | rdrag TEXT TO-TEXT | type TEXT | scroll N | screen | quit
-// (rdrag: a drag with the right button held).
+//   frames N | key NAME | click TEXT | rclick TEXT | mclick TEXT | hover TEXT | drag TEXT TO-TEXT | rdrag TEXT TO-TEXT | type TEXT | scroll N | screen | quit
+// (rclick, mclick: a click with the right or middle button; rdrag: a drag with the right button held).
 // (scroll N: the mouse wheel turns N notches where the pointer is, forward when N is positive: Unity's scroll
 // event goes to the nearest handler above what the pointer is over, and the wheel's axis is read as ever).
 // TEXT is the shown text (IShownText) or the name of an active object, the first found depth-first over the
@@ -63,6 +63,7 @@ namespace UnityEngine
                     break;
                 case "click": Click(arg, PointerEventData.InputButton.Left); break;
                 case "rclick": Click(arg, PointerEventData.InputButton.Right); break;
+                case "mclick": Click(arg, PointerEventData.InputButton.Middle); break;
                 case "hover":
                     var target = Find(arg) ?? throw new ArgumentException($"nothing shows '{arg}'");
                     RunFrame(() => MoveTo(target));
