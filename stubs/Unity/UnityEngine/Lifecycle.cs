@@ -19,6 +19,8 @@ namespace UnityEngine
             return methods[(type, message)] = m;
         }
 
+        internal static bool Handles(Component c, string message) => Find(c.GetType(), message) != null;
+
         internal static void Send(Component c, string message)
         {
             var m = Find(c.GetType(), message);

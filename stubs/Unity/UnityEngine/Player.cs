@@ -47,7 +47,7 @@ namespace UnityEngine
         {
             live.RemoveAll(e => e.mb.destroyed || e.at != e.mb.enabledAt);
             foreach (var (mb, at) in live.ToArray())
-                if (mb.started && mb.isActiveAndEnabled && mb.enabledAt == at) Lifecycle.Send(mb, message);
+                if (mb.started && mb.enabledAt == at && Lifecycle.Handles(mb, message) && mb.isActiveAndEnabled) Lifecycle.Send(mb, message);
         }
 
         /// <summary>Runs one frame; input (pointer events) is handled after Start, before Update.</summary>

@@ -273,8 +273,13 @@ namespace UnityEngine
         static List<GameObject> RaycastUI(PointerEventData data)
         {
             var hits = new List<RaycastResult>();
-            foreach (var r in Object.FindObjectsOfType<UI.GraphicRaycaster>().Where(r => r.isActiveAndEnabled).OrderByDescending(r => r.GetComponent<Canvas>().sortingOrder))
-                r.Raycast(data, hits);
+            Transform.knownPositions = new();
+            try
+            {
+                foreach (var r in Object.FindObjectsOfType<UI.GraphicRaycaster>().Where(r => r.isActiveAndEnabled).OrderByDescending(r => r.GetComponent<Canvas>().sortingOrder))
+                    r.Raycast(data, hits);
+            }
+            finally { Transform.knownPositions = null; }
             return hits.Select(h => h.gameObject).ToList();
         }
 

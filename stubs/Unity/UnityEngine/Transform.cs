@@ -23,9 +23,18 @@ namespace UnityEngine
         public Quaternion rotation { get; set; } = Quaternion.identity;
         internal Vector3 lossyScale => parentT == null ? scale : Vector3.Scale(parentT.lossyScale, scale);
 
+        /// <summary>While a raycast, which moves nothing, looks at every graphic: each transform's world position, worked out once.</summary>
+        internal static Dictionary<Transform, Vector3> knownPositions;
+
         public Vector3 position
         {
-            get => parentT == null ? localPosition : parentT.TransformPoint(localPosition);
+            get
+            {
+                if (knownPositions != null && knownPositions.TryGetValue(this, out var known)) return known;
+                var p = parentT == null ? localPosition : parentT.TransformPoint(localPosition);
+                if (knownPositions != null) knownPositions[this] = p;
+                return p;
+            }
             set => localPosition = parentT == null ? value : parentT.InverseTransformPoint(value);
         }
 
