@@ -151,24 +151,27 @@ namespace StarDynasties.Tests.InGame
                 "frames 3", "click BACK", "frames 3", "click Event Handler", "frames 3", "screen",
                 // A complaint at the turn's end, the judgment at the next.
                 "click END TURN", "frames 60", "screen", Read(2), "key Return", "frames 5", "click END TURN", "frames 60", "screen",
-                While(o => !Message(o, "A crime"), 5, "key Return", "frames 5"), First("justice for"), "frames 5", "screen",
+                While(o => !Message(o, "A crime"), 5, "key Return", "frames 5"), "click Mercy: stand by Doran", "frames 5", "screen",
                 While(o => !Message(o, "The council"), 8, "click NEXT", "frames 3"), While(o => !Last(o).Contains("Who will take the seat?"), 5, "key Return", "frames 5"),
                 First("Who will take the seat?"), "frames 5", "screen", Read(2),
                 // The heir's match at the turn's end; the crime charged once the marriage lessons end.
                 "click END TURN", "frames 60", "screen", While(o => !Message(o, "Finding a partner"), 5, "key Return", "frames 5"),
-                First("A match is sought for"), "frames 5", "screen", Read(3), "key Return", "frames 5", "screen",
+                "click Betroth to Mira", "frames 5", "screen", Read(3), "key Return", "frames 5", "screen",
                 // The war: the target's panel, the attack from the actions, a vassal and others asked, mercenaries, the battle.
                 (Func<string, string>)(o => "click " + (target = Regex.Match(Last(o), @"Compare your power near (\w+)").Groups[1].Value) + " Region/Star"), "frames 5", "screen",
                 Read(1), "click ACTIONS#2", "frames 3", "screen", Act("Attack..."), "frames 5", "screen",
-                (Func<string, string>)(o => "click " + target + " Region/Star"), "frames 5", "screen", First("Who will command the fleet?"), "frames 10", "screen",
+                (Func<string, string>)(o => "click " + target + " Region/Star"), "frames 5", "screen", "click Tomas", "frames 10", "screen",
                 While(o => Last(o).Contains("Text: Ask to join\n"), 8, "click Ask to join", "frames 130"),
                 "click $50: 7.0", "frames 5", "click LAUNCH", "frames 200", "screen",
                 While(o => Last(o).Contains("Text: Attacker Tactics\n"), 10, (Func<string, string>)Tactic, (Func<string, string>)(o => Tactic(o) == "" ? "" : "frames 700"), "click OK", "frames 200"),
                 While(o => !Message(o, "A new ruler"), 5, "key Return", "frames 5"), First("Who will rule it?"), "frames 10", "screen",
-                // Claims: at the next turn the war goes on; its attack opens the war actions, the visitor comes once they are read.
-                While(o => Last(o).Contains("Text: OK\n") || Last(o).Contains("Text: Recent Events\n"), 4, "key Return", "frames 5"),
-                "click END TURN", "frames 60", "key Return", "frames 5", "key Return", "frames 5", "click ACTIONS#2", "frames 3", "screen", Act("Attack..."), "frames 5", "screen",
-                ChooseSystem, While(o => !Message(o, "Active assignments"), 8, "click NEXT", "frames 3"), Read(1), While(o => !Regex.IsMatch(Last(o), @"command the fleet\?\n\[Button\]\n  Text: "), 5, "frames 10"), ChooseCommander, "frames 10", "click RETREAT", "frames 30", "screen",
+                // Claims: the war goes on; a second attack at once, on Dagar, opens the war actions and the visitor comes once they are
+                // read. It is launched with every vassal asked and fought to its end; the system won is granted to a vassal.
+                "click ACTIONS#2", "frames 3", "screen", Act("Attack..."), "frames 5", "click Dagar Region/Star", "frames 5", "screen",
+                While(o => !Message(o, "Active assignments"), 8, "click NEXT", "frames 3"), Read(1), While(o => !Regex.IsMatch(Last(o), @"command the fleet\?\n\[Button\]\n  Text: "), 5, "frames 10"), ChooseCommander, "frames 10", "screen",
+                While(o => Last(o).Contains("Text: Ask to join\n"), 8, "click Ask to join", "frames 130"), "click LAUNCH", "frames 200", "screen",
+                While(o => Last(o).Contains("Text: Attacker Tactics\n"), 10, (Func<string, string>)Tactic, (Func<string, string>)(o => Tactic(o) == "" ? "" : "frames 700"), "click OK", "frames 200"),
+                While(o => !Last(o).Contains("Who will rule it?"), 5, "key Return", "frames 5"), (Func<string, string>)(o => Regex.Matches(Last(o), @"Text: (Grant it to \w+)").LastOrDefault() is Match m ? "click " + m.Groups[1].Value : ""), "frames 10", "screen",
                 While(o => !Message(o, "Have fun"), 40, (Func<string, string>)PlayOn, (Func<string, string>)(o => PlayOn(o) == "click END TURN" ? "frames 60" : "frames 5")),
                 Read(1),
                 // Ten turns: the messages that follow the tutorial read and closed, then the turns ended; the stats from the menu's console.
@@ -193,6 +196,8 @@ namespace StarDynasties.Tests.InGame
             Shows(Screen("Finding a partner"), "A match is sought for Evan");
             Shows(Screen("The battle"), "Battle at " + target);
             Shows(Screen("A new ruler"), target + " is yours. Who will rule it?");
+            // The second attack won too: Dagar is granted to a vassal.
+            Assert.Matches(@"Text: Dagar is yours\. Who will rule it\?\n(.*\n)*?\[Button\]\n  Text: Grant it to ", output);
             // The tutorial's end, and the ten-turn stat at turn 10.
             Assert.Matches(@"\nTENTURNTUTORIALFINISHED,[\d-]+,1\n(.*\n)*TutorialEnd,[\d-]+,1\n", output[output.LastIndexOf("Global stats")..]);
         }
