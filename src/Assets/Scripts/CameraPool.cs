@@ -57,7 +57,9 @@ internal class CameraPool : ExtendedBehaviour
     {
         GameObject cameraObject = new GameObject("Pooled Camera", typeof(Camera));
         cameraObject.SetParent(gameObject);
-        return cameraObject.GetComponent<Camera>();
+        Camera camera = cameraObject.GetComponent<Camera>();
+        camera.clearFlags = CameraClearFlags.SolidColor;
+        return camera;
     }
 
     private static Color BackgroundColor(ViewExtensions.StarBackground background)

@@ -4,6 +4,8 @@ using System;
 
 namespace UnityEngine
 {
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
+
     public sealed partial class Camera : Behaviour
     {
         internal float fieldOfView = 60f;
@@ -11,6 +13,7 @@ namespace UnityEngine
         public int cullingMask { get; set; } = -1;
         public RenderTexture targetTexture { get; set; }
         public Color backgroundColor { get; set; }
+        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 
         int Width => targetTexture != null ? targetTexture.width : Screen.width;
         int Height => targetTexture != null ? targetTexture.height : Screen.height;
