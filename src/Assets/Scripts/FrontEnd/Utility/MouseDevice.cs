@@ -46,6 +46,7 @@ internal class MouseDevice : MonoBehaviour
 	}
 
 	public event EventHandler<MouseEventArgs> MouseDown;
+	public event EventHandler<MouseEventArgs> MouseUp;
 	public event EventHandler<MouseEventArgs> MouseMove;
 	public event EventHandler<MouseWheelEventArgs> MouseWheel;
 
@@ -120,9 +121,9 @@ internal class MouseDevice : MonoBehaviour
 				LeftButton = ButtonState.Released;
 				Log.Debug("Left Button Released");
 				// If any delegates are subscribed to the event...
-				if (MouseDown != null)
+				if (MouseUp != null)
 				{
-					MouseDown(this, new MouseEventArgs(this));
+					MouseUp(this, new MouseEventArgs(this));
 				}
 			}
 			if (Input.GetMouseButtonUp(1))
@@ -130,9 +131,9 @@ internal class MouseDevice : MonoBehaviour
 				RightButton = ButtonState.Released;
 				Log.Debug("Right Button Released");
 				// If any delegates are subscribed to the event...
-				if (MouseDown != null)
+				if (MouseUp != null)
 				{
-					MouseDown(this, new MouseEventArgs(this));
+					MouseUp(this, new MouseEventArgs(this));
 				}
 			}
 			if (Input.GetMouseButtonUp(2))
@@ -140,9 +141,9 @@ internal class MouseDevice : MonoBehaviour
 				MiddleButton = ButtonState.Released;
 				Log.Debug("Middle Button Released");
 				// If any delegates are subscribed to the event...
-				if (MouseDown != null)
+				if (MouseUp != null)
 				{
-					MouseDown(this, new MouseEventArgs(this));
+					MouseUp(this, new MouseEventArgs(this));
 				}
 			}
 
