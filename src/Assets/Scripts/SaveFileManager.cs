@@ -57,6 +57,19 @@ public class SaveFileManager
 
     private void Save(Game game, string filename)
     {
+        foreach (SavedGameSummary old in FilenameMap.Where(p => p.Value == filename).Select(p => p.Key).ToList())
+        {
+            FilenameMap.Remove(old);
+            List<SavedGameSummary> oldList;
+            if (SaveFileDictionary.TryGetValue(old.ID, out oldList))
+            {
+                oldList.Remove(old);
+                if (oldList.Count == 0)
+                {
+                    SaveFileDictionary.Remove(old.ID);
+                }
+            }
+        }
         game.Save(filename);
         AddToDictionary(filename);
     }
