@@ -117,6 +117,7 @@ internal class StarDecoratorController : MapUpdateLinkedBehaviour
         if (hasMapModeText)
         {
             CanvasGroup.alpha = 1;
+            CanvasGroup.blocksRaycasts = true;
         }
         else
         {
@@ -175,6 +176,7 @@ internal class StarDecoratorController : MapUpdateLinkedBehaviour
         gameObject.SetActive(isVisible);
         if (isVisible)
         {
+            BackgroundPanelGameObject.SetActive(true);
             TextMesh.alignment = TextAlignmentOptions.Center;
             if (StarSystem.IsCapitalSystem && StarSystem.Faction.IsVisible)
             {
