@@ -16,7 +16,7 @@ internal class ExternalToggleController : ControlController<IToggleSubController
 		set
 		{
 			base.Rect = value;
-			UIFactory.SetPositionInFixedParent(ToggleController.gameObject, value.ToRect());
+			UIFactory.SetPositionInFixedParent(ToggleController.gameObject, new Rect(0, 0, value.Width, value.Height));
 		}
 	}
 
