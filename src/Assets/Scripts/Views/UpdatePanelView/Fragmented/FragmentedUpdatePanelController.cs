@@ -179,7 +179,7 @@ internal class FragmentedUpdatePanelController : ExtendedBehaviour, IUpdateBoxCo
 						}
 					}
 
-					for (int i = 0; i < allLocationList.Count; i++)
+					for (int i = 0; i < allLocationList.Count && i < CardHolderList.Count; i++)
 					{
 						charactersInLocationList.Clear();
 						for (int j = 0; j < update.RelatedCharacterViewList.Count; j++)
