@@ -75,7 +75,7 @@ internal class RevisedCardOnMapController : ExtendedBehaviour
 				Width, EffectsHeight));
 			UIFactory.AddGeneralBackground(EffectControlContainer);
 
-			EffectControl = UIFactory.CreateWithComponent<CombinedOutcomeStatusEventControl>("Effects", gameObject);
+			EffectControl = UIFactory.CreateWithComponent<CombinedOutcomeStatusEventControl>("Effects", EffectControlContainer);
 			UIFactory.SetCustomStretch(EffectControl.gameObject, 0, 0, 1, 1);
 		}
 
