@@ -21,13 +21,13 @@ public class ScalingGridLayoutGroup : GridLayoutGroup
 
 		if (constraint == Constraint.FixedColumnCount)
 		{
-			float cellWidth = (rectTransform.rect.width - padding.horizontal * 2 - spacing.x) / constraintCount;
+			float cellWidth = (rectTransform.rect.width - padding.horizontal - spacing.x * (constraintCount - 1)) / constraintCount;
 			float cellHeight = cellWidth / this.AspectRatio;
 			cellSize = new Vector2(cellWidth, cellHeight);
 		}
 		else if (constraint == Constraint.FixedRowCount)
 		{
-			float cellHeight = (rectTransform.rect.height - padding.vertical * 2 - spacing.y) / constraintCount;
+			float cellHeight = (rectTransform.rect.height - padding.vertical - spacing.y * (constraintCount - 1)) / constraintCount;
 			float cellWidth = cellHeight * this.AspectRatio;
 			cellSize = new Vector2(cellWidth, cellHeight);
 		}
