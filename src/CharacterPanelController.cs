@@ -123,7 +123,7 @@ internal class CharacterPanelController : FixedEntityPanel
         SubPanelButtonListView.SetEntityView(Character);
         CharacterSummary.ShowApprovalBars = ((character == null || !character.IsPlayerCharacter) && (contrastCharacter == null || !contrastCharacter.IsPlayerCharacter));
         CharacterSummary.SetCharacter(Character, isLeft);
-        name = "Character Panel (" + character.GetName(true) + ")";
+        name = "Character Panel (" + character?.GetName(true) + ")";
         UpdateContents();
     }
 
