@@ -212,6 +212,12 @@ internal class TabbedCharacterPanelController : FixedEntityPanel
         // Update contextual actions
         ContextualActions.InitializeContextualActionsControl(GameManager, Character);
 
+        if (Character == null)
+        {
+            UpdateContents();
+            return;
+        }
+
         // Update sub panels
         if (Character.IsAlive && Character.AgeInYears >= 4)
             EntitySubPanelTabController.SetEntityView(Character, "Emotion", EmotionPanel);
