@@ -1,4 +1,4 @@
-// Stand-in for Unity (UnityEngine.Profiling): memory figures from the .NET garbage collector, and named samplers.
+// Stand-in for Unity (UnityEngine.Profiling): memory figures from the .NET garbage collector, and named samplers (nothing records them).
 using System;
 
 namespace UnityEngine.Profiling
@@ -20,5 +20,8 @@ namespace UnityEngine.Profiling
     public sealed partial class CustomSampler : Sampler
     {
         public static CustomSampler Create(string name) => new() { name = name };
+
+        public void Begin() { }
+        public void End() { }
     }
 }

@@ -105,7 +105,21 @@ namespace Assets.Scripts.Profiling
 				sampler = GetSampler(samplerName);
 			}
 
-			action();
+			if (sampler != null)
+			{
+				sampler.Begin();
+			}
+			try
+			{
+				action();
+			}
+			finally
+			{
+				if (sampler != null)
+				{
+					sampler.End();
+				}
+			}
 		}
 
 		private CustomSampler GetSampler(string name)
