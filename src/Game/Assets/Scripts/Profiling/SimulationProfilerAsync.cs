@@ -55,6 +55,7 @@ namespace Assets.Scripts.Profiling
 			}
 			if (GUI.Button(new Rect(10, 70, 100, 25), "Back to Menu"))
 			{
+				StopGame();
 				gameObject.SetActive(false);
 			}
 			if (GUI.Button(new Rect(10, 100, 100, 25), "GC Collect"))
