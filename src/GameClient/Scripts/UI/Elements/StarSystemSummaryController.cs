@@ -141,6 +141,7 @@ StatesBarControl.Set(StarSystem);
                     League.SetLeague(StarSystem.League);
                     Faction.SetFaction(StarSystem.Faction);
                     House.SetHouse(StarSystem.RulingHouse);
+                    StarSystemLabel.SetStarSystem(StarSystem);
                 }
                 else
                 {
