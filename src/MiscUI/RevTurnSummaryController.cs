@@ -182,7 +182,7 @@ internal class LargeUpdateRowController : PooledBehaviour
         SummaryText.InitializeTextRenderer(GameManager, TextType.Paragraph, TextAlignmentOptions.TopLeft,
             Update.Summary, TextLinkMode.Active, null);
         SummaryText.margin = new Vector4(4f, 4f, 4f, 4f); // Padding for text
-        for (var i = 1; i < charList.Count; i++)
+        for (var i = 1; i < charList.Count && i <= CardList.Count; i++)
         {
             CardList[i - 1].gameObject.SetActive(true);
             CardList[i - 1].InitializeReactionCharacterCardController(GameManager, true, true, true, false);
