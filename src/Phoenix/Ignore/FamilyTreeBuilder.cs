@@ -15,6 +15,8 @@ namespace Telmetra.StarDynasties.FrontEnd.FamilyTree
 
         private object LockObj = new object();
 
+        private readonly object GenerateLock = new object();
+
         #region Public API
 
         public Graph AsyncFamilyTree { get; private set; }
@@ -33,7 +35,11 @@ namespace Telmetra.StarDynasties.FrontEnd.FamilyTree
             {
                 try
                 {
-                    var newGraph = GetFamilyTree(character, maxKinDistance);
+                    Graph newGraph;
+                    lock(GenerateLock)
+                    {
+                        newGraph = GetFamilyTree(character, maxKinDistance);
+                    }
 
                     lock(LockObj)
                     {
