@@ -233,7 +233,10 @@ internal class QuickbarController : ExtendedBehaviour
         {
             if (SlotList[i].Entity == null)
             {
-                SlotList[i].SetEntity(entity);
+                if (i == 0)
+                    Contrast((CharacterView)entity);
+                else
+                    SlotList[i].SetEntity(entity);
                 break;
             }
         }
