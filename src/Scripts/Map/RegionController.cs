@@ -64,6 +64,7 @@ internal class RegionController : MapUpdateLinkedBehaviour, IHoveredEntityChange
     private List<VectorLine> VectorLineList;
     private List<RegionBorderType> BorderTypeList;
     private MeshRenderer MeshRenderer;
+    private Mesh RegionFillMesh;
 
     private readonly List<Vector3> Vector3List = new List<Vector3>(512);
     private readonly List<Vector2> Vector2List = new List<Vector2>(512);
@@ -384,7 +385,12 @@ internal class RegionController : MapUpdateLinkedBehaviour, IHoveredEntityChange
                 }
             }
 
+            if (RegionFillMesh != null)
+            {
+                Destroy(RegionFillMesh);
+            }
             Mesh mesh = new Mesh();
+            RegionFillMesh = mesh;
             mesh.SetVertices(Vector3List);
             mesh.SetTriangles(TriangleList, 0);
             mesh.SetUVs(0, Vector2List);
