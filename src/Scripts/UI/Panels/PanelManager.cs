@@ -150,7 +150,7 @@ internal class PanelManager : GalaxyUpdateLinkedBehaviour
             return;
         }
 
-        Destroy(panelController);
+        Destroy(((Component)panelController).gameObject);
     }
 
     public void SetBasePanel(bool onLeftSide, ExtendedBehaviour panelController)
