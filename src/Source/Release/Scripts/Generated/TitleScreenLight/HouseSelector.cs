@@ -169,7 +169,7 @@ internal class HouseSelector : ExtendedBehaviour
         Config = new HouseConfig();
 
         Config.HouseColorID = Random.Next(PortraitSelector.HouseColorList.Count);
-        Config.EmblemID = Random.Next(PortraitSelector.HouseColorList.Count);
+        Config.EmblemID = Random.Next(HouseFlag.EmblemIDList.Count);
         Config.Flag = new HouseFlag(PortraitSelector.HouseColorList[Config.HouseColorID], Config.EmblemID);
         HouseEmblem.Set(Config);
         
