@@ -81,7 +81,7 @@ internal class IconGroupRowControl : PooledBehaviour
 			this.ControlList[i].SetMaxSpacing(num2 * size.y);
 			num3 = this.GetGroupWidth(this.IconGroupList[i], num2) * size.y;
 			UIFactory.SetPositionInFixedParent(this.ControlList[i].gameObject, new Rect(num4, 0f, num3, size.y));
-			num4 += num3 + (1f - num) * size.y;
+			num4 += num3 - (1f - num) * size.y;
 		}
 	}
 
