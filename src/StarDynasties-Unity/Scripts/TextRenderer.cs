@@ -197,6 +197,7 @@ internal class TextRenderer : TextMeshProUGUI
             rendered += "</link>";
         }
         text = rendered;
+        ForceMeshUpdate();
         if (FitToContent)
         {
             ContainerLayoutElement.preferredHeight = Math.Max(GetPreferredValues(rectTransform.rect.width, 0f).y, FontConfigMap[TextType].MinimumPixelHeight);

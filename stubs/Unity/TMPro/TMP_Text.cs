@@ -142,6 +142,9 @@ namespace TMPro
 
         static readonly Regex Tag = new("<[^<>]+>"), LinkTag = new("^<link(?:=\"?([^\">]*)\"?)?>$");
 
+        /// <summary>TextMesh Pro rebuilds its text info here; this one reads it from the text each time, so it has nothing to do.</summary>
+        public void ForceMeshUpdate() { }
+
         /// <summary>The links of the shown text (as TextMesh Pro parses link tags): each with its id and the characters of its text.</summary>
         public TMP_TextInfo textInfo
         {
