@@ -40,14 +40,14 @@ internal class LeagueSummaryController : GalaxyUpdateLinkedBehaviour
 
         GameObject coreDataContainer = UIFactory.CreateEmpty("Core Data", characterCardAndCoreDataContainer);
         UIFactory.AddLayoutGroup<VerticalLayoutGroup>(coreDataContainer, null, TextAnchor.UpperLeft, true, true, true, true, 2);
-        UIFactory.AddLayoutElement(coreDataContainer, 0, 0, 138*10);
+        UIFactory.AddLayoutElement(coreDataContainer, 0, 0, 138);
         LeagueLabel = UIFactory.CreateWithComponent<LeagueLabel>(coreDataContainer);
         Faction = UIFactory.CreateWithComponent<FactionLabel>(coreDataContainer);
         House = UIFactory.CreateWithComponent<HouseLabel>(coreDataContainer);
         StarSystem = UIFactory.CreateWithComponent<StarSystemLabel>(coreDataContainer);
 
         Card = MainManager.GlobalObjectPool.Get<CharacterCardController>(characterCardAndCoreDataContainer);
-        Card.LayoutElement.SetConcise(minWidth: 176*10);
+        Card.LayoutElement.SetConcise(minWidth: 176);
 
         var stateContainer = UIFactory.CreateEmpty("Entity State Bar Container", gameObject);
         stateContainer.AddComponent<LayoutElement>().SetConcise(preferredHeight: 40);
