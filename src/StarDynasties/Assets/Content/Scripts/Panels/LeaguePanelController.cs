@@ -136,8 +136,10 @@ internal class LeaguePanelController : FixedEntityPanel
 
         Heir.SetCharacter(League.Heir, League.CurrentArchon);
         if (League.Heir != null) HeirName.SetText(League.Heir.GetName());
+        else HeirName.SetText(string.Empty);
         LegalArchon.SetCharacter(League.LegalArchon, League.CurrentArchon);
         if (League.LegalArchon != null) LegalArchonName.SetText(League.LegalArchon.GetName());
+        else LegalArchonName.SetText(string.Empty);
         if (League.ActingArchon == null)
         {
             LegalArchonReplacementControl.SetActive(true);
