@@ -120,6 +120,8 @@ internal class StrategyPanelController : GalaxyUpdateLinkedBehaviour
 
     private void AllActionsButton_Clicked(object sender, UnityEngine.EventSystems.PointerEventData eventData)
     {
+        if (ActionsPanel == null) ActionsPanel = UIFactory.CreateWithComponent<ActionsPanelController>(gameObject);
+        ActionsPanel.gameObject.SetActive(true);
         ActionsPanel.InitializeActionsPanelController(GameManager);
         AllActionsButton.SetStatus(false);
     }
