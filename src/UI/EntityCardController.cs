@@ -57,6 +57,7 @@ internal class EntityCardController : GalaxyUpdateLinkedBehaviour
 		if (CharacterCard != null)
 		{
 			CharacterCard.PortraitClicked -= this.CharacterCard_PortraitClicked;
+            CharacterCard.DragHandler.DraggedAway -= DragHandler_DraggedAway;
             MainManager.GlobalObjectPool.Release(CharacterCard);
         }
 		if (DomainCard != null)
@@ -219,7 +220,7 @@ internal class EntityCardController : GalaxyUpdateLinkedBehaviour
         {
             DomainCard = UIFactory.CreateWithComponent<DomainCardController>(gameObject);
             DomainCard.gameObject.SetCustomStretch(0f, 0f, 1f, 1f);
-            DomainCard.InitializeDomainCardController(GameManager, IsTooltipped, IsClickable);
+            DomainCard.InitializeDomainCardController(GameManager, IsClickable, IsTooltipped);
             DomainCard.CardClicked += DomainCard_CardClicked;
             DomainCard.DragHandler.DraggedAway += DragHandler_DraggedAway;
         }
@@ -233,7 +234,7 @@ internal class EntityCardController : GalaxyUpdateLinkedBehaviour
         if (StarSystemCard == null)
         {
             StarSystemCard = UIFactory.CreateWithComponent<StarSystemCardController>(gameObject);
-            StarSystemCard.InitializeStarSystemCardController(GameManager, IsTooltipped, IsClickable);
+            StarSystemCard.InitializeStarSystemCardController(GameManager, IsClickable, IsTooltipped);
             StarSystemCard.gameObject.SetCustomStretch(0f, 0f, 1f, 1f);
 
             StarSystemCard.CardClicked += StarSystemCard_CardClicked;
@@ -249,7 +250,7 @@ internal class EntityCardController : GalaxyUpdateLinkedBehaviour
         if (DeadFactionCard == null)
         {
             DeadFactionCard = UIFactory.CreateWithComponent<DeadFactionCardController>(gameObject);
-            DeadFactionCard.InitializeDeadFactionCardController(GameManager, IsTooltipped, IsClickable);
+            DeadFactionCard.InitializeDeadFactionCardController(GameManager, IsClickable, IsTooltipped);
             DeadFactionCard.gameObject.SetCustomStretch(0f, 0f, 1f, 1f);
             DeadFactionCard.CardClicked += DeadFactionCard_CardClicked;
         }
