@@ -28,7 +28,7 @@ internal class ExternalCharacterRibbonController : ControlController<ICharacterR
         set
         {
             base.Rect = value;
-            CharacterRibbon.gameObject.SetPositionInFixedParent(value.ToRect());
+            CharacterRibbon.gameObject.SetPositionInFixedParent(new Rect(0.0f, 0.0f, value.Width, value.Height));
         }
     }
 
