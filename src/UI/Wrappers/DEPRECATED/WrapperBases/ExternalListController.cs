@@ -24,7 +24,7 @@ internal class ExternalListController : ControlController<IListSubController>, I
         set
         {
             base.Rect = value;
-            ListView.gameObject.SetPositionInFixedParent(value.ToRect());
+            ListView.gameObject.SetPositionInFixedParent(new Rect(0.0f, 0.0f, value.Width, value.Height));
         }
     }
 
