@@ -79,6 +79,10 @@ internal class ActionListController : ExtendedBehaviour, IListViewController
             node.GroupName = node.ChildList[0].GroupName;
             node.Action = node.ChildList[0].Action;
             node.ChildList = node.ChildList[0].ChildList;
+            foreach (ActionTreeNode grandChildNode in node.ChildList)
+            {
+                grandChildNode.Parent = node;
+            }
         }
 
         foreach (ActionTreeNode childNode in node.ChildList)
