@@ -139,6 +139,7 @@ internal class HouseSummaryController : GalaxyUpdateLinkedBehaviour
             StarSystem.SetStarSystem(null);
             Faction.SetFaction(null);
             HouseLabel.SetHouse(null, LazyText.Get("Unknown size"));
+            StatesBarControl.parentGameObject.SetActive(value: false);
         }
 
         ((TMP_Text)Name).SetText(House.GetName(false));
