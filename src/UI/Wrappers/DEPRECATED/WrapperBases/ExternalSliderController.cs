@@ -24,7 +24,7 @@ internal class ExternalSliderController : ControlController<ISliderSubController
         set
         {
             base.Rect = value;
-            SliderController.gameObject.SetPositionInFixedParent(value.ToRect());
+            SliderController.gameObject.SetPositionInFixedParent(new Rect(0.0f, 0.0f, value.Width, value.Height));
         }
     }
 
