@@ -414,6 +414,10 @@ internal class RevisedActionListController :
             node.GroupName = node.ChildList[0].GroupName;
             node.Action = node.ChildList[0].Action;
             node.ChildList = node.ChildList[0].ChildList;
+            foreach (ActionTreeNode grandChild in node.ChildList)
+            {
+                grandChild.Parent = node;
+            }
         }
 
         foreach (ActionTreeNode child in node.ChildList)
