@@ -110,9 +110,9 @@ internal class CharacterDetailsSubPanel : ExternalSubPanelController, TabbedSubP
     public override void SetEntity(EntityView entity)
     {
         base.SetEntity(entity);
-        float num = 420.25f;
+        float mainPanelHeight = 420.25f;
         Character = entity as CharacterView;
-        OpinionTitleRect = new Rect(0f, num - 24f - 10f, MainPanelSize.x, 24f);
+        OpinionTitleRect = new Rect(0f, mainPanelHeight - 24f - 10f, MainPanelSize.x, 24f);
         UIFactory.SetPositionInFixedParent(OpinionTitle.ContainerObject, OpinionTitleRect);
         UIFactory.SetPositionInFixedParent(OpinionScore.ContainerObject, new Rect(OpinionTitleRect.xMax - 64f, OpinionTitleRect.yMin, 64f, OpinionTitleRect.height));
         UpdateOpinion(true);
@@ -128,7 +128,7 @@ internal class CharacterDetailsSubPanel : ExternalSubPanelController, TabbedSubP
         HappinessScore.SetText(LazyText.Get("<cv>").Append(Convert.ToInt32(Math.Round(Character.Happiness * 100f))).Append("</cv>"));
         AddReplaceBreakdownSubpanel(ref HappinessPanel, Character.GetEmotionHierarchy().ToList(), 4);
         UIFactory.SetPositionFromBottomRight(HappinessPanel, 0f, rect2.yMin - 105f);
-        MainPanel.GetComponent<LayoutElement>().preferredHeight = num;
+        MainPanel.GetComponent<LayoutElement>().preferredHeight = mainPanelHeight;
     }
 
     private void UpdateOpinion(bool forceUpdate = false)

@@ -197,12 +197,12 @@ internal class CharacterPanelController : FixedEntityPanel
     {
         Vector2 vector = new Vector2(320f, (showGeneralOpinion ? CharacterSummarySize : CharacterSummary_NoOpinionSize).y + (showTraitsStates ? 0f : -40f) + (showSkills ? (SkillsLabelSize.y + SkillsBarSize.y) : 0f) + (showAreas ? AreasFeelingsSectionSize.y : 0f));
         UIFactory.SetSize(gameObject, vector);
-        float num = 0f;
+        float y = 0f;
         if (showAreas)
         {
-            UIFactory.SetPositionInFixedParent(AreasFeelingsSection, new Rect(0f, num, AreasFeelingsSectionSize.x, AreasFeelingsSectionSize.y));
-            num += AreasFeelingsSectionSize.y;
+            UIFactory.SetPositionInFixedParent(AreasFeelingsSection, new Rect(0f, y, AreasFeelingsSectionSize.x, AreasFeelingsSectionSize.y));
+            y += AreasFeelingsSectionSize.y;
         }
-        UIFactory.SetPositionInFixedParent(CharacterSummary.gameObject, new Rect(0f, num, CharacterSummarySize.x, CharacterSummarySize.y));
+        UIFactory.SetPositionInFixedParent(CharacterSummary.gameObject, new Rect(0f, y, CharacterSummarySize.x, CharacterSummarySize.y));
     }
 }

@@ -230,8 +230,8 @@ internal class RevisedActionListController :
 
         private Rect SetBackground(Vector2 cellSize)
         {
-            float num = cellSize.x - ButtonSize.x - Spacing.x - CostTextSize.x - (this.ActionNode.Indent ? 16f : 0f);
-            Rect rect = new Rect(this.ActionNode.Indent ? 16f : 0f, 0, num, CellHeight);
+            float width = cellSize.x - ButtonSize.x - Spacing.x - CostTextSize.x - (this.ActionNode.Indent ? 16f : 0f);
+            Rect rect = new Rect(this.ActionNode.Indent ? 16f : 0f, 0, width, CellHeight);
             UIFactory.SetPositionInFixedParent(this.Background.gameObject, rect);
 
             this.Background.color = ColorLibrary.TextBox.ToColor();

@@ -203,9 +203,9 @@ internal class CodexWindowController : TopLevelWindowController, IListViewContro
 			if (Parameters.IsKeyPresentWithValue(key))
 			{
 				this.Image.sprite = MainManager.ResourceManager.GetImage(Parameters.GetString(key));
-				float num = Math.Min(610f, this.Image.sprite.rect.width);
-				float preferredHeight = this.Image.sprite.rect.height * (num / this.Image.sprite.rect.width);
-				this.ImageLayoutElement.SetConcise(num, preferredHeight, num, preferredHeight, num, preferredHeight);
+				float preferredWidth = Math.Min(610f, this.Image.sprite.rect.width);
+				float preferredHeight = this.Image.sprite.rect.height * (preferredWidth / this.Image.sprite.rect.width);
+				this.ImageLayoutElement.SetConcise(preferredWidth, preferredHeight, preferredWidth, preferredHeight, preferredWidth, preferredHeight);
 			}
 			else
 			{

@@ -330,9 +330,9 @@ internal class DevelopmentHelper : ExtendedBehaviour
 		GUI.Box(new Rect(x, y, PanelWidth, height), string.Empty, this.SolidBoxStyle);
 
 		List<string> tabs = new List<string>();
-		for (int num = 0; num < 8; ++num)
+		for (int i = 0; i < 8; ++i)
 		{
-			tabs.Add(num.ToString());
+			tabs.Add(i.ToString());
 		}
 
 		GUI.backgroundColor = EntityPanelTabBackgroundColor;

@@ -77,8 +77,8 @@ internal class UpdateContextPanelController : ExtendedBehaviour, IListViewContro
 			{
 				HighlightImage.color = NonHighlightColor;
 			}
-			float num = (float)rowData.Indentation * 16f;
-			UIFactory.SetPositionInFixedParent(TitleText.ContainerObject, new Rect(num + 4f, 0f, Size.x - num - 4f - 2f, Size.y));
+			float indent = rowData.Indentation * 16f;
+			UIFactory.SetPositionInFixedParent(TitleText.ContainerObject, new Rect(indent + 4f, 0f, Size.x - indent - 4f - 2f, Size.y));
 			TitleText.InitializeTextRenderer(gameManager, TextType.Normal, TMPro.TextAlignmentOptions.TopLeft, rowData.Update.Summary, TextLinkMode.Active, null, null, true);
 			TitleText.margin = new Vector4(4f, 4f, 4f, 4f);
 		}

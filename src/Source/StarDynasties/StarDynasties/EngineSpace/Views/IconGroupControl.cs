@@ -82,24 +82,24 @@ internal class IconGroupControl : PooledBehaviour
 
 	private void UpdateLayout()
 	{
-		int num = 0;
+		int numIcons = 0;
 		for (int i = 0; i < this.IconImageList.Count; i++)
 		{
 			if (!this.IconImageList[i].gameObject.activeSelf)
 			{
 				break;
 			}
-			num++;
+			numIcons++;
 		}
 		Vector2 size = this.RectTransform.rect.size;
 		if (this.MaxIconSpacing == float.MaxValue)
 		{
 			this.MaxIconSpacing = size.y / 2f;
 		}
-		float num2 = (num <= 1) ? size.x : Math.Min(this.MaxIconSpacing, (size.x - size.y) / (float)(num - 1));
+		float spacing = (numIcons <= 1) ? size.x : Math.Min(this.MaxIconSpacing, (size.x - size.y) / (numIcons - 1));
 		for (int j = 0; j < this.IconImageList.Count; j++)
 		{
-			UIFactory.SetPositionInFixedParent(this.IconImageList[j].gameObject, new Rect((float)j * num2, 0f, size.y, size.y));
+			UIFactory.SetPositionInFixedParent(this.IconImageList[j].gameObject, new Rect(j * spacing, 0f, size.y, size.y));
 		}
 	}
 }

@@ -66,37 +66,37 @@ internal class IconGroupRowControl : PooledBehaviour
 	private void UpdateLayout()
 	{
 		Vector2 size = this.RectTransform.rect.size;
-		float num = 1f;
-		float num2 = 0.5f;
-		float num3 = this.GetWidth(num, num2) * size.y;
-		while (num3 > size.x && num >= 0f)
+		float outerSpacing = 1f;
+		float innerSpacing = 0.5f;
+		float width = this.GetWidth(outerSpacing, innerSpacing) * size.y;
+		while (width > size.x && outerSpacing >= 0f)
 		{
-			num -= 0.0625f;
-			num2 -= 0.03125f;
-			num3 = this.GetWidth(num, num2) * size.y;
+			outerSpacing -= 0.0625f;
+			innerSpacing -= 0.03125f;
+			width = this.GetWidth(outerSpacing, innerSpacing) * size.y;
 		}
-		float num4 = 0f;
+		float x = 0f;
 		for (int i = 0; i < this.IconGroupList.Count; i++)
 		{
-			this.ControlList[i].SetMaxSpacing(num2 * size.y);
-			num3 = this.GetGroupWidth(this.IconGroupList[i], num2) * size.y;
-			UIFactory.SetPositionInFixedParent(this.ControlList[i].gameObject, new Rect(num4, 0f, num3, size.y));
-			num4 += num3 - (1f - num) * size.y;
+			this.ControlList[i].SetMaxSpacing(innerSpacing * size.y);
+			width = this.GetGroupWidth(this.IconGroupList[i], innerSpacing) * size.y;
+			UIFactory.SetPositionInFixedParent(this.ControlList[i].gameObject, new Rect(x, 0f, width, size.y));
+			x += width - (1f - outerSpacing) * size.y;
 		}
 	}
 
 	private float GetWidth(float maxOuterSpacing = 1f, float maxInnerSpacing = 0.5f)
 	{
-		float num = 0f;
+		float width = 0f;
 		for (int i = 0; i < this.IconGroupList.Count; i++)
 		{
-			num += this.GetGroupWidth(this.IconGroupList[i], maxInnerSpacing);
+			width += this.GetGroupWidth(this.IconGroupList[i], maxInnerSpacing);
 			if (i > 0)
 			{
-				num -= 1f - maxOuterSpacing;
+				width -= 1f - maxOuterSpacing;
 			}
 		}
-		return num;
+		return width;
 	}
 
 	private float GetGroupWidth(IconGroup group, float spacing)
