@@ -42,23 +42,23 @@ internal partial class TutorialDisplayManager : ExtendedBehaviour
 
         private void UpdatePointList()
         {
-            Vector2 val = (Vector2)MainManager.MainCamera.WorldToScreenPoint(EndPointAnchor);
-            Vector2 val2 = val + StartPointOffset;
-            Vector2 val3 = (val2 - val).normalized * 10f;
-            float num = (Time.time - CreateTime) % 1f;
-            if (num > 0.5f)
+            Vector2 endPoint = (Vector2)MainManager.MainCamera.WorldToScreenPoint(EndPointAnchor);
+            Vector2 startPoint = endPoint + StartPointOffset;
+            Vector2 offset = (startPoint - endPoint).normalized * 10f;
+            float phase = (Time.time - CreateTime) % 1f;
+            if (phase > 0.5f)
             {
-                num = 0.5f - num % 0.5f;
+                phase = 0.5f - phase % 0.5f;
             }
             if (PointList.Count == 0)
             {
-                PointList.Add(val + val3 * num);
-                PointList.Add(val2 + val3 * num);
+                PointList.Add(endPoint + offset * phase);
+                PointList.Add(startPoint + offset * phase);
             }
             else
             {
-                PointList[0] = val + val3 * num;
-                PointList[1] = val2 + val3 * num;
+                PointList[0] = endPoint + offset * phase;
+                PointList[1] = startPoint + offset * phase;
             }
         }
     }
@@ -101,21 +101,21 @@ internal partial class TutorialDisplayManager : ExtendedBehaviour
 
         private void UpdatePointList()
         {
-            Vector2 val = (StartPoint - EndPoint).normalized * 10f;
-            float num = (Time.time - CreateTime) % 1f;
-            if (num > 0.5f)
+            Vector2 offset = (StartPoint - EndPoint).normalized * 10f;
+            float phase = (Time.time - CreateTime) % 1f;
+            if (phase > 0.5f)
             {
-                num = 0.5f - num % 0.5f;
+                phase = 0.5f - phase % 0.5f;
             }
             if (PointList.Count == 0)
             {
-                PointList.Add(EndPoint + val * num);
-                PointList.Add(StartPoint + val * num);
+                PointList.Add(EndPoint + offset * phase);
+                PointList.Add(StartPoint + offset * phase);
             }
             else
             {
-                PointList[0] = EndPoint + val * num;
-                PointList[1] = StartPoint + val * num;
+                PointList[0] = EndPoint + offset * phase;
+                PointList[1] = StartPoint + offset * phase;
             }
         }
     }
