@@ -115,9 +115,9 @@ internal class StarController : MapUpdateLinkedBehaviour, IPointerClickHandler, 
 
     public override void UpdateContents()
     {
-        bool flag = this.StarSystem.IsVisible || MapManager.ShowNonVisible;
-        gameObject.SetActive(flag);
-        if (flag)
+        bool isVisible = this.StarSystem.IsVisible || MapManager.ShowNonVisible;
+        gameObject.SetActive(isVisible);
+        if (isVisible)
         {
             if (StarSystem.IsColonized)
             {

@@ -147,19 +147,19 @@ internal class UpdatePanelsManager : GalaxyUpdateLinkedBehaviour
 		{
 			GameManager.CombatWindow.HideForUpdates();
 		}
-		bool flag = false;
+		bool skipUpdate = false;
 		if (GameManager.DevelopmentHelper.IsFastMode)
 		{
-			flag = true;
+			skipUpdate = true;
 			for (int i = 0; i < e.PlayerUpdate.RelatedCharacterViewList.Count; i++)
 			{
 				if (e.PlayerUpdate.RelatedCharacterViewList[i].IsPlayerCharacter)
 				{
-					flag = false;
+					skipUpdate = false;
 				}
 			}
 		}
-		if (flag)
+		if (skipUpdate)
 		{
 			CurrentUpdate = null;
 			CurrentDecision = null;
@@ -189,10 +189,10 @@ internal class UpdatePanelsManager : GalaxyUpdateLinkedBehaviour
 		HideCurrentBubble();
 		MainManager.AudioManager.PlayEffectSeperately("Notification");
 		CurrentlyShownUpdate = update;
-		bool flag = IsBubbleTier(update, decision);
+		bool isBubbleTier = IsBubbleTier(update, decision);
 		FragmentedUpdatePanelController.gameObject.SetActive(value: true);
-		FragmentedUpdatePanelController.SetUpdate(update, decision, flag && !IsDiffLocal(update), false);
-		if (!flag)
+		FragmentedUpdatePanelController.SetUpdate(update, decision, isBubbleTier && !IsDiffLocal(update), false);
+		if (!isBubbleTier)
 		{
 			UnbubbleChainSet.Add(update.Graph.ID);
 		}
@@ -217,10 +217,10 @@ internal class UpdatePanelsManager : GalaxyUpdateLinkedBehaviour
 			RectTransform component = uiElement.GetComponent<RectTransform>();
 			if (component != null)
 			{
-				Vector3[] array = new Vector3[4];
-				component.GetWorldCorners(array);
+				Vector3[] corners = new Vector3[4];
+				component.GetWorldCorners(corners);
 				RectTransform rect = (RectTransform)GameManager.MainUICanvas.transform;
-				vector = new Vector2(array[1].x / MainManager.UIScaleManager.ScaleMultiplier + offsetFromElement.x, Math.Min(0f, Math.Max(MainManager.UIScaleManager.ScaledScreenHeight * -1f + actualSize.y, -1f * rect.rect.height + array[1].y / MainManager.UIScaleManager.ScaleMultiplier + offsetFromElement.y)));
+				vector = new Vector2(corners[1].x / MainManager.UIScaleManager.ScaleMultiplier + offsetFromElement.x, Math.Min(0f, Math.Max(MainManager.UIScaleManager.ScaledScreenHeight * -1f + actualSize.y, -1f * rect.rect.height + corners[1].y / MainManager.UIScaleManager.ScaleMultiplier + offsetFromElement.y)));
 			}
 		}
 		UpdateContextPanel.GetComponent<RectTransform>().anchoredPosition = vector;
@@ -236,17 +236,17 @@ internal class UpdatePanelsManager : GalaxyUpdateLinkedBehaviour
 			{
 				continue;
 			}
-			bool flag = false;
+			bool addedToCard = false;
 			for (int j = 0; j < CardOnMapList.Count; j++)
 			{
 				if (CardOnMapList[j].Location == locationAtTime)
 				{
 					CardOnMapList[j].AddCharacter(relatedCharacterViewList[i]);
-					flag = true;
+					addedToCard = true;
 					break;
 				}
 			}
-			if (flag)
+			if (addedToCard)
 			{
 				continue;
 			}
@@ -298,16 +298,16 @@ internal class UpdatePanelsManager : GalaxyUpdateLinkedBehaviour
 		if (GameManager.Game.TutorialStateManager.IsUnlocked(TutorialLock.CanCloseSandboxOption))
 		{
 			MainManager.AudioManager.FadeoutEffect();
-			bool flag;
+			bool isCurrentUpdateShown;
 			if (FragmentedUpdatePanelController.isActiveAndEnabled)
 			{
-				flag = FragmentedUpdatePanelController.VisibleUpdate == CurrentUpdate;
+				isCurrentUpdateShown = FragmentedUpdatePanelController.VisibleUpdate == CurrentUpdate;
 			}
 			else
 			{
-				flag = CurrentUpdatePanel.VisibleUpdate == CurrentUpdate;
+				isCurrentUpdateShown = CurrentUpdatePanel.VisibleUpdate == CurrentUpdate;
 			}
-			if (flag)
+			if (isCurrentUpdateShown)
 			{
 				DestroyCurrentUpdate();
 				GameManager.PleaseWait.gameObject.SetActive(value: true);

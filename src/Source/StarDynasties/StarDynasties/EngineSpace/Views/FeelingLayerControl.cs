@@ -233,9 +233,9 @@ internal class FeelingLayerControl : ExtendedBehaviour, IPointerEnterHandler, IP
 
 	private void OnChildPointerEnter(BaseEventData baseEventData, RectTransform rectTransform, Feeling feeling)
 	{
-		Vector3[] array = new Vector3[4];
-		rectTransform.GetWorldCorners(array);
-		Vector2 vector = this.IsDirectionLeft ? new Vector2(array[2].x / MainManager.UIScaleManager.ScaleMultiplier, -1f * ((RectTransform)this.GameManager.MainUICanvas.transform).rect.height + array[2].y / MainManager.UIScaleManager.ScaleMultiplier) : new Vector2(array[1].x / MainManager.UIScaleManager.ScaleMultiplier - 200f, -1f * ((RectTransform)this.GameManager.MainUICanvas.transform).rect.height + array[1].y / MainManager.UIScaleManager.ScaleMultiplier);
+		Vector3[] corners = new Vector3[4];
+		rectTransform.GetWorldCorners(corners);
+		Vector2 vector = this.IsDirectionLeft ? new Vector2(corners[2].x / MainManager.UIScaleManager.ScaleMultiplier, -1f * ((RectTransform)this.GameManager.MainUICanvas.transform).rect.height + corners[2].y / MainManager.UIScaleManager.ScaleMultiplier) : new Vector2(corners[1].x / MainManager.UIScaleManager.ScaleMultiplier - 200f, -1f * ((RectTransform)this.GameManager.MainUICanvas.transform).rect.height + corners[1].y / MainManager.UIScaleManager.ScaleMultiplier);
 		if (this.NextControl == null)
 		{
 			this.NextControl = UIFactory.CreateWithComponent<FeelingLayerControl>(this.GameManager.MainUICanvas);
