@@ -54,32 +54,31 @@ internal class CodexWindowController : TopLevelWindowController, IListViewContro
 		{
 			return null;
 		}
-		string str = Parameters.GetString("Link." + topicID.ToLower() + ".Title");
-		string str2 = Parameters.GetString("Link." + topicID.ToLower() + ".Text");
-		string str3 = string.Empty;
-		str3 = str3 + str + Environment.NewLine + Environment.NewLine;
-		str3 += str2;
+		string title = Parameters.GetString("Link." + topicID.ToLower() + ".Title");
+		string text = Parameters.GetString("Link." + topicID.ToLower() + ".Text");
+		string tooltipText = string.Empty;
+		tooltipText = tooltipText + title + Environment.NewLine + Environment.NewLine;
+		tooltipText += text;
 		if (Parameters.IsKeyPresentWithValue("Link." + topicID.ToLower() + ".SeeAlso"))
 		{
-			string str4 = Parameters.GetString("Link." + topicID.ToLower() + ".SeeAlso");
-			string[] array = str4.Split(new char[] { ';' });
-			str3 = str3 + Environment.NewLine + Environment.NewLine + "<helptext>See Also: ";
-			for (int i = 0; i < array.Length; i++)
+			string seeAlso = Parameters.GetString("Link." + topicID.ToLower() + ".SeeAlso");
+			string[] seeAlsoTopics = seeAlso.Split(new char[] { ';' });
+			tooltipText = tooltipText + Environment.NewLine + Environment.NewLine + "<helptext>See Also: ";
+			for (int i = 0; i < seeAlsoTopics.Length; i++)
 			{
 				if (i > 0)
 				{
-					str3 += ", ";
+					tooltipText += ", ";
 				}
-				string str5 = str3;
-				str3 = str5 + "<link=\"" + array[i] + "\">" + Parameters.GetString("Link." + array[i] + ".Title") + "</link>";
+				tooltipText += "<link=\"" + seeAlsoTopics[i] + "\">" + Parameters.GetString("Link." + seeAlsoTopics[i] + ".Title") + "</link>";
 			}
-			str3 += "</helptext>";
+			tooltipText += "</helptext>";
 		}
 		if (canClick)
 		{
-			str3 = str3 + Environment.NewLine + Environment.NewLine + "<helptext>Click to explore further</helptext>";
+			tooltipText = tooltipText + Environment.NewLine + Environment.NewLine + "<helptext>Click to explore further</helptext>";
 		}
-		return str3;
+		return tooltipText;
 	}
 
 	protected override void Awake()
@@ -179,19 +178,19 @@ internal class CodexWindowController : TopLevelWindowController, IListViewContro
 			if (Parameters.IsKeyPresentWithValue("Link." + topicID + ".SeeAlso"))
 			{
 				LazyTextExtensions.AppendInColor(text.Append(Environment.NewLine + Environment.NewLine), UIFactory._TextLoreColor, "See Also: ");
-				string str = Parameters.GetString("Link." + topicID + ".SeeAlso");
-				string[] array = str.Split(new char[] { ';' });
-				for (int i = 0; i < array.Length; i++)
+				string seeAlso = Parameters.GetString("Link." + topicID + ".SeeAlso");
+				string[] seeAlsoTopics = seeAlso.Split(new char[] { ';' });
+				for (int i = 0; i < seeAlsoTopics.Length; i++)
 				{
 					text.Append(string.Concat(new string[]
 					{
 						"<link=\"",
-						array[i],
+						seeAlsoTopics[i],
 						"\">",
-						Parameters.GetString("Link." + array[i] + ".Title"),
+						Parameters.GetString("Link." + seeAlsoTopics[i] + ".Title"),
 						"</link>"
 					}));
-					if (i < array.Length - 1)
+					if (i < seeAlsoTopics.Length - 1)
 					{
 						text.Append(", ");
 					}
