@@ -125,10 +125,14 @@ namespace Assets.Scripts.Profiling
 		private CustomSampler GetSampler(string name)
 		{
 			CustomSampler sampler;
-			if (!SamplerMap.TryGetValue(name, out sampler))
+			// A request made while another is pending runs on its own thread, so the map is shared between threads.
+			lock (SamplerMap)
 			{
-				sampler = CustomSampler.Create(name);
-				SamplerMap[name] = sampler;
+				if (!SamplerMap.TryGetValue(name, out sampler))
+				{
+					sampler = CustomSampler.Create(name);
+					SamplerMap[name] = sampler;
+				}
 			}
 
 			return sampler;
